@@ -1,0 +1,49 @@
+using System;
+
+namespace Alrevex.Import.Plan;
+
+/// <summary>
+/// De schijfruimte-vuistregel (P22): de doeldatabase groeit behalve door de
+/// datapatch ook door de <em>indexering</em> (FTS5, de geneste-set-index
+/// <c>C_PER_META</c>) — vuistregel: <see cref="Factor"/> maal de bronbestands-
+/// grootte, prudent.
+/// </summary>
+public static class Schijfruimte
+{
+    /// <summary>Vuistregelfactor: indexstructuren (FTS + nsm) kunnen de herkomst
+    /// (met eventuele kopie tijdens de eerste import) net zo groot naderen.</summary>
+    public const int Factor = 2;
+
+    /// <summary>
+    /// Toetst de vereiste vrije ruimte aan wat er <em>daadwerkelijk</em> is, per
+    /// volume (H9). Het werkbestand en de doeldatabase leven vaak op
+    /// VERSCHILLENDE volumes: beide worden onderzocht via de
+    /// <see cref="IVrijeRuimte"/>-bron; een onleesbaar volume wordt niet als
+    /// tekort geworpen (geen fout door ontbrekende informatie).
+    /// </summary>
+    /// <returns>
+    /// <c>null</c> als de ruimte volstaat óf als het onderzoek onmogelijk is;
+    /// anders het EERSTE tekort (eerst het werkbestand, dan de doeldatabase).
+    /// </returns>
+    public static SchijfruimteTekort? Controleer(
+        long bestandsgrootte, string werkPad, string doelPad, IVrijeRuimte ruimte)
+    {
+        ArgumentNullException.ThrowIfNull(ruimte);
+        if (bestandsgrootte <= 0)
+            return null;
+
+        var vereist = checked(bestandsgrootte * Factor);
+        foreach (var (rol, pad) in new[]
+        {
+            (SchijfRol.Werkbestand, werkPad),
+            (SchijfRol.Doeldatabase, doelPad),
+        })
+        {
+            // Onbekend (null) wordt NIET als tekort geworpen: geen onderzoek,
+            // geen blokkade. Alleen een BEKEND te kleine volume stopt de run.
+            if (ruimte.VrijeBytes(pad) is { } beschikbaar && beschikbaar < vereist)
+                return new SchijfruimteTekort(rol, pad, vereist, beschikbaar);
+        }
+        return null;
+    }
+}

@@ -1,0 +1,231 @@
+namespace Alrevex.Import.Tekst;
+
+/// <summary>
+/// De importbron achter een tekstbestand. De regels worden eenmaal gelezen en de personen gaan naar een werkbestand op schijf.
+/// </summary>
+public static class TekstBronLezer
+{
+    /// <summary>
+    /// Leest de regels van de stroom naar een nieuw werkbestand in de werkmap.
+    /// </summary>
+    public static Bron.IBronInhoud LeesStroom(
+        Stream stroom,
+        TekstToewijzing toewijzing,
+        int blokGrootte = 32768,
+        string? werkWortel = null,
+        int meldingDrempel = 1000,
+        long grootsteRegel = 16777216L,
+        CancellationToken ct = default,
+        IProgress<Plan.ImportVoortgang>? voortgang = null)
+    {
+        ArgumentNullException.ThrowIfNull(stroom);
+        ArgumentNullException.ThrowIfNull(toewijzing);
+        ct.ThrowIfCancellationRequested();
+        Uitwissel.Werkbestand opslag = Uitwissel.Werkbestand.MaakOfLeesfout(() => Uitwissel.Werkbestand.InMap(werkWortel, meldingDrempel));
+        return LeesNaarOpslag(stroom, toewijzing, blokGrootte, opslag, grootsteRegel, ct, voortgang);
+    }
+
+    /// <summary>
+    /// De gedeelde doorlopende lezer over het net gevormde opslag.
+    /// </summary>
+    internal static Bron.IBronInhoud LeesNaarOpslag(
+        Stream stroom,
+        TekstToewijzing toewijzing,
+        int blokGrootte,
+        Uitwissel.ILeesOpslag opslag,
+        long grootsteRegel = 16777216L,
+        CancellationToken ct = default,
+        IProgress<Plan.ImportVoortgang>? voortgang = null)
+    {
+        ArgumentNullException.ThrowIfNull(stroom);
+        ArgumentNullException.ThrowIfNull(toewijzing);
+        ArgumentNullException.ThrowIfNull(opslag);
+        try
+        {
+            var melder = new Bron.LeesVoortgangMelder(voortgang, Plan.VoortgangEenheid.Bytes, TotaalBytes(stroom));
+            melder.Meld(0L, true);
+            IEnumerable<string> logischeRegels = TekstRegelOntleder.SamenvoegLogischeRegelsLui(
+                TekstRegelStroom.LeesRegels(stroom, toewijzing.Tekenset, blokGrootte, grootsteRegel, ct)
+                    .Select(r => { if (voortgang != null && stroom.CanSeek) { melder.Meld(stroom.Position, false); } return r; })
+                    .Where(r => r.Trim().Length > 0),
+                toewijzing.Indeling, grootsteRegel);
+            IEnumerable<string> dataRegels = toewijzing.HeeftKopregel
+                ? logischeRegels.Skip(1)
+                : logischeRegels;
+            Bron.IBronInhoud inhoud = LeesDataRegels(dataRegels, toewijzing, opslag);
+            melder.Klaar();
+            return inhoud;
+        }
+        catch (Microsoft.Data.Sqlite.SqliteException fout)
+        {
+            opslag.Dispose();
+            throw Uitwissel.Werkbestand.NaarLeesfout(fout);
+        }
+        catch
+        {
+            opslag.Dispose();
+            throw;
+        }
+    }
+
+    /// <summary>
+    /// De totale lengte van de stroom in bytes, of 0 voor een stroom zonder lengte.
+    /// </summary>
+    private static long TotaalBytes(Stream stroom)
+    {
+        try
+        {
+            return stroom.CanSeek ? stroom.Length : 0L;
+        }
+        catch (NotSupportedException)
+        {
+            return 0L;
+        }
+    }
+
+    /// <summary>
+    /// Schrijft de regels uit naar een opslag.
+    /// </summary>
+    private static Bron.IBronInhoud LeesDataRegels(IEnumerable<string> dataRegels, TekstToewijzing toewijzing, Uitwissel.ILeesOpslag opslag)
+    {
+        TekstKolomToewijzing? voornaamKolom = toewijzing.VanSoort(TekstVeldSoort.Voornaam).FirstOrDefault();
+        TekstKolomToewijzing? achternaamKolom = toewijzing.VanSoort(TekstVeldSoort.Achternaam).FirstOrDefault();
+        TekstKolomToewijzing? naamKolom = toewijzing.VanSoort(TekstVeldSoort.Naam).FirstOrDefault();
+        TekstKolomToewijzing? tussenvoegselsKolom = toewijzing.VanSoort(TekstVeldSoort.Tussenvoegsels).FirstOrDefault();
+        TekstKolomToewijzing? datumKolom = toewijzing.VanSoort(TekstVeldSoort.Datum).FirstOrDefault();
+        TekstKolomToewijzing? tijdKolom = toewijzing.VanSoort(TekstVeldSoort.Tijd).FirstOrDefault();
+        TekstKolomToewijzing? tijdzoneKolom = toewijzing.VanSoort(TekstVeldSoort.Tijdzone).FirstOrDefault();
+        TekstKolomToewijzing? plaatsKolom = toewijzing.VanSoort(TekstVeldSoort.Plaats).FirstOrDefault();
+        TekstKolomToewijzing? landKolom = toewijzing.VanSoort(TekstVeldSoort.Land).FirstOrDefault();
+        TekstKolomToewijzing? breedteKolom = toewijzing.VanSoort(TekstVeldSoort.Breedtegraad).FirstOrDefault();
+        TekstKolomToewijzing? lengteKolom = toewijzing.VanSoort(TekstVeldSoort.Lengtegraad).FirstOrDefault();
+        List<TekstKolomToewijzing> notitieKolommen = toewijzing.VanSoort(TekstVeldSoort.Notities).ToList();
+        TekstKolomToewijzing? mapKolom = toewijzing.VanSoort(TekstVeldSoort.Map).FirstOrDefault();
+        TekstKolomToewijzing? submapKolom = toewijzing.VanSoort(TekstVeldSoort.Submap).FirstOrDefault();
+
+        var leesMeldingen = new List<Meldingen.Melding>();
+        var mapMeldingen = new List<Meldingen.Melding>();
+        var mapBouwer = new TekstMapBouwer();
+        int volgnummer = 0;
+
+        foreach (string regel in dataRegels)
+        {
+            volgnummer++;
+            IReadOnlyList<string> velden = TekstRegelOntleder.Ontleed(regel, toewijzing.Indeling);
+            string Waarde(TekstKolomToewijzing? kolom) => kolom is not null && kolom.KolomIndex < velden.Count
+                ? velden[kolom.KolomIndex].Trim()
+                : string.Empty;
+
+            (string voornaam, string? tussenvoegsels, string achternaam) = LeesNaam(
+                Waarde(voornaamKolom), Waarde(achternaamKolom), Waarde(tussenvoegselsKolom),
+                Waarde(naamKolom), voornaamKolom, achternaamKolom, naamKolom);
+            string weergavenaam = string.Join(' ', new[] { voornaam, achternaam }.Where(d => !string.IsNullOrWhiteSpace(d)));
+            if (weergavenaam.Length == 0)
+            {
+                weergavenaam = $"Tekstregel {volgnummer}";
+            }
+
+            (DateTime? datum, bool geenTijd) = LeesMoment(Waarde(datumKolom), Waarde(tijdKolom), datumKolom, toewijzing.DatumVolgorde, weergavenaam, volgnummer, leesMeldingen);
+            TimeSpan? tijdzone = LeesTijdzone(Waarde(tijdzoneKolom), tijdzoneKolom, weergavenaam, volgnummer, leesMeldingen);
+            (double? lat, double? lon) = LeesCoordinaten(Waarde(breedteKolom), Waarde(lengteKolom), breedteKolom, lengteKolom, weergavenaam, volgnummer, leesMeldingen);
+            var notitieDelen = notitieKolommen
+                .Select(Waarde)
+                .Where(v => v.Length > 0)
+                .ToList();
+            int? mapId = mapBouwer.VoegToe(Waarde(mapKolom), Waarde(submapKolom), mapMeldingen);
+
+            opslag.VoegPersoonToe(new Bron.BronPersoon(
+                volgnummer, voornaam, tussenvoegsels, achternaam, mapId, datum, tijdzone, lat, lon,
+                Waarde(plaatsKolom) is { Length: > 0 } p ? p : null,
+                Waarde(landKolom) is { Length: > 0 } l ? l : null,
+                notitieDelen.Count > 0 ? string.Join(Environment.NewLine, notitieDelen) : null,
+                geenTijd, null, false));
+            Spoel(opslag, Uitwissel.MeldingStroom.TekstRij, leesMeldingen);
+            Spoel(opslag, Uitwissel.MeldingStroom.TekstMap, mapMeldingen);
+        }
+
+        return opslag.MaakInhoud(mapBouwer.Mappen, false, null, null);
+    }
+
+    /// <summary>
+    /// Schrijft de gezette meldingen uit naar het opslag en maakt diens lijst leeg.
+    /// </summary>
+    private static void Spoel(Uitwissel.ILeesOpslag opslag, Uitwissel.MeldingStroom stroom, List<Meldingen.Melding> meldingen)
+    {
+        if (meldingen.Count == 0)
+        {
+            return;
+        }
+        opslag.Voeg(stroom, meldingen);
+        meldingen.Clear();
+    }
+
+    /// <summary>
+    /// Bepaalt voornaam, tussenvoegsels en achternaam uit de toegewezen naamkolommen.
+    /// </summary>
+    private static (string voornaam, string? tussenvoegsels, string achternaam) LeesNaam(string voornaam, string achternaam, string tussenvoegsels, string naam, TekstKolomToewijzing? voornaamKolom, TekstKolomToewijzing? achternaamKolom, TekstKolomToewijzing? naamKolom)
+    {
+        if (voornaamKolom is not null || achternaamKolom is not null)
+        {
+            return (voornaam, tussenvoegsels.Length > 0 ? tussenvoegsels : null, achternaam);
+        }
+        return naamKolom is not null ? ((string voornaam, string? tussenvoegsels, string achternaam))(string.Empty, (string?)null, naam) : ((string voornaam, string? tussenvoegsels, string achternaam))(string.Empty, (string?)null, string.Empty);
+    }
+
+    /// <summary>
+    /// Zet datum en tijd om tot het moment.
+    /// </summary>
+    private static (DateTime? datum, bool geenTijd) LeesMoment(string datumTekst, string tijdTekst, TekstKolomToewijzing? datumKolom, TekstDatumVolgorde? volgorde, string naam, int volgnummer, List<Meldingen.Melding> meldingen)
+    {
+        if (datumKolom is null)
+        {
+            return (null, true);
+        }
+        if (datumTekst.Length == 0 || !TekstDatumWaarden.Probeer(datumTekst, volgorde, out DateTime datum))
+        {
+            meldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.OnleesbaarMoment, naam, datumTekst, volgnummer, null));
+            return (null, true);
+        }
+        TimeSpan tijd = TimeSpan.Zero;
+        bool metTijd = tijdTekst.Length > 0 && TekstTijdWaarden.Probeer(tijdTekst, out tijd);
+        return (datum + (metTijd ? tijd : TimeSpan.Zero), !metTijd);
+    }
+
+    /// <summary>
+    /// Leest de tijdzone als verschuiving.
+    /// </summary>
+    private static TimeSpan? LeesTijdzone(string tekst, TekstKolomToewijzing? kolom, string naam, int volgnummer, List<Meldingen.Melding> meldingen)
+    {
+        if (kolom is null || tekst.Length == 0)
+        {
+            return null;
+        }
+        if (TekstTijdzoneWaarden.Probeer(tekst, kolom.OmkerenTeken, out TimeSpan tijdzone))
+        {
+            return tijdzone;
+        }
+        meldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.OffsetOnleesbaar, naam, tekst, volgnummer, null));
+        return null;
+    }
+
+    /// <summary>
+    /// Zet breedtegraad en lengtegraad om tot een coördinaat.
+    /// </summary>
+    private static (double? lat, double? lon) LeesCoordinaten(string breedteTekst, string lengteTekst, TekstKolomToewijzing? breedteKolom, TekstKolomToewijzing? lengteKolom, string naam, int volgnummer, List<Meldingen.Melding> meldingen)
+    {
+        if (breedteTekst.Length == 0 && lengteTekst.Length == 0)
+        {
+            return (null, null);
+        }
+        double lat = 0d;
+        double lon = 0d;
+        bool breedteGoed = breedteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(breedteTekst, 'N', 'S', 90d, breedteKolom?.OmkerenTeken ?? false, out lat);
+        bool lengteGoed = lengteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(lengteTekst, 'E', 'W', 180d, lengteKolom?.OmkerenTeken ?? false, out lon);
+        if (breedteGoed && lengteGoed)
+        {
+            return ((double? lat, double? lon))(lat, lon);
+        }
+        meldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.OngeldigeCoordinaat, naam, breedteTekst + " / " + lengteTekst, volgnummer, null));
+        return (null, null);
+    }
+}

@@ -1,0 +1,82 @@
+namespace Alrevex.Import.Tekst;
+
+using System.Linq;
+
+/// <summary>
+/// Bepaalt welke <see cref="TekstDatumVolgorde"/> de waarden van een kolom het
+/// best past — en of dat ondubbelzinnig genoeg is om zonder te vragen te kiezen.
+/// </summary>
+/// <remarks>
+/// Een getal voluit verraadt meteen de volgorde van alle andere datums in de
+/// kolom: "31/05/1408" kan alleen DD-MM-JJJJ zijn, en geldt voor de hele kolom.
+/// Een kolom gebruikt één volgorde, niet één per rij.
+/// </remarks>
+public static class TekstDatumVerkenner
+{
+    private static readonly TekstDatumVolgorde[] AlleVolgordes =
+        [TekstDatumVolgorde.DagMaandJaar, TekstDatumVolgorde.MaandDagJaar, TekstDatumVolgorde.JaarMaandDag];
+
+    /// <summary>Onderzoekt de steekproef; lege waarden worden genegeerd.</summary>
+    public static TekstDatumKolomVerkenning Verken(IReadOnlyList<string> steekproefWaarden)
+    {
+        ArgumentNullException.ThrowIfNull(steekproefWaarden);
+
+        var ingevuld = steekproefWaarden.Where(w => w.Trim().Length > 0).ToList();
+        if (ingevuld.Count > 0 && ingevuld.All(w =>
+                TekstDatumWaarden.ProbeerMetMaandnaam(w, out _) ||
+                TekstDatumWaarden.ProbeerIso(w, out _)))
+        {
+            return new TekstDatumKolomVerkenning(
+                Herkend: false,
+                Zekerheid: TekstDatumZekerheid.Ondubbelzinnig,
+                VoorgesteldeVolgorde: TekstDatumVolgorde.DagMaandJaar,
+                Voorstellen: []);
+        }
+
+        var zekerheid = BepaalZekerheid(ingevuld, out var overgebleven);
+        var voorgesteld = overgebleven.Count == 1
+            ? overgebleven[0]
+            : TekstDatumVolgorde.DagMaandJaar;
+
+        var voorstellen = AlleVolgordes
+            .Select(v => new TekstDatumVolgordeVoorstel(v, Vertaal(steekproefWaarden, v)))
+            .ToList();
+
+        return new TekstDatumKolomVerkenning(true, zekerheid, voorgesteld, voorstellen);
+    }
+
+    /// <summary>
+    /// Haalt volgordes weg die bij een van de gescheiden cijferdatums een
+    /// onmogelijke maand of een jaar op de verkeerde plaats opleveren.
+    /// </summary>
+    private static TekstDatumZekerheid BepaalZekerheid(
+        IReadOnlyList<string> waarden, out List<TekstDatumVolgorde> overgebleven)
+    {
+        var kandidaten = new HashSet<TekstDatumVolgorde>(AlleVolgordes);
+        foreach (var w in waarden)
+        {
+            if (!TekstDatumWaarden.ProbeerDrieGetallen(w, out var e1, out var e2, out var e3))
+                continue;
+
+            if (e1 < 1000 && e3 >= 1000)
+                kandidaten.Remove(TekstDatumVolgorde.JaarMaandDag);
+            if (e2 < 1 || e2 > 12)
+                kandidaten.Remove(TekstDatumVolgorde.DagMaandJaar);
+            if (e1 < 1 || e1 > 12)
+                kandidaten.Remove(TekstDatumVolgorde.MaandDagJaar);
+        }
+
+        overgebleven = AlleVolgordes.Where(kandidaten.Contains).ToList();
+        return overgebleven.Count switch
+        {
+            0 => TekstDatumZekerheid.NietTeBepalen,
+            1 => TekstDatumZekerheid.EenVolgordeOvergebleven,
+            _ => TekstDatumZekerheid.NietTeBepalen,
+        };
+    }
+
+    private static IReadOnlyList<TekstDatumVoorbeeld> Vertaal(
+        IReadOnlyList<string> waarden, TekstDatumVolgorde volgorde) =>
+        waarden.Select(w => new TekstDatumVoorbeeld(w,
+            TekstDatumWaarden.Probeer(w, volgorde, out var datum) ? datum : null)).ToList();
+}

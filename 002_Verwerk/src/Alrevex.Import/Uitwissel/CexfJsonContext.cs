@@ -1,0 +1,38 @@
+using System.Text.Json.Serialization;
+
+namespace Alrevex.Import.Uitwissel;
+
+/// <summary>
+/// Source-generated <see cref="JsonSerializerContext"/> for CEXF JSON serialization and
+/// deserialization.
+/// </summary>
+/// <remarks>
+/// Options: <c>WriteIndented = true</c>, <c>PropertyNamingPolicy =
+/// <see cref="JsonKnownNamingPolicy.CamelCase"/></c>,
+/// <c>DefaultIgnoreCondition = <see cref="JsonIgnoreCondition.WhenWritingNull"/></c>.
+/// A <see cref="RawJsonElementConverter"/> is registered in the context options.
+/// </remarks>
+[JsonSerializable(typeof(CexfDocument))]
+[JsonSerializable(typeof(CexfFolder))]
+[JsonSerializable(typeof(CexfSubject))]
+[JsonSerializable(typeof(CexfChart))]
+[JsonSerializable(typeof(CexfTime))]
+[JsonSerializable(typeof(CexfLocation))]
+[JsonSerializable(typeof(CexfNote))]
+[JsonSerializable(typeof(CexfSource))]
+[JsonSerializable(typeof(CexfCustomAyanamsa))]
+[JsonSerializable(typeof(CexfChartReference))]
+[JsonSerializable(typeof(CexfAlrevexRulerOverridesWaarde))]
+[JsonSerializable(typeof(List<CexfFolder>))]
+[JsonSerializable(typeof(List<CexfSubject>))]
+[JsonSerializable(typeof(List<CexfChart>))]
+[JsonSerializable(typeof(List<CexfNote>))]
+[JsonSerializable(typeof(List<CexfChartReference>))]
+[JsonSerializable(typeof(Dictionary<string, string>))]
+[JsonSerializable(typeof(Dictionary<string, System.Text.Json.JsonElement>))]
+[JsonSourceGenerationOptions(
+    WriteIndented                 = true,
+    PropertyNamingPolicy          = JsonKnownNamingPolicy.CamelCase,
+    DefaultIgnoreCondition        = JsonIgnoreCondition.WhenWritingNull,
+    Converters = [typeof(RawJsonElementConverter)])]
+public partial class CexfJsonContext : JsonSerializerContext;

@@ -1,0 +1,15 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Alrevex.Import.Uitwissel;
+
+/// <summary>
+/// De gebundelde eigen waarde van Alrevex bij een
+/// <c>asp:alrevexRulerOverrides</c>-element.
+/// </summary>
+/// <remarks>
+/// De waarde wordt niet ontleed maar als <c>JsonElement</c> bewaard.
+/// </remarks>
+public sealed record CexfAlrevexRulerOverridesWaarde(
+    [property: JsonPropertyName("schemaVersion")] int SchemaVersion,
+    [property: JsonPropertyName("data")] JsonElement Data);

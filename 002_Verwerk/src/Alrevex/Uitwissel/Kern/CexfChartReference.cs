@@ -1,0 +1,29 @@
+using System.Text.Json.Serialization;
+using System.Collections.Generic;
+
+namespace Alrevex.Import.Uitwissel;
+
+/// <summary>
+/// Een CexF-<c>charts</c>-verwijzing naar een andere horoscoop.
+/// </summary>
+public sealed record CexfChartReference(
+    [property: JsonPropertyName("subject")] int Subject,
+    [property: JsonPropertyName("sequence")] int Sequence,
+    [property: JsonPropertyName("role")] string Role)
+{
+    /// <summary>De namen van de leden die bij het inlezen niet werden herkend.</summary>
+    [JsonIgnore]
+    public IReadOnlyList<string>? OnbekendeLeden { get; init; }
+}
+
+/// <summary>
+/// De geslotene rol-omschrijvingen van een CexF-<c>charts</c>-verwijzing.
+/// </summary>
+public static class CexfChartReferenceRoles
+{
+    public const string Parent = "parent";
+
+    public const string Source = "source";
+
+    public static readonly IReadOnlyList<string> Alle = [Parent, Source];
+}

@@ -1,0 +1,136 @@
+namespace Alrevex.Import.Bron;
+
+/// <summary>
+/// De geheugenweergave: pakt een in het geheugen opgebouwde
+/// <see cref="BronInhoud"/> in als <see cref="IBronInhoud"/>.
+/// 
+/// Het <see cref="HoroscopenVan(int)"/>-index wordt <b>pas bij het eerste
+/// gebruik</b> opgebouwd.
+/// </summary>
+public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
+{
+    private readonly BronInhoud _inhoud = inhoud
+                    ?? throw new ArgumentNullException(nameof(inhoud));
+
+    private Dictionary<int, List<BronHoroscoop>>? _horoscopenPerPersoon;
+    private HashSet<int>? _echteIds;
+
+    /// <inheritdoc/>
+    public IReadOnlyList<BronMap> Mappen => _inhoud.Mappen;
+
+    /// <inheritdoc/>
+    public long AantalPersonen => _inhoud.Personen.Count;
+
+    /// <inheritdoc/>
+    public long AantalHoroscopen => _inhoud.Horoscopen.Count;
+
+    /// <inheritdoc/>
+    public bool OudersExpliciet => _inhoud.OudersExpliciet;
+
+    /// <inheritdoc/>
+    public IReadOnlyDictionary<int, long> OorspronkelijkeSubjectIds =>
+        _inhoud.OorspronkelijkeSubjectIds;
+
+    /// <inheritdoc/>
+    public IReadOnlyDictionary<int, long> OorspronkelijkeMapIds =>
+        _inhoud.OorspronkelijkeMapIds;
+
+    /// <inheritdoc/>
+    public bool StaatOpSchijf => false;
+
+    /// <inheritdoc/>
+    public IReadOnlyList<BronPersoon> Personen(long begin, int aantal) =>
+        Pagina(_inhoud.Personen, begin, aantal);
+
+    /// <inheritdoc/>
+    public IReadOnlyList<BronHoroscoop> Horoscopen(long begin, int aantal) =>
+        Pagina(_inhoud.Horoscopen, begin, aantal);
+
+    /// <inheritdoc/>
+    public IReadOnlyList<BronHoroscoop> HoroscopenVan(int persoonId)
+    {
+        _horoscopenPerPersoon ??=
+            _inhoud.Horoscopen
+                   .GroupBy(h => h.PersoonId)
+                   .ToDictionary(g => g.Key, g => g.ToList());
+
+        return _horoscopenPerPersoon.TryGetValue(persoonId, out var hh)
+            ? hh
+            : [];
+    }
+
+    /// <inheritdoc/>
+    public IEnumerable<BronHoroscoop> HoroscopenZonderPersoon() =>
+        _inhoud.Horoscopen.Where(h => !IsEchtePersoon(h.PersoonId));
+
+    /// <inheritdoc/>
+    public bool IsEchtePersoon(int bronId)
+    {
+        _echteIds ??=
+            _inhoud.Personen
+                   .Where(p => !p.IsLosseUurhoek)
+                   .Select(p => p.Id)
+                   .ToHashSet();
+
+        return _echteIds.Contains(bronId);
+    }
+
+    /// <inheritdoc/>
+    public IEnumerable<BronPersoon> LosseUurhoeken() =>
+        _inhoud.Personen.Where(p => p.IsLosseUurhoek);
+
+    /// <inheritdoc/>
+    public IEnumerable<IReadOnlyList<PersoonOpPlaats>>
+        NaamGroepenPerHash()
+    {
+        var perHash = new Dictionary<int, List<PersoonOpPlaats>>();
+        var emmers  = new List<List<PersoonOpPlaats>>();
+
+        for (int i = 0; i < _inhoud.Personen.Count; i++)
+        {
+            var p = _inhoud.Personen[i];
+            if (p.IsLosseUurhoek ||
+                string.IsNullOrWhiteSpace(p.VolledigeNaam))
+                continue;
+
+            var hash = BronNaam.Hash(p.VolledigeNaam);
+            if (!perHash.TryGetValue(hash, out var emmer))
+            {
+                emmer = [];
+                perHash[hash] = emmer;
+                emmers.Add(emmer);
+            }
+
+            emmer.Add(new PersoonOpPlaats(i, p));
+        }
+
+        return emmers.Where(emmer => emmer.Count > 1);
+    }
+
+    /// <inheritdoc/>
+    public IEnumerable<Alrevex.Import.Meldingen.Melding> Meldingen() => _inhoud.Meldingen;
+
+    /// <summary>
+    /// Geeft het geheugen vrij: hier niets — er is niets te sluiten.
+    /// </summary>
+    public void Dispose()
+    {
+        // hier is niets te sluiten
+    }
+
+    private static IReadOnlyList<T> Pagina<T>(
+        IReadOnlyList<T> lijst, long begin, int aantal)
+    {
+        ArgumentOutOfRangeException.ThrowIfNegative(begin);
+        ArgumentOutOfRangeException.ThrowIfLessThan(aantal, 1);
+
+        if (begin >= lijst.Count)
+            return [];
+
+        var eind = (int)Math.Min(lijst.Count, begin + aantal);
+        var deel = new List<T>(eind - (int)begin);
+        for (int i = (int)begin; i < eind; i++)
+            deel.Add(lijst[i]);
+        return deel;
+    }
+}

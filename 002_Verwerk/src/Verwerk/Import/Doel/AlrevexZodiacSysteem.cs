@@ -1,0 +1,7 @@
+namespace Alrevex.Import.Doel;
+
+public enum AlrevexZodiacSysteem
+{
+    Tropisch = 0,
+    Siderisch = 1,
+}

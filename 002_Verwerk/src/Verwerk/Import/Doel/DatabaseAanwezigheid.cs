@@ -1,0 +1,7 @@
+namespace Alrevex.Import.Doel;
+
+public enum DatabaseAanwezigheid
+{
+    BestaatAl = 0,
+    WordtAangemaakt = 1,
+}

@@ -1,0 +1,6 @@
+namespace Alrevex.Import.Export;
+
+internal static class ExportStroom
+{
+    public const int Grens = 65536;
+}

@@ -1,0 +1,10 @@
+using Alrevex.Import.Meldingen;
+
+namespace Alrevex.Import.Plan;
+
+public interface ISchrijfMeldingOverloop
+{
+    void Voeg(Melding melding);
+
+    void Wis();
+}

@@ -1,0 +1,6 @@
+namespace Alrevex.Import.Plan;
+
+public interface IVrijeRuimte
+{
+    long? VrijeBytes(string pad);
+}

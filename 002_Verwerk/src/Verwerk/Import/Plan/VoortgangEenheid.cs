@@ -1,0 +1,7 @@
+namespace Alrevex.Import.Plan;
+
+public enum VoortgangEenheid
+{
+    Bytes = 0,
+    Personen = 1,
+}

@@ -1,0 +1,161 @@
+using Alrevex.Import.Bron;
+using Alrevex.Import.Doel;
+using Alrevex.Import.Meldingen;
+
+namespace Alrevex.Import.Selectie;
+
+/// <summary>De opdracht voor een selectie: de id's van de afzonderlijk gekozen mappen en
+/// personen. De bomen en horoscopen die daarin zitten komen vanzelf mee.</summary>
+/// <param name="MapIds">De mappen die in de selectie moeten.</param>
+/// <param name="PersoonIds">De personen die in de selectie moeten.</param>
+/// <param name="TrekOudersMee">Neem het hele voorouderlijke pad van de gekozen mappen en
+/// personen mee.</param>
+public sealed record BronSelectieOpdracht(
+    IReadOnlyCollection<int> MapIds,
+    IReadOnlyCollection<int> PersoonIds,
+    bool TrekOudersMee);
+
+/// <summary>Een persoon die niet gekozen was, maar wel moest worden meegenomen omdat hij nog
+/// in het voorouderlijk pad van een gekozen persoon of horoscoop zit.</summary>
+/// <remarks>Volgens afspraak 6 is dat een veiligheidsklep: zonder die persoon wijst het
+/// voorouderlijk pad nergens meer heen. Is het geen bewust voorouderschap maar een fout in
+/// de bron, dan wil de gebruiker dat weten — vandaar deze registratie.</remarks>
+/// <param name="PersoonId">De meegenomen persoon.</param>
+/// <param name="DoorPersoonId">De gekozen persoon aan wie het padeinde verbonden is.</param>
+/// <param name="DoorHoroscoop">De gekozen horoscoop aan wie het padeinde verbonden is; bij
+/// een persoon als inzender is dit null.</param>
+public sealed record MeegetrokkenPersoon(
+    int PersoonId,
+    int DoorPersoonId,
+    BronHoroscoop? DoorHoroscoop);
+
+/// <summary>Een persoon die niet gekozen was, maar wel moest worden meegenomen omdat een
+/// sjabloon van een persoon uit de selectie hem meenam.</summary>
+/// <param name="PersoonId">De meegenomen persoon.</param>
+/// <param name="DoorPersoonId">De persoon van de gekozen map wiens sjabloon deze regel
+/// meenam.</param>
+/// <param name="DoorLabel">Het label van dat sjabloon, zodat de gebruiker later kan nagaan
+/// welke samenstelling hem oorspronkelijk binnenbracht.</param>
+public sealed record MeegetrokkenRegel(
+    int PersoonId,
+    int DoorPersoonId,
+    string DoorLabel);
+
+/// <summary>Het resultaat van een harde, ongeanonimiseerde selectie uit een bron: de verkleinde
+/// inhoud, plus de personen die vanzelf zijn meegekomen omdat nog een voorouderlijk pad aan ze
+/// hing. Dat meegekomen personen in de bron blijven staan is geen fout — zonder hen wijst het pad
+/// nergens meer heen (vastgelegd in afspraak 6); de registratie is er juist zodat een gebruiker
+/// kan zien dat dit gebeurde, in plaats van stilzwijgend.</summary>
+/// <param name="Inhoud">De verkleinde inhoud, zonder de onderdelen die in de selectie niet
+/// voorkwamen.</param>
+/// <param name="Meegetrokken">De personen die buiten de keuze om meekwamen.</param>
+public sealed record BronSelectieResultaat(
+    BronInhoud Inhoud,
+    IReadOnlyList<MeegetrokkenPersoon> Meegetrokken);
+
+/// <summary>Kiest uit een ontsloten bron (<see cref="IBronInhoud" />) de mappen,
+/// bomen, personen, horoscopen en meldingen die bij een selectie horen, en stelt van de
+/// keuze een <see cref="SelectiePlan" /> op.</summary>
+/// <remarks>
+/// Drie invalshoeken voor hetzelfde besluit: een expliciete opdracht van de gebruiker (wat
+/// hij aanwees, plus de afstammelingen), de toegangsregels van afspraak 5, en de meekomende
+/// voorouderlijke paden van afspraak 6. Alles wat meekomt komt uit de bron zelf.
+/// </remarks>
+public static class BronSelecteerder
+{
+    /// <summary>Maakt van <paramref name="inhoud" /> de selectie volgens
+    /// <paramref name="opdracht" />, zonder anonimisering, en geeft daarbij de personen die
+    /// buiten de keuze om meekwamen.</summary>
+    public static BronSelectieResultaat Selecteer(BronInhoud inhoud, BronSelectieOpdracht opdracht)
+    {
+        ArgumentNullException.ThrowIfNull(inhoud);
+        ArgumentNullException.ThrowIfNull(opdracht);
+        var paginas = inhoud.Paginas();
+        using var index = SelectieIndex.Bouw(paginas);
+        using var plan = Plan(paginas, index, toegankelijkheid: null, opdracht);
+        return new BronSelectieResultaat(
+            new GeselecteerdeBronInhoud(paginas, index, plan, anoniem: false).NaarBronInhoud(),
+            plan.AlleMeegetrokken(paginas));
+    }
+
+    /// <summary>Bouwt de kinderenindex van <paramref name="mappen" />: elke ouder met de
+    /// lijst van zijn directe kindmappen.</summary>
+    private static Dictionary<int, List<int>> BouwKinderenPerOuder(
+        IReadOnlyList<BronMap> mappen) =>
+        mappen.Where(m => m.OuderId != null)
+              .GroupBy(m => m.OuderId!.Value)
+              .ToDictionary(g => g.Key, g => g.Select(m => m.Id).ToList());
+
+    /// <summary>De gegeven mappen met al hun afstammelingen, via de kinderenindex.</summary>
+    private static HashSet<int> MetAfstammelingen(
+        IEnumerable<int> mapIds,
+        Dictionary<int, List<int>> kinderenPerOuder)
+    {
+        var bereikt = new HashSet<int>();
+        var nog = new Stack<int>(mapIds);
+        while (nog.Count > 0)
+        {
+            int id = nog.Pop();
+            if (!bereikt.Add(id)) continue;
+            if (kinderenPerOuder.TryGetValue(id, out var kinderen))
+                foreach (int kind in kinderen) nog.Push(kind);
+        }
+        return bereikt;
+    }
+
+    /// <summary>De gegeven mappen met al hun voorouders over de OuderId-keten heen.</summary>
+    private static HashSet<int> MetVoorouders(
+        IEnumerable<int> mapIds,
+        Dictionary<int, BronMap> mapPerId)
+    {
+        var bereikt = new HashSet<int>();
+        foreach (int start in mapIds)
+            for (int? id = start; id != null; id = mapPerId.TryGetValue(id.Value, out var m) ? m.OuderId : null)
+                if (!bereikt.Add(id.Value)) break;
+        return bereikt;
+    }
+
+    /// <summary>Stelt het plan op dat van <paramref name="inhoud" /> de doorsnede volgens
+    /// <paramref name="opdracht" /> maakt, gezien vanaf <paramref name="toegankelijkheid" />,
+    /// en vult het daarna, waarbij de benodigde mappen met hun voorouders meekomen.</summary>
+    public static SelectiePlan Plan(
+        IBronInhoud inhoud,
+        SelectieIndex index,
+        MapToegankelijkheid? toegankelijkheid,
+        BronSelectieOpdracht? opdracht)
+    {
+        ArgumentNullException.ThrowIfNull(inhoud);
+        ArgumentNullException.ThrowIfNull(index);
+        var mappen = inhoud.Mappen;
+        var verwijderdeMapIds = toegankelijkheid is null
+            ? []
+            : mappen.Where(m => !toegankelijkheid.IsToegankelijk(m.Id)).Select(m => m.Id).ToHashSet();
+        var toegangsMeldingen = new List<Melding>();
+        ExportToegangsFilter.MeldRootsVanVerwijderdeDeelbomen(mappen, verwijderdeMapIds, toegangsMeldingen);
+        var behoudenMappen = mappen.Where(m => !verwijderdeMapIds.Contains(m.Id)).ToList();
+        var afstammelingen = opdracht is null
+            ? []
+            : MetAfstammelingen(opdracht.MapIds, BouwKinderenPerOuder(behoudenMappen));
+        var plan = new SelectiePlan(index, opdracht is null, verwijderdeMapIds, afstammelingen);
+        try
+        {
+            index.Voer(verbinding =>
+            {
+            plan.Vul(verbinding, inhoud, opdracht, toegangsMeldingen, benodigdeMapIds =>
+            {
+                var finaleMapIds = MetVoorouders(benodigdeMapIds,
+                    behoudenMappen.ToDictionary(m => m.Id));
+                return behoudenMappen.Where(m => finaleMapIds.Contains(m.Id)).ToList();
+            }, behoudenMappen);
+            return 0;
+            });
+            return plan;
+        }
+        catch
+        {
+            // Een half gevuld plan wordt opgeruimd voordat de fout doorgaat.
+            plan.Dispose();
+            throw;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Alrevex.Import.ViewModels;
+
+using global::Avalonia.Controls;
+using global::Avalonia.Markup.Xaml;
+
+namespace Alrevex.Import.Wizard.Views;
+
+public sealed partial class WizardStappenControl : UserControl
+{
+    public WizardStappenControl()
+    {
+        InitializeComponent();
+
+        // Zodra de DataContext beschikbaar is, leidt
+        // de control zelf de eigen LinkOpener-implementatie af.
+        DataContextChanged += (_, _) =>
+        {
+            if (DataContext is WizardViewModel vm && vm.LinkOpener is null)
+            {
+                vm.LinkOpener = new AvaloniaLinkOpener(this);
+            }
+        };
+    }
+
+    private void InitializeComponent() => AvaloniaXamlLoader.Load(this);
+}
