@@ -27,7 +27,7 @@ public static class TekstDatumVerkenner
                 TekstDatumWaarden.ProbeerIso(w, out _)))
         {
             return new TekstDatumKolomVerkenning(
-                Herkend: false,
+                MoetBevestigen: false,
                 Zekerheid: TekstDatumZekerheid.Ondubbelzinnig,
                 VoorgesteldeVolgorde: TekstDatumVolgorde.DagMaandJaar,
                 Voorstellen: []);

@@ -79,7 +79,7 @@ public sealed class TekstMapBouwer
             return id;
 
         id = _mappen.Count;
-        _mappen.Add(new BronMap(id, naam, ParentId: null, IsHierarchiesluiter: false));
+        _mappen.Add(new BronMap(id, naam, OuderId: null));
         _rootPerNaam[naam] = id;
         return id;
     }
@@ -91,7 +91,7 @@ public sealed class TekstMapBouwer
             return id;
 
         id = _mappen.Count;
-        _mappen.Add(new BronMap(id, naam, ParentId: ouderId, IsHierarchiesluiter: false));
+        _mappen.Add(new BronMap(id, naam, OuderId: ouderId));
         _subPerOuderEnNaam[sleutel] = id;
         return id;
     }

@@ -268,7 +268,7 @@ public sealed class TekstenDe : IImportTeksten {
 		   (backupPad != null ? " Das vor dem Import erstellte Backup steht weiterhin unter " + backupPad + " bereit." : string.Empty);
 
 	public string SchijfruimteTekort(SchijfRol rol, string pad, long nodigBytes, long vrijBytes)
-		=> (rol == SchijfRol.WerkbestemmingDatabase
+		=> (rol == SchijfRol.Werkbestand
 				? "Auf dem Datenträger ist zu wenig freier Speicherplatz für die temporäre Arbeitsdatei (" + pad + ")"
 				: "Auf dem Datenträger ist zu wenig freier Speicherplatz für die Datenbank (" + pad + ")") +
 			": Benötigt werden " + Groottetekst.Formatteer(nodigBytes, Cultuur) + ", frei sind nur " +
@@ -279,7 +279,7 @@ public sealed class TekstenDe : IImportTeksten {
 			". Für diesen Import benötigt: " + Groottetekst.Formatteer(nodigBytes, Cultuur) + ".";
 
 	public string SchijfVolTijdensSchrijven(string? backupPad, SchijfRol rol)
-		=> (rol == SchijfRol.WerkbestemmingDatabase
+		=> (rol == SchijfRol.Werkbestand
 				? "Der Datenträger mit der temporären Arbeitsdatei des Imports ist beim Schreiben voll geworden. Das Schreiben wurde vollständig rückgängig gemacht; die Datenbank ist unverändert. Geben Sie auf diesem Datenträger Speicherplatz frei und versuchen Sie es erneut."
 				: "Der Datenträger ist beim Schreiben voll geworden. Das Schreiben wurde vollständig rückgängig gemacht; die Datenbank ist unverändert. Geben Sie Speicherplatz frei und versuchen Sie es erneut.") +
 			(backupPad != null ? " Das vor dem Import erstellte Backup steht weiterhin unter " + backupPad + " bereit." : string.Empty);

@@ -1,14 +1,6 @@
 #region
-using Alrevex.Core.Huizen;
-using Alrevex.Core.Kaarten;
-using Alrevex.Core.Planeten;
-using Alrevex.Core.Tekens;
-using Alrevex.Import.Services;
-using Alrevex.Import.Xml;
-using Alrevex.Tools.Extensions;
 using Microsoft.Data.Sqlite;
 using NodaTime;
-using SwissEphSharp;
 #endregion
 
 

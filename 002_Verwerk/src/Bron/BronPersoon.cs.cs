@@ -1,10 +1,6 @@
 #region
 using System;
 using System.Linq;
-using Alrevex.Core.Kaarten;
-using Alrevex.Core.Mengtafels;
-using Alrevex.Core.Planeten;
-using Alrevex.Import.Services;
 using Microsoft.Data.Sqlite;
 using NodaTime;
 #endregion

@@ -40,11 +40,11 @@ public sealed class DoelDatabaseFoutException : Exception
             aangetroffenSchemaVersie: aangetroffenVersie, verwachteSchemaVersie: verwachteVersie);
 
     public static DoelDatabaseFoutException TabelOntbreekt(string tabel) =>
-        new(DoelDatabaseFoutSoort.OngeldigeBestand,
+        new(DoelDatabaseFoutSoort.TabelOntbreekt,
             $"Tabel '{tabel}' ontbreekt. Is dit wel een Alrevex-database?", tabel: tabel);
 
     public static DoelDatabaseFoutException KolommenOntbreken(string tabel, IReadOnlyList<string> kolommen) =>
-        new(DoelDatabaseFoutSoort.OnbekendSchema,
+        new(DoelDatabaseFoutSoort.KolommenOntbreken,
             $"Tabel '{tabel}' mist de kolom(men) {string.Join(", ", kolommen)}. " +
             $"Het schema van Alrevex is gewijzigd; werk het importprogramma bij.",
             tabel: tabel, ontbrekendeKolommen: kolommen);

@@ -1,6 +1,5 @@
 using System.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Alrevex.Import.Kern;
 using Alrevex.Import.Plan;
 using Alrevex.Import.Teksten;
 

@@ -15,7 +15,6 @@ using Avalonia.Platform.Storage;
 using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
-using Alrevex.Import.Lezer;
 using Alrevex.Import.Uitwissel;
 using Alrevex.Import.Wizard;
 using Alrevex.Import.Wizard.Views;

@@ -412,7 +412,7 @@ namespace Alrevex.Import.Teksten
 
         public string SchijfruimteTekort(Plan.SchijfRol rol, string pad, long nodigBytes, long vrijBytes)
         {
-            var waarvoor = rol == Plan.SchijfRol.TijdelijkBestand
+            var waarvoor = rol == Plan.SchijfRol.Werkbestand
                 ? "There is too little free disk space for the temporary work file (" + pad + ")"
                 : "There is too little free disk space for the database (" + pad + ")";
             return waarvoor + $": {Groottetekst.Formatteer(nodigBytes, Cultuur)} is needed and " +
@@ -425,11 +425,11 @@ namespace Alrevex.Import.Teksten
             $"Needed for this import: {Groottetekst.Formatteer(nodigBytes, Cultuur)}.";
 
         public string SchijfVolTijdensSchrijven(string? backupPad, Plan.SchijfRol rol) =>
-            (rol == Plan.SchijfRol.TijdelijkBestand
+            (rol == Plan.SchijfRol.Werkbestand
                 ? "The disk with the import's temporary working file filled up while writing. "
                 : "The disk filled up while writing. ") +
             "Writing was fully rolled back; the database is unchanged. " +
-            (rol == Plan.SchijfRol.TijdelijkBestand
+            (rol == Plan.SchijfRol.Werkbestand
                 ? "Free up some space on that disk and try again."
                 : "Free up some space and try again.") +
             (backupPad != null ? " The backup made before the import is still available at " + backupPad + "." : string.Empty);

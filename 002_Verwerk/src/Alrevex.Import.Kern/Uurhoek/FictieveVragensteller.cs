@@ -63,30 +63,18 @@ public static class FictieveVragensteller
         TimeProvider? klok = null)
     {
         return new GeplandeHoroscoop(
-            VragenstellerNaam: "Geboortekaart",
-            VragenstellerTitel: "Radix",
-            LokaleGeboorteTijd: MomentUtc(),
+            Soort: "Geboortekaart",
+            Label: "Radix",
+            MomentUtc: MomentUtc(),
             TijdzoneId: TijdzoneId,
             Breedtegraad: Breedtegraad,
             Lengtegraad: Lengtegraad,
             Plaatsnaam: Plaatsnaam,
             Hoogte: 0,
-            Geslacht: "",
-            TijdOnbekend: false,
-            TijdzoneOffsetMinuten: 0,
-            RadixTypeId: null,
-            VraagstellerssoortId: null,
-            Persoonsgebonden: null,
             Notities:
             [
                 new BronNotitie(notitieTitel, notitieTekst, (klok ?? TimeProvider.System).GetUtcNow()),
-            ],
-            PersoonCode: 0,
-            Vasthouden: null,
-            DeelWaar: null,
-            WachtwoordBeveiligd: false,
-            HerkomstId: 0,
-            StandaardZoomPersentage: 0);
+            ]);
     }
 
     /// <summary>

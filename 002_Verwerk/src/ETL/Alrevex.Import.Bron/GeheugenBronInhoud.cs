@@ -29,11 +29,11 @@ public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
 
     /// <inheritdoc/>
     public IReadOnlyDictionary<int, long> OorspronkelijkeSubjectIds =>
-        _inhoud.OorspronkelijkeSubjectIds;
+        _inhoud.OorspronkelijkeSubjectIds ?? new Dictionary<int, long>();
 
     /// <inheritdoc/>
     public IReadOnlyDictionary<int, long> OorspronkelijkeMapIds =>
-        _inhoud.OorspronkelijkeMapIds;
+        _inhoud.OorspronkelijkeMapIds ?? new Dictionary<int, long>();
 
     /// <inheritdoc/>
     public bool StaatOpSchijf => false;
@@ -109,6 +109,40 @@ public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
 
     /// <inheritdoc/>
     public IEnumerable<Alrevex.Import.Meldingen.Melding> Meldingen() => _inhoud.Meldingen;
+
+    /// <inheritdoc/>
+    public IReadOnlyList<PersoonKop> PersonenInMap(int? mapId, long begin, int aantal) =>
+        Pagina([.. EchtePersonen().Where(p => p.MapId == mapId).Select(Kop)], begin, aantal);
+
+    /// <inheritdoc/>
+    public IReadOnlyList<PersoonKop> ZoekPersonen(
+        string tekst, int max, Func<PersoonKop, bool> toegestaan, CancellationToken ct) =>
+        [.. EchtePersonen().Select(Kop)
+            .Where(k => { ct.ThrowIfCancellationRequested(); return BevatTekst(k, tekst) && toegestaan(k); })
+            .Take(max)];
+
+    /// <inheritdoc/>
+    public long TelLosseUurhoeken() => _inhoud.Personen.Count(p => p.IsLosseUurhoek);
+
+    /// <inheritdoc/>
+    public IReadOnlyList<BronPersoon> LosseUurhoeken(long begin, int aantal) =>
+        Pagina([.. LosseUurhoeken()], begin, aantal);
+
+    /// <inheritdoc/>
+    public IReadOnlyList<PersoonKop> ZoekKandidaten(string tekst, int max, CancellationToken ct) =>
+        ZoekPersonen(tekst, max, _ => true, ct);
+
+    /// <inheritdoc/>
+    public PersoonKop? EerstePersoonMetNaam(string naam) =>
+        EchtePersonen().Select(Kop)
+            .FirstOrDefault(k => string.Equals(k.Naam, naam.Trim(), StringComparison.OrdinalIgnoreCase));
+
+    private IEnumerable<BronPersoon> EchtePersonen() => _inhoud.Personen.Where(p => !p.IsLosseUurhoek);
+
+    private static PersoonKop Kop(BronPersoon p) => new(p.Id, p.VolledigeNaam);
+
+    private static bool BevatTekst(PersoonKop k, string tekst) =>
+        string.IsNullOrWhiteSpace(tekst) || k.Naam.Contains(tekst.Trim(), StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
     /// Geeft het geheugen vrij: hier niets — er is niets te sluiten.

@@ -4,7 +4,7 @@ namespace Alrevex.Import.Bron;
 /// De inhoud uit een bron, met personen en horoscopen die
 /// <b>op positie</b> per pagina gelezen worden.
 /// </summary>
-public interface IBronInhoud : IDisposable
+public interface IBronInhoud : IDisposable, IPersoonOpzoeker
 {
     /// <summary>
     /// De mappen uit de bron.
@@ -141,6 +141,16 @@ public static class BronInhoudExtensies
 
             begin += blok.Count;
         }
+    }
+
+    /// <summary>
+    /// De losse uurhoeken, per pagina, met de beginpositie van elke pagina.
+    /// </summary>
+    public static IEnumerable<(long Begin, IReadOnlyList<BronPersoon> Blok)> LosseUurhoekPaginas(
+        this IBronInhoud inhoud, int pagina = StandaardPagina)
+    {
+        ArgumentNullException.ThrowIfNull(inhoud);
+        return Paginas(inhoud.TelLosseUurhoeken(), pagina, inhoud.LosseUurhoeken);
     }
 
     private static IEnumerable<(long Begin, IReadOnlyList<T> Blok)> Paginas<T>(

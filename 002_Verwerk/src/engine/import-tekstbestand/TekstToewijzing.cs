@@ -13,5 +13,5 @@ public sealed record TekstToewijzing(
         Kolommen.Where(k => k.Soort == soort);
 
     /// <summary>True als minimaal één kolom een mapcode-soort heeft.</summary>
-    public bool HeeftMapKolommen => Kolommen.Any(k => k.Soort is TekstVeldSoort.MapcodeMetCoordinaten or TekstVeldSoort.MapcodeOnlyCoordinaten);
+    public bool HeeftMapKolommen => Kolommen.Any(k => k.Soort is TekstVeldSoort.Map or TekstVeldSoort.Submap);
 }

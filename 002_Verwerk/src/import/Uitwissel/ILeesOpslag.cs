@@ -31,6 +31,14 @@ public enum UitwisselDoelgroep
     AnderProgramma,
 }
 
+/// <summary>Een bron- of ouderverwijzing van een kaart zoals het bestand haar gaf; <see cref="Leeg"/>:
+/// de rol was leeg maar aanwezig.</summary>
+internal sealed record VerwijzingRegel(bool Leeg, string? Rol, int Subject, int Sequence);
+
+/// <summary>De bron- en ouderverwijzingen van één kaart, die pas na het hele bestand getoetst worden.</summary>
+internal sealed record Programma5b(long HoroscoopIndex, string Label, int PersoonId,
+    IReadOnlyList<VerwijzingRegel> Bronnen, IReadOnlyList<VerwijzingRegel> Ouders);
+
 /// <summary>Houdt bij wat er uit een bronbestand is ingelezen.</summary>
 internal interface ILeesOpslag : IDisposable
 {
@@ -57,7 +65,7 @@ internal interface ILeesOpslag : IDisposable
     /// <summary>Voegt een horoscoop toe en geeft diens index terug.</summary>
     long VoegHoroscoopToe(BronHoroscoop horoscoop);
 
-    void ZetOuders(long horoscoopIndex, BronKaartVerwijzing ouder1, BronKaartVerwijzing ouder2);
+    void ZetOuders(long horoscoopIndex, BronKaartVerwijzing? ouder1, BronKaartVerwijzing? ouder2);
 
     /// <summary>Alle personen in leesvolgorde.</summary>
     IReadOnlyList<BronPersoon> Personen();
@@ -65,6 +73,6 @@ internal interface ILeesOpslag : IDisposable
     /// <summary>Alle horoscopen in leesvolgorde.</summary>
     IReadOnlyList<BronHoroscoop> Horoscopen();
 
-    IBronInhoud MaakInhoud(IReadOnlyList<BronMap> mappen, bool oudersExpliciet,
-        IReadOnlyDictionary<int, long> subjectIds, IReadOnlyDictionary<int, long> mapIds);
+    IBronInhoud MaakInhoud(IReadOnlyList<BronMap> mappen, bool oudersExpliciet = false,
+        IReadOnlyDictionary<int, long>? subjectIds = null, IReadOnlyDictionary<int, long>? mapIds = null);
 }

@@ -8,7 +8,6 @@ using System.Text.Json;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
-using Alrevex.Import.Norm;
 using NodaTime;
 
 namespace Alrevex.Import.Uitwissel;

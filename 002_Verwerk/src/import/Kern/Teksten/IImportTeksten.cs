@@ -196,22 +196,22 @@ public interface IImportTeksten
     string TijdensImportGeslotenUitleg { get; }
     string OpnieuwControleren { get; }
 
-    string SlotToelichting(Doel.SlotUitkomst uitkomst, string procesNaam);
+    string SlotToelichting(Doel.SlotUitkomst uitkomst, string? procesNaam);
 
     string DoelDatabaseFoutRegel(Doel.DoelDatabaseFoutException fout);
 
-    string ImportVoltooid(int personen, int horoscopen, int nieuweMappen, string backupPad);
+    string ImportVoltooid(int personen, int horoscopen, int nieuweMappen, string? backupPad);
 
     string AanmakenMislukt(string pad, string foutmelding);
     string BackupMislukt(string foutmelding);
-    string SchrijvenMislukt(string foutmelding, string backupPad);
-    string ImportGeannuleerd(string backupPad);
+    string SchrijvenMislukt(string foutmelding, string? backupPad);
+    string ImportGeannuleerd(string? backupPad);
 
     string SchijfruimteTekort(Plan.SchijfRol rol, string pad, long nodigBytes, long vrijBytes);
     string DoelVrijeRuimte(long vrijBytes, long nodigBytes);
 
     /// <summary>De uitkomstregel wanneer het wegschrijven zelf op een volle schijf stuitte.</summary>
-    string SchijfVolTijdensSchrijven(string backupPad, Plan.SchijfRol rol);
+    string SchijfVolTijdensSchrijven(string? backupPad, Plan.SchijfRol rol);
 
     // ---- stap uitvoeren: toestanden ----------------------------------------
 

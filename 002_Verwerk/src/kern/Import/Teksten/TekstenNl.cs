@@ -3,7 +3,6 @@ using System.Globalization;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
 using Alrevex.Import.Plan;
-using Alrevex.Import.Programma;
 using Alrevex.Import.Tekst;
 
 namespace Alrevex.Import.Teksten;

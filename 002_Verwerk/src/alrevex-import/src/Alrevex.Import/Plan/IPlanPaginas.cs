@@ -3,9 +3,6 @@ using System.Threading;
 
 namespace Alrevex.Import.Plan;
 
-/// <summary>Een map die de invoer aanmaakt, met haar naam.</summary>
-public sealed record GeplandeMap(string Naam);
-
 /// <summary>Een nieuwe persoon in het plan: bron-id, naam, map en sleutelnummer.</summary>
 internal sealed record NieuwePersoonPlan(int BronId, string Naam, int MapIndex, int SleutelNummer);
 

@@ -3,20 +3,6 @@ using System.Text.RegularExpressions;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Een tijdstip in een .cexf-bestand: het moment in UTC samen met de tijdzone, de lokale tijd en de
-/// offset waaruit het is afgeleid.
-/// </summary>
-public sealed record CexfTime(
-    DateTimeOffset Utc,
-    string TimeZone,
-    string LocalTime,
-    string UtcOffset,
-    bool Unknown,
-    string? Default,
-    string? Voorkeur = null,
-    int? Soepelheid = null);
-
-/// <summary>
 /// Hulpfuncties voor de tijdstippen, offsets en lokale tijden in een .cexf-bestand.
 /// </summary>
 internal static class CexfTijdHelper
