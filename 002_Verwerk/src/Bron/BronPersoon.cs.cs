@@ -27,4 +27,7 @@ public sealed record BronPersoon(
 {
     public string VolledigeNaam => string.Join(' ', new[] { Voornaam, Tussenvoegsels, Achternaam }
                                                      .Where(d => !string.IsNullOrWhiteSpace(d)));
+
+    /// <summary>Of er een geboortemoment en een plaats in coördinaten zijn om een kaart mee te berekenen.</summary>
+    public bool HeeftBruikbareGeboortegegevens => LokaleGeboorteTijd is not null && Breedtegraad is not null && Lengtegraad is not null;
 }
