@@ -363,6 +363,7 @@ public sealed class TekstenDe : IImportTeksten {
 		MeldingSoort.NieuweMapLeegOvergeslagen => "„" + m.Onderwerp + "“ wurde nicht angelegt: der Ordner blieb leer (keine Personen, keine Unterordner, keine PIN).",
 		MeldingSoort.OnleesbaarMoment => m.Onderwerp + ": der Geburtszeitpunkt lässt sich nicht umrechnen; nicht importiert.",
 		MeldingSoort.WarePlaatselijkeTijd => m.Onderwerp + " steht auf wahrer Ortszeit. Die gespeicherte Zeitverschiebung wurde beibehalten; prüfen Sie dieses Horoskop.",
+		MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => m.Onderwerp + " steht auf wahrer Ortszeit (LAT). Die Zeitdifferenz wurde aus der geografischen Länge berechnet (vier Minuten pro Grad), als mittlere Ortszeit; die Zeitgleichung wird nicht berücksichtigt. Bitte dieses Horoskop prüfen.",
 		MeldingSoort.OffsetOnleesbaar => m.Onderwerp + ": die Zeitzonen-Abweichung „" + m.Detail + "“ ließ sich nicht lesen. Die Zeit wurde behandelt, als wäre die Abweichung null (UTC); prüfen Sie dieses Horoskop.",
 		MeldingSoort.SubmapZonderMap => "„" + m.Onderwerp + "“ stand nur in der Unterordner-Spalte, ohne zugehörigen Ordner in dieser Zeile; er wurde daher als gewöhnlicher Ordner auf oberster Ebene angelegt.",
 		MeldingSoort.DubbeleMapId => $"„{m.Onderwerp}“ hatte in der Quelldatei eine doppelte Ordner-Id ({m.Detail}) und " +
@@ -534,6 +535,7 @@ public sealed class TekstenDe : IImportTeksten {
 		MeldingSoort.NegatieveCoordinaat => "südliche oder westliche Lage",
 		MeldingSoort.OnleesbaarMoment => "unlesbarer Geburtszeitpunkt",
 		MeldingSoort.WarePlaatselijkeTijd => "wahre Ortszeit",
+		MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => "wahre Ortszeit aus der Länge",
 		MeldingSoort.OffsetOnleesbaar => "Zeitzonen-Abweichung unlesbar",
 		MeldingSoort.SubmapZonderMap => "Unterordner ohne Ordner",
 		MeldingSoort.DubbeleMapId => "doppelte Ordner-Id",

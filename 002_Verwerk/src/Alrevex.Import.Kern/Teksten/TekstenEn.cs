@@ -533,6 +533,9 @@ namespace Alrevex.Import.Teksten
             Meldingen.MeldingSoort.OnleesbaarMoment => m.Onderwerp + ": the birth moment cannot be converted; not imported.",
             Meldingen.MeldingSoort.WarePlaatselijkeTijd =>
                 m.Onderwerp + " is set to true local time. The stored offset has been kept; please check this chart.",
+            Meldingen.MeldingSoort.WarePlaatselijkeTijdUitLengtegraad =>
+                m.Onderwerp + " is set to local apparent time (LAT). The offset was calculated from the longitude (four " +
+                "minutes per degree), as local mean time; the equation of time is not applied. Please check this chart.",
             Meldingen.MeldingSoort.OffsetOnleesbaar =>
                 m.Onderwerp + ": the time zone offset ‘" + m.Detail + "’ could not be read. The time was treated as " +
                 "if the offset were zero (UTC); please check this chart.",
@@ -865,6 +868,7 @@ namespace Alrevex.Import.Teksten
             Meldingen.MeldingSoort.NegatieveCoordinaat => "southern or western location",
             Meldingen.MeldingSoort.OnleesbaarMoment => "unreadable birth moment",
             Meldingen.MeldingSoort.WarePlaatselijkeTijd => "true local time",
+            Meldingen.MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => "true local time from the longitude",
             Meldingen.MeldingSoort.OffsetOnleesbaar => "time zone offset unreadable",
             Meldingen.MeldingSoort.SubmapZonderMap => "sub-folder without folder",
             Meldingen.MeldingSoort.DubbeleMapId => "duplicate folder id",

@@ -91,7 +91,7 @@ public sealed class AafBron : IImportBron
                     // De stroom telt de gelezen bytes en meldt ze als voortgang.
                     using var bestand = new FileStream(pad, FileMode.Open, FileAccess.Read, FileShare.Read);
                     var melder = new LeesVoortgangMelder(voortgang, VoortgangEenheid.Bytes, bestand.Length);
-                    melder.Meld(0, forceer: true);
+                    melder.Meld(0, altijd: true);
                     using var lezer = new StreamReader(
                         new VoortgangStroom(bestand, melder, true), AafOntleder.Tekenset);
                     AafOntleder.Ontleed(RegelBronLezer.Regels(lezer, ct),

@@ -7,6 +7,7 @@ public enum MeldingSoort
     NegatieveCoordinaat = 2,
     OnleesbaarMoment = 3,
     WarePlaatselijkeTijd = 4,
+    WarePlaatselijkeTijdUitLengtegraad = 115,
     AstroscoopRijOvergeslagen = 5,
     AstroscoopAyanamsaOnbekend = 6,
     OffsetOnleesbaar = 7,

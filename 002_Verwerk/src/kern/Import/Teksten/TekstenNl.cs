@@ -852,6 +852,7 @@ public sealed class TekstenNl : IImportTeksten
         MeldingSoort.NieuweMapLeegOvergeslagen => "‘" + m.Onderwerp + "’ is niet aangemaakt: de map bleef leeg (geen personen, geen submappen, geen pincode).",
         MeldingSoort.OnleesbaarMoment => m.Onderwerp + ": het geboortemoment is niet om te rekenen; niet geïmporteerd.",
         MeldingSoort.WarePlaatselijkeTijd => m.Onderwerp + " staat op ware plaatselijke tijd. Het opgeslagen tijdsverschil is aangehouden; controleer deze kaart.",
+        MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => m.Onderwerp + " staat op ware plaatselijke tijd (LAT). Het tijdsverschil is uit de lengtegraad berekend (vier minuten per graad), als gemiddelde plaatselijke tijd; de tijdvereffening telt niet mee. Controleer deze kaart.",
         MeldingSoort.OffsetOnleesbaar => m.Onderwerp + ": de tijdzone-afwijking ‘" + m.Detail + "’ is niet te lezen. De tijd is behandeld alsof de afwijking nul was (UTC); controleer deze kaart.",
         MeldingSoort.SubmapZonderMap => "‘" + m.Onderwerp + "’ stond alleen in de submap-kolom, zonder bijbehorende map op die rij; hij is daarom als " +
                             "gewone map op het hoogste niveau geplaatst.",
@@ -951,6 +952,7 @@ public sealed class TekstenNl : IImportTeksten
         MeldingSoort.NegatieveCoordinaat => "zuidelijke of westelijke ligging",
         MeldingSoort.OnleesbaarMoment => "onleesbaar geboortemoment",
         MeldingSoort.WarePlaatselijkeTijd => "ware plaatselijke tijd",
+        MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => "ware plaatselijke tijd uit de lengtegraad",
         MeldingSoort.OffsetOnleesbaar => "tijdzone-afwijking onleesbaar",
         MeldingSoort.SubmapZonderMap => "submap zonder map",
         MeldingSoort.DubbeleMapId => "dubbel map-Id",

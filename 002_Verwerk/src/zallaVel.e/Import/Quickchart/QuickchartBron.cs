@@ -118,7 +118,7 @@ public sealed class QuickchartBron : IImportBron
                     voortgang,
                     VoortgangEenheid.Bytes,
                     bestand.Length);
-                melder.Meld(0, forceer: true);
+                melder.Meld(0, altijd: true);
                 using var bekeken = new VoortgangStroom(bestand, melder, true);
                 QuickchartOntleder.Ontleed(
                     QuickchartOntleder.RegelsUitStroom(bekeken, ct),

@@ -256,8 +256,8 @@ public static class QuickchartOntleder
 
             meldingen.Add(new Melding(
                 zone.Trim().Equals("LAT", StringComparison.OrdinalIgnoreCase)
-                    ? MeldingSoort.AfwijkingUitBeschrijving
-                    : MeldingSoort.GeenAfwijkingOpgegeven,
+                    ? MeldingSoort.WarePlaatselijkeTijdUitLengtegraad
+                    : MeldingSoort.GemiddeldePlaatselijkeTijd,
                 naam,
                 null,
                 volgnummer));
