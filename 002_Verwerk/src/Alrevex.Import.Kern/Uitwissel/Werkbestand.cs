@@ -38,7 +38,7 @@ internal sealed class Werkbestand : ILeesOpslag
         CREATE TABLE kaartnotities (kaart INTEGER PRIMARY KEY);
         CREATE TABLE kaartverwijzingen (kaart INTEGER PRIMARY KEY, persoon INTEGER NOT NULL, volgnummer INTEGER NOT NULL);
         CREATE TABLE tekoppelen (volg INTEGER PRIMARY KEY, horoscoop INTEGER NOT NULL, ouder1 INTEGER, ouder2 INTEGER);
-        """;
+        """ + MeldingOpslag.Schema;
 
     private readonly object _slot = new();
     private readonly Werkmap _map;
