@@ -22,9 +22,11 @@ public static class TekstDatumVerkenner
         ArgumentNullException.ThrowIfNull(steekproefWaarden);
 
         var ingevuld = steekproefWaarden.Where(w => w.Trim().Length > 0).ToList();
+        // Een waarde die in geen enkele volgorde een datum is, zegt niets over de volgorde.
         if (ingevuld.Count > 0 && ingevuld.All(w =>
                 TekstDatumWaarden.ProbeerMetMaandnaam(w, out _) ||
-                TekstDatumWaarden.ProbeerIso(w, out _)))
+                TekstDatumWaarden.ProbeerIso(w, out _) ||
+                !AlleVolgordes.Any(v => TekstDatumWaarden.ProbeerNumeriekMetVolgorde(w, v, out _))))
         {
             return new TekstDatumKolomVerkenning(
                 MoetBevestigen: false,

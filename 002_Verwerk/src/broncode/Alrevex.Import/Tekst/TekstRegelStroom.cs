@@ -24,6 +24,7 @@ public sealed class TekstRegelStroom
     private int _gevuld;
     private bool _crOpen;     // een regel eindigt in CR; kijken we al of er een LF volgt
     private bool _einde;      // de stroom is uitgelezen
+    private bool _begonnen;   // er zijn al tekens uit de stroom gekomen
     private readonly StringBuilder _huidig = new();
 
     private TekstRegelStroom(Stream stroom, Encoding tekenset, int blokGrootte, long grootsteRegel, CancellationToken ct)
@@ -176,6 +177,15 @@ public sealed class TekstRegelStroom
             }
             // Te weinig ruimte voor de tekens: het buffer vergroten en opnieuw proberen.
             Array.Resize(ref _tekens, _tekens.Length * 2);
+        }
+        // Een BOM aan het begin van de stroom hoort niet bij de eerste regel.
+        if (!_begonnen && _gevuld > 0)
+        {
+            _begonnen = true;
+            if (_tekens[0] == '\uFEFF')
+            {
+                _positie = 1;
+            }
         }
         return _gevuld > 0 || !_einde;
     }
