@@ -53,4 +53,131 @@ public class TekstTests
         Assert.True(datums.MoetBevestigen);
         Assert.Equal(TekstDatumZekerheid.NietTeBepalen, datums.Zekerheid);
     }
+
+    [Theory]
+    [InlineData("a;b;c\n1;2;3\n4;5;6", ';', true)]
+    [InlineData("a\tb\n1\t2", '\t', true)]
+    [InlineData("a,b;c\nd;e;f\ng,h", ',', false)]
+    [InlineData("\"x,y\";z\n1;2", ';', true)]
+    [InlineData("abc\ndef", null, false)]
+    public void ScheidingstekenVolgtHetVaakstVoorkomendeKolomaantal(string tekst, char? verwacht, bool zeker)
+    {
+        var teller = new TekstScheidingstekenHerkenner.Teller();
+        foreach (var regel in tekst.Split('\n'))
+            teller.Voeg(regel);
+        Assert.Equal(new TekstScheidingstekenVerkenning(verwacht, zeker), teller.Resultaat());
+    }
+
+    [Theory]
+    [InlineData(new byte[] { 0xEF, 0xBB, 0xBF, 0x41 }, 32768, 65001, false, true)]
+    [InlineData(new byte[] { 0x41, 0x3B, 0x42 }, 32768, 65001, false, false)]
+    [InlineData(new byte[] { 0x5A, 0x6F, 0xC3, 0xAB }, 1, 65001, false, false)]
+    [InlineData(new byte[] { 0x52, 0x65, 0x6E, 0xE9, 0x65 }, 2, 1252, true, false)]
+    public void TekensetIsUtf8BijBomOfGeldigeUtf8AndersWindows1252(byte[] bytes, int blok, int codepagina, bool aanname, bool bom)
+    {
+        var herkend = TekstTekensetHerkenner.HerkenStroom(new MemoryStream(bytes), blok);
+        Assert.Equal((codepagina, aanname, bom), (herkend.Tekenset.CodePage, herkend.IsAanname, herkend.HadBom));
+    }
+
+    [Theory]
+    [InlineData("eén\r\ntwee\rdrie\nvier", 1)]
+    [InlineData("\uFEFFeén\r\ntwee\rdrie\nvier\n", 32768)]
+    public void RegelsEindigenOpCrLfOfCrLfEnZonderBom(string tekst, int blok)
+    {
+        var regels = TekstRegelStroom.LeesRegels(new MemoryStream(Encoding.UTF8.GetBytes(tekst)), new UTF8Encoding(false), blok).ToList();
+        Assert.Equal(["eén", "twee", "drie", "vier"], regels);
+    }
+
+    [Theory]
+    [InlineData("a;\"b;c\";d", new[] { "a", "b;c", "d" })]
+    [InlineData("\"Zei \"\"hoi\"\"\";x", new[] { "Zei \"hoi\"", "x" })]
+    [InlineData("x\"y;z", new[] { "x\"y", "z" })]
+    [InlineData(";;", new[] { "", "", "" })]
+    public void VeldenTussenAanhalingstekensBlijvenHeel(string regel, string[] velden)
+    {
+        Assert.Equal(velden, TekstRegelOntleder.Ontleed(regel, new TekstIndeling.Gescheiden(';')));
+    }
+
+    [Fact]
+    public void AanhalingstekensOverRegeleindenVormenEenLogischeRegel()
+    {
+        var indeling = new TekstIndeling.Gescheiden(';');
+        var logisch = TekstRegelOntleder.SamenvoegLogischeRegelsLui(["a;\"eerste", "tweede\";b", "c;d"], indeling).ToList();
+        Assert.Equal(["a;\"eerste\ntweede\";b", "c;d"], logisch);
+        Assert.Equal(["a", "eerste\ntweede", "b"], TekstRegelOntleder.Ontleed(logisch[0], indeling));
+        Assert.Equal(["ab", "cde", "f"], TekstRegelOntleder.Ontleed("ab cdef", new TekstIndeling.VasteBreedte([2, 4, 3])));
+    }
+
+    [Theory]
+    [InlineData("03/04/1962", TekstDatumVolgorde.DagMaandJaar, "1962-04-03")]
+    [InlineData("03/04/1962", TekstDatumVolgorde.MaandDagJaar, "1962-03-04")]
+    [InlineData("1962.04.03", TekstDatumVolgorde.JaarMaandDag, "1962-04-03")]
+    [InlineData("03-04-75", TekstDatumVolgorde.DagMaandJaar, "1975-04-03")]
+    [InlineData("01-02-05", TekstDatumVolgorde.DagMaandJaar, "2005-02-01")]
+    [InlineData("19620403", TekstDatumVolgorde.JaarMaandDag, "1962-04-03")]
+    [InlineData("15 juni 1975", null, "1975-06-15")]
+    [InlineData("May 31, 2024", null, "2024-05-31")]
+    [InlineData("1980-03-01", null, "1980-03-01")]
+    [InlineData("03/04/1962", null, null)]
+    [InlineData("31/02/1980", TekstDatumVolgorde.DagMaandJaar, null)]
+    [InlineData("onbekend", TekstDatumVolgorde.DagMaandJaar, null)]
+    public void DatumsVolgensVolgordeMaandnaamOfIso(string tekst, TekstDatumVolgorde? volgorde, string? verwacht)
+    {
+        var gelukt = TekstDatumWaarden.Probeer(tekst, volgorde, out var datum);
+        Assert.Equal(verwacht, gelukt ? datum.ToString("yyyy-MM-dd") : null);
+    }
+
+    [Theory]
+    [InlineData("31/05/1980|01/02/1990", true, TekstDatumZekerheid.EenVolgordeOvergebleven, TekstDatumVolgorde.DagMaandJaar)]
+    [InlineData("05/31/1980|01/02/1990", true, TekstDatumZekerheid.EenVolgordeOvergebleven, TekstDatumVolgorde.MaandDagJaar)]
+    [InlineData("03/04/1962|11/12/1985", true, TekstDatumZekerheid.NietTeBepalen, TekstDatumVolgorde.DagMaandJaar)]
+    [InlineData("1980-03-01|15 juni 1975|onbekend|", false, TekstDatumZekerheid.Ondubbelzinnig, TekstDatumVolgorde.DagMaandJaar)]
+    public void DatumvolgordeWordtAlleenGevraagdBijCijferdatums(string waarden, bool vragen, TekstDatumZekerheid zekerheid, TekstDatumVolgorde voorstel)
+    {
+        var verkenning = TekstDatumVerkenner.Verken(waarden.Split('|'));
+        Assert.Equal((vragen, zekerheid, voorstel), (verkenning.MoetBevestigen, verkenning.Zekerheid, verkenning.VoorgesteldeVolgorde));
+    }
+
+    [Theory]
+    [InlineData("12:30", "12:30:00")]
+    [InlineData("3:45 pm", "15:45:00")]
+    [InlineData("12:10 AM", "00:10:00")]
+    [InlineData("14:05:09", "14:05:09")]
+    [InlineData("0430", "04:30:00")]
+    [InlineData("25:00", null)]
+    [InlineData("middag", null)]
+    public void Tijden(string tekst, string? verwacht)
+    {
+        Assert.Equal(verwacht, TekstTijdWaarden.Probeer(tekst, out var tijd) ? tijd.ToString() : null);
+    }
+
+    [Theory]
+    [InlineData("+1", false, "01:00:00")]
+    [InlineData("-05:30", false, "-05:30:00")]
+    [InlineData("5.5", false, "05:30:00")]
+    [InlineData("2,5", false, "02:30:00")]
+    [InlineData("+1", true, "-01:00:00")]
+    [InlineData("15", false, null)]
+    [InlineData("CET", false, null)]
+    public void Tijdzones(string tekst, bool omkeren, string? verwacht)
+    {
+        Assert.Equal(verwacht, TekstTijdzoneWaarden.Probeer(tekst, omkeren, out var afwijking) ? afwijking.ToString() : null);
+    }
+
+    [Theory]
+    [InlineData("52N22", 'N', 'S', 90, false, 52.366667)]
+    [InlineData("4E54", 'E', 'W', 180, false, 4.9)]
+    [InlineData("47°22'N", 'N', 'S', 90, false, 47.366667)]
+    [InlineData("S33 55", 'N', 'S', 90, false, -33.916667)]
+    [InlineData("524700", 'N', 'S', 90, false, 52.783333)]
+    [InlineData("0740400W", 'E', 'W', 180, false, -74.066667)]
+    [InlineData("-74.07", 'E', 'W', 180, false, -74.07)]
+    [InlineData("4,9", 'E', 'W', 180, true, -4.9)]
+    [InlineData("91", 'N', 'S', 90, false, null)]
+    [InlineData("N52S", 'N', 'S', 90, false, null)]
+    public void Coordinaten(string tekst, char positief, char negatief, double maximum, bool omkeren, double? verwacht)
+    {
+        var gelukt = TekstCoordinaatWaarden.Probeer(tekst, positief, negatief, maximum, omkeren, out var graden);
+        Assert.Equal(verwacht, gelukt ? Math.Round(graden, 6) : null);
+    }
 }

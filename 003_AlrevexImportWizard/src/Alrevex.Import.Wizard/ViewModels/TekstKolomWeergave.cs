@@ -57,11 +57,11 @@ public sealed partial class TekstKolomWeergave : ObservableObject
     private TekstVeldSoort _soort;
 
     /// <summary>
-    /// Of het omkeerteken zichtbaar is: alleen bij de veldsoorten numeriek
-    /// en bedrag.
+    /// Of het omkeerteken zichtbaar is: alleen bij de veldsoorten tijdzone,
+    /// breedtegraad en lengtegraad (die de lezer omkeert).
     /// </summary>
     public bool ToontOmkerenTeken =>
-        Soort is TekstVeldSoort.Numeriek or TekstVeldSoort.Bedrag;
+        Soort is TekstVeldSoort.Tijdzone or TekstVeldSoort.Breedtegraad or TekstVeldSoort.Lengtegraad;
 
     /// <summary>Of het teken van de waarden in deze kolom wordt omgekeerd.</summary>
     [ObservableProperty]

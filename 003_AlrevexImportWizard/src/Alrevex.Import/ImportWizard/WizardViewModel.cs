@@ -237,8 +237,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         BronLeesFoutSoort.NietLeesbaar => Teksten.BronBestandNietLeesbaar(fout.Reden ?? fout.Message),
         BronLeesFoutSoort.Geheugen => Teksten.BronBestandGeheugenTekort,
         BronLeesFoutSoort.Gewijzigd => Teksten.BronBestandGewijzigd,
-        BronLeesFoutSoort.WerkbestandNietMogelijk => Teksten.BronWerkbestandNietTeMaken(fout.Reden ?? fout.Message),
-        BronLeesFoutSoort.OnverwachteFout => Teksten.BronBestandOnverwachteFout(fout.Reden ?? fout.Message),
+        BronLeesFoutSoort.Werkbestand => Teksten.BronWerkbestandNietTeMaken(fout.Reden ?? fout.Message),
+        BronLeesFoutSoort.Onverwacht => Teksten.BronBestandOnverwachteFout(fout.Reden ?? fout.Message),
         _ => fout?.Message,
     };
 
@@ -375,7 +375,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             WisTekstPijplijn();
             ZetInhoud(null);
             _bronToestand = BronToestandSoort.LeesFout;
-            _bronLeesFout = new BronLeesFoutException(BronLeesFoutSoort.OnverwachteFout, exc.Message, 0, 0, exc.Message, exc);
+            _bronLeesFout = new BronLeesFoutException(BronLeesFoutSoort.Onverwacht, exc.Message, 0, 0, exc.Message, exc);
         }
         finally
         {

@@ -96,7 +96,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             return;
         }
 
-        LopendeTekstTaak = HerVerkenTekstbestandAsync();
+        LopendeTekstTaak = VerkenTekstbestandAsync();
     }
 
     private static IReadOnlyList<int>? OntleedKolombreedtes(string invoer)
@@ -247,7 +247,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         TekstDatumVolgordeMoetBevestigd = false;
         TekstDatumToelichting = string.Empty;
 
-        TekstKolomWeergave? datumKolom = TekstKolommen.FirstOrDefault(k => k.Soort == TekstVeldSoort.Geboortedatum);
+        TekstKolomWeergave? datumKolom = TekstKolommen.FirstOrDefault(k => k.Soort == TekstVeldSoort.Datum);
         if (datumKolom is null)
         {
             _tekstGekozenDatumVolgorde = null;
@@ -264,7 +264,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         }
 
         TekstDatumVolgordeMoetBevestigd = true;
-        TekstDatumToelichting = datumResultaat.Zekerheid == TekstDatumZekerheid.EenOvergebleven
+        TekstDatumToelichting = datumResultaat.Zekerheid == TekstDatumZekerheid.EenVolgordeOvergebleven
             ? Teksten.ToewijzingDatumEenOvergebleven
             : Teksten.ToewijzingDatumNietTeBepalen;
         if (_tekstGekozenDatumVolgorde is null
@@ -348,7 +348,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         }
 
         IReadOnlyList<TekstKolomToewijzing> kolommen = [.. TekstKolommen
-            .Where(k => k.Soort != TekstVeldSoort.Ongebruikt)
+            .Where(k => k.Soort != TekstVeldSoort.Negeren)
             .Select(k => new TekstKolomToewijzing(k.Index, k.Soort, k.OmkerenTeken))];
         return new TekstToewijzing(indeling, HuidigeTekenset(), TekstHeeftKopregel, kolommen, _tekstGekozenDatumVolgorde);
     }
@@ -447,7 +447,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 return;
             }
             WijsTekstbestandAf(new Alrevex.Import.Bron.BronLeesFoutException(
-                Alrevex.Import.Bron.BronLeesFoutSoort.Onbekend,
+                Alrevex.Import.Bron.BronLeesFoutSoort.Onverwacht,
                 fout.Message,
                 0,
                 0,

@@ -154,7 +154,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             { return false; }
 
             this.WijsTekstbestandAf(new BronLeesFoutException(
-                 BronLeesFoutSoort.StructuurOngeldig,
+                 BronLeesFoutSoort.Geheugen,
                  "Het bestand past niet in het beschikbare geheugen.",
                  0L,
                  0L,
@@ -168,7 +168,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             { return false; }
 
             this.WijsTekstbestandAf(new BronLeesFoutException(
-                 BronLeesFoutSoort.Lezen,
+                 BronLeesFoutSoort.Onverwacht,
                  ex.Message,
                  0L,
                  0L,
@@ -212,25 +212,25 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             { return TekstVeldSoort.Voornaam; }
 
             if (Bevat(s, "tussenvoegsel"))
-            { return TekstVeldSoort.Tussenvoegsel; }
+            { return TekstVeldSoort.Tussenvoegsels; }
 
             if (Bevat(s, "achternaam", "last name", "lastname", "surname", "family name"))
             { return TekstVeldSoort.Achternaam; }
 
             if (Bevat(s, "volledige naam", "full name", "naam", "name"))
-            { return TekstVeldSoort.VolledigeNaam; }
+            { return TekstVeldSoort.Naam; }
 
             if (Bevat(s, "geboortedatum", "birth date", "birthdate", "date of birth", "dob", "datum", "date"))
-            { return TekstVeldSoort.Geboortedatum; }
+            { return TekstVeldSoort.Datum; }
 
             if (Bevat(s, "tijdzone", "time zone", "timezone", "utc offset", "offset", "zone"))
             { return TekstVeldSoort.Tijdzone; }
 
             if (Bevat(s, "geboortetijd", "birth time", "birthtime", "tijd", "time"))
-            { return TekstVeldSoort.Geboortetijd; }
+            { return TekstVeldSoort.Tijd; }
 
             if (Bevat(s, "geboorteplaats", "birth place", "birthplace", "plaats", "stad", "city", "place", "town"))
-            { return TekstVeldSoort.Geboorteplaats; }
+            { return TekstVeldSoort.Plaats; }
 
             if (Bevat(s, "land", "country"))
             { return TekstVeldSoort.Land; }
@@ -248,21 +248,21 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             { return TekstVeldSoort.Lengtegraad; }
 
             if (Bevat(s, "notitie", "note", "opmerking", "remark"))
-            { return TekstVeldSoort.Notitie; }
+            { return TekstVeldSoort.Notities; }
         }
 
         var waarden = voorbeeldwaarden.Where(v => !string.IsNullOrWhiteSpace(v)).ToList();
 
         if (waarden.Count > 0)
         {
-            if (waarden.All(v => DatumWaardeFormat.Probeer(v) is not null))
-            { return TekstVeldSoort.Geboortedatum; }
+            if (waarden.All(v => Enum.GetValues<TekstDatumVolgorde>().Any(o => TekstDatumWaarden.Probeer(v, o, out _))))
+            { return TekstVeldSoort.Datum; }
 
-            if (waarden.All(v => TijdWaardeFormat.Probeer(v) is not null))
-            { return TekstVeldSoort.Geboortetijd; }
+            if (waarden.All(v => TekstTijdWaarden.Probeer(v, out _)))
+            { return TekstVeldSoort.Tijd; }
         }
 
-        return TekstVeldSoort.NietInTekstbron;
+        return TekstVeldSoort.Negeren;
     }
 
     private static bool Bevat(string kop, params string[] sleutels) => sleutels.Any(kop.Contains);

@@ -128,7 +128,7 @@ public sealed partial class WizardViewModel
 	private bool _tekstIsUtf8 = true;
 	private bool _tekstCorrectieWordtGezet;
 	[ObservableProperty]
-	private TekstScheidingstekenKeuze? _tekstScheidingstekenKeuze;
+	private TekstScheidingstekenKeuze _tekstScheidingstekenKeuze;
 	[ObservableProperty]
 	private bool _tekstHeeftKopregel;
 	private bool _tekstKopregelIsAangepast;
