@@ -1,4 +1,5 @@
 using System.Text;
+using Alrevex.Import.Bron;
 using Alrevex.Import.Tekst;
 
 namespace Alrevex.Import.Tests;
@@ -52,6 +53,65 @@ public class TekstTests
         var datums = VerkenDatums(b, 2);
         Assert.True(datums.MoetBevestigen);
         Assert.Equal(TekstDatumZekerheid.NietTeBepalen, datums.Zekerheid);
+    }
+
+    private static TekstToewijzing Toewijzing(TekstVerkenning verkenning, TekstDatumVolgorde? volgorde, params TekstVeldSoort[] soorten) =>
+        new(verkenning.VoorgesteldeIndeling, verkenning.Tekenset, verkenning.VoorgesteldeKopregel,
+            soorten.Select((s, i) => new TekstKolomToewijzing(i, s)).Where(k => k.Soort != TekstVeldSoort.Negeren).ToList(), volgorde);
+
+    [Fact]
+    public void TekstbestandenWordenPersonenMappenNotitiesEnMeldingen()
+    {
+        var werkmap = Directory.CreateTempSubdirectory("alrevex-tekst-");
+        try
+        {
+            var bytesA = Encoding.UTF8.GetBytes(PuntkommaBestand);
+            var a = Verken(bytesA, out _);
+            var toewijzingA = Toewijzing(a, null,
+                TekstVeldSoort.Voornaam, TekstVeldSoort.Achternaam, TekstVeldSoort.Datum, TekstVeldSoort.Tijd, TekstVeldSoort.Tijdzone,
+                TekstVeldSoort.Plaats, TekstVeldSoort.Land, TekstVeldSoort.Breedtegraad, TekstVeldSoort.Lengtegraad, TekstVeldSoort.Map,
+                TekstVeldSoort.Notities);
+            using (var inhoud = TekstBronLezer.LeesStroom(new MemoryStream(bytesA), toewijzingA, 32768, werkmap.FullName, 1000, 16L << 20, default, null))
+            {
+                var personen = inhoud.AllePersonen().ToList();
+                Assert.Equal(3, personen.Count);
+                var zoe = personen[0];
+                Assert.Equal(("Zoë", "de Vries", new DateTime(1980, 3, 1, 12, 30, 0), TimeSpan.FromHours(1), false),
+                    (zoe.Voornaam, zoe.Achternaam, zoe.LokaleGeboorteTijd, zoe.Afwijking, zoe.TijdOnbekend));
+                Assert.Equal((52.366667, 4.9, "Amsterdam", "Nederland", "Eerste kind"),
+                    (Math.Round(zoe.Breedtegraad!.Value, 6), Math.Round(zoe.Lengtegraad!.Value, 6), zoe.GeboorteStad, zoe.GeboorteLand, zoe.Notities));
+                Assert.Null(personen[1].LokaleGeboorteTijd);
+                var anna = personen[2];
+                Assert.Equal((new DateTime(1975, 6, 15, 15, 45, 0), TimeSpan.FromHours(2), "Zei \"hoi\"; daarna weg"),
+                    (anna.LokaleGeboorteTijd, anna.Afwijking, anna.Notities));
+                Assert.Equal(["Familie", "Vrienden"], inhoud.Mappen.Select(m => m.Naam));
+                Assert.Equal([0, 0, 1], personen.Select(p => p.MapId));
+                var melding = Assert.Single(inhoud.Meldingen());
+                Assert.Equal((Meldingen.MeldingSoort.OnleesbaarMoment, "Jan Jansen", "onbekend", 2),
+                    (melding.Soort, melding.Onderwerp, melding.Detail, melding.BronPersoonId));
+            }
+
+            var bytesB = TekstTekensetHerkenner.Windows1252.GetBytes(KommaBestand);
+            var b = Verken(bytesB, out _);
+            var toewijzingB = Toewijzing(b, TekstDatumVolgorde.DagMaandJaar,
+                TekstVeldSoort.Voornaam, TekstVeldSoort.Achternaam, TekstVeldSoort.Datum, TekstVeldSoort.Tijd, TekstVeldSoort.Tijdzone,
+                TekstVeldSoort.Plaats, TekstVeldSoort.Breedtegraad, TekstVeldSoort.Lengtegraad);
+            using (var inhoud = TekstBronLezer.LeesStroom(new MemoryStream(bytesB), toewijzingB, 32768, werkmap.FullName, 1000, 16L << 20, default, null))
+            {
+                var personen = inhoud.AllePersonen().ToList();
+                Assert.Equal(["Renée Dubois", "José García", "Françoise Hébert"], personen.Select(p => p.VolledigeNaam));
+                Assert.Equal([new DateTime(1962, 4, 3, 14, 5, 0), new DateTime(1970, 6, 5, 6, 30, 0), new DateTime(1985, 12, 11, 23, 59, 0)],
+                    personen.Select(p => p.LokaleGeboorteTijd!.Value));
+                Assert.Equal((TimeSpan.FromHours(-5), "Bogotá", 4.71, -74.07),
+                    (personen[1].Afwijking!.Value, personen[1].GeboorteStad, personen[1].Breedtegraad!.Value, personen[1].Lengtegraad!.Value));
+                Assert.Empty(inhoud.Mappen);
+                Assert.Empty(inhoud.Meldingen());
+            }
+        }
+        finally
+        {
+            werkmap.Delete(true);
+        }
     }
 
     [Theory]
