@@ -53,7 +53,7 @@ public static class AstroscoopDecoder
         {
             if (groep.IsSpookrecord)
             {
-                meldingen.Add(new Melding(MeldingSoort.SpookrecordGewed));
+                meldingen.Add(new Melding(MeldingSoort.SpookrecordOvergeslagen));
                 continue;
             }
 
@@ -79,31 +79,30 @@ public static class AstroscoopDecoder
 
             if (bron.WarePlaatselijkeTijd)
             {
-                meldingen.Add(new Melding(MeldingSoort.WarePlaatselijkeTijd, bron.VolledigeNaam, PersoonId: bron.Id));
+                meldingen.Add(new Melding(MeldingSoort.WarePlaatselijkeTijd, bron.VolledigeNaam, BronPersoonId: bron.Id));
             }
 
             KaartDetails? details = null;
             if (radixSiderisch.GetValueOrDefault(bron.Id))
             {
-                meldingen.Add(new Melding(MeldingSoort.AstroscoopAyanamsaOnbekend, bron.VolledigeNaam, PersoonId: bron.Id));
-                details = new KaartDetails(Ayanamsa: null, Siderisch: 1);
+                meldingen.Add(new Melding(MeldingSoort.AstroscoopAyanamsaOnbekend, bron.VolledigeNaam, BronPersoonId: bron.Id));
+                details = new KaartDetails(ZodiacSysteem: 1, Ayanamsa: 0);
             }
 
             uitkomst.Add(new BronPersoon(
                 Id: bron.Id,
                 Voornaam: bron.Voornaam ?? string.Empty,
-                Tussenvoegsels: bron.Tussenvoegsels,
+                Tussenvoegsels: bron.Tussenvoegsels ?? string.Empty,
                 Achternaam: bron.Achternaam ?? string.Empty,
                 MapId: bron.GroepId is > 0 ? bron.GroepId : null,
-                Geboortemoment: geboortemoment,
-                GmtOffset: gmtOffset,
-                GeboortelengteGraden: lengtegraad,
-                GeboortebreedteGraden: breedtegraad,
-                Stad: bron.GeboorteStad,
-                Land: bron.GeboorteLand,
-                Opmerking: BouwNotities(bron),
-                WarePlaatselijkeTijd: false,
-                Details: details));
+                LokaleGeboorteTijd: geboortemoment,
+                Afwijking: gmtOffset,
+                Lengtegraad: lengtegraad,
+                Breedtegraad: breedtegraad,
+                GeboorteStad: bron.GeboorteStad ?? string.Empty,
+                GeboorteLand: bron.GeboorteLand ?? string.Empty,
+                Notities: BouwNotities(bron),
+                RadixDetails: details));
         }
 
         return uitkomst;
@@ -154,7 +153,7 @@ public static class AstroscoopDecoder
         if (!AstroscoopConversie.ProbeerLokaleTijd(lokaleJd, out DateTime moment)
             || !AstroscoopConversie.ProbeerOffset(dagen, bron.Zomertijd, out TimeSpan offset))
         {
-            meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, bron.VolledigeNaam, PersoonId: bron.Id));
+            meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, bron.VolledigeNaam, BronPersoonId: bron.Id));
             return (null, null);
         }
 
@@ -210,15 +209,15 @@ public static class AstroscoopDecoder
             KaartDetails? details = BouwKaartDetails(rij, label, meldingen);
             uitkomst.Add(new BronHoroscoop(
                 PersoonId: rij.PersoonId,
-                Nummer: rij.Nummer,
-                Label: string.IsNullOrWhiteSpace(rij.Naam) ? null : rij.Naam.Trim(),
+                Volgnummer: rij.Nummer,
+                Label: label,
                 Soort: soort.Value,
-                Moment: LokaalMoment(rij, soort.Value),
+                LokaalMoment: LokaalMoment(rij, soort.Value),
                 Jaar: rij.Jaar is > 0 ? rij.Jaar : null,
-                Seizoenpunt: rij.SeizoenPunt,
-                Harmonijk: rij.Harmonische is > 0 ? rij.Harmonische : null,
-                BreedtegraadGraden: EigenCoordinaat(rij.Noord, AstroscoopConversie.ProbeerBreedtegraad),
-                LengtegraadGraden: EigenCoordinaat(rij.Oost, AstroscoopConversie.ProbeerLengtegraad),
+                Seizoenspunt: rij.SeizoenPunt,
+                Harmonische: rij.Harmonische is > 0 ? rij.Harmonische : null,
+                Breedtegraad: EigenCoordinaat(rij.Noord, AstroscoopConversie.ProbeerBreedtegraad),
+                Lengtegraad: EigenCoordinaat(rij.Oost, AstroscoopConversie.ProbeerLengtegraad),
                 Stad: rij.Stad,
                 Land: rij.Land,
                 Details: details));
@@ -228,7 +227,7 @@ public static class AstroscoopDecoder
         {
             meldingen.Add(new Melding(
                 MeldingSoort.CexfHuizenSysteemGenegeerd,
-                Voorbeeld: huizensysteemRijen.ToString(CultureInfo.InvariantCulture)));
+                Detail: huizensysteemRijen.ToString(CultureInfo.InvariantCulture)));
         }
 
         return uitkomst;
@@ -248,8 +247,8 @@ public static class AstroscoopDecoder
             return new KaartDetails();
         }
 
-        meldingen.Add(new Melding(MeldingSoort.AstroscoopAyanamsaOnbekend, label, PersoonId: rij.PersoonId));
-        return new KaartDetails(Siderisch: 1);
+        meldingen.Add(new Melding(MeldingSoort.AstroscoopAyanamsaOnbekend, label, BronPersoonId: rij.PersoonId));
+        return new KaartDetails(ZodiacSysteem: 1, Ayanamsa: 0);
     }
 
     private static double? EigenCoordinaat(int? ddmmss, CoordinaatOmrekening omrekening)
