@@ -194,6 +194,11 @@ public static class AstroscoopDecoder
         int huizensysteemRijen = 0;
         foreach (AstroscoopHoroscoop rij in horoscopen)
         {
+            if (rij.Huizensysteem is not null)
+            {
+                huizensysteemRijen++;
+            }
+
             BronHoroscoopSoort? soort = NaarSoort(rij.Soort);
             if (soort is null)
             {
@@ -201,10 +206,6 @@ public static class AstroscoopDecoder
             }
 
             string label = string.IsNullOrWhiteSpace(rij.Naam) ? soort.Value.ToString() : rij.Naam.Trim();
-            if (rij.Huizensysteem is not null)
-            {
-                huizensysteemRijen++;
-            }
 
             KaartDetails? details = BouwKaartDetails(rij, label, meldingen);
             uitkomst.Add(new BronHoroscoop(
