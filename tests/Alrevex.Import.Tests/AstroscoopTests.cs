@@ -63,18 +63,29 @@ public class AstroscoopTests
         Assert.Equal("1", meldingen[2].Detail);
     }
 
-    [Fact]
-    public async Task BestandDatGeenJetDatabaseIsWordtAfgewezen()
+    [Theory]
+    [InlineData(false, "geen Astroscoop-database")]
+    [InlineData(true, "de tabel ‘PersnHor’ ontbreekt")]
+    public async Task BestandZonderJetDatabaseOfTabelWordtAfgewezen(bool jet, string reden)
     {
         string pad = Path.Combine(Path.GetTempPath(), $"astroscoop-{Guid.NewGuid():N}.mdb");
-        await File.WriteAllTextAsync(pad, "Dit is geen database.");
+        byte[] inhoud = "Dit is geen database."u8.ToArray();
+        if (jet)
+        {
+            // Data.mdb met de tabelnaam PersnHor in de catalogus (UTF-16) veranderd in PersnHox.
+            inhoud = await File.ReadAllBytesAsync(DataMdb);
+            int plek = inhoud.AsSpan().IndexOf(System.Text.Encoding.Unicode.GetBytes("PersnHor"));
+            inhoud[plek + 14] = (byte)'x';
+        }
+
+        await File.WriteAllBytesAsync(pad, inhoud);
         try
         {
             AstroscoopBron bron = new();
-            Assert.False(bron.Herkent(pad));
+            Assert.Equal(jet, bron.Herkent(pad));
             BronLeesFoutException fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => bron.LeesAsync(pad));
             Assert.Equal(BronLeesFoutSoort.NietLeesbaar, fout.Soort);
-            Assert.Contains("geen Astroscoop-database", fout.Reden);
+            Assert.Contains(reden, fout.Reden);
         }
         finally
         {
