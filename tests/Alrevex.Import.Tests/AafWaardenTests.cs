@@ -40,11 +40,12 @@ public class AafWaardenTests
                 "#SUB1_A93:Smith,Ann,*,1.6.1980,12:00,*,*",
                 "#SUB1_B93:*,40n43,74w00,5hw00,1",
             ], Encoding.Latin1);
-            var bron = new AafBron { WerkWortel = Path.Combine(map, "werk") };
+            IImportBron bron = new AafBron { WerkWortel = Path.Combine(map, "werk") };
             Assert.True(bron.Herkent(pad));
             Assert.False(new QuickchartBron().Herkent(pad));
 
             using IBronInhoud inhoud = await bron.LeesPaginasAsync(pad, voortgang: null);
+            Assert.True(inhoud.StaatOpSchijf);
             var personen = inhoud.AllePersonen().ToList();
             Assert.Equal(["Jan Jansen", "Ann Smith"], personen.Select(p => p.VolledigeNaam));
 
@@ -70,7 +71,7 @@ public class AafWaardenTests
             string leeg = Path.Combine(map, "leeg.aaf");
             File.WriteAllText(leeg, "#COM:geen record\n");
             Assert.False(bron.Herkent(leeg));
-            var fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => bron.LeesPaginasAsync(leeg));
+            var fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => bron.LeesPaginasAsync(leeg, null));
             Assert.Equal("Er staan geen AAF-records in dit bestand.", fout.Message);
         }
         finally

@@ -34,10 +34,13 @@ public class QuickchartTests : IDisposable
             "Te kort",
             Regel("Ann Smith", "Dec", 31, 1999, "11:59:59 PM", "EST", "+05:00", "074W00'00", "40N43'00", "New York"));
         string werk = Path.Combine(_map, "werk");
-        var bron = new QuickchartBron { WerkWortel = werk };
+        IImportBron bron = new QuickchartBron { WerkWortel = werk };
+        var voortgang = new Voortgang();
 
-        using (IBronInhoud inhoud = await bron.LeesPaginasAsync(pad, voortgang: null))
+        using (IBronInhoud inhoud = await bron.LeesPaginasAsync(pad, voortgang))
         {
+            Assert.True(inhoud.StaatOpSchijf);
+            Assert.Equal((0L, new FileInfo(pad).Length), (voortgang.Meldingen[0].Gedaan, voortgang.Meldingen[^1].Gedaan));
             var personen = inhoud.AllePersonen().ToList();
             Assert.Equal(["Jan Jansen", "Piet Lmt", "Ann Smith"], personen.Select(p => p.VolledigeNaam));
             Assert.Equal([1, 2, 4], personen.Select(p => p.Id));
@@ -76,8 +79,15 @@ public class QuickchartTests : IDisposable
         Assert.False(new AafBron().Herkent(pad));
 
         // Zonder één bruikbare regel is het een leesfout.
-        var fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => bron.LeesPaginasAsync(Schrijf("leeg.qck", "Te kort")));
+        var fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => bron.LeesPaginasAsync(Schrijf("leeg.qck", "Te kort"), null));
         Assert.Equal("Er staan geen bruikbare Quick*Chart-regels in dit bestand.", fout.Message);
+    }
+
+    private sealed class Voortgang : IProgress<Plan.ImportVoortgang>
+    {
+        public List<Plan.ImportVoortgang> Meldingen { get; } = [];
+
+        public void Report(Plan.ImportVoortgang waarde) => Meldingen.Add(waarde);
     }
 
     [Fact]
