@@ -458,7 +458,7 @@ public sealed class TekstenFr : IImportTeksten {
 		MeldingSoort.ExportQuickchartAfgekapt => $"{m.Detail} {Meervoud(m.Detail, "donnée", "données")} (nom ou lieu) {Meervoud(m.Detail, "était trop longue", "étaient trop longues")} pour les colonnes fixes " +
 			$"(23 caractères pour le nom, 25 pour le lieu) et {Meervoud(m.Detail, "a été tronquée", "ont été tronquées")}.",
 		MeldingSoort.ExportQuickchartTijdBijgesteld => $"Pour {m.Detail} {Meervoud(m.Detail, "thème", "thèmes")}, le décalage horaire ne tenait pas en minutes entières ou la longitude en " +
-			"secondes d’arc entières. L’heure affichée a été ajustée de quelques secondes (30 au plus) afin que le moment UTC reste exactement le même.",
+			"secondes d’arc entières. L’heure locale a été ajustée de quelques secondes (30 au plus) afin que le moment UTC reste exactement le même.",
 		MeldingSoort.ExportQuickchartTijdOnbekend => $"« {m.Onderwerp} » a une heure de naissance inconnue, mais Quick*Chart ne connaît pas d’heure inconnue. " +
 			$"Le fichier indique {m.Detail}, comme si cette heure était connue.",
 		MeldingSoort.ExportJaarBuitenBereik => $"« {m.Onderwerp} » se situe en l’an {m.Detail} ; ce format ne connaît que les années 1 à 9999. " +
