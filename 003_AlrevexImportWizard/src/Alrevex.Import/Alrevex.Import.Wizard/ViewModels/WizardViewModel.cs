@@ -93,7 +93,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 {
                     if (File.Exists(doelDatabase))
                     {
-                        bestaande = new DatabaseSchrijver(doelDatabase, null).LeesBestaandeMappen();
+                        bestaande = new DatabaseSchrijver(doelDatabase).LeesBestaandeMappen();
                     }
                 }
                 catch (Exception)

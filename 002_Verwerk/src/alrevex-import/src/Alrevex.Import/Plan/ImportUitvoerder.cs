@@ -86,7 +86,7 @@ public sealed class ImportUitvoerder
 
         // De back-up: van een database die er al was, komt vóór het schrijven een terugkeerpunt in de back-upmap.
         BackupResultaat? backup = null;
-        if (aanwezig == DatabaseAanwezigheid.AlAanwezig)
+        if (aanwezig == DatabaseAanwezigheid.BestaatAl)
         {
             try { backup = DatabaseBackup.Maak(Schrijver.DatabasePad, BackupMap, tijdstipUtc); }
             catch (Exception ex) when (ex is System.IO.IOException or InvalidOperationException or UnauthorizedAccessException)
