@@ -395,7 +395,7 @@ public sealed class DatabaseSchrijver
                     }
 
                     int? ouderId = map.OuderIndex is { } o && _mapIds.TryGetValue(o, out var id) ? id : null;
-                    var nieuwId = (int)Voer(
+                    var nieuwId = (int)(long)Voer(
                         "INSERT INTO Mappen (Naam, ParentMapId, PincodeHash, PincodeMislukt) VALUES ($naam, $ouder, NULL, 0); SELECT last_insert_rowid();",
                         ("$naam", map.Naam), ("$ouder", ouderId));
                     if (map.NieuwePincode is { } nieuwePincode)
