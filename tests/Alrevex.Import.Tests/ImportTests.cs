@@ -19,33 +19,71 @@ public sealed class ImportTests : IDisposable
 
     private string BackupMap => Path.Combine(_map, "backups");
 
-    private ImportVerslag Voer(IPlanPaginas plan, CancellationToken ct = default) =>
-        new ImportUitvoerder(new DatabaseSchrijver(DbPad), BackupMap, werkMap: _map).Voer(plan, Tijdstip, ct, new TekstenNl());
+    private ImportVerslag Voer(IPlanPaginas plan, CancellationToken ct = default, IProgress<ImportVoortgang>? voortgang = null) =>
+        new ImportUitvoerder(new DatabaseSchrijver(DbPad), BackupMap, werkMap: _map).Voer(plan, Tijdstip, ct, new TekstenNl(), voortgang);
+
+    // De bron: Familie met Anna (met een notitie) en Bert, daaronder de beveiligde map Geheim met Cees en een composiet van
+    // Anna en Bert. De droogloop kijkt naar de mappen die al in het doel staan, zoals de wizard; Geheim krijgt pincode 1357.
+    private PlanDroogloop Droogloop()
+    {
+        var notitie = new BronNotitie("Eerste", "Tekst", new DateTimeOffset(2020, 1, 2, 3, 4, 5, TimeSpan.Zero));
+        BronPersoon Persoon(int id, string voornaam, int map, KaartDetails? details = null) =>
+            new(id, voornaam, "", "Jansen", map, new DateTime(1980, 1, id, 12, 0, 0), TimeSpan.FromHours(1), 52.37, 4.9, "Amsterdam", "NL",
+                RadixDetails: details);
+        var inhoud = new GeheugenBronInhoud(new BronInhoud(
+            [new BronMap(1, "Familie", null), new BronMap(2, "Geheim", 1, Beveiligd: true)],
+            [Persoon(1, "Anna", 1, new KaartDetails(Notities: [notitie])), Persoon(2, "Bert", 1), Persoon(3, "Cees", 2)],
+            [new BronHoroscoop(3, 1, "Samen", BronHoroscoopSoort.Composiet, new DateTime(2000, 6, 1, 12, 0, 0), Breedtegraad: 52.37, Lengtegraad: 4.9,
+                Ouder1: new BronKaartVerwijzing(1, 0), Ouder2: new BronKaartVerwijzing(2, 0))],
+            []));
+        var bestaande = File.Exists(DbPad) ? new DatabaseSchrijver(DbPad).LeesBestaandeMappen() : [];
+        var plan = new ImportPlanner().Droogloop(inhoud, bestaande, new ImportOpties(), DateOnly.FromDateTime(Tijdstip), null, default);
+        plan.ZetNieuwePincodes(plan.Mappen.Where(m => m.WasBeveiligd && m.IsNieuw).ToDictionary(m => m.Index, _ => "1357"));
+        return plan;
+    }
+
+    private sealed class Voortgang(Action<ImportVoortgang> bij) : IProgress<ImportVoortgang>
+    {
+        public void Report(ImportVoortgang waarde) => bij(waarde);
+    }
 
     [Fact]
     public void ImportMaaktDeDatabaseEnSchrijftErOpnieuwIn()
     {
-        var eerste = Voer(Plan());
+        using var eerstePlan = Droogloop();
+        var eerste = Voer(eerstePlan);
 
         Assert.Equal(ImportUitkomst.Voltooid, eerste.Uitkomst);
         Assert.Null(eerste.Backup);
         Assert.Null(eerste.Integriteit);
         new DatabaseSchrijver(DbPad).ControleerGeschiktheid();
         Assert.Equal((2, 3, 4, 1), (eerste.Geschreven!.Mappen, eerste.Geschreven.Personen, eerste.Geschreven.Horoscopen, eerste.Geschreven.Notities));
+        Assert.Equal(new TekstenNl().ImportVoltooid(3, 4, 2, null), eerste.Toelichting);
+        Assert.Equal((2, 0, 3L, 4L), (eerstePlan.Telling.AantalNieuweMappen, eerstePlan.Telling.AantalHergebruikteMappen,
+            eerstePlan.Telling.AantalPersonen, eerstePlan.Telling.AantalHoroscopen));
         Assert.Equal("2/3/4/1", Tellingen());
         Assert.Equal("Anna,Bert", LeesTekst(
             "SELECT group_concat(p.Voornaam) FROM Horoscopen c JOIN Horoscopen o ON o.Id IN (c.OuderRadix1Id, c.OuderRadix2Id) " +
             "JOIN Personen p ON p.Id = o.PersoonId WHERE c.Type = 'Composiet'"));
+        Assert.Equal("Eerste|Tekst|Anna", LeesTekst(
+            "SELECT n.Titel || '|' || n.Tekst || '|' || p.Voornaam FROM Logboeknotities n JOIN Horoscopen h ON h.Id = n.RadixId " +
+            "JOIN Personen p ON p.Id = h.PersoonId"));
         var geheim = int.Parse(LeesTekst("SELECT Id FROM Mappen WHERE Naam = 'Geheim'"));
         Assert.True(PincodeVerificatie.Verifieer(geheim, "1357", LeesTekst($"SELECT PincodeHash FROM Mappen WHERE Id = {geheim}")));
 
-        var bestaande = new DatabaseSchrijver(DbPad).LeesBestaandeMappen();
-        var tweede = Voer(Plan(mapIn: bestaande.Single(m => m.Naam == "Import").Id));
+        // Dezelfde bron nogmaals: eerst een back-up; de map Familie wordt hergebruikt, Anna en Bert staan er al.
+        using var tweedePlan = Droogloop();
+        var tweede = Voer(tweedePlan);
 
         Assert.Equal(ImportUitkomst.Voltooid, tweede.Uitkomst);
         Assert.Equal(Path.Combine(BackupMap, "astrologie_20261210_093000_VoorImport.db"), tweede.Backup!.Pad);
-        Assert.Equal(0, tweede.Geschreven!.Mappen);
-        Assert.Equal("2/3/4/1", Tellingen());
+        Assert.True(File.Exists(tweede.Backup.Pad));
+        Assert.Equal(1, tweedePlan.Telling.AantalHergebruikteMappen);
+        Assert.Equal((1, 1, 2), (tweede.Geschreven!.Mappen, tweede.Geschreven.Personen, tweede.Geschreven.Horoscopen));
+        Assert.Equal(2, tweede.Geschreven.Meldingen!.Count(m => m.Soort == MeldingSoort.PersoonAlAanwezigOvergeslagen));
+        Assert.Equal("1", LeesTekst("SELECT count(*) FROM Mappen WHERE Naam = 'Familie'"));
+        Assert.Equal("3/4/6/1", Tellingen());
+        Assert.Null(tweede.Integriteit);
     }
 
     [Theory]
@@ -61,7 +99,8 @@ public sealed class ImportTests : IDisposable
         Assert.Equal(soort, fout.Soort);
         Assert.StartsWith(tekst, fout.Message);
 
-        var verslag = Voer(Plan());
+        using var plan = Droogloop();
+        var verslag = Voer(plan);
         Assert.Equal(ImportUitkomst.DoelNietGeschikt, verslag.Uitkomst);
         Assert.Equal(new TekstenNl().DoelDatabaseFoutRegel(fout), verslag.Toelichting);
         Assert.Null(verslag.Backup);
@@ -77,7 +116,8 @@ public sealed class ImportTests : IDisposable
         using var proces = Process.Start(alrevex, "30");
         try
         {
-            var verslag = Voer(Plan());
+            using var plan = Droogloop();
+            var verslag = Voer(plan);
 
             Assert.Equal(ImportUitkomst.AlrevexDraait, verslag.Uitkomst);
             Assert.Equal("Er draait een proces met de naam ‘Alrevex’. Sluit Alrevex en probeer het opnieuw.", verslag.Toelichting);
@@ -92,16 +132,26 @@ public sealed class ImportTests : IDisposable
     [Fact]
     public void AfbrekenTijdensHetSchrijvenLaatDeDatabaseOngewijzigd()
     {
-        DatabaseAanmaker.MaakVersDatabaseBestand(DbPad);
-        Assert.Equal(ImportUitkomst.Voltooid, Voer(Plan()).Uitkomst);
-        var voor = Tellingen();
+        using (var eerste = Droogloop())
+        {
+            Assert.Equal(ImportUitkomst.Voltooid, Voer(eerste).Uitkomst);
+        }
 
+        var voor = Tellingen();
+        var bytes = File.ReadAllBytes(DbPad);
+
+        // Afgebroken zodra de eerste personen geschreven zijn, vóór het vastleggen.
         using var cts = new CancellationTokenSource();
-        var verslag = Voer(Plan(naEerstePagina: cts.Cancel), cts.Token);
+        using var plan = Droogloop();
+        var verslag = Voer(plan, cts.Token, new Voortgang(v =>
+        {
+            if (v is { Fase: ImportFase.Schrijven, Gedaan: > 0 }) cts.Cancel();
+        }));
 
         Assert.Equal(ImportUitkomst.Geannuleerd, verslag.Uitkomst);
         Assert.NotNull(verslag.Backup);
         Assert.Equal(voor, Tellingen());
+        Assert.Equal(bytes, File.ReadAllBytes(DbPad));
     }
 
     [Fact]
@@ -141,8 +191,8 @@ public sealed class ImportTests : IDisposable
         Assert.Null(schrijver.ControleerIntegriteit());
     }
 
-    // Een klein plan: ouder met geboortekaart en notitie, een kind met een composiet naar beide ouders.
-    private static ProefPlan Plan(int? mapIn = null, Action? naEerstePagina = null)
+    // Een klein plan van de proef zelf: ouder met geboortekaart en notitie, een kind met een composiet naar beide ouders.
+    private static ProefPlan Plan(int? mapIn = null)
     {
         var moeder = Persoon(1, "Anna", "Jansen", 0);
         moeder = moeder with
@@ -163,7 +213,7 @@ public sealed class ImportTests : IDisposable
         IReadOnlyList<GeplandeMap> mappen = mapIn is { } bestaand
             ? [new GeplandeMap(0, "Bestaand", null, null, bestaand)]
             : [new GeplandeMap(0, "Import", null, null, null), new GeplandeMap(1, "Geheim", 0, 5, null, true, "1357")];
-        return new ProefPlan(mappen, [[kind], [moeder, vader]], naEerstePagina);
+        return new ProefPlan(mappen, [[kind], [moeder, vader]]);
     }
 
     private static GeplandePersoon Persoon(int bronId, string voornaam, string achternaam, int map, BronKaartVerwijzing? ouder = null) =>
@@ -177,8 +227,7 @@ public sealed class ImportTests : IDisposable
 
     private sealed record ProefPlan(
         IReadOnlyList<GeplandeMap> Mappen,
-        IReadOnlyList<IReadOnlyList<GeplandePersoon>> Blokken,
-        Action? NaEerstePagina) : IPlanPaginas
+        IReadOnlyList<IReadOnlyList<GeplandePersoon>> Blokken) : IPlanPaginas
     {
         public IReadOnlyList<GeplandePersoon> Extra { get; init; } = [];
 
@@ -186,9 +235,7 @@ public sealed class ImportTests : IDisposable
 
         public IEnumerable<IReadOnlyList<GeplandePersoon>> Paginas(CancellationToken ct = default)
         {
-            yield return Blokken[0];
-            NaEerstePagina?.Invoke();
-            foreach (var blok in Blokken.Skip(1))
+            foreach (var blok in Blokken)
             {
                 yield return blok;
             }
