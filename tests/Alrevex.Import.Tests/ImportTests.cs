@@ -161,9 +161,9 @@ public sealed class ImportTests : IDisposable
         VoerSql("INSERT INTO Mappen (Id, Naam, PincodeMislukt) VALUES (7, 'Bestaand', 0), (8, 'Geheim', 0)");
         VoerSql("UPDATE Mappen SET PincodeHash = '" + PincodeHasher.Hasheer(8, "1111") + "' WHERE Id = 8");
         var schrijver = new DatabaseSchrijver(DbPad);
-        var eerste = schrijver.Schrijf(Plan(mapIn: 7), null, default);
+        var eerste = schrijver.Schrijf(Plan(), null, default);
 
-        var plan = Plan(mapIn: 7) with
+        var plan = Plan() with
         {
             Mappen =
             [
@@ -175,7 +175,7 @@ public sealed class ImportTests : IDisposable
         };
         var tweede = schrijver.Schrijf(plan, null, default);
 
-        Assert.Equal((0, 3, 4, 1), (eerste.Mappen, eerste.Personen, eerste.Horoscopen, eerste.Notities));
+        Assert.Equal((0, 3, 5, 1), (eerste.Mappen, eerste.Personen, eerste.Horoscopen, eerste.Notities));
         Assert.Equal((0, 1, 1, 0), (tweede.Mappen, tweede.Personen, tweede.Horoscopen, tweede.Notities));
         Assert.Equal(
             new[]
@@ -183,7 +183,7 @@ public sealed class ImportTests : IDisposable
                 MeldingSoort.OntdubbelingBeperktTotOnbeveiligdeMappen, MeldingSoort.PincodeGezetOpBestaandeMap,
                 MeldingSoort.PincodeNietOvergenomenAlBeveiligd, MeldingSoort.PersoonAlAanwezigOvergeslagen,
                 MeldingSoort.PersoonAlAanwezigOvergeslagen, MeldingSoort.PersoonAlAanwezigOvergeslagen,
-                MeldingSoort.OuderVerwijzingOnvindbaarBijSchrijven, MeldingSoort.NieuweMapLeegOvergeslagen,
+                MeldingSoort.UurhoekAlAanwezigOvergeslagen, MeldingSoort.OuderVerwijzingOnvindbaarBijSchrijven, MeldingSoort.NieuweMapLeegOvergeslagen,
             },
             tweede.Meldingen!.Select(m => m.Soort));
         Assert.True(PincodeVerificatie.Verifieer(7, "2468", LeesTekst("SELECT PincodeHash FROM Mappen WHERE Id = 7")));
@@ -191,8 +191,9 @@ public sealed class ImportTests : IDisposable
         Assert.Null(schrijver.ControleerIntegriteit());
     }
 
-    // Een klein plan van de proef zelf: ouder met geboortekaart en notitie, een kind met een composiet naar beide ouders.
-    private static ProefPlan Plan(int? mapIn = null)
+    // Een klein plan van de proef zelf, in bestaande map 7: het kind (persoon 1 in een lege database) met een composiet
+    // naar beide ouders en een uurhoek, de moeder met een notitie bij haar geboortekaart, en de vader.
+    private static ProefPlan Plan()
     {
         var moeder = Persoon(1, "Anna", "Jansen", 0);
         moeder = moeder with
@@ -210,10 +211,8 @@ public sealed class ImportTests : IDisposable
                 },
             ],
         };
-        IReadOnlyList<GeplandeMap> mappen = mapIn is { } bestaand
-            ? [new GeplandeMap(0, "Bestaand", null, null, bestaand)]
-            : [new GeplandeMap(0, "Import", null, null, null), new GeplandeMap(1, "Geheim", 0, 5, null, true, "1357")];
-        return new ProefPlan(mappen, [[kind], [moeder, vader]]);
+        return new ProefPlan([new GeplandeMap(0, "Bestaand", null, null, 7)], [[kind], [moeder, vader]],
+            [new GeplandeUurhoekBijBestaande(1, "Cees Jansen", Kaart(AlrevexDoel.Horoscoopsoort.Horary, 0) with { Label = "Vraag" })]);
     }
 
     private static GeplandePersoon Persoon(int bronId, string voornaam, string achternaam, int map, BronKaartVerwijzing? ouder = null) =>
@@ -227,7 +226,8 @@ public sealed class ImportTests : IDisposable
 
     private sealed record ProefPlan(
         IReadOnlyList<GeplandeMap> Mappen,
-        IReadOnlyList<IReadOnlyList<GeplandePersoon>> Blokken) : IPlanPaginas
+        IReadOnlyList<IReadOnlyList<GeplandePersoon>> Blokken,
+        IReadOnlyList<GeplandeUurhoekBijBestaande> Uurhoeken) : IPlanPaginas
     {
         public IReadOnlyList<GeplandePersoon> Extra { get; init; } = [];
 
@@ -243,7 +243,7 @@ public sealed class ImportTests : IDisposable
             yield return Extra;
         }
 
-        public IEnumerable<GeplandeUurhoekBijBestaande> UurhoekenBijBestaandePersonen() => [];
+        public IEnumerable<GeplandeUurhoekBijBestaande> UurhoekenBijBestaandePersonen() => Uurhoeken;
     }
 
     private void VoerSql(string sql)
