@@ -191,6 +191,25 @@ public sealed class ImportTests : IDisposable
         Assert.Null(schrijver.ControleerIntegriteit());
     }
 
+    [Fact]
+    public void OpzoekenLaatBeveiligdeMappenBuiten()
+    {
+        DatabaseAanmaker.MaakVersDatabaseBestand(DbPad);
+        VoerSql("INSERT INTO Mappen (Id, Naam, PincodeMislukt) VALUES (7, 'Bestaand', 0), (8, 'Geheim', 0)");
+        var schrijver = new DatabaseSchrijver(DbPad);
+        schrijver.Schrijf(Plan(), null, default);
+        VoerSql("UPDATE Mappen SET PincodeHash = '" + PincodeHasher.Hasheer(8, "1111") + "' WHERE Id = 8; " +
+                "INSERT INTO Personen (Id, Voornaam, Achternaam, MapId, IsTijdOnbekend) VALUES (40, 'Anna', 'Jansen', 8, 0)");
+
+        Assert.Equal(new[] { true, false }, schrijver.LeesBestaandeMappen().Select(m => m.Toegankelijk));
+        Assert.Equal(new[] { "Cees Jansen", "Anna Jansen" }, schrijver.ZoekBestaandePersonen("jansen", 2, default).Select(r => r.Naam));
+        Assert.Equal(3, schrijver.ZoekBestaandePersonen("JANSEN", 10, default).Count());
+        var index = schrijver.LeesNaamIndex(default);
+        Assert.Equal(new BestaandePersoonRegel(2, "Anna Jansen"), schrijver.ZoekBestaandePersoonMetNaam(index, " anna jansen ", default));
+        Assert.Null(schrijver.ZoekBestaandePersoonMetNaam(index, "Anna", default));
+        Assert.Equal(new[] { 1, 40 }, schrijver.BestaandePersonenAanwezig([1, 40, 999]).Order());
+    }
+
     // Een klein plan van de proef zelf, in bestaande map 7: het kind (persoon 1 in een lege database) met een composiet
     // naar beide ouders en een uurhoek, de moeder met een notitie bij haar geboortekaart, en de vader.
     private static ProefPlan Plan()
