@@ -3,6 +3,7 @@ using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Meldingen;
 using Alrevex.Import.Plan;
+using Alrevex.Import.Uitwissel;
 using Alrevex.Import.Uurhoek;
 
 namespace Alrevex.Import.Tests;
@@ -89,18 +90,23 @@ public class PlanTests : IDisposable
         Assert.Equal(("Horary", "Wordt het wat?", 1, new DateTimeOffset(2020, 3, 1, 9, 0, 0, TimeSpan.Zero)),
             Assert.Single(piet.Afgeleid) is var u ? (u.Soort, u.Label, u.Volgnummer, u.MomentUtc) : default);
 
-        // Dezelfde planning via de SQLite-opslag geeft hetzelfde plan.
-        using var schijf = Plan(Bron(), new ImportOpties(MapStructuur.BoomOvernemen, null, "Vangnet", true, NieuwePiet),
-            keuze: PlanOpslagKeuze.Schijf);
+        // Staat dezelfde bron op schijf (een werkbestand), dan kiest Auto de SQLite-opslag; het plan is hetzelfde.
+        var werkbestand = Werkbestand.InMap(_wortel, MeldingOpslag.StandaardDrempel);
+        foreach (var persoon in Bron().Personen) werkbestand.VoegPersoonToe(persoon);
+        foreach (var horoscoop in Bron().Horoscopen) werkbestand.VoegHoroscoopToe(horoscoop);
+        using var opSchijf = werkbestand.MaakInhoud(Bron().Mappen);
+        var werkmappen = Directory.GetDirectories(_wortel).Length;
+        using var schijf = new ImportPlanner { WerkMap = _wortel }.Droogloop(opSchijf, [],
+            new ImportOpties(MapStructuur.BoomOvernemen, null, "Vangnet", true, NieuwePiet), Vandaag, null, default);
+        Assert.Equal(werkmappen + 1, Directory.GetDirectories(_wortel).Length);
         Assert.Equal(Json(plan.Mappen), Json(schijf.Mappen));
         Assert.Equal(Json(plan.Meldingen()), Json(schijf.Meldingen()));
         Assert.Equal(Json(plan.Telling), Json(schijf.Telling));
         // De notitie bij de fictieve radix draagt het tijdstip van het maken.
         Assert.Equal(Json(personen.Select(p => p with { Radix = p.Radix with { Notities = null } })),
             Json(Personen(schijf).Select(p => p with { Radix = p.Radix with { Notities = null } })));
-        Assert.Single(Directory.GetDirectories(_wortel));
         schijf.Dispose();
-        Assert.Empty(Directory.GetDirectories(_wortel));
+        Assert.Equal(werkmappen, Directory.GetDirectories(_wortel).Length);
     }
 
     private static string Json<T>(T waarde) => JsonSerializer.Serialize(waarde);
@@ -113,8 +119,8 @@ public class PlanTests : IDisposable
         "BestaandeMapHergebruikt:Klanten,MapWasBeveiligd:Klanten,BestaandeMapOntoegankelijk:Familie")]
     [InlineData(MapStructuur.BoomOvernemen, "Klanten dicht", "Klanten@-:=1,Familie@0:=2,Vangnet@-:=2",
         "BestaandeMapOntoegankelijk:Klanten,MapWasBeveiligd:Klanten")]
-    [InlineData(MapStructuur.Plat, "", "Vangnet@-:=5", "MapWasBeveiligd:Vangnet")]
-    [InlineData(MapStructuur.Plat, "Klanten", "Vangnet@-:=5", "MapWasBeveiligd:Vangnet")]
+    [InlineData(MapStructuur.Plat, "", "Vangnet@-:=5", "MapWasBeveiligd:Klanten")]
+    [InlineData(MapStructuur.Plat, "Klanten", "Vangnet@-:=5", "MapWasBeveiligd:Klanten")]
     [InlineData(MapStructuur.OnderEenNieuweMap, "", "Omhulsel@-:=2,Klanten@0:=1,Familie@0:=2",
         "MapWasBeveiligd:Klanten,MapPlatgeslagen:Familie")]
     [InlineData(MapStructuur.OnderEenNieuweMap, "Klanten", "Omhulsel@-:=2,Klanten@0:=1,Familie@0:=2",

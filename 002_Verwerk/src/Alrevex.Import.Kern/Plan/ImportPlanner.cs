@@ -222,8 +222,7 @@ public sealed class ImportPlanner
                 var ouderIndex = 0;
                 foreach (var bron in plan.Inhoud.HoroscopenVan(persoon.Id).OrderBy(h => h.Volgnummer))
                 {
-                    if (bron.Volgnummer == BronKaartVerwijzing.RadixVolgnummer || !opslag.IsGepland(persoon.Id, bron.Volgnummer)
-                        || !NeemtMee(bron, plan.Opties)) continue;
+                    if (bron.Volgnummer == BronKaartVerwijzing.RadixVolgnummer || !opslag.IsGepland(persoon.Id, bron.Volgnummer)) continue;
                     if (HeeftOuders(bron) && opslag.IsOngeldig(volgorde, ouderIndex++)) continue;
                     var kaart = Kaart(bron, persoon, radix, plan.Inhoud.OudersExpliciet, bepaler, geenMelding);
                     if (kaart is not null) afgeleid.Add(kaart);
@@ -394,7 +393,13 @@ public sealed class ImportPlanner
 
             if (opties.Structuur == MapStructuur.Plat)
             {
-                VangnetIndex = Voeg(Naam(opties.VangnetMapNaam), null, null, bron.Any(m => m.Beveiligd));
+                VangnetIndex = Voeg(Naam(opties.VangnetMapNaam), null, null, false);
+                // Personen uit een beveiligde map komen ook in die ene map: die vraagt dan om een nieuwe pincode.
+                foreach (var beveiligd in bron.Where(m => m.Beveiligd))
+                {
+                    _meldingen.Add(new Melding(MeldingSoort.MapWasBeveiligd, beveiligd.Naam));
+                    Mappen[VangnetIndex] = Mappen[VangnetIndex] with { WasBeveiligd = true };
+                }
                 return;
             }
 
