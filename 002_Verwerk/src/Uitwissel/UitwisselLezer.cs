@@ -194,7 +194,7 @@ public sealed partial class UitwisselLezer : IImportBron
 
                     if (stukje is not null)
                     {
-                        vb.RefMeldingen.Insert(0, new Melding(MeldingSoort.CexfAnderAfwijsmechanismeBenut, $"{plek}.charts[{index}]", stukje));
+                        vb.RefMeldingen.Insert(0, new Melding(MeldingSoort.CexfVerwijzingOngeldig, $"{plek}.charts[{index}]", stukje));
                         parentsVoorHerstel.RemoveAt(p);
                         gevonden = true;
                     }
@@ -293,7 +293,7 @@ public sealed partial class UitwisselLezer : IImportBron
             }
 
             ouderVan[m.Id] = null;
-            meldingen.Add(new Melding(MeldingSoort.CexfMapOuderVervallen, m.Naam, o.ToString(CultureInfo.InvariantCulture)));
+            meldingen.Add(new Melding(MeldingSoort.CexfMapOuderHersteld, m.Naam, o.ToString(CultureInfo.InvariantCulture)));
         }
 
         return mappen.Select(m => m with { OuderId = ouderVan[m.Id] }).ToList();

@@ -145,6 +145,8 @@ public sealed partial class UitwisselLezer : IImportBron
         var mappenPaginas = 0;
         var subjectPaginas = 0;
         var ontledingen = 0;
+        var mapLezer = new CexfFolderLezer(verwerking, plan, bekendeVersie);
+        var subjectLezer = new CexfSubjectLezer(verwerking, plan, bekendeVersie);
 
         var mappen = new List<CexfFolder>();
         if (kop.FoldersBegin >= 0)
@@ -160,7 +162,7 @@ public sealed partial class UitwisselLezer : IImportBron
                         pagina.Add(record);
                         if (pagina.Count == Paginagrootte)
                         {
-                            mappen.AddRange(CexfFolderLezer.Bestrooi(pagina, begin));
+                            mappen.AddRange(mapLezer.Bestrooi(pagina, begin));
                             begin += pagina.Count;
                             pagina.Clear();
                             mappenPaginas++;
@@ -177,7 +179,7 @@ public sealed partial class UitwisselLezer : IImportBron
             {
                 if (pagina.Count > 0)
                 {
-                    mappen.AddRange(CexfFolderLezer.Bestrooi(pagina, begin));
+                    mappen.AddRange(mapLezer.Bestrooi(pagina, begin));
                     mappenPaginas++;
                     ontledingen += pagina.Count;
                     NaPagina?.Invoke(mappenPaginas);
@@ -203,7 +205,7 @@ public sealed partial class UitwisselLezer : IImportBron
                         // Een pagina is vol bij het maximale aantal records of bytes.
                         if (pagina.Count == Paginagrootte || bytesInPagina >= PaginaBytes)
                         {
-                            verwerking.Subjects(CexfSubjectLezer.Bestrooi(pagina, begin));
+                            verwerking.Pagina(subjectLezer.Bestrooi(pagina, begin));
                             begin += pagina.Count;
                             pagina.Clear();
                             bytesInPagina = 0;
@@ -222,7 +224,7 @@ public sealed partial class UitwisselLezer : IImportBron
             {
                 if (pagina.Count > 0)
                 {
-                    verwerking.Subjects(CexfSubjectLezer.Bestrooi(pagina, begin));
+                    verwerking.Pagina(subjectLezer.Bestrooi(pagina, begin));
                     subjectPaginas++;
                     ontledingen += pagina.Count;
                     NaPagina?.Invoke(subjectPaginas);
@@ -269,7 +271,7 @@ public sealed partial class UitwisselLezer : IImportBron
 
     private static bool SneuveltOpAantalOuders(BronHoroscoop horoscoop, IReadOnlyList<CexfChartReference> parents, List<Melding> meldingen)
     {
-        if (horoscoop.Soort is not (BronHoroscoopSoort.TransitEvenement or BronHoroscoopSoort.TransitTotNu
+        if (horoscoop.Soort is not (BronHoroscoopSoort.Synastrie or BronHoroscoopSoort.Composiet
             or BronHoroscoopSoort.Combine))
         {
             return false;
@@ -294,7 +296,7 @@ public sealed partial class UitwisselLezer : IImportBron
     private static void MeldLegeRollen(BronHoroscoop horoscoop, IReadOnlyList<CexfChartReference> parents, List<Melding> meldingen)
     {
         bool flag;
-        if (horoscoop.Soort is not (BronHoroscoopSoort.TransitEvenement or BronHoroscoopSoort.TransitTotNu
+        if (horoscoop.Soort is not (BronHoroscoopSoort.Synastrie or BronHoroscoopSoort.Composiet
             or BronHoroscoopSoort.Combine))
         {
             flag = false;
@@ -357,7 +359,7 @@ public sealed partial class UitwisselLezer : IImportBron
         {
             return false;
         }
-        if (horoscoop.Soort is not (BronHoroscoopSoort.TransitEvenement or BronHoroscoopSoort.TransitTotNu
+        if (horoscoop.Soort is not (BronHoroscoopSoort.Synastrie or BronHoroscoopSoort.Composiet
             or BronHoroscoopSoort.Combine))
         {
             uitvoer.Accept.Add(new Melding(MeldingSoort.CexfOudersNietVanToepassing, horoscoop.Label, parents.Count.ToString(CultureInfo.InvariantCulture), horoscoop.PersoonId));

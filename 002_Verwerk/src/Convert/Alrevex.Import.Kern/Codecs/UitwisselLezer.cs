@@ -168,13 +168,13 @@ public sealed partial class UitwisselLezer : IImportBron
 
     private sealed class KaartVoorbewerking
     {
-        public CexfKaartAfwijzing Afwijzing;
+        public CexfKaartAfwijzing? Afwijzing;
         public bool VolgnummerOntbreekt;
-        public CexfKaartAfwijzing TijdAfwijzing;
+        public CexfKaartAfwijzing? TijdAfwijzing;
         public string? JaarBuitenBereik;
-        public List<string> Leden;
-        public List<string> Genegeerd;
-        public readonly List<(List<string> Kaal, List<string> Met)> Notities = new();
+        public List<string>? Leden;
+        public List<string>? Genegeerd;
+        public readonly List<(List<string>? Onbekend, List<string>? Genegeerd)> Notities = new();
         public readonly List<List<string?>> Verwijzingen = [];
         public readonly List<Meldingen.Melding> RefMeldingen = [];
     }
@@ -222,7 +222,7 @@ public sealed partial class UitwisselLezer : IImportBron
 
         public int Volgorde { get; }
         public bool IsRadix { get; }
-        public BronHoroscoop Horoscoop { get; set; }
+        public BronHoroscoop? Horoscoop { get; set; }
         public IReadOnlyList<CexfChartReference> Parents { get; set; }
         public IReadOnlyList<CexfChartReference> Bronnen { get; set; }
         public bool Gevallen { get; set; }

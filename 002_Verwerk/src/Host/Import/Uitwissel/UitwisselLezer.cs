@@ -185,7 +185,7 @@ public sealed partial class UitwisselLezer(
     private static IEnumerable<string> OnbekendeLedenVan(
         JsonObject knoop,
         HashSet<string> bekend,
-        string voorvoegsel)
+        string voorvoegsel = "")
         => knoop.Select(lid => lid.Key)
                 .Where(naam => !bekend.Contains(naam))
                 .Select(naam => voorvoegsel + naam);
@@ -316,7 +316,7 @@ public sealed partial class UitwisselLezer(
             {
                 if (element.ValueKind != JsonValueKind.Object)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Pad: pad0, Detail: "geen object"));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: "geen object"));
                     continue;
                 }
 
@@ -339,7 +339,7 @@ public sealed partial class UitwisselLezer(
                 string? nullLid = ZoekOngeldigeNull(origineel, pad0, naam);
                 if (nullLid is not null)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Pad: pad0, Detail: $"{nullLid} is null"));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: $"{nullLid} is null"));
                     continue;
                 }
 
@@ -351,7 +351,7 @@ public sealed partial class UitwisselLezer(
                     _ = JsonSerializer.Deserialize(
                         voorbewerken(origineel, knoop, pad0, [], sanering).Element,
                         typeInfo);
-                    uitgesteld.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Pad: pad0, Detail: $"‘{ontbrekend}’ ontbreekt"));
+                    uitgesteld.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: $"‘{ontbrekend}’ ontbreekt"));
                     continue;
                 }
 
@@ -359,14 +359,14 @@ public sealed partial class UitwisselLezer(
                 T? record = JsonSerializer.Deserialize(ontbrekend0, typeInfo);
                 if (record is null)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Pad: pad0, Detail: "null"));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: "null"));
                     continue;
                 }
 
                 string? afwijzing = controleer(record);
                 if (afwijzing is not null)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Pad: pad0, Detail: afwijzing));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: afwijzing));
                     continue;
                 }
 
@@ -376,7 +376,7 @@ public sealed partial class UitwisselLezer(
             {
                 meldingen.Add(new Melding(
                     MeldingSoort.CexfRecordOnleesbaar,
-                    Pad: pad0,
+                    Onderwerp: pad0,
                     Detail: undo.Path ?? undo.Message));
             }
         }

@@ -9,33 +9,17 @@ namespace Alrevex.Import.Uitwissel;
 internal static class CexfArrayLezer
 {
     /// <summary>
-    /// Roept <paramref name="actie"/> aan voor elk item van het array met dit sleutelpad, elk als een
-    /// eigen JSON-tekst. Het item is geldig zolang de actie duurt.
+    /// Opent de bron bij <paramref name="begin"/> (de <c>[</c> van de array) en roept <paramref name="ruw"/>
+    /// aan voor elk element, met zijn ruwe json. De stroom wordt daarna gesloten.
     /// </summary>
-    public static void LeesItems(Stream bron, string pad, CexfVoorbewerkteStroom voor, JsonStroomLezer.ElementActie actie)
+    public static void LeesElementen(Func<long, Stream> open, long begin, Action<byte[]> ruw, int voorbewerktBuffer, int jsonBuffer)
     {
-        Exception? vanActie = null;
-        voor.BegivLus(document => { }, 0);
-        string[] sleutels = JsonStroomPaden.Splits(pad);
-        CexfBaseArrayGrootte.BewerkArray(bron, sleutels);
-        JsonStroomLezer.Lees(bron, sleutels,
-            raw =>
-            {
-                if (voor.Utf8Ongeldig)
-                    throw Gewijzigd("de tekst is geen geldig UTF-8", null);
-                try
-                {
-                    actie(raw);
-                }
-                catch (Exception ex)
-                {
-                    vanActie = ex;
-                    throw;
-                }
-            },
-            warning: null,
-            controle: voor.Lus,
-            controlePeriode: voor.LusPeriode);
+        using Stream bron = open(begin);
+        foreach (byte[] element in new CexfRecordReeksBieder(bron, 0, int.MaxValue, CancellationToken.None,
+                     Math.Max(voorbewerktBuffer, jsonBuffer), long.MaxValue))
+        {
+            ruw(element);
+        }
     }
 
     private static BronLeesFoutException Gewijzigd(string reden, Exception? oorzaak) =>

@@ -34,6 +34,13 @@ internal sealed class CexfBronControle
     /// </summary>
     public Stream Open(long offset) => new Stroom(this, offset);
 
+    /// <summary>Leest de bron opnieuw vanaf <paramref name="offset"/> met <paramref name="lees"/>, en sluit de stroom daarna.</summary>
+    public void Innen(long offset, Action<Stream> lees)
+    {
+        using Stream stroom = Open(offset);
+        lees(stroom);
+    }
+
     /// <summary>
     /// Gooit de eerste controlefout die bij het sluiten van een stroom werd onthouden;
     /// een ongewijzigd bestand geeft niets.
@@ -53,7 +60,7 @@ internal sealed class CexfBronControle
     }
 
     private static BronLeesFoutException Gewijzigd(string reden) =>
-        BestandsStand.Gewijzigd(".cexf", reden);
+        BestandsStand.Gewijzigd(".cexf", reden, null);
 
     /// <summary>Berekent een SHA-256-proefsom per blok van vaste grootte.</summary>
     private sealed class BlokHasher : IDisposable

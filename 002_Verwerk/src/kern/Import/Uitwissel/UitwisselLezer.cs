@@ -96,7 +96,7 @@ public sealed partial class UitwisselLezer : IImportBron
                 // Een losse uurhoek krijgt geen overlevenden en geen horoscopen.
                 if (!resultaat.Persoon.IsLosseUurhoek)
                 {
-                    _opslag.VoegOverlevendToe(subject.Id, volgnummer: 0);
+                    _opslag.VoegOverlevendToe(subject.Id, sequence: 0);
 
                     foreach (KaartUitvoer kaart in resultaat.Kaarten
                         .Where(k => k.Horoscoop != null)
@@ -168,7 +168,7 @@ public sealed partial class UitwisselLezer : IImportBron
                 if (programma.Ouders.Count == 0)
                     continue;
 
-                (BronKaartVerwijzing vader, BronKaartVerwijzing moeder) = KoppelOudersGlobaal(programma, _opslag, buffer5b, _groteIds);
+                (BronKaartVerwijzing? vader, BronKaartVerwijzing? moeder) = KoppelOudersGlobaal(programma, _opslag, buffer5b, _groteIds);
 
                 if (programma.HoroscoopIndex >= 0)
                     _opslag.ZetOuders(programma.HoroscoopIndex, vader, moeder);
@@ -191,7 +191,7 @@ public sealed partial class UitwisselLezer : IImportBron
 
             return _opslag.MaakInhoud(
                 _mappen!,
-                schoonIndelen: true,
+                oudersExpliciet: true,
                 _groteIds is { Subjects.Count: > 0 } ? _groteIds.Subjects : null,
                 _groteIds is { Mappen.Count: > 0 } ? _groteIds.Mappen : null);
         }
