@@ -78,4 +78,137 @@ public class CexfTests : IDisposable
         Assert.Contains(meldingen, m => m.Soort == MeldingSoort.CexfSurrogaatVervangen && m.Detail == "1");
         Assert.Contains(meldingen, m => m.Soort == MeldingSoort.CexfVolgnummerBuitenBereik && m.Detail == "3000000000");
     }
+
+    private async Task<(List<Melding> Meldingen, List<BronHoroscoop> Horoscopen, List<BronPersoon> Personen)> LeesAlles(string json)
+    {
+        using IBronInhoud inhoud = await Lees(Schrijf(json));
+        return (inhoud.Meldingen().ToList(), inhoud.AlleHoroscopen().ToList(), inhoud.AllePersonen().ToList());
+    }
+
+    private static string Kaart(int volgnummer, string type, string extra = "", string tijd = Tijd) =>
+        "{\"sequence\":" + volgnummer + ",\"type\":\"" + type + "\",\"time\":" + tijd + ",\"location\":" + Plaats + extra + "}";
+
+    private static string Subject(long id, params string[] kaarten) =>
+        "{\"id\":" + id + ",\"displayName\":\"S" + id + "\",\"charts\":[" + string.Join(",", kaarten) + "]}";
+
+    [Theory]
+    [InlineData("""{"format":"cexf","version":1,"subjects":[]}""", true)]
+    [InlineData("""{"generator":{"a":[1,2]},"format":"cexf"}""", true)]
+    [InlineData("\uFEFF{\"format\":\"cexf\"}", true)]
+    [InlineData("""{"format":"aaf","version":1,"subjects":[]}""", false)]
+    [InlineData("""{"version":1,"subjects":[]}""", false)]
+    [InlineData("""[{"format":"cexf"}]""", false)]
+    [InlineData("""{"format":cexf}""", false)]
+    public void HerkentAlleenEenWortelobjectMetFormatCexf(string inhoud, bool herkend)
+    {
+        Assert.Equal(herkend, new UitwisselLezer().Herkent(Schrijf(inhoud)));
+    }
+
+    [Theory]
+    [InlineData("""{"format":"aaf","version":1,"subjects":[]}""", "format='aaf'")]
+    [InlineData("""{"format":"cexf","subjects":[]}""", "version")]
+    [InlineData("""{"format":"cexf","version":0,"subjects":[]}""", "version")]
+    [InlineData("""{"format":"cexf","version":1}""", "subjects")]
+    [InlineData("""{"format":"cexf","version":1,"folders":{},"subjects":[]}""", "folders")]
+    [InlineData("""{"format":"cexf","version":1,"version":1,"subjects":[]}""", "version")]
+    [InlineData("""{"format":"cexf","version":1,"subjects":[{"id":1,"id":2,"displayName":"x","charts":[]}]}""", "id")]
+    [InlineData("""{"format":"cexf","version":1,"subjects":[]""", "cexf")]
+    public async Task KopfoutenEnDubbeleSleutelsGevenEenLeesfout(string inhoud, string inBericht)
+    {
+        var fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => Lees(Schrijf(inhoud)));
+        Assert.Contains(inBericht, fout.Message);
+    }
+
+    [Fact]
+    public async Task OngeldigeUtf8GeeftEenLeesfout()
+    {
+        string pad = Path.Combine(_map, "bytes.cexf");
+        byte[] begin = Encoding.UTF8.GetBytes("{\"format\":\"cexf\",\"version\":1,\"x\":\"");
+        File.WriteAllBytes(pad, [.. begin, 0xC3, 0x28, .. Encoding.UTF8.GetBytes("\",\"subjects\":[]}")]);
+        var fout = await Assert.ThrowsAsync<BronLeesFoutException>(() => Lees(pad));
+        Assert.Contains("UTF-8", fout.Message);
+    }
+
+    [Theory]
+    [InlineData(",\"version\":2", MeldingSoort.CexfVersieNieuwer, "2")]
+    [InlineData(",\"generatedAt\":\"2024-02-30T00:00:00Z\"", MeldingSoort.CexfWortelSleutelOnbekend, "generatedAt")]
+    [InlineData(",\"generator\":\" \"", MeldingSoort.CexfWortelSleutelOnbekend, "generator")]
+    public async Task KopregelsGevenMeldingen(string extra, MeldingSoort soort, string detail)
+    {
+        string json = Bestand(Subject(1, Radix()), extra).Replace("\"version\":1,\"version\":2", "\"version\":2");
+        (List<Melding> meldingen, _, List<BronPersoon> personen) = await LeesAlles(json);
+        Assert.Single(personen);
+        Assert.Contains(meldingen, m => m.Soort == soort && m.Detail == detail);
+    }
+
+    [Fact]
+    public async Task InconsistenteTijdSlaatDeKaartOfHetSubjectOver()
+    {
+        const string fout = """{"utc":"1980-03-01T10:00:00Z","localTime":"1980-03-01T12:30:00","utcOffset":"+01:00"}""";
+        string json = Bestand(string.Join(",",
+            Subject(1, Radix(), Kaart(1, "solar-return", tijd: fout)),
+            Subject(2, "{\"sequence\":0,\"time\":" + fout + ",\"location\":" + Plaats + "}")));
+        (List<Melding> meldingen, List<BronHoroscoop> horoscopen, List<BronPersoon> personen) = await LeesAlles(json);
+        Assert.Equal([1], personen.Select(p => p.Id));
+        Assert.Empty(horoscopen);
+        Assert.Equal(2, meldingen.Count(m => m.Soort == MeldingSoort.CexfTijdInconsistent));
+    }
+
+    [Theory]
+    [InlineData("davison", """[{"subject":1,"sequence":0,"role":"parent"},{"subject":9,"sequence":0,"role":"parent"}]""", MeldingSoort.OuderKaartOnvindbaar, true)]
+    [InlineData("davison", """[{"subject":1,"sequence":0,"role":"parent"},{"subject":1,"sequence":0,"role":"parent"},{"subject":1,"sequence":0,"role":"parent"}]""", MeldingSoort.CexfOudersAantalOnjuist, false)]
+    [InlineData("composite", """[{"subject":1,"sequence":0,"role":"source"}]""", MeldingSoort.CexfWaardeOngeldig, false)]
+    [InlineData("synastry", """[{"subject":1,"sequence":0,"role":"friend"}]""", MeldingSoort.CexfRolOnbekend, true)]
+    [InlineData("synastry", """[{"subject":1,"role":"parent"}]""", MeldingSoort.CexfVerwijzingOngeldig, true)]
+    [InlineData("solar-return", """[{"subject":1,"sequence":0,"role":"parent"}]""", MeldingSoort.CexfOudersNietVanToepassing, true)]
+    [InlineData("solar-return", """[{"subject":9,"sequence":0,"role":"source"}]""", MeldingSoort.OuderKaartOnvindbaar, true)]
+    public async Task OuderEnBronverwijzingen(string type, string ouders, MeldingSoort soort, bool kaartBlijft)
+    {
+        string json = Bestand(string.Join(",", Subject(1, Radix()), Subject(2, Radix(), Kaart(1, type, ",\"parents\":" + ouders))));
+        (List<Melding> meldingen, List<BronHoroscoop> horoscopen, _) = await LeesAlles(json);
+        Assert.Contains(meldingen, m => m.Soort == soort);
+        Assert.Equal(kaartBlijft, horoscopen.Any(h => h.PersoonId == 2));
+    }
+
+    [Theory]
+    [InlineData(2147483647L, false)]
+    [InlineData(2147483648L, true)]
+    [InlineData(-2147483649L, true)]
+    public async Task GroteIdsKrijgenEenVervangerEnHoudenHunOorspronkelijkeWaarde(long id, bool vervangen)
+    {
+        string json = Bestand(string.Join(",", Subject(id, Radix()),
+            Subject(1, Radix(), Kaart(1, "davison", ",\"parents\":[{\"subject\":" + id + ",\"sequence\":0,\"role\":\"parent\"}]"))));
+        using IBronInhoud inhoud = await Lees(Schrijf(json));
+        BronPersoon persoon = inhoud.AllePersonen().First();
+        Assert.Equal(vervangen, persoon.Id != id);
+        Assert.Equal(vervangen ? id : (long?)null, inhoud.OorspronkelijkeSubjectIds.TryGetValue(persoon.Id, out long oud) ? oud : (long?)null);
+        Assert.Equal(persoon.Id, inhoud.AlleHoroscopen().Single().Ouder1!.PersoonId);
+    }
+
+    [Fact]
+    public async Task DubbeleIdsEnVolgnummersWordenOvergeslagen()
+    {
+        string json = Bestand(string.Join(",", Subject(1, Radix(), Kaart(1, "solar-return"), Kaart(1, "lunar-return")),
+            Subject(1, Radix()), Subject(9007199254740993, Radix())));
+        (List<Melding> meldingen, List<BronHoroscoop> horoscopen, List<BronPersoon> personen) = await LeesAlles(json);
+        Assert.Equal([1], personen.Select(p => p.Id));
+        Assert.Equal(BronHoroscoopSoort.Solaar, Assert.Single(horoscopen).Soort);
+        Assert.Contains(meldingen, m => m.Soort == MeldingSoort.CexfSubjectIdDubbel);
+        Assert.Contains(meldingen, m => m.Soort == MeldingSoort.CexfSequenceDubbel && m.Detail == "1");
+        Assert.Contains(meldingen, m => m.Soort == MeldingSoort.CexfRecordOnleesbaar && m.Onderwerp == "subjects[2]");
+    }
+
+    [Theory]
+    [InlineData("secondary-progression", "{\"age\":\"30.5\",\"direction\":\"direct\"}", MeldingSoort.CexfLeeftijdTeGrof)]
+    [InlineData("secondary-progression", "{\"age\":\"-1\",\"direction\":\"direct\"}", MeldingSoort.CexfLeeftijdOngeldig)]
+    [InlineData("solar-arc", "{\"age\":\"30\",\"direction\":\"sideways\"}", MeldingSoort.CexfRichtingOngeldig)]
+    [InlineData("harmonic", "{}", MeldingSoort.CexfParameterOntbreekt)]
+    [InlineData("ingress", "{\"point\":\"taurus\"}", MeldingSoort.CexfPuntOnbekend)]
+    public async Task BepalendeParametersMoetenKloppen(string type, string parameters, MeldingSoort soort)
+    {
+        string json = Bestand(Subject(1, Radix(), Kaart(1, type, ",\"parameters\":" + parameters)));
+        (List<Melding> meldingen, List<BronHoroscoop> horoscopen, _) = await LeesAlles(json);
+        Assert.Empty(horoscopen);
+        Assert.Contains(meldingen, m => m.Soort == soort);
+    }
 }
