@@ -30,11 +30,17 @@ public class CexfTests : IDisposable
     private static string Bestand(string subjects, string extra = "") =>
         $$"""{"format":"cexf","version":1{{extra}},"subjects":[{{subjects}}]}""";
 
-    private Task<IBronInhoud> Lees(string pad) =>
-        ((IImportBron)new UitwisselLezer { WerkWortel = Path.Combine(_map, "werk") }).LeesPaginasAsync(pad, null);
+    private Task<IBronInhoud> Lees(string pad, bool inGeheugen = false) =>
+        ((IImportBron)new UitwisselLezer
+        {
+            WerkWortel = Path.Combine(_map, "werk"),
+            OpslagMaker = inGeheugen ? () => new GeheugenOpslag() : null,
+        }).LeesPaginasAsync(pad, null);
 
-    [Fact]
-    public async Task LeestMappenPersonenAfgeleideKaartenNotitiesEnMeldingen()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task LeestMappenPersonenAfgeleideKaartenNotitiesEnMeldingen(bool inGeheugen)
     {
         string pad = Schrijf($$"""
             {"format":"cexf","version":1,"generator":"Test","extra":1,
@@ -53,8 +59,9 @@ public class CexfTests : IDisposable
                  "parents":[{"subject":1,"sequence":0,"role":"parent"},{"subject":3000000000,"sequence":0,"role":"parent"}]}]}]}
             """);
 
-        using IBronInhoud inhoud = await Lees(pad);
+        using IBronInhoud inhoud = await Lees(pad, inGeheugen);
 
+        Assert.Equal(!inGeheugen, inhoud.StaatOpSchijf);
         Assert.Equal([(10, (int?)null, false), (20, 10, true)], inhoud.Mappen.Select(m => (m.Id, m.OuderId, m.Beveiligd)));
         List<BronPersoon> personen = inhoud.AllePersonen().ToList();
         Assert.Equal(["Jan de Vries", "Piet \uFFFD Bakker", "Relatie"], personen.Select(p => p.VolledigeNaam));
