@@ -180,6 +180,28 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
 
     public IEnumerable<Melding> Meldingen() => [];
 
+    /// <inheritdoc/>
+    public long TelLosseUurhoeken() => LosseUurhoeken().LongCount();
+
+    /// <inheritdoc/>
+    public IReadOnlyList<BronPersoon> LosseUurhoeken(long begin, int aantal) =>
+        LosseUurhoeken().Skip((int)Math.Min(int.MaxValue, begin)).Take(aantal).ToList();
+
+    /// <summary>
+    /// Zoeken naar personen is er alleen voor de stap van de vragenstellers van een import.
+    /// </summary>
+    public IReadOnlyList<PersoonKop> PersonenInMap(int? mapId, long begin, int aantal) => throw GeenZoeken();
+
+    public IReadOnlyList<PersoonKop> ZoekPersonen(string tekst, int max, Func<PersoonKop, bool> toegestaan, CancellationToken ct)
+        => throw GeenZoeken();
+
+    public IReadOnlyList<PersoonKop> ZoekKandidaten(string tekst, int max, CancellationToken ct) => throw GeenZoeken();
+
+    public PersoonKop? EerstePersoonMetNaam(string naam) => throw GeenZoeken();
+
+    private static NotSupportedException GeenZoeken() =>
+        new("Een selectie voor een export kent geen zoeken naar personen; dat is er alleen voor de vragenstellers van een import.");
+
     public void Dispose() {
     }
 

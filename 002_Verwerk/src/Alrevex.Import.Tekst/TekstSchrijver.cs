@@ -51,7 +51,7 @@ public sealed class TekstSchrijver : IExportFormaat
         using var schrijver = new StreamWriter(doel, utf8, 65536, leaveOpen: true);
 
         if (inhoud.AantalHoroscopen > 0)
-            meldingen.Add(new Melding(MeldingSoort.ExportVanTrim, null, inhoud.AantalHoroscopen.ToString(CultureInfo.InvariantCulture)));
+            meldingen.Add(new Melding(MeldingSoort.ExportAfgeleideVervallen, null, inhoud.AantalHoroscopen.ToString(CultureInfo.InvariantCulture)));
 
         var mapPaden = BouwMapPaden(inhoud);
 
@@ -67,8 +67,8 @@ public sealed class TekstSchrijver : IExportFormaat
             {
                 meldingen.Add(new Melding(
                     MeldingSoort.FictieveVragenstellerNietGeexporteerd,
-                    Waarde1: persoon.VolledigeNaam,
-                    BronId: persoon.Id));
+                    Onderwerp: persoon.VolledigeNaam,
+                    BronPersoonId: persoon.Id));
                 continue;
             }
 
@@ -142,7 +142,7 @@ public sealed class TekstSchrijver : IExportFormaat
             .Replace(Aanhalingsteken, ' ');
 
         if (!string.Equals(veilig, waarde, StringComparison.Ordinal))
-            meldingen.Add(new Melding(MeldingSoort.ExportTekenVervangen, Waarde1: persoon.VolledigeNaam, BronId: persoon.Id));
+            meldingen.Add(new Melding(MeldingSoort.ExportTekenVervangen, Onderwerp: persoon.VolledigeNaam, BronPersoonId: persoon.Id));
 
         return veilig;
     }

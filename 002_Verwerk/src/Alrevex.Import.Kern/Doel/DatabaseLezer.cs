@@ -360,7 +360,7 @@ public sealed class DatabaseLezer
             MeldingSoort.OuderKaartOnvindbaar,
             label,
             ouderId.ToString(CultureInfo.InvariantCulture),
-            PersoonId: persoonId));
+            BronPersoonId: persoonId));
         return null;
     }
 
@@ -386,7 +386,7 @@ public sealed class DatabaseLezer
             meldingen.Add(new Melding(
                 MeldingSoort.PersoonZonderGeboortegegevens,
                 volledigeNaam,
-                PersoonId: id));
+                BronPersoonId: id));
             return (null, null);
         }
 
@@ -397,32 +397,32 @@ public sealed class DatabaseLezer
                 MeldingSoort.SpookrecordOvergeslagen,
                 volledigeNaam,
                 string.Join(", ", geboortekaarten.Skip(1).Select(g => g.Id)),
-                PersoonId: id));
+                BronPersoonId: id));
         }
 
         if (!ProbeerMoment(rij.GeboorteTijdUtc, out var momentUtc))
         {
-            meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, volledigeNaam, rij.GeboorteTijdUtc, PersoonId: id));
+            meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, volledigeNaam, rij.GeboorteTijdUtc, BronPersoonId: id));
             return (null, null);
         }
 
         var (geboorte, datumVerschuiving) = NaarLokaal(momentUtc, rij.TijdzoneId, rij.Longitude, volledigeNaam, id, meldingen);
 
         var persoon = new BronPersoon(
-            BronbestandId: id,
+            Id: id,
             Voornaam: voornaam,
             Tussenvoegsels: tussenvoegsels,
             Achternaam: achternaam,
             MapId: mapId,
-            GeboorteTijd: geboorte,
-            GeboorteUtcVerschuiving: datumVerschuiving,
-            GeboorteBreedtegraad: rij.Latitude,
-            GeboorteLengtegraad: rij.Longitude,
-            GeboortePlaatsnaam: rij.Plaatsnaam,
-            GeboortePostcode: null,
+            LokaleGeboorteTijd: geboorte,
+            Afwijking: datumVerschuiving,
+            Breedtegraad: rij.Latitude,
+            Lengtegraad: rij.Longitude,
+            GeboorteStad: rij.Plaatsnaam,
+            GeboorteLand: "",
             Notities: notities,
             TijdOnbekend: tijdOnbekend,
-            Details: BouwDetails(rij, notitiesVan, rij.Label));
+            RadixDetails: BouwDetails(rij, notitiesVan, rij.Label));
         return (persoon, rij.Id);
     }
 
@@ -448,13 +448,13 @@ public sealed class DatabaseLezer
                     MeldingSoort.HoroscoopOvergeslagen,
                     rij.Label,
                     rij.Type,
-                    PersoonId: persoonId));
+                    BronPersoonId: persoonId));
                 continue;
             }
 
             if (!ProbeerMoment(rij.GeboorteTijdUtc, out var momentUtc))
             {
-                meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, rij.Label, rij.GeboorteTijdUtc, PersoonId: persoonId));
+                meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, rij.Label, rij.GeboorteTijdUtc, BronPersoonId: persoonId));
                 continue;
             }
 
@@ -471,24 +471,21 @@ public sealed class DatabaseLezer
                 : null;
 
             resultaat.Add((rij.Id, new BronHoroscoop(
-                BronbestandId: persoonId,
+                PersoonId: persoonId,
                 Volgnummer: volgnummer++,
                 Label: rij.Label,
                 Soort: soort.Value,
-                Tijd: momentLokaal,
+                LokaalMoment: momentLokaal,
                 Jaar: jaar,
                 Seizoenspunt: seizoenspunt,
-                Waarde: soort == BronHoroscoopSoort.Harmonisch ? (int)rij.DirectieWaarde : null,
+                Harmonische: soort == BronHoroscoopSoort.Harmonisch ? (int)rij.DirectieWaarde : null,
                 Breedtegraad: rij.Latitude,
                 Lengtegraad: rij.Longitude,
-                Plaatsnaam: rij.Plaatsnaam,
-                Postcode: null,
-                OorspronkelijkeTijdSnapshotUtc: momentUtc,
+                Stad: rij.Plaatsnaam,
+                MomentUtc: momentUtc,
                 Details: BouwDetails(rij, notitiesVan),
                 Ouder1: null,
-                Ouder2: null,
-                IsTijdOnbekend: false,
-                IsDatumDatumonbekend: false)));
+                Ouder2: null)));
         }
 
         return resultaat;
@@ -503,7 +500,7 @@ public sealed class DatabaseLezer
         string? radixLabel = null)
     {
         var details = new KaartDetails(
-            Tijdzone: string.IsNullOrWhiteSpace(rij.TijdzoneId) ? null : rij.TijdzoneId,
+            TijdzoneId: string.IsNullOrWhiteSpace(rij.TijdzoneId) ? null : rij.TijdzoneId,
             Hoogte: rij.Hoogte,
             Vraag: rij.Vraag,
             DirectieWaarde: rij.DirectieWaarde,
@@ -514,7 +511,7 @@ public sealed class DatabaseLezer
             RadixLabel: radixLabel,
             ZodiacSysteem: rij.ZodiacSystemeem,
             Ayanamsa: rij.Ayanamsa,
-            TijdzoneOngekwalificeerd: string.IsNullOrWhiteSpace(rij.TijdzoneId));
+            IsLmt: string.IsNullOrWhiteSpace(rij.TijdzoneId));
 
         return details.IsLeeg ? null : details;
     }
@@ -576,7 +573,7 @@ public sealed class DatabaseLezer
         var zone = UitgebreideTzdbBron.Provider.GetZoneOrNull(tijdzoneId);
         if (zone is null)
         {
-            meldingen.Add(new Melding(MeldingSoort.TijdzoneNietGevonden, onderwerp, TerugvalZone, PersoonId: bronPersoonId));
+            meldingen.Add(new Melding(MeldingSoort.TijdzoneNietGevonden, onderwerp, TerugvalZone, BronPersoonId: bronPersoonId));
             return (momentUtc.UtcDateTime, TimeSpan.Zero);
         }
 
@@ -590,7 +587,7 @@ public sealed class DatabaseLezer
     /// </summary>
     private static int? BepaalSeizoenspunt(DateTimeOffset momentUtc, int zodiacSysteem)
     {
-        if (zodiacSysteem != (int)ZodiacSysteem.Tropisch)
+        if (zodiacSysteem != (int)AlrevexZodiacSysteem.Tropisch)
         {
             return null;
         }

@@ -74,7 +74,7 @@ public static class BronSelecteerder
         using var index = SelectieIndex.Bouw(paginas);
         using var plan = Plan(paginas, index, toegankelijkheid: null, opdracht);
         return new BronSelectieResultaat(
-            new GeselecteerdeBronInhoud(paginas, index, plan, anoniem: false).NaarBronInhoud(),
+            new GeselecteerdeBronInhoud(paginas, index, plan, namenVervangen: false).NaarBronInhoud(),
             plan.AlleMeegetrokken(paginas));
     }
 

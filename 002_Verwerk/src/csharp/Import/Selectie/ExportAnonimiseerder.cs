@@ -44,7 +44,7 @@ public static class ExportAnonimiseerder
         var paginas = inhoud.Paginas();
         using var index = SelectieIndex.Bouw(paginas);
         using var plan = BronSelecteerder.Plan(paginas, index, toegankelijkheid: null, opdracht: null);
-        return new GeselecteerdeBronInhoud(paginas, index, plan, anoniem: true).NaarBronInhoud();
+        return new GeselecteerdeBronInhoud(paginas, index, plan, namenVervangen: true).NaarBronInhoud();
     }
 
     /// <summary>De persoon zonder zijn naam en notities; een plaatshouder met het volgnummer

@@ -35,9 +35,8 @@ internal static class ToegangsMelding
         new(
             MeldingSoort.MapNietOntgrendeldOvergeslagen,
             onderwerp.Tekst,
-            meer: null,
-            bronPersoonId: null,
-            pad: null);
+            Detail: null,
+            BronPersoonId: null);
 
     internal static Melding OuderInOntoegankelijkeMap(
         ToegangsOnderwerp onderwerp,
@@ -45,7 +44,6 @@ internal static class ToegangsMelding
         new(
             MeldingSoort.OuderInOntoegankelijkeMapOvergeslagen,
             onderwerp.Tekst,
-            meer: null,
-            bronPersoonId,
-            pad: null);
+            Detail: null,
+            BronPersoonId: bronPersoonId);
 }
