@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
@@ -59,7 +60,7 @@ public sealed class UitwisselSchrijver
         var personen = inhoud.AllePersonen(1000).ToList();
         var subjectIds = NieuweIds(personen.Select(p => p.Id), inhoud.OorspronkelijkeSubjectIds);
 
-        using var json = new Utf8JsonWriter(doel, new JsonWriterOptions { Indented = true });
+        using var json = new Utf8JsonWriter(doel, new JsonWriterOptions { Indented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         json.WriteStartObject();
         json.WriteString("format", CexfFormaat.Sleutel);
         json.WriteNumber("version", CexfFormaat.HuidigeVersie);
