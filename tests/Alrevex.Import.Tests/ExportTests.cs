@@ -144,4 +144,197 @@ public sealed class ExportTests : IDisposable
             uitTekst.AllePersonen().Select(p => (p.VolledigeNaam, p.LokaleGeboorteTijd, p.Afwijking, p.Breedtegraad, p.Lengtegraad)));
         Assert.Equal(anoniem.Mappen.Select(m => m.Naam), uitTekst.Mappen.Select(m => m.Naam));
     }
+
+    [Theory]
+    [InlineData("", "5")]
+    [InlineData("1", "1,2,5")]
+    [InlineData("1,3", "1,2,3,5")]
+    [InlineData("3", "5")]
+    public void EenVergrendeldeVoorouderSluitDeHeleDeelboomAf(string ontgrendeld, string toegankelijk)
+    {
+        // A (pincode) > B > C (pincode); D hangt onder een ontbrekende map; E is open.
+        BeveiligingsMapRij Map(int id, int? ouder, bool pincode) => new(id, "M" + id, ouder, pincode ? "pbkdf2$x" : "", 0, null);
+        var toegang = new MapToegankelijkheid(
+            [Map(1, null, true), Map(2, 1, false), Map(3, 2, true), Map(4, 99, false), Map(5, null, false)],
+            ontgrendeld.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToHashSet());
+        Assert.Equal(toegankelijk, string.Join(",", Enumerable.Range(1, 5).Where(toegang.IsToegankelijk)));
+    }
+
+    [Theory]
+    [InlineData(2, null)]
+    [InlineData(3, 30)]
+    [InlineData(5, 30)]
+    [InlineData(6, 300)]
+    [InlineData(9, 300)]
+    [InlineData(10, 3600)]
+    public void DeVergrendelingsLadderLooptOpMetHetAantalMislukkingen(int mislukt, int? seconden)
+    {
+        var klok = new Klok();
+        Assert.Equal(seconden is { } s ? klok.Nu.UtcDateTime.AddSeconds(s) : null, VergrendelingsLadder.BerekenVergrendeldTot(mislukt, klok));
+    }
+
+    private sealed class Klok : TimeProvider
+    {
+        public DateTimeOffset Nu = new(2026, 12, 10, 9, 30, 0, TimeSpan.Zero);
+
+        public override DateTimeOffset GetUtcNow() => Nu;
+    }
+
+    [Fact]
+    public void VerkeerdeInvoerVergrendeltPincodeEnMasterwachtwoordOokVoorDeJuisteInvoer()
+    {
+        DatabaseAanmaker.MaakVersDatabaseBestand(DbPad);
+        var toegang = new PincodeToegangService(DbPad);
+        Assert.Equal(MasterControleStatus.GeenMasterIngesteld, toegang.ControleerMasterwachtwoord("geheim").Status);
+        var salt = RandomNumberGenerator.GetBytes(16);
+        var hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes("geheim"), salt, 1000, HashAlgorithmName.SHA256, 32);
+        using (var verbinding = new SqliteConnection($"Data Source={DbPad};Pooling=false"))
+        {
+            verbinding.Open();
+            using var opdracht = verbinding.CreateCommand();
+            opdracht.CommandText =
+                "INSERT INTO Mappen (Id, Naam, PincodeHash) VALUES (1, 'Pincode', $pin), (2, 'Oud', $oud), (3, 'Open', NULL);" +
+                "INSERT INTO BeveiligingInstellingen (Id, MasterWachtwoordHash, MasterWachtwoordSalt, Iteraties) VALUES (1, $hash, $salt, 1000)";
+            opdracht.Parameters.AddWithValue("$pin", PincodeHasher.Hasheer(1, "1357"));
+            opdracht.Parameters.AddWithValue("$oud", Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(PincodeHasher.HashInvoer(2, "2468")))));
+            opdracht.Parameters.AddWithValue("$hash", Convert.ToBase64String(hash));
+            opdracht.Parameters.AddWithValue("$salt", Convert.ToBase64String(salt));
+            opdracht.ExecuteNonQuery();
+        }
+
+        var klok = new Klok();
+        Assert.Equal(PincodeControleStatus.GeenPincodeIngesteld, toegang.ControleerPincode(3, "1357", klok).Status);
+        Assert.Equal(PincodeControleStatus.Juist, toegang.ControleerPincode(2, "2468", klok).Status);
+        Assert.Equal(new PincodeControleResultaat(PincodeControleStatus.Onjuist), toegang.ControleerPincode(1, "0000", klok));
+        Assert.Equal(PincodeControleStatus.Onjuist, toegang.ControleerPincode(1, "1111", klok).Status);
+        Assert.Equal(new PincodeControleResultaat(PincodeControleStatus.Onjuist, klok.Nu.UtcDateTime.AddSeconds(30)),
+            toegang.ControleerPincode(1, "2222", klok));
+        Assert.Equal(PincodeControleStatus.Vergrendeld, toegang.ControleerPincode(1, "1357", klok).Status);
+        Assert.Equal((3, klok.Nu.UtcDateTime.AddSeconds(30)), toegang.LeesMappen().Where(m => m.Id == 1).Select(m => (m.PincodeMislukt, m.PincodeVergrendeldTot!.Value)).Single());
+        klok.Nu = klok.Nu.AddSeconds(31);
+        Assert.Equal(PincodeControleStatus.Juist, toegang.ControleerPincode(1, "1357", klok).Status);
+        Assert.Equal((0, (DateTime?)null), toegang.LeesMappen().Where(m => m.Id == 1).Select(m => (m.PincodeMislukt, m.PincodeVergrendeldTot)).Single());
+
+        for (var i = 0; i < 3; i++)
+        {
+            Assert.Equal(MasterControleStatus.Onjuist, toegang.ControleerMasterwachtwoord("fout", klok).Status);
+        }
+
+        Assert.Equal(MasterControleStatus.Vergrendeld, toegang.ControleerMasterwachtwoord("geheim", klok).Status);
+        klok.Nu = klok.Nu.AddSeconds(31);
+        Assert.Equal(MasterControleStatus.Juist, toegang.ControleerMasterwachtwoord("geheim", klok).Status);
+        Assert.Equal(0, toegang.LeesMasterWachtwoord()!.MasterMislukt);
+    }
+
+    [Fact]
+    public void AnonimiserenVervangtNamenInLabelsEnLaatNotitiesEnVragenWeg()
+    {
+        var notitie = new BronNotitie("Over Anna", "Tekst", new DateTimeOffset(2020, 1, 2, 3, 4, 5, TimeSpan.Zero));
+        var inhoud = new BronInhoud(
+            [new BronMap(1, "Familie Jansen", null)],
+            [Persoon(1, "Anna", 1, new KaartDetails(Notities: [notitie], RadixLabel: "Anna")) with { Notities = "Anna's dossier" }, Persoon(2, "Bert", 1)],
+            [
+                new BronHoroscoop(1, 1, "Transit Anna Jansen", BronHoroscoopSoort.Transit, new DateTime(2020, 1, 1), Breedtegraad: 52, Lengtegraad: 5,
+                    Details: new KaartDetails(Notities: [notitie])),
+                new BronHoroscoop(2, 1, "Vraag van Bert", BronHoroscoopSoort.Uurhoek, new DateTime(2021, 1, 1), Breedtegraad: 52, Lengtegraad: 5,
+                    Details: new KaartDetails(Vraag: "Trouwt Bert met Anna?")),
+            ],
+            []);
+
+        var anoniem = ExportAnonimiseerder.Anonimiseer(inhoud);
+
+        Assert.Equal(["Persoon 1", "Persoon 2"], anoniem.Personen.Select(p => p.VolledigeNaam));
+        Assert.Equal(["Map 1"], anoniem.Mappen.Select(m => m.Naam));
+        Assert.All(anoniem.Personen, p => Assert.True(p.Notities is null && p.RadixDetails?.Notities is null && p.RadixDetails?.RadixLabel is null));
+        Assert.Equal(["Transit Persoon 1", "Uurhoek 2"], anoniem.Horoscopen.Select(h => h.Label));
+        Assert.All(anoniem.Horoscopen, h => Assert.True(h.Details?.Notities is null && h.Details?.Vraag is null));
+        Assert.Equal([(52.37, 4.9), (52.37, 4.9)], anoniem.Personen.Select(p => (p.Breedtegraad!.Value, p.Lengtegraad!.Value)));
+    }
+
+    [Fact]
+    public void AfgeleideKaartenTrekkenHunOudersMeeTenzijDieVergrendeldZijn()
+    {
+        // Cees in Open heeft een composiet van Anna en Bert, die in de beveiligde map Dicht staan.
+        var inhoud = new BronInhoud(
+            [new BronMap(1, "Open", null), new BronMap(2, "Dicht", null, Beveiligd: true)],
+            [Persoon(1, "Anna", 2), Persoon(2, "Bert", 2), Persoon(3, "Cees", 1)],
+            [Composiet(3, "Samen")],
+            []);
+        var opdracht = new BronSelectieOpdracht([], [3], TrekOudersMee: true);
+
+        var mee = BronSelecteerder.Selecteer(inhoud, opdracht);
+        Assert.Equal([1, 2, 3], mee.Inhoud.Personen.Select(p => p.Id).Order());
+        Assert.Equal([(1, 3), (2, 3)], mee.Meegetrokken.Select(m => (m.PersoonId, m.DoorPersoonId)).Order());
+        Assert.Equal(["Dicht", "Open"], mee.Inhoud.Mappen.Select(m => m.Naam).Order());
+
+        var zonder = BronSelecteerder.Selecteer(inhoud, opdracht with { TrekOudersMee = false });
+        Assert.Equal([3], zonder.Inhoud.Personen.Select(p => p.Id));
+        Assert.Equal(["Open"], zonder.Inhoud.Mappen.Select(m => m.Naam));
+
+        var dicht = new MapToegankelijkheid(
+            [new(1, "Open", null, "", 0, null), new(2, "Dicht", null, "pbkdf2$x", 0, null)], new HashSet<int>());
+        var gefilterd = ExportToegangsFilter.FilterEnSelecteer(inhoud, dicht, opdracht);
+        Assert.Equal([3], gefilterd.Inhoud.Personen.Select(p => p.Id));
+        Assert.Empty(gefilterd.Meegetrokken);
+        Assert.Empty(gefilterd.Inhoud.Horoscopen);
+        Assert.Equal(("Cees Jansen #1", MeldingSoort.OuderInOntoegankelijkeMapOvergeslagen),
+            gefilterd.ToegangsMeldingen.Where(m => m.Soort != MeldingSoort.MapNietOntgrendeldOvergeslagen).Select(m => (m.Onderwerp, m.Soort)).Single());
+
+        // Zonder meegetrokken ouders gaat de composiet zonder ouderkoppeling mee in de CEXF; dat wordt gemeld.
+        var meldingen = new CexfExportFormaat().Schrijf(zonder.Inhoud.Paginas(), new MemoryStream());
+        Assert.Equal(("Samen", "Cees Jansen"), meldingen.Where(m => m.Soort == MeldingSoort.ExportOuderKoppelingOntbreekt).Select(m => (m.Onderwerp, m.Detail)).Single());
+    }
+
+    [Theory]
+    [InlineData(UitwisselDoelgroep.AndereAlrevexInstallatie, true)]
+    [InlineData(UitwisselDoelgroep.AnderProgramma, false)]
+    public void CexfSchrijftKaartgegevensInstellingenEnOorspronkelijkeIds(UitwisselDoelgroep doelgroep, bool metEigenVeld)
+    {
+        var notitie = new BronNotitie("Titel", "Tekst", new DateTimeOffset(2020, 1, 2, 3, 4, 5, TimeSpan.Zero));
+        var details = new KaartDetails(TijdzoneId: "Europe/Amsterdam", HeersersOverrideJson: "{\"mars\":1}", HeersersOverrideVersie: 2,
+            ZodiacSysteem: 1, Ayanamsa: 3);
+        var inhoud = new BronInhoud(
+            [new BronMap(5, "Klanten", null)],
+            [Persoon(1, "Anna", 5, details)],
+            [
+                new BronHoroscoop(1, 1, "Progressie", BronHoroscoopSoort.SecundaireDirecties, new DateTime(2010, 1, 1, 12, 0, 0), Breedtegraad: 52, Lengtegraad: 5,
+                    MomentUtc: new DateTimeOffset(2010, 1, 1, 11, 0, 0, TimeSpan.Zero), Details: new KaartDetails(DirectieWaarde: -30.5, Notities: [notitie])),
+                new BronHoroscoop(1, 2, "Zonder plaats", BronHoroscoopSoort.Harmonisch, new DateTime(2010, 1, 1), Harmonische: 5),
+                new BronHoroscoop(1, 3, "Vijfde", BronHoroscoopSoort.Harmonisch, new DateTime(2010, 1, 1), Harmonische: 5, Breedtegraad: 52, Lengtegraad: 5),
+            ],
+            [],
+            OorspronkelijkeSubjectIds: new Dictionary<int, long> { [1] = 4711 },
+            OorspronkelijkeMapIds: new Dictionary<int, long> { [5] = 12 });
+        var formaat = new CexfExportFormaat(doelgroep, new HuizenSysteemKeuze("koch"),
+            compositeHuizen: () => throw new IOException(), knopen: () => new KnoopInstelling("true", "osculating-apogee"),
+            zonneboogHuizen: () => "onzin", gedirigeerdMc: () => CexfGedirigeerdMc.RamcArc);
+        var stroom = new MemoryStream();
+
+        var meldingen = formaat.Schrijf(inhoud.Paginas(), stroom);
+
+        Assert.Equal([MeldingSoort.ExportCompositeHuizenOnleesbaar, MeldingSoort.ExportZonneboogHuizenOnleesbaar, MeldingSoort.ExportKaartZonderPlaats],
+            meldingen.Select(m => m.Soort));
+        Assert.Equal(("Zonder plaats", "Anna Jansen"), (meldingen[2].Onderwerp, meldingen[2].Detail));
+        using var document = JsonDocument.Parse(stroom.ToArray());
+        var subject = document.RootElement.GetProperty("subjects")[0];
+        Assert.Equal((12, 4711, 12), (document.RootElement.GetProperty("folders")[0].GetProperty("id").GetInt32(),
+            subject.GetProperty("id").GetInt32(), subject.GetProperty("folderId").GetInt32()));
+        var kaarten = subject.GetProperty("charts").EnumerateArray().ToList();
+        Assert.Equal([0, 1, 3], kaarten.Select(k => k.GetProperty("sequence").GetInt32()));
+        var radix = kaarten[0];
+        Assert.Equal(("Europe/Amsterdam", "+01:00", "sidereal", "fagan-bradley", "koch", "true", "osculating-apogee"),
+            (radix.GetProperty("time").GetProperty("timeZone").GetString(), radix.GetProperty("time").GetProperty("utcOffset").GetString(),
+                radix.GetProperty("zodiacSystem").GetString(), radix.GetProperty("ayanamsa").GetString(), radix.GetProperty("houseSystem").GetString(),
+                radix.GetProperty("lunarNode").GetString(), radix.GetProperty("blackMoon").GetString()));
+        Assert.Equal(metEigenVeld, radix.TryGetProperty("extensions", out var extensies));
+        if (metEigenVeld)
+        {
+            Assert.Equal("{\"schemaVersion\":2,\"data\":{\"mars\":1}}", JsonSerializer.Serialize(extensies.GetProperty(CexfExtensionKeys.AlrevexRulerOverrides)));
+        }
+
+        Assert.Equal("""{"age":"30.5","direction":"converse"}""", JsonSerializer.Serialize(kaarten[1].GetProperty("parameters")));
+        Assert.Equal(("secondary-progression", "2010-01-01T11:00:00+00:00", "Titel"), (kaarten[1].GetProperty("type").GetString(),
+            kaarten[1].GetProperty("time").GetProperty("utc").GetString(), kaarten[1].GetProperty("notes")[0].GetProperty("title").GetString()));
+        Assert.Equal(("harmonic", "5"), (kaarten[2].GetProperty("type").GetString(), kaarten[2].GetProperty("parameters").GetProperty("number").GetString()));
+    }
 }
