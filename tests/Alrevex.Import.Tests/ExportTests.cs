@@ -117,6 +117,19 @@ public sealed class ExportTests : IDisposable
                 samen.GetProperty("parents").EnumerateArray().Select(o => (o.GetProperty("subject").GetInt32(), o.GetProperty("sequence").GetInt32())));
         }
 
+        // En teruggelezen door de CEXF-lezer: dezelfde personen, mappen en kaarten, de composiet met haar ouders.
+        var uitCexf = new UitwisselLezer().LeesAsync(cexf).GetAwaiter().GetResult();
+        Assert.Equal(anoniem.Mappen.Select(m => (m.Naam, m.Beveiligd)), uitCexf.Mappen.Select(m => (m.Naam, m.Beveiligd)));
+        Assert.Equal(anoniem.Personen.Select(p => (p.VolledigeNaam, p.LokaleGeboorteTijd, p.Afwijking, p.Breedtegraad, p.Lengtegraad, p.GeboorteStad)),
+            uitCexf.Personen.Select(p => (p.VolledigeNaam, p.LokaleGeboorteTijd, p.Afwijking, p.Breedtegraad, p.Lengtegraad, p.GeboorteStad)));
+        Assert.Equal(["Map 1", "Map 1", "Map 2"], uitCexf.Personen.Select(p => uitCexf.Mappen.Single(m => m.Id == p.MapId).Naam));
+        var terug = Assert.Single(uitCexf.Horoscopen);
+        var origineel = Assert.Single(anoniem.Horoscopen);
+        Assert.Equal((origineel.Label, origineel.Soort, origineel.MomentUtc, origineel.Ouder1!.Volgnummer, origineel.Ouder2!.Volgnummer),
+            (terug.Label, terug.Soort, terug.MomentUtc, terug.Ouder1!.Volgnummer, terug.Ouder2!.Volgnummer));
+        Assert.Equal(["Persoon 1", "Persoon 2", "Persoon 3"], new[] { terug.Ouder1.PersoonId, terug.Ouder2.PersoonId, terug.PersoonId }
+            .Select(id => uitCexf.Personen.Single(p => p.Id == id).VolledigeNaam));
+
         // AAF: dezelfde personen met geboortemoment en plaats; mappen en afgeleide kaarten kent het formaat niet.
         var uitAaf = new AafBron().LeesAsync(aaf).GetAwaiter().GetResult();
         Assert.Equal(anoniem.Personen.Select(p => (p.VolledigeNaam, p.LokaleGeboorteTijd, p.Afwijking, p.Breedtegraad, p.Lengtegraad)),
@@ -332,9 +345,20 @@ public sealed class ExportTests : IDisposable
             Assert.Equal("{\"schemaVersion\":2,\"data\":{\"mars\":1}}", JsonSerializer.Serialize(extensies.GetProperty(CexfExtensionKeys.AlrevexRulerOverrides)));
         }
 
-        Assert.Equal("""{"age":"30.5","direction":"converse"}""", JsonSerializer.Serialize(kaarten[1].GetProperty("parameters")));
+        Assert.Equal("""{"age":"30.500000","direction":"converse"}""", JsonSerializer.Serialize(kaarten[1].GetProperty("parameters")));
         Assert.Equal(("secondary-progression", "2010-01-01T11:00:00+00:00", "Titel"), (kaarten[1].GetProperty("type").GetString(),
             kaarten[1].GetProperty("time").GetProperty("utc").GetString(), kaarten[1].GetProperty("notes")[0].GetProperty("title").GetString()));
         Assert.Equal(("harmonic", "5"), (kaarten[2].GetProperty("type").GetString(), kaarten[2].GetProperty("parameters").GetProperty("number").GetString()));
+    
+        // De CEXF-lezer leest het terug tot dezelfde kaarten, met de oorspronkelijke id's als bron-id's.
+        var pad = Path.Combine(_map, "kaarten.cexf");
+        File.WriteAllBytes(pad, stroom.ToArray());
+        var terug = new UitwisselLezer().LeesAsync(pad).GetAwaiter().GetResult();
+        var anna = Assert.Single(terug.Personen);
+        Assert.Equal((4711, 12, "Europe/Amsterdam", 1, 3, metEigenVeld), (anna.Id, anna.MapId, anna.RadixDetails!.TijdzoneId,
+            anna.RadixDetails.ZodiacSysteem, anna.RadixDetails.Ayanamsa, anna.RadixDetails.HeersersOverrideJson is not null));
+        Assert.Equal([(1, BronHoroscoopSoort.SecundaireDirecties, -30.5, (int?)null), (3, BronHoroscoopSoort.Harmonisch, 0, 5)],
+            terug.Horoscopen.Select(h => (h.Volgnummer, h.Soort, h.Details?.DirectieWaarde ?? 0, h.Harmonische)));
+        Assert.Equal("Titel", Assert.Single(terug.Horoscopen[0].Details!.Notities!).Titel);
     }
 }

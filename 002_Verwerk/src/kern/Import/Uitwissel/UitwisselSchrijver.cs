@@ -317,7 +317,7 @@ public sealed class UitwisselSchrijver
                 or BronHoroscoopSoort.ZonneboogDirecties or BronHoroscoopSoort.TertiaireDirecties
                 or BronHoroscoopSoort.MinEenDirectie:
                 var graden = details?.DirectieWaarde ?? 0;
-                parameters[CexfChartParameterSleutels.Age] = Math.Abs(graden).ToString("R", CultureInfo.InvariantCulture);
+                parameters[CexfChartParameterSleutels.Age] = Leeftijd(Math.Abs(graden));
                 parameters[CexfChartParameterSleutels.Direction] = graden < 0 ? CexfDirecties.Converse : CexfDirecties.Direct;
                 if (horoscoop.Soort == BronHoroscoopSoort.PrimaireDirecties)
                 {
@@ -344,6 +344,17 @@ public sealed class UitwisselSchrijver
         }
 
         return parameters.Count > 0 ? parameters : null;
+    }
+
+    /// <summary>Een leeftijd zonder verlies; een gebroken leeftijd met minstens zes decimalen, want de lezer houdt minder
+    /// voor al afgerond.</summary>
+    private static string Leeftijd(double jaren)
+    {
+        var tekst = jaren.ToString("R", CultureInfo.InvariantCulture);
+        var punt = tekst.IndexOf('.');
+        return punt < 0 || tekst.Contains('E') || tekst.Length - punt - 1 >= 6
+            ? tekst
+            : tekst.PadRight(punt + 7, '0');
     }
 
     /// <summary>Het tijdstip van een kaart; <c>null</c> als het UTC-moment buiten het bereik van de kalender valt.</summary>
