@@ -9,7 +9,6 @@ using Alrevex.Import.Meldingen;
 using Alrevex.Import.Plan;
 using Alrevex.Import.Selectie;
 using Alrevex.Import.Tekst;
-using Alrevex.Import.Teksten;
 using Alrevex.Import.Uitwissel;
 using Microsoft.Data.Sqlite;
 
@@ -34,7 +33,7 @@ public sealed class ExportTests : IDisposable
             Ouder1: new BronKaartVerwijzing(1, 0), Ouder2: new BronKaartVerwijzing(2, 0));
 
     // Familie met Anna (met een notitie) en Bert; daaronder de beveiligde map Geheim (pincode 1357) met Cees en een
-    // composiet van Anna en Bert. De database wordt geschreven zoals de importwizard dat doet.
+    // composiet van Anna en Bert. De database wordt geschreven door de planner en de databaseschrijver van de import.
     private void SchrijfDatabase()
     {
         var notitie = new BronNotitie("Eerste", "Tekst", new DateTimeOffset(2020, 1, 2, 3, 4, 5, TimeSpan.Zero));
@@ -45,9 +44,9 @@ public sealed class ExportTests : IDisposable
             []));
         using var plan = new ImportPlanner().Droogloop(inhoud, [], new ImportOpties(), DateOnly.FromDateTime(Tijdstip), null, default);
         plan.ZetNieuwePincodes(plan.Mappen.Where(m => m.WasBeveiligd && m.IsNieuw).ToDictionary(m => m.Index, _ => "1357"));
-        var verslag = new ImportUitvoerder(new DatabaseSchrijver(DbPad), Path.Combine(_map, "backups"), werkMap: _map)
-            .Voer(plan, Tijdstip, default, new TekstenNl(), null);
-        Assert.Equal(ImportUitkomst.Voltooid, verslag.Uitkomst);
+        // Rechtstreeks met de schrijver van de import: ImportUitvoerder weigert zolang er ergens een proces 'Alrevex' draait.
+        DatabaseAanmaker.MaakVersDatabaseBestand(DbPad);
+        Assert.Equal(3, new DatabaseSchrijver(DbPad).Schrijf(plan, null, default).Personen);
     }
 
     [Fact]
