@@ -57,16 +57,16 @@ public sealed class DatabaseSchrijver
         }
 
         using var verbinding = Open();
-        var schemaVersie = LeesSchemaVersie(verbinding);
+        var schemaVersie = DatabaseLezer.LeesSchemaVersie(verbinding);
         if (schemaVersie != ErkendSchema)
         {
             throw DoelDatabaseFoutException.OnbekendSchema(schemaVersie, ErkendSchema);
         }
 
-        ControleerKolommen(verbinding, "Mappen", VereisteMapKolommen);
-        ControleerKolommen(verbinding, "Personen", VereistePersoonKolommen);
-        ControleerKolommen(verbinding, "Horoscopen", VereisteHoroscoopKolommen);
-        ControleerKolommen(verbinding, "Logboeknotities", VereisteNotitieKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Mappen", VereisteMapKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Personen", VereistePersoonKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Horoscopen", VereisteHoroscoopKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Logboeknotities", VereisteNotitieKolommen);
     }
 
     /// <summary>De mappen van de database; een map met een pincode is niet toegankelijk.</summary>
@@ -302,40 +302,6 @@ public sealed class DatabaseSchrijver
         opdracht.CommandText = "PRAGMA busy_timeout=5000; PRAGMA foreign_keys=ON;";
         opdracht.ExecuteNonQuery();
         return verbinding;
-    }
-
-    private static int LeesSchemaVersie(SqliteConnection verbinding)
-    {
-        using var opdracht = verbinding.CreateCommand();
-        opdracht.CommandText = "PRAGMA user_version";
-        return Convert.ToInt32(opdracht.ExecuteScalar(), CultureInfo.InvariantCulture);
-    }
-
-    // Controleert dat de tabel bestaat en alle vereiste kolommen heeft.
-    private static void ControleerKolommen(SqliteConnection verbinding, string tabel, string[] vereist)
-    {
-        using var opdracht = verbinding.CreateCommand();
-        opdracht.CommandText = "SELECT name FROM pragma_table_info($tabel)";
-        opdracht.Parameters.AddWithValue("$tabel", tabel);
-        var aanwezig = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        using (var lezer = opdracht.ExecuteReader())
-        {
-            while (lezer.Read())
-            {
-                aanwezig.Add(lezer.GetString(0));
-            }
-        }
-
-        if (aanwezig.Count == 0)
-        {
-            throw DoelDatabaseFoutException.TabelOntbreekt(tabel);
-        }
-
-        var ontbrekend = vereist.Where(k => !aanwezig.Contains(k)).ToList();
-        if (ontbrekend.Count > 0)
-        {
-            throw DoelDatabaseFoutException.KolommenOntbreken(tabel, ontbrekend);
-        }
     }
 
     private static string VolledigeNaam(string voornaam, string? tussenvoegsels, string achternaam) =>

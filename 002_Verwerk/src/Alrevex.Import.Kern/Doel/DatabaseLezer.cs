@@ -620,7 +620,7 @@ public sealed class DatabaseLezer
         return verbinding;
     }
 
-    private static int LeesSchemaVersie(SqliteConnection verbinding)
+    internal static int LeesSchemaVersie(SqliteConnection verbinding)
     {
         using var opdracht = verbinding.CreateCommand();
         opdracht.CommandText = "PRAGMA user_version";
@@ -628,7 +628,7 @@ public sealed class DatabaseLezer
     }
 
     // Controleert dat de tabel bestaat en alle vereiste kolommen heeft.
-    private static void ControleerKolommen(
+    internal static void ControleerKolommen(
         SqliteConnection verbinding,
         string tabel,
         string[] vereist)
