@@ -171,7 +171,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
   private sealed partial record VragenStandaard(
       long Vanaf,
       VragenstellerSoort Soort,
-      VragenstellerKandidaat Kandidaat,
+      VragenstellerKandidaat? Kandidaat,
       string NieuweNaam,
       bool Vast);
 

@@ -58,6 +58,29 @@ public sealed partial class HoofdVenster : WizardHostVenster
 	{
 	}
 
+	/// <summary>
+	/// Voor de XAML-lader: een venster met een eigen programmasessie.
+	/// </summary>
+	public HoofdVenster() : this(new ProgrammaSessie())
+	{
+	}
+
+	private HoofdVenster(WizardViewModel model, ProgrammaSessie sessie) : base(model, sessie)
+	{
+		_model = model;
+		DataContext = model;
+		InitializeComponent();
+
+		model.KiesBestandAsync = KiesAstroscoopBestandAsync;
+		model.KiesDatabaseAsync = KiesDatabaseAsync;
+		model.KiesRapportBestandAsync = KiesRapportBestandAsync;
+		model.Afsluiten = Close;
+		model.Annuleren = Close;
+
+		Opened += _toonTijdzoneMelding;
+		KlemVenstergrootteOpWerkgebied();
+	}
+
 	private void InitializeComponent()
 	{
 		AvaloniaXamlLoader.Load(this);

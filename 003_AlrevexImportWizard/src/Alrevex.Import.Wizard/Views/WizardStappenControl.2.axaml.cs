@@ -21,13 +21,13 @@ public sealed partial class WizardStappenControl : UserControl
         };
 
         var keuze = new RadioButton { GroupName = "datumvolgorde" };
-        keuze.Bind(ContentControl.ContentProperty, new Binding("Titel"));
+        keuze.Bind(ContentControl.ContentProperty, new Binding("Label"));
         keuze.Bind(ToggleButton.IsCheckedProperty, new Binding("IsGekozen"));
         paneel.Children.Add(keuze);
 
         var uitleg = new TextBlock();
         uitleg.Classes.Add("uitleg");
-        uitleg.Bind(TextBlock.TextProperty, new Binding("Omschrijving"));
+        uitleg.Bind(TextBlock.TextProperty, new Binding("Voorbeeld"));
         uitleg.Margin = new Thickness(26, 0, 0, 0);
         uitleg.TextWrapping = TextWrapping.Wrap;
         paneel.Children.Add(uitleg);
@@ -74,7 +74,7 @@ public sealed partial class WizardStappenControl : UserControl
         var label = new TextBlock();
         Grid.SetRow(label, 0);
         Grid.SetColumn(label, 0);
-        label.Bind(TextBlock.TextProperty, new Binding("Label"));
+        label.Bind(TextBlock.TextProperty, new Binding("Naam"));
         label.VerticalAlignment = VerticalAlignment.Center;
         label.TextWrapping = TextWrapping.Wrap;
         raster.Children.Add(label);
@@ -85,7 +85,7 @@ public sealed partial class WizardStappenControl : UserControl
         invoer.Bind(TextBox.TextProperty, new Binding("Pincode"));
         invoer.MaxLength = 4;
         invoer.PasswordChar = '●';
-        invoer.Bind(TextBox.PlaceholderTextProperty, new Binding("DataContext.Teksten.PincodePlaceholder")
+        invoer.Bind(TextBox.WatermarkProperty, new Binding("DataContext.Teksten.PincodeWatermerk")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) }
         });
@@ -94,10 +94,10 @@ public sealed partial class WizardStappenControl : UserControl
         var uitleg = new TextBlock();
         Grid.SetRow(uitleg, 1);
         Grid.SetColumn(uitleg, 1);
-        uitleg.Bind(Visual.IsVisibleProperty, new Binding("ToonUitleg"));
+        uitleg.Bind(Visual.IsVisibleProperty, new Binding("IsOnvolledig"));
         uitleg.Classes.Add("uitleg");
         uitleg.Margin = new Thickness(0, 4, 0, 0);
-        uitleg.Bind(TextBlock.TextProperty, new Binding("DataContext.Teksten.PincodeUitleg")
+        uitleg.Bind(TextBlock.TextProperty, new Binding("DataContext.Teksten.PincodeOnvolledig")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) }
         });

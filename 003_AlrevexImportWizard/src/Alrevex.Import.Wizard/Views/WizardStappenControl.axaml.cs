@@ -10,6 +10,7 @@ public sealed partial class WizardStappenControl : UserControl
     public WizardStappenControl()
     {
         InitializeComponent();
+        KoppelSjablonen();
 
         // Zodra de DataContext beschikbaar is, leidt
         // de control zelf de eigen LinkOpener-implementatie af.

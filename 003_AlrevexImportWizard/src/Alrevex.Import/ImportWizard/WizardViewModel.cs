@@ -101,7 +101,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     {
         WizardStap.Programma => GekozenProgramma is not null,
         WizardStap.Bron => (_inhoud is not null || IsTekstBron)
-                           && Bezigheid is not (WizardBezigheid.Lezen or WizardBezigheid.Voorvertoning),
+                           && Bezigheid is not (WizardBezigheid.Lezen or WizardBezigheid.Voorvertonen),
         WizardStap.Toewijzing => TekstAantalGelezenPersonen > 0,
         WizardStap.Analyse => _droogloop is { } d
                             && Bezigheid != WizardBezigheid.Plannen
@@ -237,8 +237,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         BronLeesFoutSoort.NietLeesbaar => Teksten.BronBestandNietLeesbaar(fout.Reden ?? fout.Message),
         BronLeesFoutSoort.Geheugen => Teksten.BronBestandGeheugenTekort,
         BronLeesFoutSoort.Gewijzigd => Teksten.BronBestandGewijzigd,
-        BronLeesFoutSoort.WerkbestandNietMogelijk => Teksten.BronWerkbestandNietTeMaken(fout.Reden ?? fout.Message),
-        BronLeesFoutSoort.OnverwachteFout => Teksten.BronBestandOnverwachteFout(fout.Reden ?? fout.Message),
+        BronLeesFoutSoort.Werkbestand => Teksten.BronWerkbestandNietTeMaken(fout.Reden ?? fout.Message),
+        BronLeesFoutSoort.Onverwacht => Teksten.BronBestandOnverwachteFout(fout.Reden ?? fout.Message),
         _ => fout?.Message,
     };
 
@@ -263,7 +263,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                || string.Equals(_gekozenBron?.Sleutel, "cexf", StringComparison.OrdinalIgnoreCase));
 
     /// <summary>Gezet als het webadres niet kon worden geopend.</summary>
-    public string? CexfLinkFout => CexfLinkMislukt ? Teksten.CexfInformatieOpenenMislukt("https://cexf-uitleg.example/cexf/") : null;
+    public string? CexfLinkFout => CexfLinkMislukt ? Teksten.CexfInformatieOpenenMislukt(CexfInformatie.Url) : null;
 
     /// <summary>Opent de pagina met meer uitleg over cexf in de standaardbrowser.</summary>
     [RelayCommand]
@@ -375,7 +375,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             WisTekstPijplijn();
             ZetInhoud(null);
             _bronToestand = BronToestandSoort.LeesFout;
-            _bronLeesFout = new BronLeesFoutException(BronLeesFoutSoort.OnverwachteFout, exc.Message, 0, 0, exc.Message, exc);
+            _bronLeesFout = new BronLeesFoutException(BronLeesFoutSoort.Onverwacht, exc.Message, 0, 0, exc.Message, exc);
         }
         finally
         {

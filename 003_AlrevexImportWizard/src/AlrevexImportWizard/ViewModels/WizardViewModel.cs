@@ -384,7 +384,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         string? pad = _tekstBestandPad;
         if (toewijzing is null || pad is null)
         {
-            if (Bezigheid is WizardBezigheid.Inlezen or WizardBezigheid.Voorvertonen)
+            if (Bezigheid is WizardBezigheid.Lezen or WizardBezigheid.Voorvertonen)
             {
                 _bezigCts?.Cancel();
             }
@@ -447,7 +447,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 return;
             }
             WijsTekstbestandAf(new Alrevex.Import.Bron.BronLeesFoutException(
-                Alrevex.Import.Bron.BronLeesFoutSoort.Onbekend,
+                Alrevex.Import.Bron.BronLeesFoutSoort.Onverwacht,
                 fout.Message,
                 0,
                 0,

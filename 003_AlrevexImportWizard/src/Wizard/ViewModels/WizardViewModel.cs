@@ -29,9 +29,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     {
         var resultaat = verslag?.Uitkomst switch
         {
-            ImportUitkomst.Geslaagd when verslag.Geschreven is { } g => Teksten.ImportVoltooid(g.Personen, g.Horoscopen, g.Mappen, verslag.Backup?.Pad),
+            ImportUitkomst.Voltooid when verslag.Geschreven is { } g => Teksten.ImportVoltooid(g.Personen, g.Horoscopen, g.Mappen, verslag.Backup?.Pad),
             ImportUitkomst.Geannuleerd => Teksten.ImportGeannuleerd(verslag.Backup?.Pad),
-            ImportUitkomst.SchijfVol => Teksten.SchijfVolTijdensSchrijven(verslag.Backup?.Pad, verslag.VolleSchijf ?? SchijfRol.Doel),
+            ImportUitkomst.SchijfVol => Teksten.SchijfVolTijdensSchrijven(verslag.Backup?.Pad, verslag.VolleSchijf ?? SchijfRol.Doeldatabase),
             _ => verslag?.Toelichting
         };
         var breedste = Math.Max(9, new[] { Teksten.RapportBron, Teksten.RapportDoel, Teksten.RapportUitkomst }.Max(l => l.Length));
@@ -412,14 +412,14 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             if (inhoud?.EerstePersoonMetNaam(naam) is { } uurhoek)
             {
-                var kandidaat = new VragenstellerKandidaat(new VragenstellerUitImport(uurhoek.Id), uurhoek.Naam, vanAstroscoop: true);
+                var kandidaat = new VragenstellerKandidaat(new VragenstellerUitImport(uurhoek.Id), uurhoek.Naam, uitImport: true);
                 kandidaat.Ververs(Teksten.VragenstellerUitDezeImport);
                 return (VragenstellerSoort.Bestaande, kandidaat, string.Empty);
             }
 
             if (BestaandVoorstel(doelPad, naam, ct) is { } bestaande)
             {
-                var kandidaat = new VragenstellerKandidaat(new BestaandeVragensteller(bestaande.Id, bestaande.Naam), bestaande.Naam, vanAstroscoop: false);
+                var kandidaat = new VragenstellerKandidaat(new BestaandeVragensteller(bestaande.Id, bestaande.Naam), bestaande.Naam, uitImport: false);
                 kandidaat.Ververs(Teksten.VragenstellerUitDezeImport);
                 return (VragenstellerSoort.Bestaande, kandidaat, string.Empty);
             }
@@ -598,7 +598,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         var inBron = inhoud?.ZoekKandidaten(tekst, VragenstellerZoekMaximum + 1, ct) ?? [];
         foreach (var kop in inBron.Take(VragenstellerZoekMaximum))
         {
-            uitkomst.Add(new VragenstellerKandidaat(new VragenstellerUitImport(kop.Id), kop.Naam, vanAstroscoop: true));
+            uitkomst.Add(new VragenstellerKandidaat(new VragenstellerUitImport(kop.Id), kop.Naam, uitImport: true));
         }
 
         var meer = inBron.Count > VragenstellerZoekMaximum;
@@ -616,7 +616,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                         break;
                     }
 
-                    uitkomst.Add(new VragenstellerKandidaat(new BestaandeVragensteller(bestaande.Id, bestaande.Naam), bestaande.Naam, vanAstroscoop: false));
+                    uitkomst.Add(new VragenstellerKandidaat(new BestaandeVragensteller(bestaande.Id, bestaande.Naam), bestaande.Naam, uitImport: false));
                 }
             }
         }

@@ -52,7 +52,7 @@ public sealed partial class WizardViewModel
         catch (Exception fout)
         {
             if (!IsHuidig(generatie)) return;
-            WijsTekstbestandAf(new BronLeesFoutException(BronLeesFoutSoort.Onbekend, fout.Message, 0, 0, fout.Message, fout));
+            WijsTekstbestandAf(new BronLeesFoutException(BronLeesFoutSoort.Onverwacht, fout.Message, 0, 0, fout.Message, fout));
             return;
         }
 

@@ -19,12 +19,6 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 {
     private sealed partial record VragenStandaard
     {
-        public VragenstellerKandidaat? Kandidaat { get; init; }
-
-        public string? NieuweNaam { get; init; }
-
-        public bool Vast { get; init; }
-
         public bool IsBruikbaar => Soort switch
         {
             VragenstellerSoort.Bestaande => Kandidaat is not null,
@@ -74,7 +68,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         try
         {
             var structuur = OnderEenNieuweMap
-                ? MapStructuur.OnderNieuweMap
+                ? MapStructuur.OnderEenNieuweMap
                 : BoomOvernemen ? MapStructuur.BoomOvernemen : MapStructuur.Plat;
             if (!BronHeeftMappen) structuur = MapStructuur.Plat;
 
@@ -93,7 +87,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 {
                     if (File.Exists(doelDatabase))
                     {
-                        bestaande = new DatabaseSchrijver(doelDatabase, null).LeesBestaandeMappen();
+                        bestaande = new DatabaseSchrijver(doelDatabase).LeesBestaandeMappen();
                     }
                 }
                 catch (Exception)

@@ -75,7 +75,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     };
 
     /// <summary>De uitleg bij het slotveld: of Alrevex zelf nog draait, of waarom dat niet te bepalen is.</summary>
-    public string AlrevexToelichting => this._slotUitkomst is not SlotUitkomst.Onbekend
+    public string AlrevexToelichting => this._slotUitkomst is SlotUitkomst.Verkregen
                 ? this.Teksten.SlotToelichting(this._slotUitkomst, "Alrevex")
                 : this.Teksten.AlrevexDraaitNiet;
 
@@ -122,7 +122,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             BestandsStand? stand = this._tekstBestandStand;
             bron = await this.OpAchtergrond(() =>
             {
-                using FileStream stroom = this.OpenTekstbestand(pad);
+                using FileStream stroom = OpenTekstbestand(pad);
                 IBronInhoud inhoud = this.LeesTekst(stroom, toewijzing, ct, voortgang);
 
                 try
@@ -154,7 +154,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             { return false; }
 
             this.WijsTekstbestandAf(new BronLeesFoutException(
-                 BronLeesFoutSoort.StructuurOngeldig,
+                 BronLeesFoutSoort.Geheugen,
                  "Het bestand past niet in het beschikbare geheugen.",
                  0L,
                  0L,
@@ -168,7 +168,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             { return false; }
 
             this.WijsTekstbestandAf(new BronLeesFoutException(
-                 BronLeesFoutSoort.Lezen,
+                 BronLeesFoutSoort.Onverwacht,
                  ex.Message,
                  0L,
                  0L,
@@ -183,7 +183,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             return false;
         }
 
-        if (!this.IsZelfdeToewijzing(toewijzing, this.BouwTekstToewijzing()))
+        if (!IsZelfdeToewijzing(toewijzing, this.BouwTekstToewijzing()))
         {
             bron.Dispose();
             bewerking.Dispose();
@@ -269,7 +269,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     public Task HerberekenPlanAsync()
     {
-        return this.LopendePlanTaak = this.HerberekenPlanKernAsync();
+        return this.LopendePlanTaak = this.BerekenPlanAsync();
     }
 
     /// <summary>Zijn er mappen met een pincode?</summary>
@@ -453,7 +453,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// Daarna volgen de ruimtetoets en een herberekening van het plan.</summary>
     public void ControleerDoel()
     {
-        if (DatabaseAanmaker.ControleerAanwezigheid(this.DoelDatabase!) == DatabaseAanwezigheid.Ontbreekt)
+        if (DatabaseAanmaker.ControleerAanwezigheid(this.DoelDatabase!) == DatabaseAanwezigheid.WordtAangemaakt)
         {
             this.DoelIsGeschikt = true;
             this._doelToestand = DoelToestandSoort.WordtAangemaakt;

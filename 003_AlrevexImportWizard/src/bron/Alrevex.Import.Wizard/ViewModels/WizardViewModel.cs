@@ -40,7 +40,6 @@ public sealed partial class WizardViewModel
 	/// </summary>
 	private CancellationTokenSource? _bezigCts;
 	private int _bezigGeneratie;
-	private bool _opgeruimd;
 	private bool _planGeannuleerd;
 
 	/// <summary>
@@ -64,7 +63,6 @@ public sealed partial class WizardViewModel
 
 	private IBronInhoud? _inhoud;
 	private IImportBron? _gekozenBron;
-	private PlanDroogloop? _droogloop;
 	private string? _planFout;
 
 	[ObservableProperty]
@@ -81,8 +79,6 @@ public sealed partial class WizardViewModel
 	)]
 	[NotifyPropertyChangedFor(nameof(StapTitel), nameof(KanVooruit), nameof(KanTerug), nameof(VooruitTekst))]
 	private WizardStap _stap = WizardStap.Programma;
-
-	private Action? _annuleren;
 
 	/// <summary>De teksten in de gekozen taal; standaard de huidige taal.</summary>
 	[ObservableProperty]
@@ -106,7 +102,7 @@ public sealed partial class WizardViewModel
 	private bool _automatischGevonden;
 	[ObservableProperty]
 	private string? _bronBestand;
-	private BronToestandSoort _bronToestand = BronToestandSoort.Niets;
+	private BronToestandSoort _bronToestand = BronToestandSoort.NogGeenBestand;
 	private int _bronPersonen;
 	private int _bronMappen;
 	private int _bronHoroscopen;
@@ -134,8 +130,6 @@ public sealed partial class WizardViewModel
 	private bool _tekstKopregelIsAangepast;
 	[ObservableProperty]
 	private string _tekstVasteBreedteInvoer = string.Empty;
-	private readonly List<Task> _achtergrondTaken = new();
-	private readonly Lock _achtergrondSlot = new();
 
 	/// <summary>De kolommen van het gekozen tekstbestand.</summary>
 	public ObservableCollection<TekstKolomWeergave> TekstKolommen { get; } = new();
