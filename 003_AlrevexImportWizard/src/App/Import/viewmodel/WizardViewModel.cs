@@ -75,7 +75,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     };
 
     /// <summary>De uitleg bij het slotveld: of Alrevex zelf nog draait, of waarom dat niet te bepalen is.</summary>
-    public string AlrevexToelichting => this._slotUitkomst is SlotUitkomst.Verkregen
+    public string AlrevexToelichting => this._slotUitkomst is not SlotUitkomst.Verkregen
                 ? this.Teksten.SlotToelichting(this._slotUitkomst, "Alrevex")
                 : this.Teksten.AlrevexDraaitNiet;
 
