@@ -1,0 +1,188 @@
+using Alrevex.Import.Aaf;
+using Alrevex.Import.Astroscoop;
+using Alrevex.Import.Bron;
+using Alrevex.Import.Quickchart;
+using Alrevex.Import.ViewModels;
+using Microsoft.Data.Sqlite;
+
+namespace Alrevex.Import.Tests;
+
+/// <summary>De wizard zoals HoofdVenster hem maakt: hetzelfde register, Annuleren en Afsluiten gekoppeld.</summary>
+public sealed class WizardTests : IDisposable
+{
+    private readonly string _map = Directory.CreateTempSubdirectory("wizard-").FullName;
+    private readonly WizardViewModel _wizard;
+    private int _gesloten;
+
+    public WizardTests()
+    {
+        _wizard = new WizardViewModel(new BronRegister(
+        [
+            new AstroscoopBron(),
+            new QuickchartBron(),
+            new AafBron(),
+        ]));
+        _wizard.Annuleren = () => _gesloten++;
+        _wizard.Afsluiten = () => _gesloten++;
+    }
+
+    public void Dispose()
+    {
+        _wizard.Dispose();
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(_map, true);
+    }
+
+    private static string QuickchartRegel(string naam, string maand, int dag, int jaar, string tijd, string zone, string afwijking,
+        string lengte, string breedte, string plaats) =>
+        naam.PadRight(23) + maand + dag.ToString().PadLeft(3) + " " + jaar.ToString().PadLeft(5) + tijd.PadLeft(12)
+        + zone.PadRight(3) + afwijking.PadLeft(6) + lengte.PadLeft(10) + breedte.PadLeft(9) + plaats.PadRight(25);
+
+    private string Schrijf(string naam, params string[] regels)
+    {
+        var pad = Path.Combine(_map, naam);
+        File.WriteAllLines(pad, regels);
+        return pad;
+    }
+
+    private string Quickchart() => Schrijf("personen.qck",
+        QuickchartRegel("Jan Jansen", "Mar", 15, 1970, "10:30:00 PM", "CET", "-01:00", "004E54'00", "52N22'00", "Amsterdam"),
+        QuickchartRegel("Ann Smith", "Dec", 31, 1999, "11:59:59 PM", "EST", "+05:00", "074W00'00", "40N43'00", "New York"));
+
+    private void KiesProgramma(string sleutel) =>
+        _wizard.GekozenProgramma = _wizard.Programmas.Single(p => p.Programma.Sleutel == sleutel);
+
+    private async Task LaadAsync(string pad)
+    {
+        _wizard.KiesBestandAsync = () => Task.FromResult<string?>(pad);
+        await _wizard.BladerenCommand.ExecuteAsync(null);
+        await _wizard.LopendeTekstTaak;
+    }
+
+    private async Task VooruitAsync()
+    {
+        Assert.True(_wizard.KanVooruit, _wizard.StapTitel);
+        await _wizard.VooruitCommand.ExecuteAsync(null);
+        await _wizard.LopendePlanTaak;
+    }
+
+    private void Terug()
+    {
+        Assert.True(_wizard.KanTerug, _wizard.StapTitel);
+        _wizard.TerugCommand.Execute(null);
+    }
+
+    [Fact]
+    public async Task QuickchartVanProgrammaTotUitvoerenInEenNieuweDatabase()
+    {
+        var doel = Path.Combine(_map, "doel", "astrologie.db");
+        var rapport = Path.Combine(_map, "rapport.txt");
+
+        KiesProgramma(Bronprogramma.ViaQuickchart);
+        await VooruitAsync();
+        Assert.Equal(WizardStap.Bron, _wizard.Stap);
+        await LaadAsync(Quickchart());
+        Assert.Equal(_wizard.Teksten.BronGevonden(2, 0, 0) + ".", _wizard.BronSamenvatting);
+
+        await VooruitAsync();
+        Assert.Equal(WizardStap.Analyse, _wizard.Stap);
+        Assert.Single(_wizard.Voorbeeld);
+        Assert.Equal(2, _wizard.HuidigeDroogloop!.Telling.AantalPersonen);
+
+        await VooruitAsync();
+        Assert.Equal(WizardStap.Doel, _wizard.Stap);
+        _wizard.DoelDatabase = doel;
+        await _wizard.LopendePlanTaak;
+        Assert.Equal(_wizard.Teksten.DoelWordtAangemaakt(doel), _wizard.DoelToelichting);
+
+        await VooruitAsync();
+        Assert.Equal(WizardStap.Uitvoeren, _wizard.Stap);
+        Assert.True(_wizard.IsVoltooid);
+        Assert.True(_wizard.IsGeslaagd, _wizard.Rapport);
+        Assert.Contains(_wizard.Teksten.ImportVoltooid(2, 2, 1, null), _wizard.Rapport);
+        using (var verbinding = new SqliteConnection("Data Source=" + doel))
+        {
+            verbinding.Open();
+            using var opdracht = verbinding.CreateCommand();
+            opdracht.CommandText = "SELECT group_concat(Achternaam, '|') FROM (SELECT Achternaam FROM Personen ORDER BY Id)";
+            Assert.Equal("Jan Jansen|Ann Smith", opdracht.ExecuteScalar());
+        }
+
+        _wizard.KiesRapportBestandAsync = _ => Task.FromResult<string?>(rapport);
+        await _wizard.RapportOpslaanCommand.ExecuteAsync(null);
+        Assert.Equal(_wizard.Rapport.ReplaceLineEndings(), File.ReadAllText(rapport).ReplaceLineEndings());
+
+        Assert.False(_wizard.KanTerug);
+        await VooruitAsync();
+        Assert.Equal(1, _gesloten);
+    }
+
+    [Fact]
+    public async Task StappenVanEenBronZonderPincodesOfUurhoeken()
+    {
+        Assert.Equal(_wizard.Teksten.StapProgramma(1, 5), _wizard.StapTitel);
+        Assert.False(_wizard.KanVooruit);
+        Terug();
+        Assert.Equal((WizardStap.Programma, 1), (_wizard.Stap, _gesloten));
+
+        KiesProgramma(Bronprogramma.ViaQuickchart);
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapBron(2, 5), _wizard.StapTitel);
+        Assert.False(_wizard.KanVooruit);
+        Terug();
+        Assert.Equal(WizardStap.Programma, _wizard.Stap);
+
+        await VooruitAsync();
+        await LaadAsync(Quickchart());
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapAnalyse(3, 5), _wizard.StapTitel);
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapDoel(4, 5), _wizard.StapTitel);
+        Terug();
+        Assert.Equal(WizardStap.Analyse, _wizard.Stap);
+        Terug();
+        Assert.Equal(WizardStap.Bron, _wizard.Stap);
+        Assert.True(_wizard.KanVooruit);
+        Assert.Equal(1, _gesloten);
+    }
+
+    [Fact]
+    public async Task TekstbronKrijgtDeToewijzingsstap()
+    {
+        KiesProgramma(Bronprogramma.Onbekend);
+        await VooruitAsync();
+        await LaadAsync(Schrijf("personen.csv",
+            "Voornaam;Achternaam;Datum;Tijd;Plaats;Breedtegraad;Lengtegraad",
+            "Jan;Jansen;1970-03-15;22:30;Amsterdam;52.37;4.9",
+            "Ann;Smith;1999-12-31;23:59;New York;40.72;-74.0"));
+        Assert.True(_wizard.IsTekstBron);
+        Assert.Equal(_wizard.Teksten.StapBron(2, 6), _wizard.StapTitel);
+
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapToewijzing(3, 6), _wizard.StapTitel);
+        await _wizard.LopendeTekstTaak;
+        Assert.Equal(2, _wizard.TekstAantalGelezenPersonen);
+
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapAnalyse(4, 6), _wizard.StapTitel);
+        Assert.Equal(2, _wizard.HuidigeDroogloop!.Telling.AantalPersonen);
+        Terug();
+        Assert.Equal(WizardStap.Toewijzing, _wizard.Stap);
+        Terug();
+        Assert.Equal(WizardStap.Bron, _wizard.Stap);
+    }
+
+    [Fact]
+    public async Task OnleesbaarBestandHoudtDeBronstapTegen()
+    {
+        KiesProgramma(Bronprogramma.Onbekend);
+        await VooruitAsync();
+        var pad = Path.Combine(_map, "binair.dat");
+        File.WriteAllBytes(pad, [0, 1, 2, 0, 3]);
+        await LaadAsync(pad);
+
+        Assert.Equal(_wizard.Teksten.BronNietHerkend, _wizard.BronFout);
+        Assert.False(_wizard.KanVooruit);
+        Assert.True(_wizard.KanTerug);
+    }
+}
