@@ -3,6 +3,10 @@ using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Quickchart;
 using Alrevex.Import.ViewModels;
+using Alrevex.Import.Wizard.Views;
+using Avalonia;
+using Avalonia.Headless;
+using Avalonia.Threading;
 using Microsoft.Data.Sqlite;
 
 namespace Alrevex.Import.Tests;
@@ -184,5 +188,56 @@ public sealed class WizardTests : IDisposable
         Assert.Equal(_wizard.Teksten.BronNietHerkend, _wizard.BronFout);
         Assert.False(_wizard.KanVooruit);
         Assert.True(_wizard.KanTerug);
+    }
+
+    [Fact]
+    public async Task SluitenTijdensHetLezenWachtTotHetLezenAfgebrokenIs()
+    {
+        using var sessie = HeadlessUnitTestSession.StartNew(typeof(WizardTests));
+        var pad = Schrijf("traag.bin", "x");
+
+        var (tegengehouden, wachtTekst, geslotenTijdensLezen, geslotenNaLezen, opgeheven) = await sessie.Dispatch(async () =>
+        {
+            var wizard = new WizardViewModel(new BronRegister([new TrageBron()]));
+            var venster = new WizardTestVenster(wizard);
+            var gesloten = false;
+            venster.Closed += (_, _) => gesloten = true;
+            venster.Show();
+
+            var lezen = wizard.LaadBronAsync(pad);
+            Assert.True(wizard.IsWerkBezig);
+            venster.Close();
+            var tijdens = (wizard.SluitenTegengehouden, wizard.SluitWachtTekst, gesloten);
+
+            await lezen;
+            Dispatcher.UIThread.RunJobs();
+            return (tijdens.SluitenTegengehouden, tijdens.SluitWachtTekst, tijdens.gesloten, gesloten, !wizard.SluitenTegengehouden);
+        }, CancellationToken.None);
+
+        Assert.True(tegengehouden);
+        Assert.Equal(_wizard.Teksten.SluitWachtOpWerk, wachtTekst);
+        Assert.False(geslotenTijdensLezen);
+        Assert.True(geslotenNaLezen);
+        Assert.True(opgeheven);
+    }
+
+    public static AppBuilder BuildAvaloniaApp() =>
+        AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+
+    private sealed class WizardTestVenster(WizardViewModel wizard) : WizardHostVenster(wizard, new ProgrammaSessie());
+
+    /// <summary>Een bron die leest tot het lezen afgebroken wordt.</summary>
+    private sealed class TrageBron : IImportBron
+    {
+        public string Sleutel => "traag";
+        public string Naam => "Traag";
+        public IReadOnlyList<string> Extensies => ["bin"];
+        public bool Herkent(string pad) => true;
+
+        public async Task<BronInhoud> LeesAsync(string pad, CancellationToken ct = default)
+        {
+            await Task.Delay(Timeout.Infinite, ct);
+            throw new InvalidOperationException();
+        }
     }
 }
