@@ -221,6 +221,30 @@ public sealed class WizardTests : IDisposable
         Assert.True(opgeheven);
     }
 
+    [Theory]
+    [InlineData(TzdbStatus.Ontbreekt, true)]
+    [InlineData(TzdbStatus.Onleesbaar, true)]
+    [InlineData(TzdbStatus.Uitgebreid, false)]
+    public async Task TijdzoneMeldingAlleenZonderTzdbBestand(TzdbStatus status, bool gemeld)
+    {
+        using var sessie = HeadlessUnitTestSession.StartNew(typeof(WizardTests));
+        using var _ = TzdbControle.StatusOverschrijven(status);
+
+        var tekst = await sessie.Dispatch(async () =>
+        {
+            var venster = new WizardTestVenster(_wizard);
+            venster.Show();
+            var tonen = TzdbMelding.ToonVeiligAsync(venster);
+            var melding = TzdbMelding.OpenMelding;
+            var tekst = ((melding?.Content as Avalonia.Controls.StackPanel)?.Children[0] as Avalonia.Controls.TextBlock)?.Text;
+            melding?.Close();
+            await tonen;
+            return tekst;
+        }, CancellationToken.None);
+
+        Assert.Equal(gemeld ? Teksten.Taal.Huidig.TzdbOntbreekt : null, tekst);
+    }
+
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 
