@@ -121,6 +121,32 @@ public sealed class WizardTests : IDisposable
         Assert.Equal(1, _gesloten);
     }
 
+    [Theory]
+    [InlineData(Bronprogramma.ViaQuickchart, "qck", 2, 0, 0)]
+    [InlineData(Bronprogramma.ViaAaf, "aaf", 1, 0, 0)]
+    [InlineData(Bronprogramma.Astroscoop, "mdb", 3, 3, 3)]
+    public async Task ElkeBronsoortKomtViaDeBronstapInDeAnalyse(string programma, string soort, int personen, int mappen, int horoscopen)
+    {
+        var pad = soort switch
+        {
+            "qck" => Quickchart(),
+            "aaf" => Schrijf("personen.aaf", "#A93:Jansen,Jan,m,15.3.1970,22:30,Amsterdam,NL", "#B93:*,52n22,4e54,1he00,0"),
+            _ => Path.Combine(AppContext.BaseDirectory, "Data", "astroscoop", "Data.mdb"),
+        };
+
+        KiesProgramma(programma);
+        await VooruitAsync();
+        Assert.Equal(_wizard.RelevanteBronnen.Single().Extensies.First(), soort);
+        await LaadAsync(pad);
+        Assert.Null(_wizard.BronFout);
+        Assert.StartsWith(_wizard.Teksten.BronGevonden(personen, mappen, horoscopen), _wizard.BronSamenvatting);
+
+        await VooruitAsync();
+        Assert.Equal(WizardStap.Analyse, _wizard.Stap);
+        Assert.NotEmpty(_wizard.Voorbeeld);
+        Assert.Equal(mappen > 0, _wizard.BronHeeftMappen);
+    }
+
     [Fact]
     public async Task StappenVanEenBronZonderPincodesOfUurhoeken()
     {
