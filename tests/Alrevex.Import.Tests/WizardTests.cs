@@ -1,7 +1,9 @@
 using Alrevex.Import.Aaf;
 using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
+using Alrevex.Import.Doel;
 using Alrevex.Import.Quickchart;
+using Alrevex.Import.Uitwissel;
 using Alrevex.Import.ViewModels;
 using Alrevex.Import.Wizard.Views;
 using Avalonia;
@@ -14,6 +16,9 @@ namespace Alrevex.Import.Tests;
 /// <summary>De wizard zoals HoofdVenster hem maakt: hetzelfde register, Annuleren en Afsluiten gekoppeld.</summary>
 public sealed class WizardTests : IDisposable
 {
+    /// <summary>Eén Avalonia-sessie voor alle vensters in deze toetsen: het platform is per proces.</summary>
+    private static readonly HeadlessUnitTestSession Sessie = HeadlessUnitTestSession.StartNew(typeof(WizardTests));
+
     private readonly string _map = Directory.CreateTempSubdirectory("wizard-").FullName;
     private readonly WizardViewModel _wizard;
     private int _gesloten;
@@ -25,6 +30,14 @@ public sealed class WizardTests : IDisposable
             new AstroscoopBron(),
             new QuickchartBron(),
             new AafBron(),
+            new UitwisselLezer(
+                null,
+                () => GlobaleCompositeHuizenLezer.Lees(null),
+                () => GlobaalHuisSysteemLezer.Lees(null).Sleutel,
+                () => GlobaleKnopenLezer.Lees(null),
+                () => GlobaleZonneboogHuizenLezer.Lees(null),
+                () => GlobaleGedirigeerdMcLezer.Lees(null),
+                null),
         ]));
         _wizard.Annuleren = () => _gesloten++;
         _wizard.Afsluiten = () => _gesloten++;
@@ -70,6 +83,14 @@ public sealed class WizardTests : IDisposable
         await _wizard.LopendePlanTaak;
     }
 
+    /// <summary>Voert een toets uit op de schermdraad, zoals het venster de wizard bedient.</summary>
+    private static Task OpSchermdraad(Func<Task> toets) =>
+        Sessie.Dispatch(async () =>
+        {
+            await toets();
+            return true;
+        }, CancellationToken.None);
+
     private void Terug()
     {
         Assert.True(_wizard.KanTerug, _wizard.StapTitel);
@@ -77,7 +98,7 @@ public sealed class WizardTests : IDisposable
     }
 
     [Fact]
-    public async Task QuickchartVanProgrammaTotUitvoerenInEenNieuweDatabase()
+    public Task QuickchartVanProgrammaTotUitvoerenInEenNieuweDatabase() => OpSchermdraad(async () =>
     {
         var doel = Path.Combine(_map, "doel", "astrologie.db");
         var rapport = Path.Combine(_map, "rapport.txt");
@@ -119,13 +140,13 @@ public sealed class WizardTests : IDisposable
         Assert.False(_wizard.KanTerug);
         await VooruitAsync();
         Assert.Equal(1, _gesloten);
-    }
+    });
 
     [Theory]
     [InlineData(Bronprogramma.ViaQuickchart, "qck", 2, 0, 0)]
     [InlineData(Bronprogramma.ViaAaf, "aaf", 1, 0, 0)]
     [InlineData(Bronprogramma.Astroscoop, "mdb", 3, 3, 3)]
-    public async Task ElkeBronsoortKomtViaDeBronstapInDeAnalyse(string programma, string soort, int personen, int mappen, int horoscopen)
+    public Task ElkeBronsoortKomtViaDeBronstapInDeAnalyse(string programma, string soort, int personen, int mappen, int horoscopen) => OpSchermdraad(async () =>
     {
         var pad = soort switch
         {
@@ -145,10 +166,10 @@ public sealed class WizardTests : IDisposable
         Assert.Equal(WizardStap.Analyse, _wizard.Stap);
         Assert.NotEmpty(_wizard.Voorbeeld);
         Assert.Equal(mappen > 0, _wizard.BronHeeftMappen);
-    }
+    });
 
     [Fact]
-    public async Task StappenVanEenBronZonderPincodesOfUurhoeken()
+    public Task StappenVanEenBronZonderPincodesOfUurhoeken() => OpSchermdraad(async () =>
     {
         Assert.Equal(_wizard.Teksten.StapProgramma(1, 5), _wizard.StapTitel);
         Assert.False(_wizard.KanVooruit);
@@ -174,10 +195,10 @@ public sealed class WizardTests : IDisposable
         Assert.Equal(WizardStap.Bron, _wizard.Stap);
         Assert.True(_wizard.KanVooruit);
         Assert.Equal(1, _gesloten);
-    }
+    });
 
     [Fact]
-    public async Task TekstbronKrijgtDeToewijzingsstap()
+    public Task TekstbronKrijgtDeToewijzingsstap() => OpSchermdraad(async () =>
     {
         KiesProgramma(Bronprogramma.Onbekend);
         await VooruitAsync();
@@ -200,10 +221,10 @@ public sealed class WizardTests : IDisposable
         Assert.Equal(WizardStap.Toewijzing, _wizard.Stap);
         Terug();
         Assert.Equal(WizardStap.Bron, _wizard.Stap);
-    }
+    });
 
     [Fact]
-    public async Task OnleesbaarBestandHoudtDeBronstapTegen()
+    public Task OnleesbaarBestandHoudtDeBronstapTegen() => OpSchermdraad(async () =>
     {
         KiesProgramma(Bronprogramma.Onbekend);
         await VooruitAsync();
@@ -214,15 +235,14 @@ public sealed class WizardTests : IDisposable
         Assert.Equal(_wizard.Teksten.BronNietHerkend, _wizard.BronFout);
         Assert.False(_wizard.KanVooruit);
         Assert.True(_wizard.KanTerug);
-    }
+    });
 
     [Fact]
     public async Task SluitenTijdensHetLezenWachtTotHetLezenAfgebrokenIs()
     {
-        using var sessie = HeadlessUnitTestSession.StartNew(typeof(WizardTests));
         var pad = Schrijf("traag.bin", "x");
 
-        var (tegengehouden, wachtTekst, geslotenTijdensLezen, geslotenNaLezen, opgeheven) = await sessie.Dispatch(async () =>
+        var (tegengehouden, wachtTekst, geslotenTijdensLezen, geslotenNaLezen, opgeheven) = await Sessie.Dispatch(async () =>
         {
             var wizard = new WizardViewModel(new BronRegister([new TrageBron()]));
             var venster = new WizardTestVenster(wizard);
@@ -253,10 +273,9 @@ public sealed class WizardTests : IDisposable
     [InlineData(TzdbStatus.Uitgebreid, false)]
     public async Task TijdzoneMeldingAlleenZonderTzdbBestand(TzdbStatus status, bool gemeld)
     {
-        using var sessie = HeadlessUnitTestSession.StartNew(typeof(WizardTests));
         using var _ = TzdbControle.StatusOverschrijven(status);
 
-        var tekst = await sessie.Dispatch(async () =>
+        var tekst = await Sessie.Dispatch(async () =>
         {
             var venster = new WizardTestVenster(_wizard);
             venster.Show();
