@@ -169,6 +169,64 @@ public sealed class WizardTests : IDisposable
     });
 
     [Fact]
+    public Task CexfMetBeveiligdeMapEnUurhoekGaatLangsPincodesEnVragensteller() => OpSchermdraad(async () =>
+    {
+        const string Tijd = "\"time\":{\"utc\":\"1980-03-01T11:30:00Z\",\"localTime\":\"1980-03-01T12:30:00\",\"utcOffset\":\"+01:00\"},"
+            + "\"location\":{\"latitude\":52.37,\"longitude\":4.9}";
+        var doel = Path.Combine(_map, "astrologie.db");
+        KiesProgramma(Bronprogramma.ViaCexf);
+        await VooruitAsync();
+        Assert.True(_wizard.ToonCexfLink);
+        await LaadAsync(Schrijf("bron.cexf",
+            "{\"format\":\"cexf\",\"version\":1,\"folders\":[{\"id\":1,\"name\":\"Geheim\",\"parentId\":null,\"protected\":true}],\"subjects\":[",
+            "{\"id\":1,\"displayName\":\"Jan Jansen\",\"folderId\":1,\"charts\":[{\"sequence\":0," + Tijd + "}]},",
+            "{\"id\":2,\"kind\":\"horary\",\"displayName\":\"Baan\",\"charts\":[{\"sequence\":0,\"type\":\"horary\","
+            + "\"parameters\":{\"question\":\"Krijg ik de baan?\"}," + Tijd + "}]}]}"));
+        Assert.Null(_wizard.BronFout);
+
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapAnalyse(3, 7), _wizard.StapTitel);
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapPincodes(4, 7), _wizard.StapTitel);
+        var map = Assert.Single(_wizard.BeveiligdeMappen);
+        map.Pincode = "13";
+        Assert.False(_wizard.KanVooruit);
+        map.Pincode = "1357";
+
+        await VooruitAsync();
+        Assert.Equal(_wizard.Teksten.StapVragensteller(5, 7), _wizard.StapTitel);
+        var vraag = Assert.Single(_wizard.Vragenstellers);
+        Assert.Equal("Krijg ik de baan?", vraag.Vraag);
+        vraag.Soort = VragenstellerSoort.Bestaande;
+        Assert.Equal(1, _wizard.VragenstellerNogTeKiezen);
+        Assert.False(_wizard.KanVooruit);
+        vraag.GekozenKandidaat = vraag.Kandidaten.Single(k => k.Naam == "Jan Jansen");
+        await _wizard.LopendePlanTaak;
+        Terug();
+        Assert.Equal(WizardStap.Pincodes, _wizard.Stap);
+        await VooruitAsync();
+
+        await VooruitAsync();
+        Assert.Equal(WizardStap.Doel, _wizard.Stap);
+        Terug();
+        Assert.Equal(WizardStap.Vragensteller, _wizard.Stap);
+        await VooruitAsync();
+        _wizard.DoelDatabase = doel;
+        await _wizard.LopendePlanTaak;
+        await VooruitAsync();
+        Assert.True(_wizard.IsGeslaagd, _wizard.Rapport);
+
+        using var verbinding = new SqliteConnection("Data Source=" + doel);
+        verbinding.Open();
+        using var opdracht = verbinding.CreateCommand();
+        opdracht.CommandText = "SELECT p.Achternaam || '|' || m.Naam || '|' || m.PincodeHash FROM Horoscopen h "
+            + "JOIN Personen p ON p.Id = h.PersoonId JOIN Mappen m ON m.Id = p.MapId WHERE h.Vraag = 'Krijg ik de baan?'";
+        var regel = ((string)opdracht.ExecuteScalar()!).Split('|');
+        Assert.Equal(["Jan Jansen", "Geheim"], regel[..2]);
+        Assert.True(PincodeVerificatie.Verifieer(1, "1357", regel[2]));
+    });
+
+    [Fact]
     public Task StappenVanEenBronZonderPincodesOfUurhoeken() => OpSchermdraad(async () =>
     {
         Assert.Equal(_wizard.Teksten.StapProgramma(1, 5), _wizard.StapTitel);
