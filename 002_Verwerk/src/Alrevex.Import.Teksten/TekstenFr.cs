@@ -366,6 +366,7 @@ public sealed class TekstenFr : IImportTeksten {
 		MeldingSoort.NieuweMapLeegOvergeslagen => "« " + m.Onderwerp + " » n’a pas été créé : le dossier est resté vide (aucune personne, aucun sous-dossier, aucun code PIN).",
 		MeldingSoort.OnleesbaarMoment => m.Onderwerp + " : le moment de naissance ne peut pas être converti ; non importé.",
 		MeldingSoort.WarePlaatselijkeTijd => m.Onderwerp + " est en temps vrai local. Le décalage enregistré a été conservé ; vérifiez ce thème.",
+		MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => m.Onderwerp + " est en temps vrai local (LAT). Le décalage a été calculé à partir de la longitude (quatre minutes par degré), comme temps moyen local ; l’équation du temps n’est pas prise en compte. Vérifiez ce thème.",
 		MeldingSoort.OffsetOnleesbaar => m.Onderwerp + " : le décalage horaire « " + m.Detail + " » n’a pas pu être lu. L’heure a été traitée comme si le décalage était nul (UTC) ; vérifiez ce thème.",
 		MeldingSoort.SubmapZonderMap => "« " + m.Onderwerp + " » figurait seulement dans la colonne des sous-dossiers, sans dossier correspondant sur cette ligne ; il a donc été créé comme dossier ordinaire au premier niveau.",
 		MeldingSoort.DubbeleMapId => $"« {m.Onderwerp} » avait un identifiant de dossier en double ({m.Detail}) dans le fichier source et " +
@@ -537,6 +538,7 @@ public sealed class TekstenFr : IImportTeksten {
 		MeldingSoort.NegatieveCoordinaat => "position sud ou ouest",
 		MeldingSoort.OnleesbaarMoment => "moment de naissance illisible",
 		MeldingSoort.WarePlaatselijkeTijd => "temps vrai local",
+		MeldingSoort.WarePlaatselijkeTijdUitLengtegraad => "temps vrai local d’après la longitude",
 		MeldingSoort.OffsetOnleesbaar => "décalage horaire illisible",
 		MeldingSoort.SubmapZonderMap => "sous-dossier sans dossier",
 		MeldingSoort.DubbeleMapId => "identifiant de dossier en double",
