@@ -101,7 +101,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     {
         WizardStap.Programma => GekozenProgramma is not null,
         WizardStap.Bron => (_inhoud is not null || IsTekstBron)
-                           && Bezigheid is not (WizardBezigheid.Lezen or WizardBezigheid.Voorvertoning),
+                           && Bezigheid is not (WizardBezigheid.Lezen or WizardBezigheid.Voorvertonen),
         WizardStap.Toewijzing => TekstAantalGelezenPersonen > 0,
         WizardStap.Analyse => _droogloop is { } d
                             && Bezigheid != WizardBezigheid.Plannen
@@ -263,7 +263,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                || string.Equals(_gekozenBron?.Sleutel, "cexf", StringComparison.OrdinalIgnoreCase));
 
     /// <summary>Gezet als het webadres niet kon worden geopend.</summary>
-    public string? CexfLinkFout => CexfLinkMislukt ? Teksten.CexfInformatieOpenenMislukt("https://cexf-uitleg.example/cexf/") : null;
+    public string? CexfLinkFout => CexfLinkMislukt ? Teksten.CexfInformatieOpenenMislukt(CexfInformatie.Url) : null;
 
     /// <summary>Opent de pagina met meer uitleg over cexf in de standaardbrowser.</summary>
     [RelayCommand]

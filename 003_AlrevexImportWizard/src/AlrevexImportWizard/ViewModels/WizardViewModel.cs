@@ -384,7 +384,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         string? pad = _tekstBestandPad;
         if (toewijzing is null || pad is null)
         {
-            if (Bezigheid is WizardBezigheid.Inlezen or WizardBezigheid.Voorvertonen)
+            if (Bezigheid is WizardBezigheid.Lezen or WizardBezigheid.Voorvertonen)
             {
                 _bezigCts?.Cancel();
             }
