@@ -6,6 +6,10 @@ using Alrevex.Import.Plan;
 using Alrevex.Import.Teksten;
 using Microsoft.Data.Sqlite;
 
+// One test starts a process named Alrevex, which the import slot sees machine-wide: no test may
+// import at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Alrevex.Import.Tests;
 
 public sealed class ImportTests : IDisposable
