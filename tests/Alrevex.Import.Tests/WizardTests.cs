@@ -5,6 +5,7 @@ using Alrevex.Import.Doel;
 using Alrevex.Import.Quickchart;
 using Alrevex.Import.Uitwissel;
 using Alrevex.Import.ViewModels;
+using Alrevex.Import.Views;
 using Alrevex.Import.Wizard.Views;
 using Avalonia;
 using Avalonia.Headless;
@@ -25,20 +26,7 @@ public sealed class WizardTests : IDisposable
 
     public WizardTests()
     {
-        _wizard = new WizardViewModel(new BronRegister(
-        [
-            new AstroscoopBron(),
-            new QuickchartBron(),
-            new AafBron(),
-            new UitwisselLezer(
-                null,
-                () => GlobaleCompositeHuizenLezer.Lees(null),
-                () => GlobaalHuisSysteemLezer.Lees(null).Sleutel,
-                () => GlobaleKnopenLezer.Lees(null),
-                () => GlobaleZonneboogHuizenLezer.Lees(null),
-                () => GlobaleGedirigeerdMcLezer.Lees(null),
-                null),
-        ]));
+        _wizard = new WizardViewModel(HoofdVenster._register);
         _wizard.Annuleren = () => _gesloten++;
         _wizard.Afsluiten = () => _gesloten++;
     }

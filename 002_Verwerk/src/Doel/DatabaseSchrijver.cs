@@ -19,20 +19,7 @@ public sealed class DatabaseSchrijver
     private const int ErkendSchema = AlrevexDoel.SchemaVersie;
 
     // Kolommen die per tabel aanwezig moeten zijn; als bij DatabaseLezer, plus de pincodekolommen die het schrijven zet.
-    private static readonly string[] VereisteMapKolommen = ["Id", "Naam", "ParentMapId", "PincodeHash", "PincodeMislukt"];
-
-    private static readonly string[] VereistePersoonKolommen =
-        ["Id", "Voornaam", "Tussenvoegsels", "Achternaam", "Notities", "MapId", "IsTijdOnbekend"];
-
-    private static readonly string[] VereisteHoroscoopKolommen =
-    [
-        "Id", "PersoonId", "Type", "Label", "GeboorteTijdUtc", "TijdzoneId", "Latitude", "Longitude",
-        "Hoogte", "Plaatsnaam", "DirectieWaarde", "DirectieMethode", "Vraag", "OuderRadix1Id",
-        "OuderRadix2Id", "HeersersOverrideJson", "HeersersOverrideVersie", "ZodiacSystemeem", "Ayanamsa",
-    ];
-
-    private static readonly string[] VereisteNotitieKolommen =
-        ["RadixId", "Titel", "Tekst", "AangemaaktOp", "LaatstGewijzigdOp"];
+    private static readonly string[] VereisteMapKolommen = [.. DatabaseLezer.VereisteMapKolommen, "PincodeHash", "PincodeMislukt"];
 
     // De personen buiten beveiligde mappen, met hun volledige naam als losse delen.
     private const string ToegankelijkePersonenSql =
@@ -64,9 +51,9 @@ public sealed class DatabaseSchrijver
         }
 
         DatabaseLezer.ControleerKolommen(verbinding, "Mappen", VereisteMapKolommen);
-        DatabaseLezer.ControleerKolommen(verbinding, "Personen", VereistePersoonKolommen);
-        DatabaseLezer.ControleerKolommen(verbinding, "Horoscopen", VereisteHoroscoopKolommen);
-        DatabaseLezer.ControleerKolommen(verbinding, "Logboeknotities", VereisteNotitieKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Personen", DatabaseLezer.VereistePersoonKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Horoscopen", DatabaseLezer.VereisteHoroscoopKolommen);
+        DatabaseLezer.ControleerKolommen(verbinding, "Logboeknotities", DatabaseLezer.VereisteNotitieKolommen);
     }
 
     /// <summary>De mappen van de database; een map met een pincode is niet toegankelijk.</summary>

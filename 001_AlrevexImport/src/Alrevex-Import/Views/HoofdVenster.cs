@@ -33,7 +33,7 @@ public sealed partial class HoofdVenster : WizardHostVenster
 	/// <summary>
 	/// Het register van de importbronnen die de wizard aanbiedt.
 	/// </summary>
-	private static readonly BronRegister _register = new BronRegister(
+	internal static readonly BronRegister _register = new BronRegister(
 		new IImportBron[]
 		{
 			new AstroscoopBron(),

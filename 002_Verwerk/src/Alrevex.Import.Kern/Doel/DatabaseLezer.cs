@@ -39,19 +39,19 @@ public sealed class DatabaseLezer
     private const double ToegestaneAfstandTotSeizoenspunt = 0.5;
 
     // Kolommen die per tabel aanwezig moeten zijn.
-    private static readonly string[] VereisteMapKolommen = ["Id", "Naam", "ParentMapId"];
+    internal static readonly string[] VereisteMapKolommen = ["Id", "Naam", "ParentMapId"];
 
-    private static readonly string[] VereistePersoonKolommen =
+    internal static readonly string[] VereistePersoonKolommen =
         ["Id", "Voornaam", "Tussenvoegsels", "Achternaam", "Notities", "MapId", "IsTijdOnbekend"];
 
-    private static readonly string[] VereisteHoroscoopKolommen =
+    internal static readonly string[] VereisteHoroscoopKolommen =
     [
         "Id", "PersoonId", "Type", "Label", "GeboorteTijdUtc", "TijdzoneId", "Latitude", "Longitude",
         "Hoogte", "Plaatsnaam", "DirectieWaarde", "DirectieMethode", "Vraag", "OuderRadix1Id",
         "OuderRadix2Id", "HeersersOverrideJson", "HeersersOverrideVersie", "ZodiacSystemeem", "Ayanamsa",
     ];
 
-    private static readonly string[] VereisteNotitieKolommen =
+    internal static readonly string[] VereisteNotitieKolommen =
         ["RadixId", "Titel", "Tekst", "AangemaaktOp", "LaatstGewijzigdOp"];
 
     public DatabaseLezer(string databasePad)
