@@ -86,7 +86,7 @@ internal sealed class Werkbestand : ILeesOpslag
             {
                 // Het bestand leeft alleen zolang de lezing: geen journaal, geen wachten op de schijf,
                 // en één transactie die nooit vastgelegd hoeft te worden.
-                opdracht.CommandText = "PRAGMA journal_mode=OFF; PRAGMA synchronous=OFF; " + SchemaSql + MeldingOpslag.Schema + " BEGIN;";
+                opdracht.CommandText = "PRAGMA journal_mode=OFF; PRAGMA synchronous=OFF; " + SchemaSql + " BEGIN;";
                 opdracht.ExecuteNonQuery();
             }
 
