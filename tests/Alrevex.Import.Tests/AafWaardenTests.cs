@@ -9,12 +9,8 @@ namespace Alrevex.Import.Tests;
 public class AafWaardenTests
 {
     [Fact]
-    public void DatumEnCoordinaatWordenGelezen()
+    public void CoordinaatWordtGelezen()
     {
-        Assert.True(AafWaarden.ProbeerDatum("15.3.1970", out var datum));
-        Assert.Equal(new DateTime(1970, 3, 15), datum);
-        Assert.False(AafWaarden.ProbeerDatum("31.2.1970", out _));
-
         Assert.True(AafWaarden.ProbeerCoordinaat("52n22", 'n', 's', 90, out var breedte));
         Assert.Equal(52 + 22 / 60.0, breedte, 6);
         Assert.True(AafWaarden.ProbeerCoordinaat("4w54", 'e', 'w', 180, out var lengte));
@@ -85,6 +81,7 @@ public class AafWaardenTests
     [InlineData("4.10.1582", 1582, 10, 14)]
     [InlineData("1.1.1700j", 1700, 1, 11)]
     [InlineData("1.1.1500g", 1500, 1, 1)]
+    [InlineData("31.2.1970", 0, 0, 0)]
     [InlineData("1.13.1970", 0, 0, 0)]
     [InlineData("1970-03-15", 0, 0, 0)]
     public void DatumVolgtDeKalender(string tekst, int jaar, int maand, int dag)

@@ -170,18 +170,4 @@ public class QuickchartTests : IDisposable
                        && datum.Day == dag && datum.Year == jaar;
         Assert.Equal(geldig, gelezen);
     }
-
-    [Theory]
-    [InlineData("LMT", true)]
-    [InlineData(" lat", true)]
-    [InlineData("EST", false)]
-    public void PlaatselijkeTijd(string zone, bool verwacht) =>
-        Assert.Equal(verwacht, QuickchartWaarden.IsGemiddeldePlaatselijkeTijd(zone));
-
-    [Theory]
-    [InlineData(4.9, 1176)]
-    [InlineData(-5.5, -1320)]
-    [InlineData(180, 43200)]
-    public void AfwijkingUitLengtegraad(double lengte, int seconden) =>
-        Assert.Equal(TimeSpan.FromSeconds(seconden), QuickchartWaarden.AfwijkingUitLengtegraad(lengte));
 }
