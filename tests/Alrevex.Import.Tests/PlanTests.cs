@@ -221,7 +221,7 @@ public class PlanTests : IDisposable
     }
 
     [Fact]
-    public void OuderkaartenZonderGeplandeOuderVallenAfEnAfgeleideAlleenMetDeOptie()
+    public void OuderkaartenZonderGeplandeOuderGaanMeeZonderKoppelingEnAfgeleideAlleenMetDeOptie()
     {
         // Carla's davison verwijst naar een persoon zonder radix en naar een kaart die niet bestaat.
         var bron = Bron(
@@ -232,11 +232,11 @@ public class PlanTests : IDisposable
 
         using var plan = Plan(bron);
         var carla = Personen(plan).Single(p => p.BronId == 4);
-        Assert.Equal(["Uurhoek Carla"], carla.Afgeleid.Select(k => k.Label));
+        Assert.Equal(["Davison Carla:-", "Uurhoek Carla:-"], carla.Afgeleid.Select(k => $"{k.Label}:{k.Ouder1?.ToString() ?? k.Ouder2?.ToString() ?? "-"}"));
         Assert.Equal(["Davison Carla:1/9"], plan.Meldingen().Where(m => m.Soort == MeldingSoort.OuderKaartOnvindbaar)
             .Select(m => $"{m.Onderwerp}:{m.Detail}"));
         Assert.Equal("0", plan.Meldingen().Single(m => m.Soort == MeldingSoort.AfgeleideVerlorenBijOntbrekendeRadix && m.BronPersoonId == 6).Detail);
-        Assert.Equal(9, plan.Telling.AantalHoroscopen);
+        Assert.Equal(10, plan.Telling.AantalHoroscopen);
         Assert.DoesNotContain(Personen(plan), p => p.BronId == 6);
 
         using var zonder = Plan(bron, new ImportOpties(NeemAfgeleideHoroscopenMee: false, Vragenstellers: NieuwePiet));

@@ -102,7 +102,7 @@ public sealed class ImportPlanner
                 voortgang?.Report(new ImportVoortgang(ImportFase.Droogloop, VoortgangEenheid.Personen, gedaan, inhoud.AantalPersonen));
             }
 
-            // Ouderkaarten waarvan een ouder niet in het plan zit, vallen af.
+            // Ouderkaarten waarvan een ouder niet in het plan zit, gaan mee zonder die koppeling.
             foreach (var ouderKaart in opslag.OuderKaarten().ToList())
             {
                 ct.ThrowIfCancellationRequested();
@@ -113,8 +113,6 @@ public sealed class ImportPlanner
                 opslag.MarkeerOngeldig(ouderKaart.Volgorde, ouderKaart.Kaart.Index);
                 opslag.VoegMelding(PlanStroom.Valideer, new Melding(MeldingSoort.OuderKaartOnvindbaar, ouderKaart.Kaart.Label,
                     ontbrekend.PersoonId + "/" + ontbrekend.Volgnummer, ouderKaart.BronId));
-                horoscopen--;
-                if (ouderKaart.Kaart.ZelfBerekend) berekend--;
             }
 
             // De losse uurhoeken naar de gekozen vragensteller.
@@ -223,9 +221,9 @@ public sealed class ImportPlanner
                 foreach (var bron in plan.Inhoud.HoroscopenVan(persoon.Id).OrderBy(h => h.Volgnummer))
                 {
                     if (bron.Volgnummer == BronKaartVerwijzing.RadixVolgnummer || !opslag.IsGepland(persoon.Id, bron.Volgnummer)) continue;
-                    if (HeeftOuders(bron) && opslag.IsOngeldig(volgorde, ouderIndex++)) continue;
+                    var zonderOuders = HeeftOuders(bron) && opslag.IsOngeldig(volgorde, ouderIndex++);
                     var kaart = Kaart(bron, persoon, radix, plan.Inhoud.OudersExpliciet, bepaler, geenMelding);
-                    if (kaart is not null) afgeleid.Add(kaart);
+                    if (kaart is not null) afgeleid.Add(zonderOuders ? kaart with { Ouder1 = null, Ouder2 = null, OudersExpliciet = false } : kaart);
                 }
 
                 // Uurhoeken die aan deze persoon zijn toegekend, komen achter zijn hoogste volgnummer.
