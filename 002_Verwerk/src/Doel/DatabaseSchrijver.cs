@@ -125,7 +125,7 @@ public sealed class DatabaseSchrijver
                 continue;
             }
 
-            var volledig = VolledigeNaam(lezer.GetString(0), lezer.IsDBNull(1) ? null : lezer.GetString(1), lezer.GetString(2));
+            var volledig = DatabaseLezer.VolledigeNaam(lezer.GetString(0), lezer.IsDBNull(1) ? null : lezer.GetString(1), lezer.GetString(2));
             if (BronNaam.Vergelijker.Equals(volledig, gezocht))
             {
                 return new BestaandePersoonRegel(persoonId, volledig);
@@ -272,7 +272,7 @@ public sealed class DatabaseSchrijver
             ct.ThrowIfCancellationRequested();
             personen.Add(new BestaandePersoonRegel(
                 lezer.GetInt32(0),
-                VolledigeNaam(lezer.GetString(1), lezer.IsDBNull(2) ? null : lezer.GetString(2), lezer.GetString(3))));
+                DatabaseLezer.VolledigeNaam(lezer.GetString(1), lezer.IsDBNull(2) ? null : lezer.GetString(2), lezer.GetString(3))));
         }
 
         return personen;
@@ -290,9 +290,6 @@ public sealed class DatabaseSchrijver
         opdracht.ExecuteNonQuery();
         return verbinding;
     }
-
-    private static string VolledigeNaam(string voornaam, string? tussenvoegsels, string achternaam) =>
-        string.Join(' ', new[] { voornaam, tussenvoegsels, achternaam }.Where(d => !string.IsNullOrWhiteSpace(d)));
 
     private static string Moment(DateTimeOffset moment) =>
         moment.UtcDateTime.ToString("O", CultureInfo.InvariantCulture);
@@ -393,12 +390,12 @@ public sealed class DatabaseSchrijver
                 while (lezer.Read())
                 {
                     ct.ThrowIfCancellationRequested();
-                    if (!DateTimeOffset.TryParse(lezer.GetString(4), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var moment))
+                    if (!DatabaseLezer.ProbeerMoment(lezer.GetString(4), out var moment))
                     {
                         continue;
                     }
 
-                    var naam = VolledigeNaam(lezer.GetString(0), lezer.IsDBNull(1) ? null : lezer.GetString(1), lezer.GetString(2));
+                    var naam = DatabaseLezer.VolledigeNaam(lezer.GetString(0), lezer.IsDBNull(1) ? null : lezer.GetString(1), lezer.GetString(2));
                     _aanwezig.TryAdd(PersoonSleutel(naam, moment), lezer.GetInt64(3));
                 }
             }
@@ -448,7 +445,7 @@ public sealed class DatabaseSchrijver
                 using var lezer = opdracht.ExecuteReader();
                 while (lezer.Read())
                 {
-                    if (DateTimeOffset.TryParse(lezer.GetString(0), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var moment)
+                    if (DatabaseLezer.ProbeerMoment(lezer.GetString(0), out var moment)
                         && moment == uurhoek.Kaart.MomentUtc)
                     {
                         meldingen.Add(new Melding(MeldingSoort.UurhoekAlAanwezigOvergeslagen, uurhoek.Kaart.Label, uurhoek.PersoonNaam));

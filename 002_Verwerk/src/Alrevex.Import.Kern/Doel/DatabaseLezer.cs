@@ -542,7 +542,7 @@ public sealed class DatabaseLezer
         _ => null,
     };
 
-    private static string VolledigeNaam(string voornaam, string? tussenvoegsels, string achternaam) =>
+    internal static string VolledigeNaam(string voornaam, string? tussenvoegsels, string achternaam) =>
         string.Join(' ', new[] { voornaam, tussenvoegsels, achternaam }.Where(d => !string.IsNullOrWhiteSpace(d)));
 
     /// <summary>
@@ -657,7 +657,7 @@ public sealed class DatabaseLezer
         }
     }
 
-    private static bool ProbeerMoment(string tekst, out DateTimeOffset moment) =>
+    internal static bool ProbeerMoment(string tekst, out DateTimeOffset moment) =>
         DateTimeOffset.TryParse(
             tekst,
             CultureInfo.InvariantCulture,
