@@ -182,7 +182,8 @@ public class PlanTests : IDisposable
     public void AfgeleideMomentenKomenUitDeBronOfWordenBerekend(BronHoroscoopSoort soort, int? jaar, int? punt, string? lokaal,
         string? verwacht, bool berekend)
     {
-        var bron = Bron(new BronHoroscoop(2, 1, "Kaart", soort, lokaal is null ? null : DateTime.Parse(lokaal), jaar, punt));
+        var bron = Bron(new BronHoroscoop(2, 1, "Kaart", soort, lokaal is null ? null : DateTime.Parse(lokaal), jaar, punt,
+            soort == BronHoroscoopSoort.Harmonisch ? 5 : null));
 
         using var plan = Plan(bron);
         var anna2 = Personen(plan)[1];
@@ -213,6 +214,7 @@ public class PlanTests : IDisposable
                 break;
             case "=radix":
                 Assert.Equal(anna2.Radix.MomentUtc, kaart.MomentUtc);
+                Assert.Equal(5, kaart.DirectieWaarde);
                 break;
             default:
                 Assert.Equal(DateTimeOffset.Parse(verwacht + "Z"), kaart.MomentUtc);

@@ -340,6 +340,8 @@ public sealed class ImportPlanner
         return kaart with
         {
             Volgnummer = bron.Volgnummer,
+            // Alrevex bewaart de harmonische in DirectieWaarde (zie DatabaseLezer).
+            DirectieWaarde = bron.Harmonische ?? kaart.DirectieWaarde,
             Ouder1 = HeeftOuders(bron) ? bron.Ouder1 : null,
             Ouder2 = HeeftOuders(bron) ? bron.Ouder2 : null,
             OudersExpliciet = HeeftOuders(bron) && oudersExpliciet,
