@@ -177,6 +177,17 @@ public class CexfTests : IDisposable
         Assert.Equal(kaartBlijft, horoscopen.Any(h => h.PersoonId == 2));
     }
 
+    [Fact]
+    public async Task KaartZonderTegenhangerWordtTransitMetDeEigenRekenwijzeInDeAanvulling()
+    {
+        string json = Bestand(Subject(1, Radix(), Kaart(1, "group-composite", ",\"parameters\":{\"houses\":\"derived-from-mc\"}")));
+        (List<Melding> meldingen, List<BronHoroscoop> horoscopen, _) = await LeesAlles(json);
+        Assert.Equal(BronHoroscoopSoort.Transit, Assert.Single(horoscopen).Soort);
+        Melding transit = Assert.Single(meldingen, m => m.Soort == MeldingSoort.CexfKaartAlsTransit);
+        Assert.Equal(("group-composite", "houses: derived-from-mc"), (transit.Detail, transit.Aanvulling));
+        Assert.DoesNotContain(meldingen, m => m.Soort is MeldingSoort.CexfRekenparameterNietVastgelegd or MeldingSoort.CexfEigenRekenwijzeGebruikt);
+    }
+
     [Theory]
     [InlineData(2147483647L, false)]
     [InlineData(2147483648L, true)]

@@ -195,7 +195,6 @@ public sealed partial class UitwisselLezer
 
             vervanger = new TransitVervanger(BronHoroscoopSoort.Transit, kaart.Type, kaart, naam);
             soort = vervanger.Soort;
-            uitvoer.Accept.Add(new Melding(MeldingSoort.CexfKaartAlsTransit, naam, vervanger.Aanduiding, subject.Id));
         }
 
         IReadOnlyDictionary<string, string> parameters = kaart.Parameters ?? new Dictionary<string, string>();
@@ -214,8 +213,19 @@ public sealed partial class UitwisselLezer
 
         MeldKaartLeden(kaart, naam, subject, uitvoer.Accept, context);
         DateTime? lokaal = LokaalMoment(kaart.Time);
-        KaartDetails? details = BouwKaartDetails(vervanger is null ? kaart : kaart with { Parameters = null }, soort,
-            null, subject, uitvoer.Accept, uitvoer.Noten, context);
+        KaartDetails? details = BouwKaartDetails(kaart, soort, null, subject, uitvoer.Accept, uitvoer.Noten, context);
+        if (vervanger is not null)
+        {
+            // Wat Alrevex bij de vervangen kaart niet zo rekent, staat in de aanvulling van de transitmelding.
+            Melding? eigen = uitvoer.Accept.Find(m => m.Soort == MeldingSoort.CexfEigenRekenwijzeGebruikt);
+            if (eigen is not null)
+            {
+                uitvoer.Accept.Remove(eigen);
+            }
+
+            uitvoer.Accept.Add(new Melding(MeldingSoort.CexfKaartAlsTransit, naam, vervanger.Aanduiding, subject.Id, eigen?.Detail));
+        }
+
         return new BronHoroscoop(
             subject.Id,
             kaart.Sequence,
