@@ -394,7 +394,7 @@ public sealed partial class UitwisselLezer
     }
 
     /// <summary>De naam van een kaart in meldingen: het label, anders het type.</summary>
-    private static string KaartNaam(CexfChart kaart) => kaart.Label ?? kaart.Type ?? "radix";
+    private static string KaartNaam(CexfChart kaart) => kaart.Label ?? kaart.Type ?? "?";
 
     /// <summary>Of de getal-tekst meer cijfers heeft dan een <see cref="double"/> bewaart.</summary>
     private static bool HeeftPrecisieVerlies(string tekst) =>
