@@ -107,7 +107,7 @@ public sealed partial class UitwisselLezer
             if (!kaart.VolgnummerOntbreekt && !gezien.Add(kaart.Sequence))
             {
                 dubbel.Add(kaart.Sequence);
-                uitvoer.Accept.Add(new Melding(MeldingSoort.CexfSequenceDubbel, subject.DisplayName,
+                stap4.Add(new Melding(MeldingSoort.CexfSequenceDubbel, subject.DisplayName,
                     VolgnummerUitBestand(groteIds, subject.Id, kaart.Sequence), subject.Id));
                 continue;
             }
