@@ -360,4 +360,18 @@ public sealed class ExportTests : IDisposable
             terug.Horoscopen.Select(h => (h.Volgnummer, h.Soort, h.Details?.DirectieWaarde ?? 0, h.Harmonische)));
         Assert.Equal("Titel", Assert.Single(terug.Horoscopen[0].Details!.Notities!).Titel);
     }
+
+    [Fact]
+    public void CexfGeeftEenBronIdDatMetEenOorspronkelijkIdBotstEenVrijId()
+    {
+        // Anna (bron-id 1) houdt haar oorspronkelijke id 5; Cees heeft bron-id 5 en Bert al 6, dus Cees krijgt 7.
+        var inhoud = new BronInhoud([], [Persoon(1, "Anna", null), Persoon(6, "Bert", null), Persoon(5, "Cees", null)], [], [],
+            OorspronkelijkeSubjectIds: new Dictionary<int, long> { [1] = 5 });
+        var stroom = new MemoryStream();
+
+        new CexfExportFormaat().Schrijf(inhoud.Paginas(), stroom);
+
+        using var document = JsonDocument.Parse(stroom.ToArray());
+        Assert.Equal([5, 6, 7], document.RootElement.GetProperty("subjects").EnumerateArray().Select(s => s.GetProperty("id").GetInt32()));
+    }
 }

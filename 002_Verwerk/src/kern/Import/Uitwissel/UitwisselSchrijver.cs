@@ -417,8 +417,13 @@ public sealed class UitwisselSchrijver
         var volgende = bezet.Count == 0 ? 0 : bezet.Max();
         foreach (var id in ids.Where(i => !resultaat.ContainsKey(i)))
         {
-            resultaat[id] = bezet.Add(id) ? id : ++volgende;
-            bezet.Add(resultaat[id]);
+            var nieuw = id;
+            while (!bezet.Add(nieuw))
+            {
+                nieuw = ++volgende;
+            }
+
+            resultaat[id] = nieuw;
         }
 
         return resultaat;
