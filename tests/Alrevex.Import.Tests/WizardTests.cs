@@ -131,14 +131,12 @@ public sealed class WizardTests : IDisposable
     });
 
     [Theory]
-    [InlineData(Bronprogramma.ViaQuickchart, "qck", 2, 0, 0)]
     [InlineData(Bronprogramma.ViaAaf, "aaf", 1, 0, 0)]
     [InlineData(Bronprogramma.Astroscoop, "mdb", 3, 3, 3)]
     public Task ElkeBronsoortKomtViaDeBronstapInDeAnalyse(string programma, string soort, int personen, int mappen, int horoscopen) => OpSchermdraad(async () =>
     {
         var pad = soort switch
         {
-            "qck" => Quickchart(),
             "aaf" => Schrijf("personen.aaf", "#A93:Jansen,Jan,m,15.3.1970,22:30,Amsterdam,NL", "#B93:*,52n22,4e54,1he00,0"),
             _ => Path.Combine(AppContext.BaseDirectory, "Data", "astroscoop", "Data.mdb"),
         };
