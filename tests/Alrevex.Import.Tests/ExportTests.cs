@@ -374,4 +374,16 @@ public sealed class ExportTests : IDisposable
         using var document = JsonDocument.Parse(stroom.ToArray());
         Assert.Equal([5, 6, 7], document.RootElement.GetProperty("subjects").EnumerateArray().Select(s => s.GetProperty("id").GetInt32()));
     }
+
+    [Fact]
+    public void CexfSchrijftEenLosseUurhoekMetHaarVraag()
+    {
+        var uurhoek = Persoon(1, "Baan", null, new KaartDetails(Vraag: "Krijg ik de baan?")) with { IsLosseUurhoek = true };
+        var pad = Path.Combine(_map, "uurhoek.cexf");
+
+        ExportBestandsSchrijver.Schrijf(new CexfExportFormaat(), new BronInhoud([], [uurhoek], [], []), pad);
+
+        var terug = Assert.Single(new UitwisselLezer().LeesAsync(pad).GetAwaiter().GetResult().Personen);
+        Assert.Equal((true, "Krijg ik de baan?"), (terug.IsLosseUurhoek, terug.RadixDetails?.Vraag));
+    }
 }

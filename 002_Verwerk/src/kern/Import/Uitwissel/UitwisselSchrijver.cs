@@ -137,10 +137,15 @@ public sealed class UitwisselSchrijver
 
         json.WritePropertyName("charts");
         json.WriteStartArray();
-        SchrijfKaart(json, persoon.Id, 0, null, details?.RadixLabel, radixTijd,
+        // Een losse uurhoek is zelf de kaart: met haar soort en haar vraag.
+        SchrijfKaart(json, persoon.Id, 0, persoon.IsLosseUurhoek ? CexfChartType.SleutelVoor(BronHoroscoopSoort.Uurhoek) : null,
+            details?.RadixLabel, radixTijd,
             new CexfLocation(persoon.Breedtegraad!.Value, persoon.Lengtegraad!.Value, Hoogte(details),
                 Gevuld(persoon.GeboorteStad), Gevuld(persoon.GeboorteLand)),
-            details, null, instellingen);
+            details, persoon.IsLosseUurhoek && !string.IsNullOrEmpty(details?.Vraag)
+                ? new Dictionary<string, string> { [CexfChartParameterSleutels.Question] = details.Vraag }
+                : null,
+            instellingen);
 
         foreach (var horoscoop in horoscopen.Where(h => h.Volgnummer > 0))
         {
