@@ -94,21 +94,24 @@ public sealed class ImportTests : IDisposable
     [InlineData("PRAGMA user_version = 20", DoelDatabaseFoutSoort.OnbekendSchema, "De database heeft schemaversie 20; dit importprogramma is gemaakt voor versie 21.")]
     [InlineData("DROP TABLE Logboeknotities", DoelDatabaseFoutSoort.TabelOntbreekt, "Tabel 'Logboeknotities' ontbreekt.")]
     [InlineData("ALTER TABLE Horoscopen DROP COLUMN Ayanamsa", DoelDatabaseFoutSoort.KolommenOntbreken, "Tabel 'Horoscopen' mist de kolom(men) Ayanamsa.")]
-    public void OngeschikteDatabaseGeeftDeJuisteFout(string wijziging, DoelDatabaseFoutSoort soort, string tekst)
+    [InlineData(null, DoelDatabaseFoutSoort.TabelOntbreekt, "Tabel 'Mappen' ontbreekt. Is dit wel een Alrevex-database?")]
+    public void OngeschikteDatabaseGeeftDeJuisteFout(string? wijziging, DoelDatabaseFoutSoort soort, string tekst)
     {
         DatabaseAanmaker.MaakVersDatabaseBestand(DbPad);
-        VoerSql(wijziging);
+        using var plan = Droogloop();
+        if (wijziging is null) File.WriteAllText(DbPad, "geen database\n"); // een tekstbestand als doel
+        else VoerSql(wijziging);
 
         var fout = Assert.Throws<DoelDatabaseFoutException>(() => new DatabaseSchrijver(DbPad).ControleerGeschiktheid());
         Assert.Equal(soort, fout.Soort);
         Assert.StartsWith(tekst, fout.Message);
 
-        using var plan = Droogloop();
         var verslag = Voer(plan);
         Assert.Equal(ImportUitkomst.DoelNietGeschikt, verslag.Uitkomst);
         Assert.Equal(new TekstenNl().DoelDatabaseFoutRegel(fout), verslag.Toelichting);
         Assert.Null(verslag.Backup);
         Assert.False(Directory.Exists(BackupMap));
+        if (wijziging is null) Assert.Equal("geen database\n", File.ReadAllText(DbPad));
     }
 
     [Fact]

@@ -44,7 +44,16 @@ public sealed class DatabaseSchrijver
         }
 
         using var verbinding = Open();
-        var schemaVersie = DatabaseLezer.LeesSchemaVersie(verbinding);
+        int schemaVersie;
+        try
+        {
+            schemaVersie = DatabaseLezer.LeesSchemaVersie(verbinding);
+        }
+        catch (SqliteException e) when (e.SqliteErrorCode == 26) // SQLITE_NOTADB
+        {
+            throw DoelDatabaseFoutException.TabelOntbreekt("Mappen");
+        }
+
         if (schemaVersie != ErkendSchema)
         {
             throw DoelDatabaseFoutException.OnbekendSchema(schemaVersie, ErkendSchema);
