@@ -167,7 +167,9 @@ public sealed class WizardTests : IDisposable
             "{\"format\":\"cexf\",\"version\":1,\"folders\":[{\"id\":1,\"name\":\"Geheim\",\"parentId\":null,\"protected\":true}],\"subjects\":[",
             "{\"id\":1,\"displayName\":\"Jan Jansen\",\"folderId\":1,\"charts\":[{\"sequence\":0," + Tijd + "}]},",
             "{\"id\":2,\"kind\":\"horary\",\"displayName\":\"Baan\",\"charts\":[{\"sequence\":0,\"type\":\"horary\","
-            + "\"parameters\":{\"question\":\"Krijg ik de baan?\"}," + Tijd + "}]}]}"));
+            + "\"parameters\":{\"question\":\"Krijg ik de baan?\"}," + Tijd + "}]},",
+            "{\"id\":3,\"kind\":\"horary\",\"displayName\":\"Huis\",\"charts\":[{\"sequence\":0,\"type\":\"horary\","
+            + "\"parameters\":{\"question\":\"Koop ik het huis?\"}," + Tijd + "}]}]}"));
         Assert.Null(_wizard.BronFout);
 
         await VooruitAsync();
@@ -181,12 +183,16 @@ public sealed class WizardTests : IDisposable
 
         await VooruitAsync();
         Assert.Equal(_wizard.Teksten.StapVragensteller(5, 7), _wizard.StapTitel);
-        var vraag = Assert.Single(_wizard.Vragenstellers);
+        Assert.Equal(2, _wizard.Vragenstellers.Count);
+        var (vraag, tweede) = (_wizard.Vragenstellers[0], _wizard.Vragenstellers[1]);
         Assert.Equal("Krijg ik de baan?", vraag.Vraag);
         vraag.Soort = VragenstellerSoort.Bestaande;
         Assert.Equal(1, _wizard.VragenstellerNogTeKiezen);
         Assert.False(_wizard.KanVooruit);
         vraag.GekozenKandidaat = vraag.Kandidaten.Single(k => k.Naam == "Jan Jansen");
+        vraag.VoorAlleVolgende = true;
+        Assert.Equal(0, _wizard.VragenstellerNogTeKiezen);
+        Assert.Equal(("Jan Jansen", true), (tweede.GekozenKandidaat?.Naam, tweede.IsOvergenomen));
         await _wizard.LopendePlanTaak;
         Terug();
         Assert.Equal(WizardStap.Pincodes, _wizard.Stap);
@@ -206,10 +212,16 @@ public sealed class WizardTests : IDisposable
         verbinding.Open();
         using var opdracht = verbinding.CreateCommand();
         opdracht.CommandText = "SELECT p.Achternaam || '|' || m.Naam || '|' || m.PincodeHash FROM Horoscopen h "
-            + "JOIN Personen p ON p.Id = h.PersoonId JOIN Mappen m ON m.Id = p.MapId WHERE h.Vraag = 'Krijg ik de baan?'";
-        var regel = ((string)opdracht.ExecuteScalar()!).Split('|');
-        Assert.Equal(["Jan Jansen", "Geheim"], regel[..2]);
-        Assert.True(PincodeVerificatie.Verifieer(1, "1357", regel[2]));
+            + "JOIN Personen p ON p.Id = h.PersoonId JOIN Mappen m ON m.Id = p.MapId WHERE h.Vraag LIKE '%?' ORDER BY h.Vraag";
+        using var lezer = opdracht.ExecuteReader();
+        foreach (var _ in new[] { "Krijg ik de baan?", "Koop ik het huis?" })
+        {
+            Assert.True(lezer.Read());
+            var regel = lezer.GetString(0).Split('|');
+            Assert.Equal(["Jan Jansen", "Geheim"], regel[..2]);
+            Assert.True(PincodeVerificatie.Verifieer(1, "1357", regel[2]));
+        }
+        Assert.False(lezer.Read());
     });
 
     [Fact]

@@ -134,8 +134,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                                                     bron.NieuweNaam, Vast: true);
                 _vragenStandaard = standaard;
 
-                // Gepinde regels vanaf de bron worden losgemaakt: de doorloop bepaalt ze voortaan.
-                foreach ((long index, VragenstellerRij r) in _vragenGepind.Where(p => p.Key >= bron.Index)
+                // Gepinde regels na de bron worden losgemaakt: de doorloop bepaalt ze voortaan.
+                foreach ((long index, VragenstellerRij r) in _vragenGepind.Where(p => p.Key > bron.Index)
                                                                           .ToList())
                 {
                     _vragenGepind.Remove(index);
