@@ -145,18 +145,18 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 // Elke bekeken regel na de bron neemt de keuze over.
                 foreach (VragenstellerRij rij in _vragenCache.Values.Where(r => r.Index > bron.Index))
                 {
-                    rij.Soort = standaard.Soort;
-                    rij.GekozenKandidaat = standaard.Kandidaat;
-                    rij.NieuweNaam = standaard.NieuweNaam;
-                    rij.VoorAlleVolgende = false;
-                    rij.IsOvergenomen = true;
-
-                    // Bij een bestaande persoon ook de kandidaten vullen, zodat het kandidaatveld
+                    // Bij een bestaande persoon eerst de kandidaten vullen, zodat het kandidaatveld
                     // geen lege lijst toont.
                     if (standaard.Soort == VragenstellerSoort.Bestaande)
                     {
                         VulKandidaten(rij);
                     }
+
+                    rij.Soort = standaard.Soort;
+                    rij.GekozenKandidaat = standaard.Kandidaat;
+                    rij.NieuweNaam = standaard.NieuweNaam;
+                    rij.VoorAlleVolgende = false;
+                    rij.IsOvergenomen = true;
                 }
             }
             else if (_vragenStandaard is { Vast: true } doorloop)
