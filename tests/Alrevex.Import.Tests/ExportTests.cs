@@ -313,6 +313,10 @@ public sealed class ExportTests : IDisposable
                     MomentUtc: new DateTimeOffset(2010, 1, 1, 11, 0, 0, TimeSpan.Zero), Details: new KaartDetails(DirectieWaarde: -30.5, Notities: [notitie])),
                 new BronHoroscoop(1, 2, "Zonder plaats", BronHoroscoopSoort.Harmonisch, new DateTime(2010, 1, 1), Harmonische: 5),
                 new BronHoroscoop(1, 3, "Vijfde", BronHoroscoopSoort.Harmonisch, new DateTime(2010, 1, 1), Harmonische: 5, Breedtegraad: 52, Lengtegraad: 5),
+                new BronHoroscoop(1, 4, "Tertiair", BronHoroscoopSoort.TertiaireDirecties, new DateTime(2010, 1, 1), Breedtegraad: 52, Lengtegraad: 5,
+                    Details: new KaartDetails(DirectieWaarde: 12)),
+                new BronHoroscoop(1, 5, "Primair", BronHoroscoopSoort.PrimaireDirecties, new DateTime(2010, 1, 1), Breedtegraad: 52, Lengtegraad: 5,
+                    Details: new KaartDetails(DirectieWaarde: 40, DirectieMethode: "Placidus")),
             ],
             [],
             OorspronkelijkeSubjectIds: new Dictionary<int, long> { [1] = 4711 },
@@ -332,7 +336,7 @@ public sealed class ExportTests : IDisposable
         Assert.Equal((12, 4711, 12), (document.RootElement.GetProperty("folders")[0].GetProperty("id").GetInt32(),
             subject.GetProperty("id").GetInt32(), subject.GetProperty("folderId").GetInt32()));
         var kaarten = subject.GetProperty("charts").EnumerateArray().ToList();
-        Assert.Equal([0, 1, 3], kaarten.Select(k => k.GetProperty("sequence").GetInt32()));
+        Assert.Equal([0, 1, 3, 4, 5], kaarten.Select(k => k.GetProperty("sequence").GetInt32()));
         var radix = kaarten[0];
         Assert.Equal(("Europe/Amsterdam", "+01:00", "sidereal", "fagan-bradley", "koch", "true", "osculating-apogee"),
             (radix.GetProperty("time").GetProperty("timeZone").GetString(), radix.GetProperty("time").GetProperty("utcOffset").GetString(),
@@ -344,7 +348,7 @@ public sealed class ExportTests : IDisposable
             Assert.Equal("{\"schemaVersion\":2,\"data\":{\"mars\":1}}", JsonSerializer.Serialize(extensies.GetProperty(CexfExtensionKeys.AlrevexRulerOverrides)));
         }
 
-        Assert.Equal("""{"age":"30.500000","direction":"converse"}""", JsonSerializer.Serialize(kaarten[1].GetProperty("parameters")));
+        Assert.Equal("""{"age":"30.500000","direction":"converse","angles":"quotidian"}""", JsonSerializer.Serialize(kaarten[1].GetProperty("parameters")));
         Assert.Equal(("secondary-progression", "2010-01-01T11:00:00+00:00", "Titel"), (kaarten[1].GetProperty("type").GetString(),
             kaarten[1].GetProperty("time").GetProperty("utc").GetString(), kaarten[1].GetProperty("notes")[0].GetProperty("title").GetString()));
         Assert.Equal(("harmonic", "5"), (kaarten[2].GetProperty("type").GetString(), kaarten[2].GetProperty("parameters").GetProperty("number").GetString()));
@@ -356,8 +360,12 @@ public sealed class ExportTests : IDisposable
         var anna = Assert.Single(terug.Personen);
         Assert.Equal((4711, 12, "Europe/Amsterdam", 1, 3, metEigenVeld), (anna.Id, anna.MapId, anna.RadixDetails!.TijdzoneId,
             anna.RadixDetails.ZodiacSysteem, anna.RadixDetails.Ayanamsa, anna.RadixDetails.HeersersOverrideJson is not null));
-        Assert.Equal([(1, BronHoroscoopSoort.SecundaireDirecties, -30.5, (int?)null), (3, BronHoroscoopSoort.Harmonisch, 0, 5)],
+        Assert.Equal([(1, BronHoroscoopSoort.SecundaireDirecties, -30.5, (int?)null), (3, BronHoroscoopSoort.Harmonisch, 0, 5),
+                (4, BronHoroscoopSoort.TertiaireDirecties, 12, null), (5, BronHoroscoopSoort.PrimaireDirecties, 40, null)],
             terug.Horoscopen.Select(h => (h.Volgnummer, h.Soort, h.Details?.DirectieWaarde ?? 0, h.Harmonische)));
+        // Met Alrevex' eigen rekenparameters (sleutel, methode, hoeken) zijn ook de directies en progressies volledig vastgelegd.
+        Assert.DoesNotContain(terug.Meldingen, m => m.Soort == MeldingSoort.CexfRekenparameterNietVastgelegd);
+        Assert.Equal("Placidus", terug.Horoscopen[3].Details!.DirectieMethode);
         Assert.Equal("Titel", Assert.Single(terug.Horoscopen[0].Details!.Notities!).Titel);
     }
 

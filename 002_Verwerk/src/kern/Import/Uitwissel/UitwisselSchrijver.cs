@@ -326,15 +326,32 @@ public sealed class UitwisselSchrijver
                 parameters[CexfChartParameterSleutels.Direction] = graden < 0 ? CexfDirecties.Converse : CexfDirecties.Direct;
                 if (horoscoop.Soort == BronHoroscoopSoort.PrimaireDirecties)
                 {
+                    parameters[CexfChartParameterSleutels.Key] = AlrevexRekenwijze.Sleutel;
                     if (details?.DirectieMethode is { } methode && AlrevexRekenwijze.RegisterWaardeVoor(methode) is { } register)
                     {
                         parameters[CexfChartParameterSleutels.Method] = register;
+                    }
+
+                    // Aspecten en breedte alleen waar de methode ze gebruikt (CexfRekenparameters.Gebruikt).
+                    if (CexfRekenparameters.Gebruikt(CexfChartType.PrimaryDirection, parameters, CexfChartParameterSleutels.Aspects))
+                    {
+                        parameters[CexfChartParameterSleutels.Aspects] = AlrevexRekenwijze.Aspecten;
+                    }
+
+                    if (CexfRekenparameters.Gebruikt(CexfChartType.PrimaryDirection, parameters, CexfChartParameterSleutels.Latitude))
+                    {
+                        parameters[CexfChartParameterSleutels.Latitude] = AlrevexRekenwijze.Breedte;
                     }
 
                     if (instellingen.GedirigeerdMc is { } mc)
                     {
                         parameters[CexfChartParameterSleutels.Angles] = mc;
                     }
+                }
+                else if (horoscoop.Soort != BronHoroscoopSoort.ZonneboogDirecties)
+                {
+                    // De progressies: Alrevex rekent de hoeken altijd op dezelfde manier.
+                    parameters[CexfChartParameterSleutels.Angles] = AlrevexRekenwijze.Hoeken;
                 }
 
                 if (horoscoop.Soort == BronHoroscoopSoort.ZonneboogDirecties && instellingen.ZonneboogHuizen is { } zonneboog)
