@@ -106,10 +106,10 @@ public sealed class ExportTests : IDisposable
             var radix = subjects[0].GetProperty("charts")[0];
             Assert.Equal(0, radix.GetProperty("sequence").GetInt32());
             Assert.Equal("1980-01-01T11:00:00+00:00", radix.GetProperty("time").GetProperty("utc").GetString());
-            // Zonder tijdzone in de database geldt de plaatselijke middelbare tijd van 4,9° oost.
-            Assert.Equal(("1980-01-01T11:19:36", "+00:19:36", "lmt"),
+            // De import gaf de radix de zone van haar coördinaten; zonder zone las Alrevex haar als plaatselijke middelbare tijd.
+            Assert.Equal(("1980-01-01T12:00:00", "+01:00", "Europe/Amsterdam"),
                 (radix.GetProperty("time").GetProperty("localTime").GetString(), radix.GetProperty("time").GetProperty("utcOffset").GetString(),
-                    radix.GetProperty("time").GetProperty("standard").GetString()));
+                    radix.GetProperty("time").GetProperty("timeZone").GetString()));
             var samen = subjects[2].GetProperty("charts")[1];
             Assert.Equal((1, "composite"), (samen.GetProperty("sequence").GetInt32(), samen.GetProperty("type").GetString()));
             Assert.Equal([(subjects[0].GetProperty("id").GetInt32(), 0), (subjects[1].GetProperty("id").GetInt32(), 0)],

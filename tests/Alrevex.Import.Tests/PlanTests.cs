@@ -156,13 +156,16 @@ public class PlanTests : IDisposable
         Assert.Equal("1234", plan.Mappen[0].NieuwePincode);
     }
 
+    // Zonder zone krijgt de radix die van haar coördinaten (Amsterdam): de afwijking uit de bron blijft gelden en wordt
+    // getoetst; zonder afwijking geldt de lokale tijd in die zone. Een kaart op plaatselijke middelbare tijd blijft zonder zone.
     [Theory]
-    [InlineData(null, null, "1980-05-10 14:30", "1980-05-10 14:30")]
-    [InlineData(2d, null, "1980-05-10 14:30", "1980-05-10 12:30")]
-    [InlineData(null, "Europe/Amsterdam", "1980-05-10 14:30", "1980-05-10 12:30")]
-    [InlineData(null, "Europe/Amsterdam", "1980-01-10 14:30", "1980-01-10 13:30")]
-    [InlineData(null, "LMT", "1980-05-10 14:30", "1980-05-10 14:10:23")]
-    public void HetRadixmomentKomtUitAfwijkingTijdzoneOfLengtegraad(double? uren, string? zone, string lokaal, string utc)
+    [InlineData(null, null, "1980-05-10 14:30", "1980-05-10 12:30", "Europe/Amsterdam", null)]
+    [InlineData(2d, null, "1980-05-10 14:30", "1980-05-10 12:30", "Europe/Amsterdam", null)]
+    [InlineData(2d, null, "1980-01-10 14:30", "1980-01-10 12:30", "Europe/Amsterdam", "Europe/Amsterdam +01:00 ≠ +02:00")]
+    [InlineData(null, "Europe/Amsterdam", "1980-01-10 14:30", "1980-01-10 13:30", "Europe/Amsterdam", null)]
+    [InlineData(null, "LMT", "1980-05-10 14:30", "1980-05-10 14:10:23", "", null)]
+    public void HetRadixmomentKomtUitAfwijkingTijdzoneOfLengtegraad(double? uren, string? zone, string lokaal, string utc,
+        string tijdzoneId, string? wijktAf)
     {
         var details = zone == "LMT" ? new KaartDetails(IsLmt: true) : new KaartDetails(TijdzoneId: zone);
         var bron = new BronInhoud([], [Persoon(1, "A", "B", null, DateTime.Parse(lokaal),
@@ -170,7 +173,8 @@ public class PlanTests : IDisposable
 
         using var plan = Plan(bron);
 
-        Assert.Equal(DateTimeOffset.Parse(utc + "Z"), Personen(plan)[0].Radix.MomentUtc);
+        Assert.Equal((DateTimeOffset.Parse(utc + "Z"), tijdzoneId), (Personen(plan)[0].Radix.MomentUtc, Personen(plan)[0].Radix.TijdzoneId));
+        Assert.Equal(wijktAf, plan.Meldingen().SingleOrDefault(m => m.Soort == MeldingSoort.TijdzoneWijktAf)?.Detail);
     }
 
     [Theory]

@@ -20,6 +20,8 @@ public sealed class ImportPlanner
     /// <summary>Het aantal personen per pagina van <see cref="SchrijfPas"/>.</summary>
     public const int PaginaGrootte = BronInhoudExtensies.StandaardPagina;
 
+    private static readonly TijdzoneBepaler Tijdzones = new();
+
     /// <summary>Waar het plan bewaard wordt; bij Auto op schijf als de bron ook op schijf staat.</summary>
     public PlanOpslagKeuze Opslagkeuze { get; init; } = PlanOpslagKeuze.Auto;
 
@@ -283,7 +285,7 @@ public sealed class ImportPlanner
             lokaal = lokaal.Date.AddHours(12);
         }
 
-        var details = persoon.RadixDetails ?? KaartDetails.Leeg;
+        var details = MetZone(persoon.RadixDetails ?? KaartDetails.Leeg, persoon, lokaal, breedte, lengte, meld);
         return Horoscoop(AlrevexDoel.Horoscoopsoort.Geboortekaart, details.RadixLabel ?? AlrevexDoel.RadixLabel,
             NaarUtc(lokaal, persoon.Afwijking, details, lengte), false, breedte, lengte, persoon.GeboorteStad, details);
     }
@@ -297,10 +299,20 @@ public sealed class ImportPlanner
             return null;
         }
 
-        var details = uurhoek.RadixDetails ?? KaartDetails.Leeg;
+        var details = MetZone(uurhoek.RadixDetails ?? KaartDetails.Leeg, uurhoek, lokaal, breedte, lengte, meld);
         return Horoscoop(AlrevexDoel.Horoscoopsoort.Horary, uurhoek.VolledigeNaam, NaarUtc(lokaal, uurhoek.Afwijking, details, lengte),
             false, breedte, lengte, uurhoek.GeboorteStad, details);
     }
+
+    /// <summary>
+    /// Een radix of uurhoek zonder zone en niet op plaatselijke middelbare tijd krijgt de zone van haar coördinaten, zoals in
+    /// AstroscoopBron: Alrevex leest een kaart zonder zone als plaatselijke middelbare tijd.
+    /// </summary>
+    private static KaartDetails MetZone(KaartDetails details, BronPersoon persoon, DateTime lokaal, double breedte, double lengte,
+        Action<Melding> meld)
+        => details.TijdzoneId is not null || details.IsLmt
+            ? details
+            : details with { TijdzoneId = Tijdzones.BepaalZone(persoon, breedte, lengte, lokaal, meld) };
 
     /// <summary>
     /// Een afgeleide horoscoop. Het moment komt uit de bron, of wordt berekend als de bron alleen het jaar bewaart

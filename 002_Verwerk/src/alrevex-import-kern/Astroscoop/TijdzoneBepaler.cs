@@ -1,3 +1,6 @@
+using Alrevex.Import.Bron;
+using Alrevex.Import.Meldingen;
+using Alrevex.Import.Uitwissel;
 using GeoTimeZone;
 using NodaTime;
 
@@ -40,6 +43,32 @@ public sealed class TijdzoneBepaler
         var lokaal = LocalDateTime.FromDateTime(DateTime.SpecifyKind(lokaleTijd, DateTimeKind.Unspecified));
         var offset = lokaal.InZoneLeniently(zone).Offset.ToTimeSpan();
         return new TijdzoneUitkomst(zoneId, offset, offsetVolgensAstroscoop);
+    }
+
+    /// <summary>
+    /// De zone van een persoon of kaart met coördinaten en een plaatselijke tijd. Zonder zone volgt
+    /// TijdzoneNietGevonden en de terugvalzone; wijkt de afwijking uit de bron af van die van de zone, dan
+    /// TijdzoneWijktAf.
+    /// </summary>
+    public string BepaalZone(BronPersoon persoon, double breedtegraad, double lengtegraad, DateTime lokaleTijd,
+        Action<Melding> meld)
+    {
+        var uitkomst = Bepaal(breedtegraad, lengtegraad, lokaleTijd, persoon.Afwijking ?? TimeSpan.Zero);
+        var zone = uitkomst?.TijdzoneId ?? TerugvalZone;
+        if (uitkomst is null)
+        {
+            meld(new Melding(MeldingSoort.TijdzoneNietGevonden, persoon.VolledigeNaam, zone, persoon.Id));
+        }
+        else if (persoon.Afwijking is not null && uitkomst.WijktAf)
+        {
+            meld(new Melding(
+                MeldingSoort.TijdzoneWijktAf,
+                persoon.VolledigeNaam,
+                $"{zone} {CexfTijdHelper.FormatteerOffset(uitkomst.OffsetVolgensZone)} ≠ {CexfTijdHelper.FormatteerOffset(uitkomst.OffsetVolgensBron)}",
+                persoon.Id));
+        }
+
+        return zone;
     }
 
     private static string? ZoekZoneId(double breedtegraad, double lengtegraad)

@@ -1,7 +1,6 @@
 using System.Data.Odbc;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Meldingen;
-using Alrevex.Import.Uitwissel;
 
 namespace Alrevex.Import.Astroscoop;
 
@@ -80,27 +79,13 @@ public sealed class AstroscoopBron : IImportBron
         List<BronPersoon> personen = [];
         foreach (BronPersoon persoon in inhoud.Personen)
         {
-            if (persoon is not { Breedtegraad: double breedte, Lengtegraad: double lengte, LokaleGeboorteTijd: DateTime lokaal, Afwijking: TimeSpan afwijking })
+            if (persoon is not { Breedtegraad: double breedte, Lengtegraad: double lengte, LokaleGeboorteTijd: DateTime lokaal, Afwijking: TimeSpan })
             {
                 personen.Add(persoon);
                 continue;
             }
 
-            TijdzoneUitkomst? uitkomst = _tijdzones.Bepaal(breedte, lengte, lokaal, afwijking);
-            string zone = uitkomst?.TijdzoneId ?? TijdzoneBepaler.TerugvalZone;
-            if (uitkomst is null)
-            {
-                meldingen.Add(new Melding(MeldingSoort.TijdzoneNietGevonden, persoon.VolledigeNaam, zone, persoon.Id));
-            }
-            else if (uitkomst.WijktAf)
-            {
-                meldingen.Add(new Melding(
-                    MeldingSoort.TijdzoneWijktAf,
-                    persoon.VolledigeNaam,
-                    $"{zone} {CexfTijdHelper.FormatteerOffset(uitkomst.OffsetVolgensZone)} ≠ {CexfTijdHelper.FormatteerOffset(uitkomst.OffsetVolgensBron)}",
-                    persoon.Id));
-            }
-
+            string zone = _tijdzones.BepaalZone(persoon, breedte, lengte, lokaal, meldingen.Add);
             personen.Add(persoon with { RadixDetails = (persoon.RadixDetails ?? new KaartDetails()) with { TijdzoneId = zone } });
         }
 
