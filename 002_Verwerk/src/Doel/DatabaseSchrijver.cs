@@ -44,16 +44,7 @@ public sealed class DatabaseSchrijver
         }
 
         using var verbinding = Open();
-        int schemaVersie;
-        try
-        {
-            schemaVersie = DatabaseLezer.LeesSchemaVersie(verbinding);
-        }
-        catch (SqliteException e) when (e.SqliteErrorCode == 26) // SQLITE_NOTADB
-        {
-            throw DoelDatabaseFoutException.TabelOntbreekt("Mappen");
-        }
-
+        var schemaVersie = DatabaseLezer.LeesSchemaVersie(verbinding);
         if (schemaVersie != ErkendSchema)
         {
             throw DoelDatabaseFoutException.OnbekendSchema(schemaVersie, ErkendSchema);

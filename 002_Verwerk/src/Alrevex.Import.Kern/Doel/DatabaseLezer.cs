@@ -620,11 +620,19 @@ public sealed class DatabaseLezer
         return verbinding;
     }
 
+    // Een bestand dat geen SQLite-database is, wordt hier als eerste gelezen (SQLITE_NOTADB).
     internal static int LeesSchemaVersie(SqliteConnection verbinding)
     {
         using var opdracht = verbinding.CreateCommand();
         opdracht.CommandText = "PRAGMA user_version";
-        return Convert.ToInt32(opdracht.ExecuteScalar(), CultureInfo.InvariantCulture);
+        try
+        {
+            return Convert.ToInt32(opdracht.ExecuteScalar(), CultureInfo.InvariantCulture);
+        }
+        catch (SqliteException e) when (e.SqliteErrorCode == 26) // SQLITE_NOTADB
+        {
+            throw DoelDatabaseFoutException.TabelOntbreekt("Mappen");
+        }
     }
 
     // Controleert dat de tabel bestaat en alle vereiste kolommen heeft.
