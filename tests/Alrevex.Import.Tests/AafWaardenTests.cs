@@ -45,10 +45,10 @@ public class AafWaardenTests
             var personen = inhoud.AllePersonen().ToList();
             Assert.Equal(["Jan Jansen", "Ann Smith"], personen.Select(p => p.VolledigeNaam));
 
-            // De juliaanse dag wint: het moment is wereldtijd, zonder afwijking.
+            // De juliaanse dag wint: wereldtijd 21:30, plaatselijk met de afwijking uit zone en zomertijd.
             BronPersoon jan = personen[0];
-            Assert.Equal(new DateTime(1970, 3, 15, 21, 30, 0), jan.LokaleGeboorteTijd);
-            Assert.Equal(TimeSpan.Zero, jan.Afwijking);
+            Assert.Equal(new DateTime(1970, 3, 15, 22, 30, 0), jan.LokaleGeboorteTijd);
+            Assert.Equal(TimeSpan.FromHours(1), jan.Afwijking);
             Assert.Equal(4.9, jan.Lengtegraad!.Value, 6);
             Assert.Equal(("Amsterdam", "NL"), (jan.GeboorteStad, jan.GeboorteLand));
 

@@ -291,7 +291,13 @@ public static class AafOntleder
                     CultureInfo.InvariantCulture, out var juliaans)
                 && JuliaanseDag.ProbeerNaarMoment(juliaans, out var juliaansMoment))
             {
-                return (juliaansMoment, TimeSpan.Zero, false, false);
+                // De juliaanse dag is wereldtijd; zone en zomertijd uit B93 geven de plaatselijke tijd.
+                if (AafWaarden.Afwijking(Veld(_b93, 3), zomertijd, lengte) is not { } juliaansAfwijking)
+                    return (juliaansMoment, TimeSpan.Zero, false, false);
+                var juliaansGemiddeld = zomertijd.Trim() is "L" or "l";
+                if (juliaansGemiddeld)
+                    meldingen.Add(new Melding(MeldingSoort.GemiddeldePlaatselijkeTijd, naam, null, _volgnummer, null));
+                return (juliaansMoment + juliaansAfwijking, juliaansAfwijking, false, juliaansGemiddeld);
             }
 
             var datumTekst = Veld(_a93, 3);
