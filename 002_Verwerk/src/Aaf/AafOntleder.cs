@@ -285,6 +285,15 @@ public static class AafOntleder
 
             var zomertijd = Veld(_b93, 4) ?? "0";
 
+            // L als zomertijd: gemiddelde plaatselijke tijd, en die wordt gemeld.
+            bool GemiddeldeTijd()
+            {
+                var gemiddeld = zomertijd.Trim() is "L" or "l";
+                if (gemiddeld)
+                    meldingen.Add(new Melding(MeldingSoort.GemiddeldePlaatselijkeTijd, naam, null, _volgnummer, null));
+                return gemiddeld;
+            }
+
             var juliaanseTekst = Veld(_b93, 0);
             if (juliaanseTekst is not null
                 && double.TryParse(juliaanseTekst, NumberStyles.Float,
@@ -294,10 +303,7 @@ public static class AafOntleder
                 // De juliaanse dag is wereldtijd; zone en zomertijd uit B93 geven de plaatselijke tijd.
                 if (AafWaarden.Afwijking(Veld(_b93, 3), zomertijd, lengte) is not { } juliaansAfwijking)
                     return (juliaansMoment, TimeSpan.Zero, false, false);
-                var juliaansGemiddeld = zomertijd.Trim() is "L" or "l";
-                if (juliaansGemiddeld)
-                    meldingen.Add(new Melding(MeldingSoort.GemiddeldePlaatselijkeTijd, naam, null, _volgnummer, null));
-                return (juliaansMoment + juliaansAfwijking, juliaansAfwijking, false, juliaansGemiddeld);
+                return (juliaansMoment + juliaansAfwijking, juliaansAfwijking, false, GemiddeldeTijd());
             }
 
             var datumTekst = Veld(_a93, 3);
@@ -323,12 +329,7 @@ public static class AafOntleder
                 return (null, null, false, false);
             }
 
-            var gemiddelde = zomertijd.Trim();
-            var gemiddeldeTijd = gemiddelde is "L" or "l";
-            if (gemiddeldeTijd)
-                meldingen.Add(new Melding(MeldingSoort.GemiddeldePlaatselijkeTijd, naam, null, _volgnummer, null));
-
-            return (dag + tijd, afwijking, geenTijd, gemiddeldeTijd);
+            return (dag + tijd, afwijking, geenTijd, GemiddeldeTijd());
         }
     }
 }
