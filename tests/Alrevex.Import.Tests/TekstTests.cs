@@ -164,6 +164,7 @@ public class TekstTests
         var indeling = new TekstIndeling.Gescheiden(';');
         var logisch = TekstRegelOntleder.SamenvoegLogischeRegelsLui(["a;\"eerste", "tweede\";b", "c;d"], indeling).ToList();
         Assert.Equal(["a;\"eerste\ntweede\";b", "c;d"], logisch);
+        Assert.Equal(["x\"y;z", "c;d"], TekstRegelOntleder.SamenvoegLogischeRegelsLui(["x\"y;z", "c;d"], indeling));
         Assert.Equal(["a", "eerste\ntweede", "b"], TekstRegelOntleder.Ontleed(logisch[0], indeling));
         Assert.Equal(["ab", "cde", "f"], TekstRegelOntleder.Ontleed("ab cdef", new TekstIndeling.VasteBreedte([2, 4, 3])));
     }
@@ -191,6 +192,8 @@ public class TekstTests
     [InlineData("31/05/1980|01/02/1990", true, TekstDatumZekerheid.EenVolgordeOvergebleven, TekstDatumVolgorde.DagMaandJaar)]
     [InlineData("05/31/1980|01/02/1990", true, TekstDatumZekerheid.EenVolgordeOvergebleven, TekstDatumVolgorde.MaandDagJaar)]
     [InlineData("03/04/1962|11/12/1985", true, TekstDatumZekerheid.NietTeBepalen, TekstDatumVolgorde.DagMaandJaar)]
+    [InlineData("1980/03/15|1975/12/01", true, TekstDatumZekerheid.EenVolgordeOvergebleven, TekstDatumVolgorde.JaarMaandDag)]
+    [InlineData("2024-06-15|05/31/1980", true, TekstDatumZekerheid.EenVolgordeOvergebleven, TekstDatumVolgorde.MaandDagJaar)]
     [InlineData("1980-03-01|15 juni 1975|onbekend|", false, TekstDatumZekerheid.Ondubbelzinnig, TekstDatumVolgorde.DagMaandJaar)]
     public void DatumvolgordeWordtAlleenGevraagdBijCijferdatums(string waarden, bool vragen, TekstDatumZekerheid zekerheid, TekstDatumVolgorde voorstel)
     {
@@ -219,6 +222,7 @@ public class TekstTests
     [InlineData("+1", true, "-01:00:00")]
     [InlineData("15", false, null)]
     [InlineData("CET", false, null)]
+    [InlineData("NaN", false, null)]
     public void Tijdzones(string tekst, bool omkeren, string? verwacht)
     {
         Assert.Equal(verwacht, TekstTijdzoneWaarden.Probeer(tekst, omkeren, out var afwijking) ? afwijking.ToString() : null);
@@ -231,6 +235,8 @@ public class TekstTests
     [InlineData("S33 55", 'N', 'S', 90, false, -33.916667)]
     [InlineData("524700", 'N', 'S', 90, false, 52.783333)]
     [InlineData("0740400W", 'E', 'W', 180, false, -74.066667)]
+    [InlineData("-0740400", 'E', 'W', 180, false, -74.066667)]
+    [InlineData("064400E", 'E', 'W', 180, false, 6.733333)]
     [InlineData("-74.07", 'E', 'W', 180, false, -74.07)]
     [InlineData("4,9", 'E', 'W', 180, true, -4.9)]
     [InlineData("91", 'N', 'S', 90, false, null)]

@@ -225,6 +225,21 @@ public sealed class WizardTests : IDisposable
     });
 
     [Fact]
+    public Task PincodesBlijvenBijBeveiligdeMappenMetDezelfdeNaam() => OpSchermdraad(async () =>
+    {
+        KiesProgramma(Bronprogramma.ViaCexf);
+        await VooruitAsync();
+        await LaadAsync(Schrijf("bron.cexf",
+            "{\"format\":\"cexf\",\"version\":1,\"folders\":[{\"id\":1,\"name\":\"Geheim\",\"parentId\":null,\"protected\":true},"
+            + "{\"id\":2,\"name\":\"Geheim\",\"parentId\":null,\"protected\":true}],\"subjects\":["
+            + "{\"id\":1,\"displayName\":\"Jan Jansen\",\"folderId\":1,\"charts\":[]},{\"id\":2,\"displayName\":\"Ann Smith\",\"folderId\":2,\"charts\":[]}]}"));
+        await VooruitAsync();
+        (_wizard.BeveiligdeMappen[0].Pincode, _wizard.BeveiligdeMappen[1].Pincode) = ("1357", "2468");
+        await _wizard.HerberekenPlanAsync();
+        Assert.Equal(["1357", "2468"], _wizard.BeveiligdeMappen.Select(r => r.Pincode));
+    });
+
+    [Fact]
     public Task StappenVanEenBronZonderPincodesOfUurhoeken() => OpSchermdraad(async () =>
     {
         Assert.Equal(_wizard.Teksten.StapProgramma(1, 5), _wizard.StapTitel);

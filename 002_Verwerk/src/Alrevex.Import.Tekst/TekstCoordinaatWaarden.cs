@@ -187,6 +187,10 @@ public static partial class TekstCoordinaatWaarden
         }
 
         graden = graad + minuut / 60.0 + seconde / 3600.0;
+        if (match.Groups["teken"].Value == "-")
+        {
+            graden = -graden;
+        }
         if (letterTekst.Length > 0)
         {
             if (char.ToUpperInvariant(letterTekst[0]) == char.ToUpperInvariant(negatief))
@@ -227,8 +231,9 @@ public static partial class TekstCoordinaatWaarden
         string heleLetters = $"{char.ToUpperInvariant(positief)}{char.ToUpperInvariant(negatief)}{
             char.ToLowerInvariant(positief)}{char.ToLowerInvariant(negatief)}";
         string letterTeken = "[" + Regex.Escape(heleLetters) + "]";
+        // Zes of zeven cijfers aaneen zijn DDMMSS: die laat het patroon aan ProbeerDdmmss.
         return new Regex(
-            $@"^(?<letterVoor>{letterTeken})?\s*(?<graad>\d{{1,3}})\s*(?<letterTussen>{letterTeken})?" +
+            $@"^(?!\d{{6,7}}\s*[A-Za-z]?$)(?<letterVoor>{letterTeken})?\s*(?<graad>\d{{1,3}})\s*(?<letterTussen>{letterTeken})?" +
             $@"\s*[°oO]?\s*(?<minuut>\d{{1,2}})?\s*[:'’]?\s*(?<seconde>\d{{1,2}})?\s*[""”]?" +
             $@"\s*(?<letterNa>{letterTeken})?$");
     }

@@ -57,11 +57,14 @@ public static class TekstDatumVerkenner
         var kandidaten = new HashSet<TekstDatumVolgorde>(AlleVolgordes);
         foreach (var w in waarden)
         {
-            if (!TekstDatumWaarden.ProbeerDrieGetallen(w, out var e1, out var e2, out var e3))
+            // Een ISO-datum leest in elke volgorde hetzelfde en zegt dus niets over de volgorde.
+            if (TekstDatumWaarden.ProbeerIso(w, out _) || !TekstDatumWaarden.ProbeerDrieGetallen(w, out var e1, out var e2, out var e3))
                 continue;
 
             if (e1 < 1000 && e3 >= 1000)
                 kandidaten.Remove(TekstDatumVolgorde.JaarMaandDag);
+            if (e1 >= 1000 && e3 < 1000)
+                kandidaten.Remove(TekstDatumVolgorde.DagMaandJaar);
             if (e2 < 1 || e2 > 12)
                 kandidaten.Remove(TekstDatumVolgorde.DagMaandJaar);
             if (e1 < 1 || e1 > 12)

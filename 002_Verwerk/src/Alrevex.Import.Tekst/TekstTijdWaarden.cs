@@ -36,12 +36,13 @@ public static partial class TekstTijdWaarden
         }
 
         if (uur is < 0 or > 24 || minuut is < 0 or > 59 || seconde is < 0 or > 59) return false;
+        if (uur == 24 && (minuut > 0 || seconde > 0)) return false;
 
         tijd = new TimeSpan(uur, minuut, seconde);
         return true;
     }
 
-    [GeneratedRegex(@"(?<uur>\d{1,2}):(?<minuut>\d{2})(:(?<seconde>\d{2}))?\s*(?<ampm>[AaPp]\.?[Mm]\.?)?")]
+    [GeneratedRegex(@"^(?<uur>\d{1,2}):(?<minuut>\d{2})(:(?<seconde>\d{2}))?\s*(?<ampm>[AaPp]\.?[Mm]\.?)?$")]
     private static partial Regex TijdPatroon();
 
     /// <summary>

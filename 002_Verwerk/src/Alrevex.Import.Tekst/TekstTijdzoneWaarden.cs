@@ -58,7 +58,7 @@ public static partial class TekstTijdzoneWaarden
         afwijking = default;
         if (!double.TryParse(tekst.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var uren))
             return false;
-        if (Math.Abs(uren) > 14) return false;
+        if (double.IsNaN(uren) || Math.Abs(uren) > 14) return false;
         afwijking = TimeSpan.FromHours(uren);
         return true;
     }

@@ -336,7 +336,7 @@ public sealed class ImportPlanner
             };
         }
         if (moment is null && bron.Soort == BronHoroscoopSoort.Harmonisch)
-            moment = radix.MomentUtc;
+            (moment, berekend) = (radix.MomentUtc, false);
 
         if (moment is null)
         {

@@ -207,10 +207,10 @@ public sealed partial class UitwisselLezer : IImportBron
                         {
                             verwerking.Pagina(subjectLezer.Bestrooi(pagina, begin));
                             begin += pagina.Count;
+                            ontledingen += pagina.Count;
                             pagina.Clear();
                             bytesInPagina = 0;
                             subjectPaginas++;
-                            ontledingen += Paginagrootte;
                             NaPagina?.Invoke(subjectPaginas);
                             subjectMelder.Meld(begin);
                         }

@@ -24,8 +24,8 @@ public static class TekstRegelOntleder
     /// <summary>
     /// Voegt fysieke regels over regeleinden binnen aanhalingstekens samen tot <em>logische</em>
     /// regels: een logische regel eindigt pas als het aantal ongedubbelde aanhalingstekens erin
-    /// even is. Bij vaste breedte is elke fysieke regel zelf één logische regel — de stroom wordt
-    /// ongewijzigd teruggegeven. Een logische regel groter dan
+    /// die een veld openen of sluiten even is. Bij vaste breedte is elke fysieke regel zelf één
+    /// logische regel — de stroom wordt ongewijzigd teruggegeven. Een logische regel groter dan
     /// <paramref name="grootsteRegel"/> wordt afgekeurd.
     /// </summary>
     public static IEnumerable<string> SamenvoegLogischeRegelsLui(
@@ -42,10 +42,10 @@ public static class TekstRegelOntleder
             return fysiekeRegels;
         }
         ArgumentOutOfRangeException.ThrowIfLessThan(grootsteRegel, 1L);
-        return LuiSamenvoegen(fysiekeRegels, gescheiden.Aanhalingsteken, grootsteRegel);
+        return LuiSamenvoegen(fysiekeRegels, gescheiden.Aanhalingsteken, gescheiden.Scheidingsteken, grootsteRegel);
     }
 
-    private static IEnumerable<string> LuiSamenvoegen(IEnumerable<string> fysiekeRegels, char aanhalingsteken, long grootsteRegel)
+    private static IEnumerable<string> LuiSamenvoegen(IEnumerable<string> fysiekeRegels, char aanhalingsteken, char scheidingsteken, long grootsteRegel)
     {
         StringBuilder? inAanbouw = null;
         var oneven = false;
@@ -65,7 +65,7 @@ public static class TekstRegelOntleder
             {
                 inAanbouw.Append('\n').Append(fysiek);
             }
-            if (HeeftOnevenAantalOngedubbeldeAanhalingstekens(fysiek, aanhalingsteken))
+            if (HeeftOnevenAantalOngedubbeldeAanhalingstekens(fysiek, aanhalingsteken, scheidingsteken, oneven))
             {
                 oneven = !oneven;
             }
@@ -84,7 +84,11 @@ public static class TekstRegelOntleder
         }
     }
 
-    private static bool HeeftOnevenAantalOngedubbeldeAanhalingstekens(string tekst, char aanhalingsteken)
+    /// <remarks>
+    /// Zoals in <see cref="OntleedGescheiden"/> opent een aanhalingsteken alleen aan het begin van een veld;
+    /// <paramref name="binnen"/> zegt of de regel binnen aanhalingstekens begint.
+    /// </remarks>
+    private static bool HeeftOnevenAantalOngedubbeldeAanhalingstekens(string tekst, char aanhalingsteken, char scheidingsteken, bool binnen)
     {
         var aantal = 0;
         var i = 0;
@@ -92,12 +96,16 @@ public static class TekstRegelOntleder
         {
             if (tekst[i] == aanhalingsteken)
             {
-                if (i + 1 < tekst.Length && tekst[i + 1] == aanhalingsteken)
+                if (binnen && i + 1 < tekst.Length && tekst[i + 1] == aanhalingsteken)
                 {
                     i += 2; // een gedubbeld aanhalingsteken is geen grens
                     continue;
                 }
-                aantal++;
+                if (binnen || i == 0 || tekst[i - 1] == scheidingsteken)
+                {
+                    aantal++;
+                    binnen = !binnen;
+                }
             }
             i++;
         }

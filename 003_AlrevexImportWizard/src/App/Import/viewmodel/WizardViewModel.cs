@@ -346,7 +346,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>Vult de lijst van beveiligde mappen opnieuw uit het plan; al ingevulde pincodes blijven per mapnaam behouden.</summary>
     private void VerversBeveiligdeMappen()
     {
-        Dictionary<string, string> oudePinsPerNaam = this.BeveiligdeMappen.ToDictionary(r => r.Naam, r => r.Pincode, StringComparer.Ordinal);
+        ILookup<string, string> oudePinsPerNaam = this.BeveiligdeMappen.ToLookup(r => r.Naam, r => r.Pincode, StringComparer.Ordinal);
 
         foreach (BeveiligdeMapRij rij in this.BeveiligdeMappen)
         { rij.PropertyChanged -= this.OpPincodeGewijzigd; }
@@ -358,7 +358,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             if (!map.WasBeveiligd)
             { continue; }
 
-            var rij = new BeveiligdeMapRij(map.Index, map.Naam) { Pincode = oudePinsPerNaam.TryGetValue(map.Naam, out string? pin) ? pin : string.Empty };
+            // Mappen met dezelfde naam krijgen hun pincodes in volgorde terug.
+            string? pin = oudePinsPerNaam[map.Naam].ElementAtOrDefault(this.BeveiligdeMappen.Count(r => r.Naam == map.Naam));
+            var rij = new BeveiligdeMapRij(map.Index, map.Naam) { Pincode = pin ?? string.Empty };
             rij.PropertyChanged += this.OpPincodeGewijzigd;
             this.BeveiligdeMappen.Add(rij);
         }

@@ -301,6 +301,7 @@ public sealed partial class WizardViewModel
 		var generatie = ++_bezigGeneratie;
 
 		_bezigCts?.Cancel();
+		_bezigCts?.Dispose();
 		var nieuw = new CancellationTokenSource();
 		_bezigCts = nieuw;
 

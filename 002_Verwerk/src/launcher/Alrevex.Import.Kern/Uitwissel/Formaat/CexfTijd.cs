@@ -164,7 +164,6 @@ internal static class CexfTijdHelper
     {
         if (!ProbeerOffset(time.UtcOffset, out var offset)) return false;
         if (!ProbeerLokaleTijd(time.LocalTime, out var lokaal)) return false;
-        var berekend = new DateTimeOffset(DateTime.SpecifyKind(lokaal - offset, DateTimeKind.Utc), TimeSpan.Zero);
-        return (berekend - time.Utc.ToUniversalTime()).Duration() < TimeSpan.FromSeconds(1);
+        return (lokaal - time.Utc.UtcDateTime - offset).Duration() < TimeSpan.FromSeconds(1);
     }
 }
