@@ -103,6 +103,12 @@ public static partial class TekstCoordinaatWaarden
             return false;
         }
 
+        // Zes of zeven cijfers aaneen zijn DDMMSS: die blijven voor ProbeerDdmmss.
+        if (DdmmssPatroon().IsMatch(opgeschoond))
+        {
+            return false;
+        }
+
         Match match = GraadMinuutLetterPatroon(positief, negatief).Match(opgeschoond);
         if (!match.Success)
         {
@@ -231,9 +237,8 @@ public static partial class TekstCoordinaatWaarden
         string heleLetters = $"{char.ToUpperInvariant(positief)}{char.ToUpperInvariant(negatief)}{
             char.ToLowerInvariant(positief)}{char.ToLowerInvariant(negatief)}";
         string letterTeken = "[" + Regex.Escape(heleLetters) + "]";
-        // Zes of zeven cijfers aaneen zijn DDMMSS: die laat het patroon aan ProbeerDdmmss.
         return new Regex(
-            $@"^(?!\d{{6,7}}\s*[A-Za-z]?$)(?<letterVoor>{letterTeken})?\s*(?<graad>\d{{1,3}})\s*(?<letterTussen>{letterTeken})?" +
+            $@"^(?<letterVoor>{letterTeken})?\s*(?<graad>\d{{1,3}})\s*(?<letterTussen>{letterTeken})?" +
             $@"\s*[°oO]?\s*(?<minuut>\d{{1,2}})?\s*[:'’]?\s*(?<seconde>\d{{1,2}})?\s*[""”]?" +
             $@"\s*(?<letterNa>{letterTeken})?$");
     }
