@@ -18,9 +18,9 @@ namespace Alrevex.Import
 
         public override void OnFrameworkInitializationCompleted()
         {
-            if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime lijfsduur)
+            if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime levensduur)
             {
-                lijfsduur.MainWindow = new HoofdVenster(_sessie);
+                levensduur.MainWindow = new HoofdVenster(_sessie);
             }
             base.OnFrameworkInitializationCompleted();
         }

@@ -8,8 +8,7 @@ internal static class Program {
 
     [STAThread]
     public static void Main(string[] args) {
-        Func<ProgrammaSessie,AppBuilder> b = BuildAvaloniaApp;
-        ProgrammaStart.Draai(b,args);
+        ProgrammaStart.Draai(BuildAvaloniaApp, args);
     }
 
     private static AppBuilder BuildAvaloniaApp(ProgrammaSessie sessie) 
@@ -17,8 +16,4 @@ internal static class Program {
             .Configure(() => new App(sessie))
             .UsePlatformDetect()
             .LogToTrace();
-
-
-
-
 }

@@ -3,20 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Avalonia;
-using Avalonia.Controls;
-using Avalonia.Controls.Primitives;
 using Avalonia.Markup.Xaml;
-using Avalonia.Markup.Xaml.Converters;
-using Avalonia.Media;
-using Avalonia.Media.Immutable;
 using Avalonia.Platform.Storage;
 
 using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Uitwissel;
-using Alrevex.Import.Wizard;
 using Alrevex.Import.Wizard.Views;
 using Alrevex.Import.Quickchart;
 using Alrevex.Import.Aaf;
@@ -71,13 +64,13 @@ public sealed partial class HoofdVenster : WizardHostVenster
 		DataContext = model;
 		InitializeComponent();
 
-		model.KiesBestandAsync = KiesAstroscoopBestandAsync;
+		model.KiesBestandAsync = KiesBronbestandAsync;
 		model.KiesDatabaseAsync = KiesDatabaseAsync;
 		model.KiesRapportBestandAsync = KiesRapportBestandAsync;
 		model.Afsluiten = Close;
 		model.Annuleren = Close;
 
-		Opened += _toonTijdzoneMelding;
+		Opened += ToonTijdzoneMelding;
 		KlemVenstergrootteOpWerkgebied();
 	}
 
@@ -120,7 +113,7 @@ public sealed partial class HoofdVenster : WizardHostVenster
 		}
 	}
 
-	private async Task<string?> KiesAstroscoopBestandAsync()
+	private async Task<string?> KiesBronbestandAsync()
 	{
 		IReadOnlyList<IStorageFile> gekozen = await StorageProvider.OpenFilePickerAsync(
 			new FilePickerOpenOptions
@@ -140,7 +133,7 @@ public sealed partial class HoofdVenster : WizardHostVenster
 					// De bekende bestandssoorten, elk onder zijn eigen naam
 					.. _model.RelevanteBronnen.Select(b => new FilePickerFileType(b.Naam)
 					{
-						Patterns = new List<string>(b.Extensies.Select(e => ("*." + e))),
+						Patterns = new List<string>(b.Extensies.Select(e => "*." + e)),
 					}),
 					new FilePickerFileType(_model.Teksten.Tekstbestand)
 					{
@@ -200,7 +193,7 @@ public sealed partial class HoofdVenster : WizardHostVenster
 	}
 
 
-	private async void _toonTijdzoneMelding(object? sender, EventArgs e)
+	private async void ToonTijdzoneMelding(object? sender, EventArgs e)
 	{
 		await TzdbMelding.ToonVeiligAsync(this);
 	}
