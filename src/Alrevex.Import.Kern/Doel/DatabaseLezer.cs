@@ -10,12 +10,12 @@ using NodaTime;
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// Leest een AstroPars-kaartenbestand (SQLite 3) en schrijft er nooit naar: het schema wordt
+/// Leest een Alrevex-database (SQLite 3) en schrijft er nooit naar: het schema wordt
 /// gecontroleerd, waarna mappen, personen, horoscopen en notities naar een werkbestand gaan.
 /// </summary>
 public sealed class DatabaseLezer
 {
-    private const int ErkendSchema = 21;
+    private const int ErkendSchema = AlrevexDoel.SchemaVersie;
     private const string TerugvalZone = "UTC";
 
     // SELECT-kolomvolgorde is bindend voor LeesRij: Id, PersoonId, Type, Label, GeboorteTijdUtc,
@@ -145,7 +145,7 @@ public sealed class DatabaseLezer
         int radixId,
         CancellationToken ct)
     {
-        ((SqliteParameter)opdracht.Parameters["$radix"]).Value = radixId;
+        opdracht.Parameters["$radix"].Value = radixId;
         List<BronNotitie>? notities = null;
 
         using var lezer = opdracht.ExecuteReader();
@@ -245,11 +245,11 @@ public sealed class DatabaseLezer
         var lezerOpen = personenLezer.Read();
         TussenSelects?.Invoke();
 
-        using var horoLezer = verbinding.CreateCommand();
-        horoLezer.CommandText = HoroscoopRijenSql;
-        using (var horoOpdracht = horoLezer.ExecuteReader())
+        using var horoOpdracht = verbinding.CreateCommand();
+        horoOpdracht.CommandText = HoroscoopRijenSql;
+        using (var horoLezer = horoOpdracht.ExecuteReader())
         {
-            var rijenPerPersoon = new RijenPerPersoon(horoOpdracht);
+            var rijenPerPersoon = new RijenPerPersoon(horoLezer);
             TussenSelects?.Invoke();
 
             while (lezerOpen)

@@ -54,12 +54,12 @@ public static class GlobaalHuisSysteemLezer
             using var doc    = JsonDocument.Parse(stream);
             var       root   = doc.RootElement;
 
-            var normaalIngeChecked   = ProbeerVeld(root, "HuisSysteem", out var normaalWaarde);
-            var historischIngeChecked = ProbeerVeld(root, "HuisSystemeem", out var historischWaarde);
-            var beideNamenAanwezig    = normaalIngeChecked && historischIngeChecked;
+            var normaalAanwezig       = ProbeerVeld(root, "HuisSysteem", out var normaalWaarde);
+            var historischAanwezig    = ProbeerVeld(root, "HuisSystemeem", out var historischWaarde);
+            var beideNamenAanwezig    = normaalAanwezig && historischAanwezig;
 
             // Eerst "HuisSysteem", anders historisch "HuisSystemeem".
-            if (normaalIngeChecked && TryVertaal(normaalWaarde, out var normaalSysteem)
+            if (normaalAanwezig && TryVertaal(normaalWaarde, out var normaalSysteem)
                                 && normaalSysteem != AlrevexHuisSysteem.Placidus)
             {
                 return new Resultaat(
@@ -68,7 +68,7 @@ public static class GlobaalHuisSysteemLezer
                   beideNamenAanwezig);
             }
 
-            if (historischIngeChecked && TryVertaal(historischWaarde, out var historischSysteem))
+            if (historischAanwezig && TryVertaal(historischWaarde, out var historischSysteem))
             {
                 return new Resultaat(
                   AlrevexHuisSysteemVertaling.SleutelVoor(historischSysteem),
@@ -78,7 +78,7 @@ public static class GlobaalHuisSysteemLezer
 
             // Een normaal veld gelijk aan Placidus mag het historische veld niet maskeren;
             // pas als dat ontbreekt of onbekend is, telt het normale Placidus-veld.
-            if (normaalIngeChecked && TryVertaal(normaalWaarde, out normaalSysteem)
+            if (normaalAanwezig && TryVertaal(normaalWaarde, out normaalSysteem)
                                    && normaalSysteem == AlrevexHuisSysteem.Placidus)
             {
                 return new Resultaat(

@@ -120,6 +120,5 @@ public sealed class HoofdprogrammaSlot : IDisposable
 
     /// <summary>Vormt de mutex en meldt of deze nieuw aangemaakt is.</summary>
     internal static Func<(Mutex mutex, bool eerste)> MutexFabriek { get; set; } =
-        () => new Mutex(true, AlrevexDoel.MutexNaam, out var eerste) is var m
-            ? (m, eerste) : (m, eerste);
+        () => (new Mutex(true, AlrevexDoel.MutexNaam, out var eerste), eerste);
 }

@@ -47,7 +47,7 @@ public static class PincodeVerificatie
         {
             return false;
         }
-        if (salt.Length is < 1 or > 256 || hash.Length != 32)
+        if (salt.Length is < 1 or > 256 || hash.Length != PincodeHasher.HashLengte)
         {
             return false;
         }
@@ -56,7 +56,7 @@ public static class PincodeVerificatie
             salt,
             iteraties,
             HashAlgorithmName.SHA256,
-            32);
+            PincodeHasher.HashLengte);
         return CryptographicOperations.FixedTimeEquals(hash, berekend);
     }
 
