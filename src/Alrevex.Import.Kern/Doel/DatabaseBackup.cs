@@ -10,7 +10,7 @@ namespace Alrevex.Import.Doel;
 public sealed record BackupResultaat(string Pad, long GrootteBytes, DateTime TijdstipUtc);
 
 /// <summary>
-/// Veilige kopieën van de astro.db, gemaakt voordat er iets overschreven of
+/// Veilige kopieën van astrologie.db, gemaakt voordat er iets overschreven of
 /// geactualiseerd wordt.
 ///
 /// Het belangrijkste verschil met een simpele bestandskopie: we gebruiken de SQLite

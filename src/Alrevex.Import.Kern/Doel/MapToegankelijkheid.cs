@@ -6,14 +6,14 @@ namespace Alrevex.Import.Doel;
 
 /// <summary>
 /// Beslist per beveiligingsmap of die toegankelijk is
-/// (RFC v1.25 §6.5.2), een pure setdefinitie:
+/// als pure setdefinitie:
 ///
 ///     Toegankelijk(m) = NIET(m of een voorouder
 ///                     een niet-lege pincode heeft EN niet
 ///                     in de sessieset staat)
 ///
 /// Een map zonder parent is een wortel; de mappenhiërarchie
-/// is een boom (RFC §1.2 invariant 4), dus elke map heeft
+/// is een boom, dus elke map heeft
 /// hoogstens één pad naar de wortel.
 /// </summary>
 public sealed class MapToegankelijkheid
@@ -27,7 +27,7 @@ public sealed class MapToegankelijkheid
         ArgumentNullException.ThrowIfNull(mappen);
         ArgumentNullException.ThrowIfNull(ontgrendeldeMapIds);
 
-        // parent_map_id NULL is een wortel (RFC §2.7). De
+        // ParentMapId NULL is een wortel. De
         // boom bouwen via kinderlijsten per ouder.
         var kinderenPerOuder = mappen
             .Where(m => m.ParentMapId != null)

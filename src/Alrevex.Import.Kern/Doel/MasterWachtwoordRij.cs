@@ -3,9 +3,9 @@ using System;
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// De ene rij van de master_wachtwoord-tabel (RFC v1.25
-/// §2.5). master_mislukt en master_vergrendeld_tot houden
-/// de mislukte pogingen en de blokkade bij (RFC §6.5).
+/// De ene rij van de tabel BeveiligingInstellingen met het
+/// masterwachtwoord. MasterMislukt en MasterVergrendeldTot houden
+/// de mislukte pogingen en de blokkade bij.
 /// </summary>
 public sealed record MasterWachtwoordRij(
     string Hash,

@@ -6,8 +6,8 @@ namespace Alrevex.Import.Doel;
 
 /// <summary>
 /// Verifieert een master-wachtwoord tegen zijn PBKDF2-hash,
-/// rechtstreeks tegen de <c>master_wachtwoord</c>-rij (RFC
-/// v1.25 §2.5): de import ontgrendelt niet per map maar met
+/// rechtstreeks tegen de rij in <c>BeveiligingInstellingen</c>:
+/// de import ontgrendelt niet per map maar met
 /// één enkele controle.
 /// </summary>
 public static class MasterWachtwoordVerificatie
@@ -36,7 +36,7 @@ public static class MasterWachtwoordVerificatie
         if (opgeslagen.Length != HashGrootte) return false;
 
         // Geen lege of oeverloze salt en een begrensde
-        // cost-factor (RFC §6.2).
+        // cost-factor.
         if (salt.Length > 256 || salt.Length == 0) return false;
         if (iteraties < 1000 || iteraties > 10_000_000) return false;
 

@@ -3,8 +3,8 @@ using System;
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// Het resultaat van een pincodecontrole op een map (RFC
-/// v1.25 §6.3): de status en, bij een blokkade, het
+/// Het resultaat van een pincodecontrole op een map:
+/// de status en, bij een blokkade, het
 /// tijdstip tot wanneer die geldt.
 /// </summary>
 public sealed record PincodeControleResultaat(
@@ -16,10 +16,10 @@ public sealed record PincodeControleResultaat(
 }
 
 /// <summary>
-/// Het resultaat van een controle op het master-wachtwoord
-/// (RFC v1.25 §6.5): de status en, bij een blokkade, het
+/// Het resultaat van een controle op het master-wachtwoord:
+/// de status en, bij een blokkade, het
 /// tijdstip tot wanneer die geldt. Een apart resultaat,
-/// los van de per-map-pincodecontrole (RFC §6.5.6).
+/// los van de per-map-pincodecontrole.
 /// </summary>
 public sealed record MasterControleResultaat(
     MasterControleStatus Status,

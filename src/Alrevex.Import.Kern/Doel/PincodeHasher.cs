@@ -6,8 +6,8 @@ using System.Text;
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// Berekent een pincode-hash zoals de definitie ze in RFC v1.25 §6.5 beschrijft. Identiek aan de exportzijde – twee
-/// kanten, één bestandsformaat (RFC §2.0).
+/// Berekent een pincode-hash. Identiek aan de exportzijde – twee
+/// kanten, één bestandsformaat.
 /// </summary>
 public static class PincodeHasher
 {
@@ -19,7 +19,7 @@ public static class PincodeHasher
     /// Lengte van een pincode: vier cijfers.
     public const int PincodeLengte = 4;
 
-    /// Invoerbytes: <c>Alrevex:map{mapId}:{pincode}</c> (RFC §6.5.2).
+    /// Invoerbytes: <c>Alrevex:map{mapId}:{pincode}</c>.
     public static string HashInvoer(int mapId, string pincode) =>
         $"Alrevex:map{mapId}:{pincode}";
 
