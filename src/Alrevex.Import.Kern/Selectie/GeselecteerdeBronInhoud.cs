@@ -11,28 +11,28 @@ using Alrevex.Import.Meldingen;
 /// Een bron, uitgekleed tot wat een plan heeft gekozen.
 /// </summary>
 public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
-    private readonly IBronInhoud _inner;
+    private readonly IBronInhoud _binnen;
     private readonly SelectiePlan _plan;
     private readonly bool _namenVervangen;
     private NaamVervanger? _vervanger;
     private IReadOnlyList<BronMap>? _mappen;
-    private long _horoscopenInnerVolgende;
+    private long _horoscopenBinnenVolgende;
     private long _horoscopenUitVolgende;
 
     /// <summary>
     /// Maakt de gekleede bron.
     /// </summary>
-    /// <param name="inner">De bron die gekleed wordt.</param>
+    /// <param name="binnen">De bron die gekleed wordt.</param>
     /// <param name="index">De selectie-index bij de bron.</param>
     /// <param name="plan">De keuze.</param>
     /// <param name="namenVervangen">
     /// Of personen, mappen en namen in horoscopen door neutrale namen vervangen worden.
     /// </param>
-    public GeselecteerdeBronInhoud(IBronInhoud inner, SelectieIndex index, SelectiePlan plan, bool namenVervangen) {
-        ArgumentNullException.ThrowIfNull(inner);
+    public GeselecteerdeBronInhoud(IBronInhoud binnen, SelectieIndex index, SelectiePlan plan, bool namenVervangen) {
+        ArgumentNullException.ThrowIfNull(binnen);
         ArgumentNullException.ThrowIfNull(index);
         ArgumentNullException.ThrowIfNull(plan);
-        _inner = inner;
+        _binnen = binnen;
         _plan = plan;
         _namenVervangen = namenVervangen;
     }
@@ -58,20 +58,20 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
     /// <summary>
     /// Doorgegeven van de binnenste bron.
     /// </summary>
-    public bool OudersExpliciet => _inner.OudersExpliciet;
+    public bool OudersExpliciet => _binnen.OudersExpliciet;
 
     /// <summary>
     /// Doorgegeven van de binnenste bron.
     /// </summary>
-    public IReadOnlyDictionary<int, long> OorspronkelijkeSubjectIds => _inner.OorspronkelijkeSubjectIds;
+    public IReadOnlyDictionary<int, long> OorspronkelijkeSubjectIds => _binnen.OorspronkelijkeSubjectIds;
 
     /// <inheritdoc/>
-    public IReadOnlyDictionary<int, long> OorspronkelijkeMapIds => _inner.OorspronkelijkeMapIds;
+    public IReadOnlyDictionary<int, long> OorspronkelijkeMapIds => _binnen.OorspronkelijkeMapIds;
 
     /// <summary>
     /// Doorgegeven van de binnenste bron.
     /// </summary>
-    public bool StaatOpSchijf => _inner.StaatOpSchijf;
+    public bool StaatOpSchijf => _binnen.StaatOpSchijf;
 
     /// <param name="begin">De plaats van de eerste.</param>
     /// <param name="aantal">Hoeveel.</param>
@@ -105,16 +105,15 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
 
         // Moet er teruggelezen worden, dan begint de binnenste bron weer vooraan.
         if (begin < _horoscopenUitVolgende) {
-            _horoscopenInnerVolgende = 0;
+            _horoscopenBinnenVolgende = 0;
             _horoscopenUitVolgende = 0;
         }
 
         // Begrensd op gewicht, zodat grote horoscopen geen geheugenpiek geven.
         var horoscopen = new List<BronHoroscoop>();
-        const long MaxPieceSize = 8L * 1024 * 1024;
         long geladenGewicht = 0;
-        while (horoscopen.Count < aantal && geladenGewicht < MaxPieceSize && _horoscopenInnerVolgende < _inner.AantalHoroscopen) {
-            var blok = _inner.Horoscopen(_horoscopenInnerVolgende, 1000);
+        while (horoscopen.Count < aantal && geladenGewicht < BronGrenzen.GrootstePagina && _horoscopenBinnenVolgende < _binnen.AantalHoroscopen) {
+            var blok = _binnen.Horoscopen(_horoscopenBinnenVolgende, BronInhoudExtensies.StandaardPagina);
             if (blok.Count == 0) {
                 break;
             }
@@ -136,11 +135,11 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
                     break;
                 }
                 // Pas na het toevoegen, zodat er altijd minstens één horoscoop door komt.
-                if (geladenGewicht >= MaxPieceSize) {
+                if (geladenGewicht >= BronGrenzen.GrootstePagina) {
                     break;
                 }
             }
-            _horoscopenInnerVolgende += bekeken;
+            _horoscopenBinnenVolgende += bekeken;
         }
 
         return horoscopen;
@@ -148,17 +147,17 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
 
     /// <param name="persoonId">De bron-id van de persoon.</param>
     public IReadOnlyList<BronHoroscoop> HoroscopenVan(int persoonId)
-        => _inner.HoroscopenVan(persoonId).Where(GaatMee).Select(Pas).ToList();
+        => _binnen.HoroscopenVan(persoonId).Where(GaatMee).Select(Pas).ToList();
 
-    public IEnumerable<BronHoroscoop> HoroscopenZonderPersoon() => _inner.HoroscopenZonderPersoon().Where(GaatMee).Select(Pas);
+    public IEnumerable<BronHoroscoop> HoroscopenZonderPersoon() => _binnen.HoroscopenZonderPersoon().Where(GaatMee).Select(Pas);
 
     /// <param name="bronId">De bron-id van de persoon.</param>
     public bool IsEchtePersoon(int bronId)
-        => _plan.ProbeerStaat(bronId, out var staat) && staat.Staat != Staat.Niet && _inner.IsEchtePersoon(bronId);
+        => _plan.ProbeerStaat(bronId, out var staat) && staat.Staat != Staat.Niet && _binnen.IsEchtePersoon(bronId);
 
     /// <inheritdoc/>
     public IEnumerable<BronPersoon> LosseUurhoeken() {
-        foreach (var uurhoek in _inner.LosseUurhoeken()) {
+        foreach (var uurhoek in _binnen.LosseUurhoeken()) {
             if (!_plan.ProbeerStaat(uurhoek.Id, out var staat) || staat.Staat == Staat.Niet) {
                 continue;
             }
@@ -278,7 +277,7 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
         long begin = 0;
         while (begin < _plan.AantalPersonen) {
             blok.Clear();
-            LeesPersonen(_plan.Plaatsen(begin, 1000), blok);
+            LeesPersonen(_plan.Plaatsen(begin, BronInhoudExtensies.StandaardPagina), blok);
             if (blok.Count == 0) {
                 break;
             }
@@ -298,7 +297,6 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
     /// Stopt bij een onvolledig blok of als het geladen gewicht de grens bereikt.
     /// </remarks>
     private void LeesPersonen(int[] plaatsen, List<BronPersoon> uit) {
-        const long MaxPieceSize = 8L * 1024 * 1024;
         long geladenGewicht = 0;
         var i = 0;
         while (i < plaatsen.Length) {
@@ -308,7 +306,7 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
                 lengte++;
             }
 
-            var blok = _inner.Personen(begin, lengte);
+            var blok = _binnen.Personen(begin, lengte);
             uit.AddRange(blok);
             if (blok.Count < lengte) {
                 return;
@@ -316,7 +314,7 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
             foreach (var persoon in blok) {
                 geladenGewicht += BronGewicht.Schat(persoon);
             }
-            if (geladenGewicht >= MaxPieceSize) {
+            if (geladenGewicht >= BronGrenzen.GrootstePagina) {
                 return;
             }
             i += lengte;
