@@ -121,7 +121,7 @@ public static class ExportBestandsSchrijver
             {
                 var kern = Path.GetFileName(kandidaat)[TijdelijkVoorvoegsel.Length..^TijdelijkAchtervoegsel.Length];
                 // Alleen namen met precies acht kleine hexadecimale tekens komen van deze schrijver.
-                if (kern.Length != 8 || !kern.All(static tekst => char.IsAsciiHexDigitLower(tekst)))
+                if (kern.Length != 8 || !kern.All(static teken => char.IsAsciiHexDigitLower(teken)))
                 {
                     continue;
                 }

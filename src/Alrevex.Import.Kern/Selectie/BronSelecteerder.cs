@@ -17,7 +17,7 @@ public sealed record BronSelectieOpdracht(
 
 /// <summary>Een persoon die niet gekozen was, maar wel moest worden meegenomen omdat hij nog
 /// in het voorouderlijk pad van een gekozen persoon of horoscoop zit.</summary>
-/// <remarks>Volgens afspraak 6 is dat een veiligheidsklep: zonder die persoon wijst het
+/// <remarks>Dat is een veiligheidsklep: zonder die persoon wijst het
 /// voorouderlijk pad nergens meer heen. Is het geen bewust voorouderschap maar een fout in
 /// de bron, dan wil de gebruiker dat weten — vandaar deze registratie.</remarks>
 /// <param name="PersoonId">De meegenomen persoon.</param>
@@ -44,7 +44,7 @@ public sealed record MeegetrokkenRegel(
 /// <summary>Het resultaat van een harde, ongeanonimiseerde selectie uit een bron: de verkleinde
 /// inhoud, plus de personen die vanzelf zijn meegekomen omdat nog een voorouderlijk pad aan ze
 /// hing. Dat meegekomen personen in de bron blijven staan is geen fout — zonder hen wijst het pad
-/// nergens meer heen (vastgelegd in afspraak 6); de registratie is er juist zodat een gebruiker
+/// nergens meer heen; de registratie is er juist zodat een gebruiker
 /// kan zien dat dit gebeurde, in plaats van stilzwijgend.</summary>
 /// <param name="Inhoud">De verkleinde inhoud, zonder de onderdelen die in de selectie niet
 /// voorkwamen.</param>
@@ -58,8 +58,8 @@ public sealed record BronSelectieResultaat(
 /// keuze een <see cref="SelectiePlan" /> op.</summary>
 /// <remarks>
 /// Drie invalshoeken voor hetzelfde besluit: een expliciete opdracht van de gebruiker (wat
-/// hij aanwees, plus de afstammelingen), de toegangsregels van afspraak 5, en de meekomende
-/// voorouderlijke paden van afspraak 6. Alles wat meekomt komt uit de bron zelf.
+/// hij aanwees, plus de afstammelingen), de toegangsregels, en de meekomende
+/// voorouderlijke paden. Alles wat meekomt komt uit de bron zelf.
 /// </remarks>
 public static class BronSelecteerder
 {
@@ -131,7 +131,7 @@ public static class BronSelecteerder
             ? []
             : mappen.Where(m => !toegankelijkheid.IsToegankelijk(m.Id)).Select(m => m.Id).ToHashSet();
         var toegangsMeldingen = new List<Melding>();
-        ExportToegangsFilter.MeldRootsVanVerwijderdeDeelbomen(mappen, verwijderdeMapIds, toegangsMeldingen);
+        ExportToegangsFilter.MeldWortelsVanVerwijderdeDeelbomen(mappen, verwijderdeMapIds, toegangsMeldingen);
         var behoudenMappen = mappen.Where(m => !verwijderdeMapIds.Contains(m.Id)).ToList();
         var afstammelingen = opdracht is null
             ? []

@@ -79,7 +79,7 @@ public static class ExportToegangsFilter {
     /// Meldt alleen de wortels van verwijderde deelbomen; een verwijderde map waarvan de ouder
     /// ook verwijderd is, wordt niet apart gemeld.
     /// </summary>
-    internal static void MeldRootsVanVerwijderdeDeelbomen(
+    internal static void MeldWortelsVanVerwijderdeDeelbomen(
         IReadOnlyList<BronMap> mappen,
         HashSet<int> verwijderdeMapIds,
         List<Melding> meldingen

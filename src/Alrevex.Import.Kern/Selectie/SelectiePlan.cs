@@ -225,10 +225,10 @@ public sealed class SelectiePlan : IDisposable
             schrijfKeuze.Parameters[0].Value = plaats;
             schrijfKeuze.Parameters[1].Value = ord;
             schrijfKeuze.ExecuteNonQuery();
-            if (mapId is { } mapId2)
+            if (mapId is { } persoonMapId)
             {
                 // De map van een gekozen persoon is ook nodig.
-                benodigdeMapIds.Add(mapId2);
+                benodigdeMapIds.Add(persoonMapId);
             }
         }
     }
@@ -236,7 +236,7 @@ public sealed class SelectiePlan : IDisposable
     private (IReadOnlyList<MeegetrokkenRegel>, long) TrekOudersMee(SqliteConnection verbinding, IBronInhoud inhoud,
         int aantalKeuzes, HashSet<int> benodigdeMapIds)
     {
-        var ouderSoorten = SelectieSql.Lijst([9, 12, 8]);
+        var ouderSoorten = SelectieSql.Lijst([(int)BronHoroscoopSoort.Composiet, (int)BronHoroscoopSoort.Combine, (int)BronHoroscoopSoort.Synastrie]);
         // Per kaart twee takken: de eerste ouder en de tweede.
         string Kant(int slot) => $"""
             SELECT kk.i AS ki, {slot} AS slot, kk.ouder{slot} AS ouder, kk.persoon AS persoon, kk.volgnummer AS volgnummer, kk.soort AS soort,
@@ -505,7 +505,7 @@ public sealed class SelectiePlan : IDisposable
             BouwRang(verbinding);
             _rangVanId ??= Maak(verbinding, RangVanIdSql, "$id");
             _rangVanId.Parameters[0].Value = persoonId;
-            return ((object?)_rangVanId.ExecuteScalar()) is not long rang ? 0 : (int)rang;
+            return _rangVanId.ExecuteScalar() is not long rang ? 0 : (int)rang;
         });
     }
 
