@@ -114,11 +114,11 @@ public sealed class DatabaseSchrijver
         using var verbinding = Open();
         using var opdracht = verbinding.CreateCommand();
         opdracht.CommandText = "SELECT Voornaam, Tussenvoegsels, Achternaam FROM Personen WHERE Id = $id";
-        var id = opdracht.Parameters.Add("$id", SqliteType.Integer);
+        var idParameter = opdracht.Parameters.Add("$id", SqliteType.Integer);
         foreach (var persoonId in ids)
         {
             ct.ThrowIfCancellationRequested();
-            id.Value = persoonId;
+            idParameter.Value = persoonId;
             using var lezer = opdracht.ExecuteReader();
             if (!lezer.Read())
             {
