@@ -6,7 +6,7 @@ namespace Alrevex.Import.Plan;
 /// <summary>
 /// Produceert de ECHTE <see cref="IVrijeRuimte"/>-bron: de vrije ruimte van
 /// het volume dat het pad draagt, uit
-/// <see cref="DriveInfo.AvailableFreeSpace"/> (H9).
+/// <see cref="DriveInfo.AvailableFreeSpace"/>.
 ///
 /// <para>Het getal is een bovengrens: quota, reserveopslag en andere
 /// processen kunnen minder beschikbaar maken. Getoetst via
@@ -23,7 +23,7 @@ public sealed class SchijfVrijeRuimte : IVrijeRuimte
             var vergelijking = OperatingSystem.IsWindows()
                 ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 
-            // Het pad kiest het ENIGE volume waar het op staat (H9): een
+            // Het pad kiest het ENIGE volume waar het op staat: een
             // pad op één schijf wordt nooit met de vrije ruimte van een ANDER
             // volume onderzocht. Het volume met de langste wortelmap die het
             // pad omvat; bij gelijkheid het eerst gerapporteerde volume.

@@ -3,20 +3,20 @@ using System;
 namespace Alrevex.Import.Plan;
 
 /// <summary>
-/// De schijfruimte-vuistregel (P22): de doeldatabase groeit behalve door de
-/// datapatch ook door de <em>indexering</em> (FTS5, de geneste-set-index
-/// <c>C_PER_META</c>) — vuistregel: <see cref="Factor"/> maal de bronbestands-
+/// De schijfruimte-vuistregel: de doeldatabase groeit behalve door de
+/// gegevens zelf ook door de <em>indexen</em> (op Personen, Horoscopen en
+/// Logboeknotities) — vuistregel: <see cref="Factor"/> maal de bronbestands-
 /// grootte, prudent.
 /// </summary>
 public static class Schijfruimte
 {
-    /// <summary>Vuistregelfactor: indexstructuren (FTS + nsm) kunnen de herkomst
+    /// <summary>Vuistregelfactor: de indexen kunnen de herkomst
     /// (met eventuele kopie tijdens de eerste import) net zo groot naderen.</summary>
     public const int Factor = 2;
 
     /// <summary>
     /// Toetst de vereiste vrije ruimte aan wat er <em>daadwerkelijk</em> is, per
-    /// volume (H9). Het werkbestand en de doeldatabase leven vaak op
+    /// volume. Het werkbestand en de doeldatabase leven vaak op
     /// VERSCHILLENDE volumes: beide worden onderzocht via de
     /// <see cref="IVrijeRuimte"/>-bron; een onleesbaar volume wordt niet als
     /// tekort geworpen (geen fout door ontbrekende informatie).
