@@ -65,12 +65,12 @@ public sealed class ImportPlanner
                     gedaan++;
                     if (persoon.IsLosseUurhoek) continue;
 
-                    var melding = (Melding m) => opslag.VoegMelding(PlanStroom.Persoon, m);
+                    var meld = (Melding m) => opslag.VoegMelding(PlanStroom.Persoon, m);
                     var kaarten = inhoud.HoroscopenVan(persoon.Id).OrderBy(h => h.Volgnummer).ToList();
-                    var radix = Radix(persoon, melding);
+                    var radix = Radix(persoon, meld);
                     if (radix is null)
                     {
-                        melding(new Melding(MeldingSoort.AfgeleideVerlorenBijOntbrekendeRadix, persoon.VolledigeNaam,
+                        meld(new Melding(MeldingSoort.AfgeleideVerlorenBijOntbrekendeRadix, persoon.VolledigeNaam,
                             kaarten.Count.ToString(CultureInfo.InvariantCulture), persoon.Id));
                         continue;
                     }
@@ -81,7 +81,7 @@ public sealed class ImportPlanner
                     foreach (var bron in kaarten)
                     {
                         if (!NeemtMee(bron, opties)) continue;
-                        var kaart = Kaart(bron, persoon, radix, inhoud.OudersExpliciet, bepaler, melding);
+                        var kaart = Kaart(bron, persoon, radix, inhoud.OudersExpliciet, bepaler, meld);
                         if (kaart is null) continue;
 
                         volgnummers.Add(bron.Volgnummer);
@@ -126,17 +126,17 @@ public sealed class ImportPlanner
                 {
                     ct.ThrowIfCancellationRequested();
                     uurhoeken++;
-                    var melding = (Melding m) => opslag.VoegMelding(PlanStroom.Uurhoek, m);
-                    var kaart = Uurhoekkaart(uurhoek, melding);
+                    var meld = (Melding m) => opslag.VoegMelding(PlanStroom.Uurhoek, m);
+                    var kaart = Uurhoekkaart(uurhoek, meld);
                     if (kaart is null) continue;
 
                     switch (opties.Vragenstellers?.GetValueOrDefault(uurhoek.Id))
                     {
                         case null:
-                            melding(new Melding(MeldingSoort.UurhoekZonderVragensteller, kaart.Label, null, uurhoek.Id));
+                            meld(new Melding(MeldingSoort.UurhoekZonderVragensteller, kaart.Label, null, uurhoek.Id));
                             break;
                         case UurhoekOverslaan:
-                            melding(new Melding(MeldingSoort.UurhoekOvergeslagen, kaart.Label, null, uurhoek.Id));
+                            meld(new Melding(MeldingSoort.UurhoekOvergeslagen, kaart.Label, null, uurhoek.Id));
                             break;
                         case BestaandeVragensteller bestaand:
                             opslag.VoegBijBestaandeToe(new GeplandeUurhoekBijBestaande(bestaand.PersoonId, bestaand.Naam, kaart));
@@ -148,7 +148,7 @@ public sealed class ImportPlanner
                             horoscopen++;
                             break;
                         case VragenstellerUitImport:
-                            melding(new Melding(MeldingSoort.VragenstellerNietBeschikbaar, kaart.Label, null, uurhoek.Id));
+                            meld(new Melding(MeldingSoort.VragenstellerNietBeschikbaar, kaart.Label, null, uurhoek.Id));
                             break;
                         case NieuweVragensteller nieuw:
                             var sleutel = (nieuw.Naam, mappen.IndexVoor(uurhoek.MapId));

@@ -74,7 +74,7 @@ public sealed class ImportUitvoerder
         {
             // Ontbreekt de database, dan wordt eerst een lege aangemaakt.
             try { DatabaseAanmaker.MaakVersDatabaseBestand(Schrijver.DatabasePad); }
-            catch (Exception ex) when (ex is System.IO.IOException or InvalidOperationException or UnauthorizedAccessException)
+            catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
             {
                 return new ImportVerslag(ImportUitkomst.AanmakenMislukt, waarden.AanmakenMislukt(Schrijver.DatabasePad, ex.Message));
             }
@@ -89,7 +89,7 @@ public sealed class ImportUitvoerder
         if (aanwezig == DatabaseAanwezigheid.BestaatAl)
         {
             try { backup = DatabaseBackup.Maak(Schrijver.DatabasePad, BackupMap, tijdstipUtc); }
-            catch (Exception ex) when (ex is System.IO.IOException or InvalidOperationException or UnauthorizedAccessException)
+            catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
             {
                 return new ImportVerslag(ImportUitkomst.BackupMislukt, waarden.BackupMislukt(ex.Message));
             }
