@@ -39,11 +39,11 @@ internal static partial class MacOSVoorkeurstaal
         if (!OperatingSystem.IsMacOS())
             return null;
 
-        return LeesEerstePreferredLanguage();
+        return LeesEersteVoorkeurstaal();
     }
 
     [SupportedOSPlatform("macos")]
-    private static unsafe string? LeesEerstePreferredLanguage()
+    private static unsafe string? LeesEersteVoorkeurstaal()
     {
         var talenLijst = CFLocaleCopyPreferredLanguages();
         if (talenLijst == 0)
@@ -54,15 +54,15 @@ internal static partial class MacOSVoorkeurstaal
             if (CFArrayGetCount(talenLijst) <= 0)
                 return null;
 
-            var talenTekst = CFArrayGetValueAtIndex(talenLijst, 0);
-            if (talenTekst == 0)
+            var eersteTaal = CFArrayGetValueAtIndex(talenLijst, 0);
+            if (eersteTaal == 0)
                 return null;
 
             Span<byte> buffer = stackalloc byte[64];
             bool gelukt;
             fixed (byte* bufferPointer = buffer)
             {
-                gelukt = CFStringGetCString(talenTekst, bufferPointer, buffer.Length, KCFStringEncodingUtf8);
+                gelukt = CFStringGetCString(eersteTaal, bufferPointer, buffer.Length, KCFStringEncodingUtf8);
             }
 
             if (!gelukt)

@@ -456,7 +456,7 @@ namespace Alrevex.Import.Teksten
         public string SluitWachtOpWerk => "The window will close as soon as the work has stopped.";
         public string RapportOpslaan => "Save report…";
 
-        public string RapportTitel(System.DateTime moment) =>
+        public string RapportTitel(DateTime moment) =>
             "Import: " + moment.ToString("dddd d MMMM yyyy, HH:mm", Cultuur);
 
         public string RapportBron => "Source";
