@@ -118,11 +118,11 @@ public sealed partial class HoofdVenster : WizardHostVenster
 		IReadOnlyList<IStorageFile> gekozen = await StorageProvider.OpenFilePickerAsync(
 			new FilePickerOpenOptions
 			{
-				Title = _model.Teksten.KiesAstroscoopBestand,
+				Title = _model.Teksten.KiesBronbestand,
 				AllowMultiple = false,
 				FileTypeFilter =
 				[
-					new FilePickerFileType(_model.Teksten.AstroscoopDatabase)
+					new FilePickerFileType(_model.Teksten.OndersteundeBronbestanden)
 					{
 						// Alle extensies van de relevante bronnen samen
 						Patterns = new List<string>(_model.RelevanteBronnen

@@ -258,9 +258,9 @@ public interface IImportTeksten
     string RapportMeldingenAfgekapt(int getoond, long totaal);
     string OnverwachteFout { get; }
 
-    string KiesAstroscoopBestand { get; }
+    string KiesBronbestand { get; }
     string KiesDatabase { get; }
-    string AstroscoopDatabase { get; }
+    string OndersteundeBronbestanden { get; }
     string AlrevexDatabase { get; }
     string AlleBestanden { get; }
     string Tekstbestand { get; }

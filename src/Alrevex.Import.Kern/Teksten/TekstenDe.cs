@@ -337,9 +337,9 @@ public sealed class TekstenDe : IImportTeksten {
 
 	public string OnverwachteFout => "Es ist etwas Unerwartetes schiefgegangen, und der Import wurde abgebrochen.";
 
-	public string KiesAstroscoopBestand => "Quelldatei wählen";
+	public string KiesBronbestand => "Quelldatei wählen";
 	public string KiesDatabase => "Alrevex-Datenbank wählen";
-	public string AstroscoopDatabase => "Unterstützte Quelldateien";
+	public string OndersteundeBronbestanden => "Unterstützte Quelldateien";
 	public string AlrevexDatabase => "Alrevex-Datenbank";
 	public string AlleBestanden => "Alle Dateien";
 	public string Tekstbestand => "Textdatei";

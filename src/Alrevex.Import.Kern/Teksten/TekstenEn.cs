@@ -494,9 +494,9 @@ namespace Alrevex.Import.Teksten
         public string OnverwachteFout =>
             "Something unexpected went wrong and the import was aborted.";
 
-        public string KiesAstroscoopBestand => "Choose the source file";
+        public string KiesBronbestand => "Choose the source file";
         public string KiesDatabase => "Choose the Alrevex database";
-        public string AstroscoopDatabase => "Supported source files";
+        public string OndersteundeBronbestanden => "Supported source files";
         public string AlrevexDatabase => "Alrevex database";
         public string AlleBestanden => "All files";
         public string Tekstbestand => "Text file";

@@ -340,9 +340,9 @@ public sealed class TekstenFr : IImportTeksten {
 
 	public string OnverwachteFout => "Un problème inattendu est survenu et l’importation a été interrompue.";
 
-	public string KiesAstroscoopBestand => "Choisir le fichier source";
+	public string KiesBronbestand => "Choisir le fichier source";
 	public string KiesDatabase => "Choisir la base de données Alrevex";
-	public string AstroscoopDatabase => "Fichiers sources pris en charge";
+	public string OndersteundeBronbestanden => "Fichiers sources pris en charge";
 	public string AlrevexDatabase => "Base de données Alrevex";
 	public string AlleBestanden => "Tous les fichiers";
 	public string Tekstbestand => "Fichier texte";

@@ -667,7 +667,7 @@ public sealed class TekstenNl : IImportTeksten
     public string OnverwachteFout => "Er is iets onverwachts misgegaan en de import is afgebroken.";
 
     /// <inheritdoc />
-    public string KiesAstroscoopBestand => "Kies het bronbestand";
+    public string KiesBronbestand => "Kies het bronbestand";
 
     /// <inheritdoc />
     public string KiesDatabase => "Kies de database van Alrevex";
@@ -675,7 +675,7 @@ public sealed class TekstenNl : IImportTeksten
     // --- Bestandskeuze en meldingen ---
 
     /// <inheritdoc />
-    public string AstroscoopDatabase => "Ondersteunde bronbestanden";
+    public string OndersteundeBronbestanden => "Ondersteunde bronbestanden";
 
     /// <inheritdoc />
     public string AlrevexDatabase => "Alrevex-database";
