@@ -227,7 +227,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     private IBronInhoud LeesTekst(Stream stroom, TekstToewijzing toewijzing, CancellationToken ct, IProgress<ImportVoortgang>? voortgang)
         => LeesTekstbestand?.Invoke(stroom, toewijzing, GrootsteTekstregel, ct, voortgang)
-           ?? TekstBronLezer.LeesStroom(stroom, toewijzing, 32768, null, 1000, GrootsteTekstregel, ct, voortgang);
+           ?? TekstBronLezer.LeesStroom(stroom, toewijzing, TekstRegelStroom.StandaardBlokGrootte, null, MeldingOpslag.StandaardDrempel, GrootsteTekstregel, ct, voortgang);
 
     /// <summary>De regel onder een <em>leesfout</em>.</summary>
     private string? LeesFoutTekst(BronLeesFoutException? fout) => fout?.Soort switch

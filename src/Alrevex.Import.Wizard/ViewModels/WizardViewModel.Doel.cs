@@ -493,7 +493,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         try
         {
             (IReadOnlyList<Melding> eerste, long totaal) = await this.OpAchtergrond(() =>
-                MeldingSamenvatting.EersteEnTotaal(AlleRapportMeldingen(droogloop, geschreven), 1_000),
+                MeldingSamenvatting.EersteEnTotaal(AlleRapportMeldingen(droogloop, geschreven), RapportMaxMeldingen),
                 CancellationToken.None);
 
             this._rapportEerste = eerste;

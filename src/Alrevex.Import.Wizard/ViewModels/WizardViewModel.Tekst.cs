@@ -36,7 +36,7 @@ public sealed partial class WizardViewModel
             verkenning = await OpAchtergrond(() =>
             {
                 using var stroom = OpenTekstbestand(pad);
-                return TekstBronVerkenner.VerkenStroom(stroom, opties, 32768, GrootsteTekstregel, ct);
+                return TekstBronVerkenner.VerkenStroom(stroom, opties, TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, ct);
             }, ct);
         }
         catch (OperationCanceledException)

@@ -49,10 +49,10 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 // bestand met precies wat hier gelezen is, en niet met wat ondertussen gezet is.
                 var standVanaf = BestandsStand.Van(pad);
                 using FileStream bestand = OpenTekstbestand(pad);
-                var tekensetVerkenning = TekstTekensetHerkenner.HerkenStroom(bestand, 32768, ct);
+                var tekensetVerkenning = TekstTekensetHerkenner.HerkenStroom(bestand, TekstRegelStroom.StandaardBlokGrootte, ct);
                 bestand.Position = 0;
                 var toewijzingsverkenning = VerkenTekstbestand?.Invoke(bestand)
-                    ?? TekstBronVerkenner.VerkenStroom(bestand, null, 32768, GrootsteTekstregel, ct);
+                    ?? TekstBronVerkenner.VerkenStroom(bestand, null, TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, ct);
                 return (tekensetVerkenning, toewijzingsverkenning, standVanaf);
             }, ct);
         }
@@ -141,7 +141,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             using FileStream bestand = OpenTekstbestand(_tekstBestandPad);
             // Van het begin: de voorbeeldregels zijn de eerste niet-lege regels van het bestand.
-            return Alrevex.Import.Tekst.TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), 32768, GrootsteTekstregel, CancellationToken.None)
+            return TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, CancellationToken.None)
                 .Where(r => r.Trim().Length > 0)
                 .Take(20)
                 .Select(r => (IReadOnlyList<string>)Alrevex.Import.Tekst.TekstRegelOntleder.Ontleed(r, indeling))
@@ -415,7 +415,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 using IBronInhoud preview = LeesTekst(bestand, toewijzing, ct, voortgang);
                 stand?.ControleerOngewijzigd(pad, "tekst");
                 return (
-                    preview.AllePersonen(1000).Count(p => p.HeeftBruikbareGeboortegegevens),
+                    preview.AllePersonen(BronInhoudExtensies.StandaardPagina).Count(p => p.HeeftBruikbareGeboortegegevens),
                     MeldingSamenvatting.Groepeer(preview.Meldingen(), ct));
             }, ct);
         }

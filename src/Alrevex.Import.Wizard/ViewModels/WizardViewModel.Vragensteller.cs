@@ -198,7 +198,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>Of de vragenstel-stap getoond wordt.</summary>
     public bool IsVragensteller => Stap == WizardStap.Vragensteller;
 
-    public bool VragenstellerVeelUurhoeken => _vragenAantal > 1000;
+    public bool VragenstellerVeelUurhoeken => _vragenAantal > VragenstellerVoorstelGrens;
 
     public string VragenstellerVeelUurhoekenTekst => Teksten.VragenstellerVeelUurhoeken(_vragenAantal);
 
@@ -283,7 +283,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             LaadVragenstellerKandidaten();
 
             // Onder duizend uurhoeken wordt alles meteen bekeken.
-            if (_vragenAantal <= 1000)
+            if (_vragenAantal <= VragenstellerVoorstelGrens)
             {
                 for (var index = 0L; index < _vragenAantal; index++)
                 {
@@ -359,7 +359,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 rij.NieuweNaam = standaard.NieuweNaam;
                 rij.IsOvergenomen = standaard.Vast;
             }
-            else if (_vragenAantal <= 1000 || (_vragenAllesVoorgesteld && !_vragenOntbreekt!.Contains(index)))
+            else if (_vragenAantal <= VragenstellerVoorstelGrens || (_vragenAllesVoorgesteld && !_vragenOntbreekt!.Contains(index)))
             {
                 StelKeuzeVoor(rij, uurhoek.VolledigeNaam);
             }

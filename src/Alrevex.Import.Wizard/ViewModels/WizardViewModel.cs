@@ -376,7 +376,7 @@ public sealed partial class WizardViewModel
 
 	/// <summary>De grootste lengte van een tekstregel die gelezen wordt.</summary>
 	public long GrootsteTekstregel
-	{ get; init; } = 16L * 1024 * 1024;
+	{ get; init; } = BronGrenzen.GrootsteTekstregel;
 
 	private readonly object _naamIndexSlot = new();
 	private IBronInhoud? _vragenInhoud;
