@@ -30,9 +30,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     {
         try
         {
-            return string.IsNullOrEmpty(BronBestand) ? 0L : new System.IO.FileInfo(BronBestand).Length;
+            return string.IsNullOrEmpty(BronBestand) ? 0L : new FileInfo(BronBestand).Length;
         }
-        catch (Exception ex) when (ex is System.IO.IOException or UnauthorizedAccessException) { return 0L; }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { return 0L; }
     }
 
     public bool OmhullendeMapIsBewerkbaar => this.OnderEenNieuweMap;
@@ -433,7 +433,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private void ControleerDoelRuimte()
     {
         long bronBytes = this.BronBestandGrootte();
-        this._doelRuimteTekort = Alrevex.Import.Plan.Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase!, this.VrijeRuimte);
+        this._doelRuimteTekort = Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase!, this.VrijeRuimte);
         this._doelNodigBytes = bronBytes > 0L ? bronBytes * 2L : 0L;
         this._doelVrijeBytes = bronBytes > 0L ? this.VrijeRuimte.VrijeBytes(this.DoelDatabase!) : null;
         this.OnPropertyChanged(nameof(this.DoelRuimteToelichting));

@@ -13,7 +13,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>
     /// Zet de wizard terug op de bronstap met de gegeven leesfout van het tekstbestand.
     /// </summary>
-    private void WijsTekstbestandAf(Alrevex.Import.Bron.BronLeesFoutException fout)
+    private void WijsTekstbestandAf(BronLeesFoutException fout)
     {
         WisTekstPijplijn();
         ZetInhoud(null);
@@ -56,7 +56,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 return (tekensetVerkenning, toewijzingsverkenning, standVanaf);
             }, ct);
         }
-        catch (Alrevex.Import.Bron.BronLeesFoutException)
+        catch (BronLeesFoutException)
         {
             WisTekstPijplijn();
             throw;
@@ -144,10 +144,10 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             return TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, CancellationToken.None)
                 .Where(r => r.Trim().Length > 0)
                 .Take(20)
-                .Select(r => (IReadOnlyList<string>)Alrevex.Import.Tekst.TekstRegelOntleder.Ontleed(r, indeling))
+                .Select(r => (IReadOnlyList<string>)TekstRegelOntleder.Ontleed(r, indeling))
                 .ToList();
         }
-        catch (Alrevex.Import.Bron.BronLeesFoutException fout)
+        catch (BronLeesFoutException fout)
         {
             // Hetzelfde eindpunt als elke andere mislukte lezing.
             WijsTekstbestandAf(fout);
@@ -431,7 +431,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             OnPropertyChanged(nameof(KanVooruit));
             return;
         }
-        catch (Alrevex.Import.Bron.BronLeesFoutException fout)
+        catch (BronLeesFoutException fout)
         {
             if (!IsHuidig(generatie))
             {
@@ -446,8 +446,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             {
                 return;
             }
-            WijsTekstbestandAf(new Alrevex.Import.Bron.BronLeesFoutException(
-                Alrevex.Import.Bron.BronLeesFoutSoort.Onverwacht,
+            WijsTekstbestandAf(new BronLeesFoutException(
+                BronLeesFoutSoort.Onverwacht,
                 fout.Message,
                 0,
                 0,

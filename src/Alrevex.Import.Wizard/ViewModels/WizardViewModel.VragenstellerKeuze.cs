@@ -181,7 +181,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// De regels zijn doorgenummerd over alle uurhoek-pagina's van de bron, zodat de bouwer zelf
     /// bepaalt welke regel bij welke persoon hoort.
     /// </summary>
-    private Func<IBronInhoud, System.Threading.CancellationToken,
+    private Func<IBronInhoud, CancellationToken,
             Dictionary<int, VragenstellerKeuze>?> MaakVragenstellerKeuzeBouwer()
     {
         if (_vragenAantal == 0)
