@@ -343,7 +343,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             _bronPersonen = Telling(inhoud.AantalPersonen);
             _bronMappen = inhoud.Mappen.Count;
             _bronHoroscopen = Telling(inhoud.AantalHoroscopen);
-            _bronVerweesd = TelWezen(inhoud);
+            _bronVerweesd = TelVerweesd(inhoud);
             _bronToestand = BronToestandSoort.Gevonden;
         }
         catch (Exception) when (!IsHuidig(generatie))
@@ -416,7 +416,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private static int Telling(long aantal) => (int)Math.Min(aantal, int.MaxValue);
 
     /// <summary>Telt de horoscopen zonder persoon die ook niet bij een losse uurhoek horen.</summary>
-    private static int TelWezen(IBronInhoud inhoud)
+    private static int TelVerweesd(IBronInhoud inhoud)
     {
         HashSet<int>? losseIds = null;
         var aantal = 0;

@@ -202,7 +202,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         return true;
     }
 
-    private static TekstVeldSoort SuggestVeldSoort(string kopNaam, IReadOnlyList<string> voorbeeldwaarden)
+    private static TekstVeldSoort StelVeldSoortVoor(string kopNaam, IReadOnlyList<string> voorbeeldwaarden)
     {
         if (!string.IsNullOrWhiteSpace(kopNaam))
         {
@@ -336,11 +336,11 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         if (this._droogloop is not { } droogloop)
         { return; }
 
-        Dictionary<int, string> opties = this.BeveiligdeMappen
+        Dictionary<int, string> pincodes = this.BeveiligdeMappen
                                .Where(r => PincodeHasher.IsGeldigePincode(r.Pincode))
                                .ToDictionary(r => r.MapIndex, r => r.Pincode);
 
-        droogloop.ZetNieuwePincodes(opties);
+        droogloop.ZetNieuwePincodes(pincodes);
     }
 
     /// <summary>Vult de lijst van beveiligde mappen opnieuw uit het plan; al ingevulde pincodes blijven per mapnaam behouden.</summary>
@@ -657,11 +657,11 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
         try
         {
-            string back = Path.Combine(Path.GetDirectoryName(this.DoelDatabase!) ?? ".", "backups");
+            string backupMap = Path.Combine(Path.GetDirectoryName(this.DoelDatabase!) ?? ".", "backups");
             var aanvraag = new ImportUitvoerAanvraag(
                 droogloop,
                 this.DoelDatabase!,
-                back,
+                backupMap,
                 DateTime.UtcNow,
                 this.Teksten,
                 this.BronBestandGrootte(),

@@ -179,11 +179,11 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             k => (k.Soort, k.OmkerenTeken));
 
         TekstKolommen.Clear();
-        var dataRijen = BerekenVoorbeeldregels();
-        var breedste = dataRijen.Count > 0 ? dataRijen.Max(r => r.Count) : 0;
-        var kopregel = TekstHeeftKopregel && dataRijen.Count > 0 ? dataRijen[0] : null;
+        var voorbeeldregels = BerekenVoorbeeldregels();
+        var breedste = voorbeeldregels.Count > 0 ? voorbeeldregels.Max(r => r.Count) : 0;
+        var kopregel = TekstHeeftKopregel && voorbeeldregels.Count > 0 ? voorbeeldregels[0] : null;
         // Een kopregel levert geen voorbeelden voor de kolommen.
-        var datarijen = TekstHeeftKopregel && dataRijen.Count > 0 ? dataRijen.Skip(1).ToList() : dataRijen;
+        var datarijen = TekstHeeftKopregel && voorbeeldregels.Count > 0 ? voorbeeldregels.Skip(1).ToList() : voorbeeldregels;
         for (var index = 0; index < breedste; index++)
         {
             var voorbeelden = datarijen
@@ -196,7 +196,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             var naam = kopwaarde.Length > 0 ? kopwaarde : Teksten.ToewijzingKolomZonderKop(index + 1);
             var (soort, omkeren) = vastgelegdeSoort.TryGetValue(index, out var eerder)
                 ? eerder
-                : (SuggestVeldSoort(kopwaarde.Length > 0 ? kopwaarde : null, voorbeelden), false);
+                : (StelVeldSoortVoor(kopwaarde.Length > 0 ? kopwaarde : null, voorbeelden), false);
 
             var kolom = new TekstKolomWeergave(index, naam, voorbeelden, soort, VeldSoortOpties) { OmkerenTeken = omkeren };
             kolom.PropertyChanged += (_, _) => VerversTekstPreview();

@@ -211,12 +211,12 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 return 0;
             }
 
-            var mislukt = 0L;
+            var nogTeKiezen = 0L;
             foreach (var rij in _vragenGepind.Values)
             {
                 if (!rij.IsBruikbaar)
                 {
-                    mislukt++;
+                    nogTeKiezen++;
                 }
             }
 
@@ -226,20 +226,20 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             var buiten = tot + 1 - geopend;
             if (!_vragenAllesVoorgesteld)
             {
-                mislukt += buiten;
+                nogTeKiezen += buiten;
             }
             else
             {
-                mislukt += _vragenOntbreekt!.LongCount(index => index <= tot && !_vragenGepind.ContainsKey(index));
+                nogTeKiezen += _vragenOntbreekt!.LongCount(index => index <= tot && !_vragenGepind.ContainsKey(index));
             }
 
             if (standaard is { IsBruikbaar: false })
             {
                 var buitenRijen = _vragenGepind.Keys.LongCount(index => index > standaard.Vanaf);
-                mislukt += (_vragenAantal - 1) - standaard.Vanaf - buitenRijen;
+                nogTeKiezen += (_vragenAantal - 1) - standaard.Vanaf - buitenRijen;
             }
 
-            return Math.Max(0, mislukt);
+            return Math.Max(0, nogTeKiezen);
         }
     }
 
@@ -312,23 +312,22 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>
-    /// De rij op een index: uit het gepinde of uit de spoelbak, en zo niet dan opnieuw uit de bron.
+    /// De rij op een index: uit de gepinde rijen of uit de cache, en zo niet dan opnieuw uit de bron.
     /// </summary>
     private VragenstellerRij RijOp(int index)
     {
-        var i = index;
-        if (_vragenGepind.TryGetValue(i, out var rij) || _vragenCache.TryGetValue(i, out rij))
+        if (_vragenGepind.TryGetValue(index, out var rij) || _vragenCache.TryGetValue(index, out rij))
         {
             return rij;
         }
 
-        rij = MaakRij(i);
+        rij = MaakRij(index);
         if (_vragenCache.Count >= RijCacheMaximum)
         {
             _vragenCache.Clear();
         }
 
-        _vragenCache[i] = rij;
+        _vragenCache[index] = rij;
         return rij;
     }
 
@@ -452,9 +451,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     {
         lock (_naamIndexSlot)
         {
-            if (_naamIndex is { } bekend && string.Equals(bekend.Item1, doelPad, StringComparison.OrdinalIgnoreCase))
+            if (_naamIndex is { } bekend && string.Equals(bekend.DoelPad, doelPad, StringComparison.OrdinalIgnoreCase))
             {
-                return bekend.Item2;
+                return bekend.Index;
             }
 
             var index = schrijver.LeesNaamIndex(ct);

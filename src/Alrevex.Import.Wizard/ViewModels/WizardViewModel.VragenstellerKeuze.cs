@@ -207,26 +207,26 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         return (inhoud, ct) =>
         {
             var keuzes = new Dictionary<int, VragenstellerKeuze>();
-            foreach ((long index, IReadOnlyList<BronPersoon> personen) in inhoud.LosseUurhoekPaginas(
+            foreach ((long begin, IReadOnlyList<BronPersoon> personen) in inhoud.LosseUurhoekPaginas(
                          UurhoekPagina))
             {
                 for (int i = 0; i < personen.Count; i++)
                 {
                     ct.ThrowIfCancellationRequested();
-                    long wereldwijd = index + i;
+                    long index = begin + i;
 
                     // De bepaling vangt pas aan bij de regel na het ingestelde startpunt.
                     VragenstellerKeuze? gekozen;
-                    if (standaard is not null && wereldwijd > standaard.Vanaf
-                        && (standaard.Vast || !gepind.ContainsKey(wereldwijd)))
+                    if (standaard is not null && index > standaard.Vanaf
+                        && (standaard.Vast || !gepind.ContainsKey(index)))
                     {
                         gekozen = standaardKeuze;
                     }
-                    else if (gepind.TryGetValue(wereldwijd, out VragenstellerKeuze? pinbaar))
+                    else if (gepind.TryGetValue(index, out VragenstellerKeuze? gepindeKeuze))
                     {
-                        gekozen = pinbaar;
+                        gekozen = gepindeKeuze;
                     }
-                    else if (alles && !ontbreekt.Contains(wereldwijd))
+                    else if (alles && !ontbreekt.Contains(index))
                     {
                         // Automatisch voorstel, aan de hand van het gekozen doel.
                         (VragenstellerSoort soort, VragenstellerKandidaat? kandidaat, string nieuweNaam) =

@@ -175,13 +175,13 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
       string NieuweNaam,
       bool Vast);
 
-  private static void SchrijfRegel(string tekst, ref RapportSchrijver b)
+  private static void SchrijfRegel(string tekst, ref RapportSchrijver rapport)
   {
-    if (!b.eerste)
+    if (!rapport.eerste)
     {
-      b.schrijver.Write(Environment.NewLine);
+      rapport.schrijver.Write(Environment.NewLine);
     }
-    b.schrijver.Write(tekst);
-    b.eerste = false;
+    rapport.schrijver.Write(tekst);
+    rapport.eerste = false;
   }
 }

@@ -384,7 +384,7 @@ public sealed partial class WizardViewModel
 	private long _vragenAantal;
 	private VragenStandaard _vragenStandaard;
 	private bool _vragenAllesVoorgesteld;
-	private (string Station, BestaandeNaamIndex Index)? _naamIndex;
+	private (string DoelPad, BestaandeNaamIndex Index)? _naamIndex;
 
 	private readonly Dictionary<long, VragenstellerRij> _vragenGepind = new();
 	private readonly Dictionary<long, VragenstellerRij> _vragenCache = new();

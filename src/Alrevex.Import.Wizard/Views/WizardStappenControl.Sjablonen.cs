@@ -10,14 +10,14 @@ public sealed partial class WizardStappenControl : UserControl
     /// <summary>Geeft de lijsten waarvoor een bouwer bestaat hun regelsjabloon.</summary>
     private void KoppelSjablonen()
     {
-        Sjabloon<TekstDatumVolgordeWeergave>("DatumOptieLijst", BouwDatumvolgordeOptie);
-        Sjabloon<string>("TekstMeldingLijst", BouwTekstRegel);
-        Sjabloon<BoomRegel>("VoorbeeldLijst", BouwIngesprongenRegel);
-        Sjabloon<string>("WaarschuwingLijst", BouwLijstRegel);
-        Sjabloon<BeveiligdeMapRij>("PincodeLijst", BouwPincodeRegel);
+        ZetSjabloon<TekstDatumVolgordeWeergave>("DatumOptieLijst", BouwDatumvolgordeOptie);
+        ZetSjabloon<string>("TekstMeldingLijst", BouwTekstRegel);
+        ZetSjabloon<BoomRegel>("VoorbeeldLijst", BouwIngesprongenRegel);
+        ZetSjabloon<string>("WaarschuwingLijst", BouwLijstRegel);
+        ZetSjabloon<BeveiligdeMapRij>("PincodeLijst", BouwPincodeRegel);
     }
 
-    private void Sjabloon<T>(string naam, Func<Control> bouw)
+    private void ZetSjabloon<T>(string naam, Func<Control> bouw)
     {
         if (this.FindControl<ItemsControl>(naam) is { } lijst)
         {
