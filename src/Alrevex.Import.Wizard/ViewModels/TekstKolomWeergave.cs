@@ -154,7 +154,7 @@ public sealed class VragenstellerLijst :
             System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
 
     /// <summary>Alle rijen, van nul tot het aantal.</summary>
-    public System.Collections.Generic.IEnumerator<VragenstellerRij> GetEnumerator()
+    public IEnumerator<VragenstellerRij> GetEnumerator()
     {
         var totaal = Count;
         for (var i = 0; i < totaal; i++)

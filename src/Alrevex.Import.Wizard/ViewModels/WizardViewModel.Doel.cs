@@ -420,7 +420,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>De toelichting bij de ruimtetoets: welke rol te kort komt, en wat nodig is tegen wat er vrij is.</summary>
-    public string DoelRuimteToelichting => (this._doelRuimteTekort is { } tekort)
+    public string DoelRuimteToelichting => this._doelRuimteTekort is { } tekort
                 ? this.Teksten.SchijfruimteTekort(tekort.Rol, tekort.Pad, tekort.NodigBytes, tekort.VrijBytes)
                 : ((!this._doelVrijeBytes.HasValue || this._doelNodigBytes <= 0L)
                         ? string.Empty
@@ -465,8 +465,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             try
             {
-                var controle = new DatabaseSchrijver(this.DoelDatabase!);
-                controle.ControleerGeschiktheid();
+                new DatabaseSchrijver(this.DoelDatabase!).ControleerGeschiktheid();
 
                 this.DoelIsGeschikt = true;
                 this._doelToestand = DoelToestandSoort.Geschikt;

@@ -173,8 +173,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>Bouwt de <see cref="TekstKolommen"/>-lijst opnieuw uit de huidige indelingskeuze en behoudt eerdere keuzes per kolom.</summary>
     private void HerbouwTekstKolommen()
     {
-        // Leg de huidige keuzes voor mee — zij overleven het herbouwen.
-        var vastgelegdeSoort = TekstKolommen.ToDictionary(
+        // Leg de huidige keuzes vast: zij overleven het herbouwen.
+        var vastgelegdeKeuzes = TekstKolommen.ToDictionary(
             k => k.Index,
             k => (k.Soort, k.OmkerenTeken));
 
@@ -194,7 +194,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 ? kopregel[index].Trim()
                 : string.Empty;
             var naam = kopwaarde.Length > 0 ? kopwaarde : Teksten.ToewijzingKolomZonderKop(index + 1);
-            var (soort, omkeren) = vastgelegdeSoort.TryGetValue(index, out var eerder)
+            var (soort, omkeren) = vastgelegdeKeuzes.TryGetValue(index, out var eerder)
                 ? eerder
                 : (StelVeldSoortVoor(kopwaarde.Length > 0 ? kopwaarde : null, voorbeelden), false);
 
