@@ -519,12 +519,12 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             if (_tekstTekensetHerkenning is not { } herkenning) return string.Empty;
 
             var bestandIsUtf8 = herkenning.Tekenset is UTF8Encoding;
-            var gekozen = TekensetNaam(bestandIsUtf8);
-            var uitKeuze = TekensetNaam(TekstIsUtf8);
-            if (bestandIsUtf8 != TekstIsUtf8) return Teksten.ToewijzingTekensetHandmatig(gekozen, uitKeuze);
+            var herkend = TekensetNaam(bestandIsUtf8);
+            var gekozen = TekensetNaam(TekstIsUtf8);
+            if (bestandIsUtf8 != TekstIsUtf8) return Teksten.ToewijzingTekensetHandmatig(herkend, gekozen);
             return herkenning.IsAanname
-                ? Teksten.ToewijzingTekensetAanname(gekozen)
-                : Teksten.ToewijzingTekensetZeker(gekozen);
+                ? Teksten.ToewijzingTekensetAanname(herkend)
+                : Teksten.ToewijzingTekensetZeker(herkend);
         }
     }
 

@@ -222,8 +222,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
             var standaard = _vragenStandaard;
             var tot = standaard?.Vanaf ?? _vragenAantal - 1;
-            var geopend = _vragenGepind.Keys.LongCount(index => index <= tot);
-            var buiten = tot + 1 - geopend;
+            var gepind = _vragenGepind.Keys.LongCount(index => index <= tot);
+            var buiten = tot + 1 - gepind;
             if (!_vragenAllesVoorgesteld)
             {
                 nogTeKiezen += buiten;
