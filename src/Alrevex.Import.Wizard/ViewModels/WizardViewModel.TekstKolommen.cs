@@ -36,7 +36,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private async Task InitialiseerTekstPijplijnAsync(string pad, CancellationToken ct)
     {
         _tekstBestandPad = pad;
-        _tekstKopregelIsAangepast = false; // reset voor deze verkenning — eerste laden
+        _tekstKopregelIsAangepast = false; // een nieuw bestand: de kopregel is nog niet met de hand gekozen
 
         TekstTekensetVerkenning tekenset;
         TekstVerkenning verkenning;

@@ -177,7 +177,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>
-    /// Bouwer voor alle vragensteller-regels samen: één voor de hele import in plaats van per boek.
+    /// Bouwer voor alle vragensteller-regels samen: één voor de hele import in plaats van per pagina.
     /// De regels zijn doorgenummerd over alle uurhoek-pagina's van de bron, zodat de bouwer zelf
     /// bepaalt welke regel bij welke persoon hoort.
     /// </summary>
