@@ -227,7 +227,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     private IBronInhoud LeesTekst(Stream stroom, TekstToewijzing toewijzing, CancellationToken ct, IProgress<ImportVoortgang>? voortgang)
         => LeesTekstbestand?.Invoke(stroom, toewijzing, GrootsteTekstregel, ct, voortgang)
-           ?? TekstBronLezer.LeesStroom(stroom, toewijzing, 32768, null, 1000, GrootsteTekstregel, ct, voortgang);
+           ?? TekstBronLezer.LeesStroom(stroom, toewijzing, TekstRegelStroom.StandaardBlokGrootte, null, MeldingOpslag.StandaardDrempel, GrootsteTekstregel, ct, voortgang);
 
     /// <summary>De regel onder een <em>leesfout</em>.</summary>
     private string? LeesFoutTekst(BronLeesFoutException? fout) => fout?.Soort switch
@@ -343,7 +343,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             _bronPersonen = Telling(inhoud.AantalPersonen);
             _bronMappen = inhoud.Mappen.Count;
             _bronHoroscopen = Telling(inhoud.AantalHoroscopen);
-            _bronVerweesd = TelWezen(inhoud);
+            _bronVerweesd = TelVerweesd(inhoud);
             _bronToestand = BronToestandSoort.Gevonden;
         }
         catch (Exception) when (!IsHuidig(generatie))
@@ -416,7 +416,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private static int Telling(long aantal) => (int)Math.Min(aantal, int.MaxValue);
 
     /// <summary>Telt de horoscopen zonder persoon die ook niet bij een losse uurhoek horen.</summary>
-    private static int TelWezen(IBronInhoud inhoud)
+    private static int TelVerweesd(IBronInhoud inhoud)
     {
         HashSet<int>? losseIds = null;
         var aantal = 0;
@@ -519,12 +519,12 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             if (_tekstTekensetHerkenning is not { } herkenning) return string.Empty;
 
             var bestandIsUtf8 = herkenning.Tekenset is UTF8Encoding;
-            var gekozen = TekensetNaam(bestandIsUtf8);
-            var uitKeuze = TekensetNaam(TekstIsUtf8);
-            if (bestandIsUtf8 != TekstIsUtf8) return Teksten.ToewijzingTekensetHandmatig(gekozen, uitKeuze);
+            var herkend = TekensetNaam(bestandIsUtf8);
+            var gekozen = TekensetNaam(TekstIsUtf8);
+            if (bestandIsUtf8 != TekstIsUtf8) return Teksten.ToewijzingTekensetHandmatig(herkend, gekozen);
             return herkenning.IsAanname
-                ? Teksten.ToewijzingTekensetAanname(gekozen)
-                : Teksten.ToewijzingTekensetZeker(gekozen);
+                ? Teksten.ToewijzingTekensetAanname(herkend)
+                : Teksten.ToewijzingTekensetZeker(herkend);
         }
     }
 

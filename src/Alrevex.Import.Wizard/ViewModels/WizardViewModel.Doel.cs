@@ -30,9 +30,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     {
         try
         {
-            return string.IsNullOrEmpty(BronBestand) ? 0L : new System.IO.FileInfo(BronBestand).Length;
+            return string.IsNullOrEmpty(BronBestand) ? 0L : new FileInfo(BronBestand).Length;
         }
-        catch (Exception ex) when (ex is System.IO.IOException or UnauthorizedAccessException) { return 0L; }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { return 0L; }
     }
 
     public bool OmhullendeMapIsBewerkbaar => this.OnderEenNieuweMap;
@@ -202,7 +202,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         return true;
     }
 
-    private static TekstVeldSoort SuggestVeldSoort(string kopNaam, IReadOnlyList<string> voorbeeldwaarden)
+    private static TekstVeldSoort StelVeldSoortVoor(string kopNaam, IReadOnlyList<string> voorbeeldwaarden)
     {
         if (!string.IsNullOrWhiteSpace(kopNaam))
         {
@@ -336,11 +336,11 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         if (this._droogloop is not { } droogloop)
         { return; }
 
-        Dictionary<int, string> opties = this.BeveiligdeMappen
+        Dictionary<int, string> pincodes = this.BeveiligdeMappen
                                .Where(r => PincodeHasher.IsGeldigePincode(r.Pincode))
                                .ToDictionary(r => r.MapIndex, r => r.Pincode);
 
-        droogloop.ZetNieuwePincodes(opties);
+        droogloop.ZetNieuwePincodes(pincodes);
     }
 
     /// <summary>Vult de lijst van beveiligde mappen opnieuw uit het plan; al ingevulde pincodes blijven per mapnaam behouden.</summary>
@@ -420,7 +420,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>De toelichting bij de ruimtetoets: welke rol te kort komt, en wat nodig is tegen wat er vrij is.</summary>
-    public string DoelRuimteToelichting => (this._doelRuimteTekort is { } tekort)
+    public string DoelRuimteToelichting => this._doelRuimteTekort is { } tekort
                 ? this.Teksten.SchijfruimteTekort(tekort.Rol, tekort.Pad, tekort.NodigBytes, tekort.VrijBytes)
                 : ((!this._doelVrijeBytes.HasValue || this._doelNodigBytes <= 0L)
                         ? string.Empty
@@ -433,7 +433,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private void ControleerDoelRuimte()
     {
         long bronBytes = this.BronBestandGrootte();
-        this._doelRuimteTekort = Alrevex.Import.Plan.Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase!, this.VrijeRuimte);
+        this._doelRuimteTekort = Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase!, this.VrijeRuimte);
         this._doelNodigBytes = bronBytes > 0L ? bronBytes * 2L : 0L;
         this._doelVrijeBytes = bronBytes > 0L ? this.VrijeRuimte.VrijeBytes(this.DoelDatabase!) : null;
         this.OnPropertyChanged(nameof(this.DoelRuimteToelichting));
@@ -465,8 +465,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             try
             {
-                var controle = new DatabaseSchrijver(this.DoelDatabase!);
-                controle.ControleerGeschiktheid();
+                new DatabaseSchrijver(this.DoelDatabase!).ControleerGeschiktheid();
 
                 this.DoelIsGeschikt = true;
                 this._doelToestand = DoelToestandSoort.Geschikt;
@@ -493,7 +492,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         try
         {
             (IReadOnlyList<Melding> eerste, long totaal) = await this.OpAchtergrond(() =>
-                MeldingSamenvatting.EersteEnTotaal(AlleRapportMeldingen(droogloop, geschreven), 1_000),
+                MeldingSamenvatting.EersteEnTotaal(AlleRapportMeldingen(droogloop, geschreven), RapportMaxMeldingen),
                 CancellationToken.None);
 
             this._rapportEerste = eerste;
@@ -657,11 +656,11 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
         try
         {
-            string back = Path.Combine(Path.GetDirectoryName(this.DoelDatabase!) ?? ".", "backups");
+            string backupMap = Path.Combine(Path.GetDirectoryName(this.DoelDatabase!) ?? ".", "backups");
             var aanvraag = new ImportUitvoerAanvraag(
                 droogloop,
                 this.DoelDatabase!,
-                back,
+                backupMap,
                 DateTime.UtcNow,
                 this.Teksten,
                 this.BronBestandGrootte(),

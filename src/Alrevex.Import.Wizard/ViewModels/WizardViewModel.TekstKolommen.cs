@@ -13,7 +13,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>
     /// Zet de wizard terug op de bronstap met de gegeven leesfout van het tekstbestand.
     /// </summary>
-    private void WijsTekstbestandAf(Alrevex.Import.Bron.BronLeesFoutException fout)
+    private void WijsTekstbestandAf(BronLeesFoutException fout)
     {
         WisTekstPijplijn();
         ZetInhoud(null);
@@ -36,7 +36,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private async Task InitialiseerTekstPijplijnAsync(string pad, CancellationToken ct)
     {
         _tekstBestandPad = pad;
-        _tekstKopregelIsAangepast = false; // reset voor deze verkenning — eerste laden
+        _tekstKopregelIsAangepast = false; // een nieuw bestand: de kopregel is nog niet met de hand gekozen
 
         TekstTekensetVerkenning tekenset;
         TekstVerkenning verkenning;
@@ -49,14 +49,14 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 // bestand met precies wat hier gelezen is, en niet met wat ondertussen gezet is.
                 var standVanaf = BestandsStand.Van(pad);
                 using FileStream bestand = OpenTekstbestand(pad);
-                var tekensetVerkenning = TekstTekensetHerkenner.HerkenStroom(bestand, 32768, ct);
+                var tekensetVerkenning = TekstTekensetHerkenner.HerkenStroom(bestand, TekstRegelStroom.StandaardBlokGrootte, ct);
                 bestand.Position = 0;
                 var toewijzingsverkenning = VerkenTekstbestand?.Invoke(bestand)
-                    ?? TekstBronVerkenner.VerkenStroom(bestand, null, 32768, GrootsteTekstregel, ct);
+                    ?? TekstBronVerkenner.VerkenStroom(bestand, null, TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, ct);
                 return (tekensetVerkenning, toewijzingsverkenning, standVanaf);
             }, ct);
         }
-        catch (Alrevex.Import.Bron.BronLeesFoutException)
+        catch (BronLeesFoutException)
         {
             WisTekstPijplijn();
             throw;
@@ -141,13 +141,13 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             using FileStream bestand = OpenTekstbestand(_tekstBestandPad);
             // Van het begin: de voorbeeldregels zijn de eerste niet-lege regels van het bestand.
-            return Alrevex.Import.Tekst.TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), 32768, GrootsteTekstregel, CancellationToken.None)
+            return TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, CancellationToken.None)
                 .Where(r => r.Trim().Length > 0)
                 .Take(20)
-                .Select(r => (IReadOnlyList<string>)Alrevex.Import.Tekst.TekstRegelOntleder.Ontleed(r, indeling))
+                .Select(r => (IReadOnlyList<string>)TekstRegelOntleder.Ontleed(r, indeling))
                 .ToList();
         }
-        catch (Alrevex.Import.Bron.BronLeesFoutException fout)
+        catch (BronLeesFoutException fout)
         {
             // Hetzelfde eindpunt als elke andere mislukte lezing.
             WijsTekstbestandAf(fout);
@@ -173,17 +173,17 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>Bouwt de <see cref="TekstKolommen"/>-lijst opnieuw uit de huidige indelingskeuze en behoudt eerdere keuzes per kolom.</summary>
     private void HerbouwTekstKolommen()
     {
-        // Leg de huidige keuzes voor mee — zij overleven het herbouwen.
-        var vastgelegdeSoort = TekstKolommen.ToDictionary(
+        // Leg de huidige keuzes vast: zij overleven het herbouwen.
+        var vastgelegdeKeuzes = TekstKolommen.ToDictionary(
             k => k.Index,
             k => (k.Soort, k.OmkerenTeken));
 
         TekstKolommen.Clear();
-        var dataRijen = BerekenVoorbeeldregels();
-        var breedste = dataRijen.Count > 0 ? dataRijen.Max(r => r.Count) : 0;
-        var kopregel = TekstHeeftKopregel && dataRijen.Count > 0 ? dataRijen[0] : null;
+        var voorbeeldregels = BerekenVoorbeeldregels();
+        var breedste = voorbeeldregels.Count > 0 ? voorbeeldregels.Max(r => r.Count) : 0;
+        var kopregel = TekstHeeftKopregel && voorbeeldregels.Count > 0 ? voorbeeldregels[0] : null;
         // Een kopregel levert geen voorbeelden voor de kolommen.
-        var datarijen = TekstHeeftKopregel && dataRijen.Count > 0 ? dataRijen.Skip(1).ToList() : dataRijen;
+        var datarijen = TekstHeeftKopregel && voorbeeldregels.Count > 0 ? voorbeeldregels.Skip(1).ToList() : voorbeeldregels;
         for (var index = 0; index < breedste; index++)
         {
             var voorbeelden = datarijen
@@ -194,9 +194,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 ? kopregel[index].Trim()
                 : string.Empty;
             var naam = kopwaarde.Length > 0 ? kopwaarde : Teksten.ToewijzingKolomZonderKop(index + 1);
-            var (soort, omkeren) = vastgelegdeSoort.TryGetValue(index, out var eerder)
+            var (soort, omkeren) = vastgelegdeKeuzes.TryGetValue(index, out var eerder)
                 ? eerder
-                : (SuggestVeldSoort(kopwaarde.Length > 0 ? kopwaarde : null, voorbeelden), false);
+                : (StelVeldSoortVoor(kopwaarde.Length > 0 ? kopwaarde : null, voorbeelden), false);
 
             var kolom = new TekstKolomWeergave(index, naam, voorbeelden, soort, VeldSoortOpties) { OmkerenTeken = omkeren };
             kolom.PropertyChanged += (_, _) => VerversTekstPreview();
@@ -415,7 +415,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 using IBronInhoud preview = LeesTekst(bestand, toewijzing, ct, voortgang);
                 stand?.ControleerOngewijzigd(pad, "tekst");
                 return (
-                    preview.AllePersonen(1000).Count(p => p.HeeftBruikbareGeboortegegevens),
+                    preview.AllePersonen(BronInhoudExtensies.StandaardPagina).Count(p => p.HeeftBruikbareGeboortegegevens),
                     MeldingSamenvatting.Groepeer(preview.Meldingen(), ct));
             }, ct);
         }
@@ -431,7 +431,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             OnPropertyChanged(nameof(KanVooruit));
             return;
         }
-        catch (Alrevex.Import.Bron.BronLeesFoutException fout)
+        catch (BronLeesFoutException fout)
         {
             if (!IsHuidig(generatie))
             {
@@ -446,8 +446,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             {
                 return;
             }
-            WijsTekstbestandAf(new Alrevex.Import.Bron.BronLeesFoutException(
-                Alrevex.Import.Bron.BronLeesFoutSoort.Onverwacht,
+            WijsTekstbestandAf(new BronLeesFoutException(
+                BronLeesFoutSoort.Onverwacht,
                 fout.Message,
                 0,
                 0,

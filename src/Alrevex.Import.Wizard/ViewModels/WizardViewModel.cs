@@ -376,7 +376,7 @@ public sealed partial class WizardViewModel
 
 	/// <summary>De grootste lengte van een tekstregel die gelezen wordt.</summary>
 	public long GrootsteTekstregel
-	{ get; init; } = 16L * 1024 * 1024;
+	{ get; init; } = BronGrenzen.GrootsteTekstregel;
 
 	private readonly object _naamIndexSlot = new();
 	private IBronInhoud? _vragenInhoud;
@@ -384,7 +384,7 @@ public sealed partial class WizardViewModel
 	private long _vragenAantal;
 	private VragenStandaard _vragenStandaard;
 	private bool _vragenAllesVoorgesteld;
-	private (string Station, BestaandeNaamIndex Index)? _naamIndex;
+	private (string DoelPad, BestaandeNaamIndex Index)? _naamIndex;
 
 	private readonly Dictionary<long, VragenstellerRij> _vragenGepind = new();
 	private readonly Dictionary<long, VragenstellerRij> _vragenCache = new();
