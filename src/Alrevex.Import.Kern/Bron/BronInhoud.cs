@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Melding = Alrevex.Import.Meldingen.Melding;
+using Alrevex.Import.Meldingen;
 
 namespace Alrevex.Import.Bron
 {

@@ -1,9 +1,3 @@
-#region
-using Microsoft.Data.Sqlite;
-using NodaTime;
-#endregion
-
-
 namespace Alrevex.Import.Bron;
 
 /// <summary>

@@ -1,11 +1,3 @@
-#region
-using System;
-using System.Linq;
-using Microsoft.Data.Sqlite;
-using NodaTime;
-#endregion
-
-
 namespace Alrevex.Import.Bron;
 
 public sealed record BronPersoon(

@@ -26,6 +26,6 @@ namespace Alrevex.Import.Bron
 
         /// <summary>Waar als dit bronprogramma de gegeven importbron omvat; zonder bronsleutels omvat het elke bron.</summary>
         public bool Omvat(IImportBron bron) =>
-            BronSleutels.Count == 0 || BronSleutels.Contains(bron.Sleutel, System.StringComparer.OrdinalIgnoreCase);
+            BronSleutels.Count == 0 || BronSleutels.Contains(bron.Sleutel, StringComparer.OrdinalIgnoreCase);
     }
 }

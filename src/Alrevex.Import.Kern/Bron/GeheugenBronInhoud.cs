@@ -1,3 +1,5 @@
+using Alrevex.Import.Meldingen;
+
 namespace Alrevex.Import.Bron;
 
 /// <summary>
@@ -108,7 +110,7 @@ public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
     }
 
     /// <inheritdoc/>
-    public IEnumerable<Alrevex.Import.Meldingen.Melding> Meldingen() => _inhoud.Meldingen;
+    public IEnumerable<Melding> Meldingen() => _inhoud.Meldingen;
 
     /// <inheritdoc/>
     public IReadOnlyList<PersoonKop> PersonenInMap(int? mapId, long begin, int aantal) =>

@@ -1,3 +1,5 @@
+using Alrevex.Import.Meldingen;
+
 namespace Alrevex.Import.Bron;
 
 /// <summary>
@@ -79,7 +81,7 @@ public interface IBronInhoud : IDisposable, IPersoonOpzoeker
     /// <summary>
     /// De meldingen die bij het lezen verzameld zijn.
     /// </summary>
-    IEnumerable<Alrevex.Import.Meldingen.Melding> Meldingen();
+    IEnumerable<Melding> Meldingen();
 
     /// <summary>
     /// De mogelijke dubbele personen, per naamgroep.

@@ -10,12 +10,12 @@ namespace Alrevex.Import.Bron
     /// </summary>
     public sealed record KaartDetails(
         string? TijdzoneId = null,
-        Double? Hoogte = null,
+        double? Hoogte = null,
         string? Vraag = null,
-        Double DirectieWaarde = 0,
+        double DirectieWaarde = 0,
         string? DirectieMethode = null,
         string? HeersersOverrideJson = null,
-        Int32? HeersersOverrideVersie = null,
+        int? HeersersOverrideVersie = null,
         IReadOnlyList<BronNotitie>? Notities = null,
         string? RadixLabel = null,
         int ZodiacSysteem = 0,
