@@ -1,5 +1,6 @@
 using System.Globalization;
 using Alrevex.Import.Bron;
+using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
 
 namespace Alrevex.Import.Astroscoop;
@@ -86,7 +87,7 @@ public static class AstroscoopDecoder
             if (radixSiderisch.GetValueOrDefault(bron.Id))
             {
                 meldingen.Add(new Melding(MeldingSoort.AstroscoopAyanamsaOnbekend, bron.VolledigeNaam, BronPersoonId: bron.Id));
-                details = new KaartDetails(ZodiacSysteem: 1, Ayanamsa: 0);
+                details = new KaartDetails(ZodiacSysteem: (int)AlrevexZodiacSysteem.Siderisch, Ayanamsa: 0);
             }
 
             uitkomst.Add(new BronPersoon(
@@ -180,7 +181,7 @@ public static class AstroscoopDecoder
                 gedeeltes.Add(string.Empty);
             }
 
-            gedeeltes.AddRange(adresregel!);
+            gedeeltes.AddRange(adresregel);
         }
 
         return gedeeltes.Count == 0 ? null : string.Join(Environment.NewLine, gedeeltes);
@@ -249,7 +250,7 @@ public static class AstroscoopDecoder
         }
 
         meldingen.Add(new Melding(MeldingSoort.AstroscoopAyanamsaOnbekend, label, BronPersoonId: rij.PersoonId));
-        return new KaartDetails(ZodiacSysteem: 1, Ayanamsa: 0);
+        return new KaartDetails(ZodiacSysteem: (int)AlrevexZodiacSysteem.Siderisch, Ayanamsa: 0);
     }
 
     private static double? EigenCoordinaat(int? ddmmss, CoordinaatOmrekening omrekening)
@@ -268,7 +269,7 @@ public static class AstroscoopDecoder
     /// </summary>
     private static DateTime? LokaalMoment(AstroscoopHoroscoop rij, BronHoroscoopSoort soort)
     {
-        if (soort is BronHoroscoopSoort.Solaar or BronHoroscoopSoort.Ingres || soort == BronHoroscoopSoort.Harmonisch)
+        if (soort is BronHoroscoopSoort.Solaar or BronHoroscoopSoort.Ingres or BronHoroscoopSoort.Harmonisch)
         {
             return null;
         }

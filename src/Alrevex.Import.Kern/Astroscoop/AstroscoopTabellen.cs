@@ -1,7 +1,7 @@
 namespace Alrevex.Import.Astroscoop;
 
 /// <summary>
-/// De bestandsnamen van de platte tabellen in het Astroscoop-archief, zonder uitbreiding.
+/// De namen van de tabellen in Data.mdb.
 /// </summary>
 public static class AstroscoopTabellen
 {

@@ -52,15 +52,15 @@ public sealed class MomentBepaler : IDisposable
         var doelLengte = ZonLengte(geboorteUtc);
 
         // Zelfde maand en dag als bij de geboorte, in het gekozen jaar — zo
-        // ligt het startgokken dicht bij het antwoord. Een 29ste februari
+        // ligt de startgok dicht bij het antwoord. Een 29ste februari
         // wordt in andere jaren de 28ste.
         var geboorte = geboorteUtc.UtcDateTime;
         var dag      = Math.Min(geboorte.Day, DateTime.DaysInMonth(jaar, geboorte.Month));
 
-        var gokken = new DateTime(jaar, geboorte.Month, dag,
+        var startGok = new DateTime(jaar, geboorte.Month, dag,
             geboorte.Hour, geboorte.Minute, geboorte.Second, DateTimeKind.Utc);
 
-        return ZoekLengte(NaarJuliaanseDag(new DateTimeOffset(gokken)), doelLengte);
+        return ZoekLengte(NaarJuliaanseDag(new DateTimeOffset(startGok)), doelLengte);
     }
 
     /// <summary>
@@ -79,9 +79,9 @@ public sealed class MomentBepaler : IDisposable
         };
 
         // Startgok op de gebruikelijke datum; Newton-Raphson doet de rest.
-        var gokken = new DateTime(jaar, maand, dag, 12, 0, 0, DateTimeKind.Utc);
+        var startGok = new DateTime(jaar, maand, dag, 12, 0, 0, DateTimeKind.Utc);
 
-        return ZoekLengte(NaarJuliaanseDag(new DateTimeOffset(gokken)), doelLengte);
+        return ZoekLengte(NaarJuliaanseDag(new DateTimeOffset(startGok)), doelLengte);
     }
 
     /// <summary>Zoekt het moment waarop de zon op de doellengte staat.</summary>

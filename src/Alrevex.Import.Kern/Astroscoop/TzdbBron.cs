@@ -38,16 +38,16 @@ internal static class UitgebreideTzdbBron
     /// <summary>
     /// Zoekt <c>resources/tzdb.nzd</c>, omhoog vanaf de gegeven map.
     /// </summary>
-    private static string? ZoekPadOmhoogVan(string startDir)
+    private static string? ZoekPadOmhoogVan(string startMap)
     {
-        var direct = Path.GetFullPath(Path.Combine(startDir, "..", "Resources", "resources", "tzdb.nzd"));
+        var direct = Path.GetFullPath(Path.Combine(startMap, "..", "Resources", "resources", "tzdb.nzd"));
 
         if (File.Exists(direct))
         {
             return direct;
         }
 
-        var map = new DirectoryInfo(startDir);
+        var map = new DirectoryInfo(startMap);
 
         for (var n = 0; map is not null && n < 8; map = map.Parent, n++)
         {

@@ -1,7 +1,7 @@
 namespace Alrevex.Import.Astroscoop;
 
 /// <summary>
-/// Wat de programmaschaal hoort te weten over de tijdzoneverzameling.
+/// Wat het programma hoort te weten over de tijdzoneverzameling.
 /// </summary>
 public static class TzdbControle
 {
