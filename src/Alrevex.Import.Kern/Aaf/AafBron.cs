@@ -1,6 +1,4 @@
-using System.Collections.Concurrent;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Meldingen;
 using Alrevex.Import.Plan;

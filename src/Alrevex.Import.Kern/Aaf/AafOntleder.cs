@@ -161,7 +161,7 @@ public static class AafOntleder
         {
             // Na een SUB-chunk horen de volgende chunks bij een subrecord;
             // die slaan we over, de SUB-id's worden bij het record gemeld.
-            if (ProbeerSubrecord(id))
+            if (IsSubrecordId(id))
             {
                 _subrecords.Add(id);
                 _inSubrecord = true;
@@ -189,16 +189,16 @@ public static class AafOntleder
             }
         }
 
-        private static bool ProbeerSubrecord(string id)
+        private static bool IsSubrecordId(string id)
         {
             // Een subrecord-id is SUB, een of meer cijfers en een underscore.
-            const int recordNummerLengte = 3;
+            const int voorvoegselLengte = 3;
             if (!id.StartsWith("SUB", StringComparison.OrdinalIgnoreCase))
                 return false;
             var liggendStreepje = id.IndexOf('_');
-            if (liggendStreepje <= recordNummerLengte)
+            if (liggendStreepje <= voorvoegselLengte)
                 return false;
-            return id[recordNummerLengte..liggendStreepje]
+            return id[voorvoegselLengte..liggendStreepje]
                 .All(char.IsAsciiDigit);
         }
 

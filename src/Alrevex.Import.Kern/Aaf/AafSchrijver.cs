@@ -63,7 +63,7 @@ public sealed class AafSchrijver : IExportFormaat
 
         VoegVerliesMeldingenToe(inhoud, meldingen);
 
-        foreach (BronPersoon persoon in inhoud.AllePersonen(1000))
+        foreach (BronPersoon persoon in inhoud.AllePersonen(BronInhoudExtensies.StandaardPagina))
         {
             ct.ThrowIfCancellationRequested();
             if (persoon.IsLosseUurhoek || FictieveVragensteller.Herkent(persoon, inhoud.HoroscopenVan(persoon.Id)))

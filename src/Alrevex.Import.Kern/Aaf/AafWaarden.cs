@@ -1,4 +1,5 @@
 using System.Globalization;
+using Alrevex.Import.Uitwissel;
 
 namespace Alrevex.Import.Aaf;
 
@@ -11,24 +12,24 @@ public static class AafWaarden
     /// Leest een datum als dag.maand.jaar, met eventueel een <c>j</c> (juliaans) of <c>g</c>
     /// (gregoriaans) erachter; zonder die letter geldt vóór 15 oktober 1582 de juliaanse kalender.
     /// </summary>
-    public static bool ProbeerDatum(string tekst, out System.DateTime datum)
+    public static bool ProbeerDatum(string tekst, out DateTime datum)
     {
         datum = default;
-        string delen = tekst.Trim();
-        if (delen.Length == 0)
+        string schoon = tekst.Trim();
+        if (schoon.Length == 0)
         {
             return false;
         }
 
-        char letter = char.ToLowerInvariant(delen[^1]);
-        bool kunstest = letter == 'j';
+        char letter = char.ToLowerInvariant(schoon[^1]);
+        bool juliaansOpgegeven = letter == 'j';
         bool gregoriaans = letter == 'g';
-        if (kunstest || gregoriaans)
+        if (juliaansOpgegeven || gregoriaans)
         {
-            delen = delen[..^1];
+            schoon = schoon[..^1];
         }
 
-        string[] onderdelen = delen.Split('.');
+        string[] onderdelen = schoon.Split('.');
         if (onderdelen.Length != 3)
         {
             return false;
@@ -46,15 +47,15 @@ public static class AafWaarden
             return false;
         }
 
-        bool juliaans = kunstest || (!gregoriaans && IsVoorDeKalenderhervorming(jaar, maand, dag));
+        bool juliaans = juliaansOpgegeven || (!gregoriaans && IsVoorDeKalenderhervorming(jaar, maand, dag));
         try
         {
             datum = juliaans
-                ? new System.DateTime(jaar, maand, dag, new JulianCalendar())
-                : new System.DateTime(jaar, maand, dag);
+                ? new DateTime(jaar, maand, dag, new JulianCalendar())
+                : new DateTime(jaar, maand, dag);
             return true;
         }
-        catch (System.ArgumentOutOfRangeException)
+        catch (ArgumentOutOfRangeException)
         {
             return false;
         }
@@ -71,21 +72,21 @@ public static class AafWaarden
     /// <summary>
     /// Leest een tijd als uren, minuten en seconden, gescheiden door <c>:</c> of <c>h</c>.
     /// </summary>
-    public static bool ProbeerTijd(string tekst, out System.TimeSpan tijd)
+    public static bool ProbeerTijd(string tekst, out TimeSpan tijd)
     {
         tijd = default;
-        string delen = tekst.Trim().Replace('h', ':');
-        if (delen.EndsWith(':'))
+        string schoon = tekst.Trim().Replace('h', ':');
+        if (schoon.EndsWith(':'))
         {
-            delen = delen[..^1];
+            schoon = schoon[..^1];
         }
 
-        if (delen.Length == 0)
+        if (schoon.Length == 0)
         {
             return false;
         }
 
-        string[] onderdelen = delen.Split(':');
+        string[] onderdelen = schoon.Split(':');
         if (onderdelen.Length is < 1 or > 3)
         {
             return false;
@@ -113,7 +114,7 @@ public static class AafWaarden
             return false;
         }
 
-        tijd = new System.TimeSpan(uren, minuten, seconden);
+        tijd = new TimeSpan(uren, minuten, seconden);
         return true;
     }
 
@@ -124,110 +125,110 @@ public static class AafWaarden
     public static bool ProbeerCoordinaat(string tekst, char positief, char negatief, double maximum, out double graden)
     {
         graden = 0;
-        string delen = tekst.Trim().ToLowerInvariant();
-        if (delen.Length == 0)
+        string schoon = tekst.Trim().ToLowerInvariant();
+        if (schoon.Length == 0)
         {
             return false;
         }
 
-        int richting = delen.IndexOfAny([positief, negatief]);
+        int richting = schoon.IndexOfAny([positief, negatief]);
         if (richting < 0)
         {
-            return double.TryParse(delen.Replace(":", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out double nul) && nul == 0;
+            return double.TryParse(schoon.Replace(":", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out double nul) && nul == 0;
         }
 
-        if (!int.TryParse(delen[..richting], NumberStyles.Integer, CultureInfo.InvariantCulture, out int geheel))
+        if (!int.TryParse(schoon[..richting], NumberStyles.Integer, CultureInfo.InvariantCulture, out int geheel))
         {
             return false;
         }
 
-        string indruk = delen[(richting + 1)..];
-        int indrukgraden = 0;
-        int alrevexgrens = 0;
-        if (indruk.Length > 0)
+        string resttekst = schoon[(richting + 1)..];
+        int minuten = 0;
+        int seconden = 0;
+        if (resttekst.Length > 0)
         {
-            string[] indrukstok = indruk.Split(':');
-            if (indrukstok.Length > 2)
+            string[] onderdelen = resttekst.Split(':');
+            if (onderdelen.Length > 2)
             {
                 return false;
             }
 
-            if (!int.TryParse(indrukstok[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out indrukgraden))
+            if (!int.TryParse(onderdelen[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out minuten))
             {
                 return false;
             }
 
-            if (indrukstok.Length > 1 && !int.TryParse(indrukstok[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out alrevexgrens))
+            if (onderdelen.Length > 1 && !int.TryParse(onderdelen[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out seconden))
             {
                 return false;
             }
         }
 
-        if (geheel < 0 || indrukgraden is < 0 or > 59 || alrevexgrens is < 0 or > 59)
+        if (geheel < 0 || minuten is < 0 or > 59 || seconden is < 0 or > 59)
         {
             return false;
         }
 
-        graden = geheel + (indrukgraden / 60.0) + (alrevexgrens / 3600.0);
-        if (delen[richting] == negatief)
+        graden = geheel + minuten / 60.0 + seconden / 3600.0;
+        if (schoon[richting] == negatief)
         {
             graden = -graden;
         }
 
-        return System.Math.Abs(graden) <= maximum;
+        return Math.Abs(graden) <= maximum;
     }
 
     /// <summary>
     /// Bepaalt de afwijking van de wereldtijd uit het offsetveld en de tijdsoort; bij tijdsoort
     /// <c>L</c> de plaatselijke middentijd uit de lengtegraad. <c>null</c> als dat niet lukt.
     /// </summary>
-    public static System.TimeSpan? Afwijking(string? offsetTekst, string tijdsoort, double? lengtegraad)
+    public static TimeSpan? Afwijking(string? offsetTekst, string tijdsoort, double? lengtegraad)
     {
-        string schema = tijdsoort.Trim();
-        if (schema is "L" or "l")
+        string soort = tijdsoort.Trim();
+        if (soort is "L" or "l")
         {
             return lengtegraad is not double graden
                 ? null
-                : Alrevex.Import.Uitwissel.CexfTijdHelper.LmtAfwijking(graden);
+                : CexfTijdHelper.LmtAfwijking(graden);
         }
 
-        if (offsetTekst is null || !ProbeerOffset(offsetTekst, out System.TimeSpan offset))
+        if (offsetTekst is null || !ProbeerOffset(offsetTekst, out TimeSpan offset))
         {
             return null;
         }
 
-        System.TimeSpan tijdkomling = schema switch
+        TimeSpan zomertijd = soort switch
         {
-            "1" or "w" or "W" => System.TimeSpan.FromHours(1),
-            "2" => System.TimeSpan.FromHours(2),
-            "h" or "H" => System.TimeSpan.FromMinutes(30),
-            _ => System.TimeSpan.Zero,
+            "1" or "w" or "W" => TimeSpan.FromHours(1),
+            "2" => TimeSpan.FromHours(2),
+            "h" or "H" => TimeSpan.FromMinutes(30),
+            _ => TimeSpan.Zero,
         };
 
-        return offset + tijdkomling;
+        return offset + zomertijd;
     }
 
     /// <summary>
     /// Leest een tijdafstand als uren, <c>h</c>, richting <c>e</c> of <c>w</c> en minuten (eventueel
     /// met seconden).
     /// </summary>
-    public static bool ProbeerOffset(string tekst, out System.TimeSpan offset)
+    public static bool ProbeerOffset(string tekst, out TimeSpan offset)
     {
         offset = default;
-        string delen = tekst.Trim().ToLowerInvariant();
+        string schoon = tekst.Trim().ToLowerInvariant();
 
-        int uurstok = delen.IndexOf('h');
-        if (uurstok < 0)
+        int uurletter = schoon.IndexOf('h');
+        if (uurletter < 0)
         {
             return false;
         }
 
-        if (!int.TryParse(delen[..uurstok], NumberStyles.Integer, CultureInfo.InvariantCulture, out int uren))
+        if (!int.TryParse(schoon[..uurletter], NumberStyles.Integer, CultureInfo.InvariantCulture, out int uren))
         {
             return false;
         }
 
-        string resttekst = delen[(uurstok + 1)..];
+        string resttekst = schoon[(uurletter + 1)..];
         bool negatief = false;
         if (resttekst.Length > 0 && (resttekst[0] == 'e' || resttekst[0] == 'w'))
         {
@@ -239,18 +240,18 @@ public static class AafWaarden
         int seconden = 0;
         if (resttekst.Length > 0)
         {
-            string[] indruk = resttekst.Split(':');
-            if (indruk.Length > 2)
+            string[] onderdelen = resttekst.Split(':');
+            if (onderdelen.Length > 2)
             {
                 return false;
             }
 
-            if (!int.TryParse(indruk[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out minuten))
+            if (!int.TryParse(onderdelen[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out minuten))
             {
                 return false;
             }
 
-            if (indruk.Length > 1 && !int.TryParse(indruk[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out seconden))
+            if (onderdelen.Length > 1 && !int.TryParse(onderdelen[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out seconden))
             {
                 return false;
             }
@@ -261,7 +262,7 @@ public static class AafWaarden
             return false;
         }
 
-        offset = new System.TimeSpan(uren, minuten, seconden);
+        offset = new TimeSpan(uren, minuten, seconden);
         if (negatief)
         {
             offset = -offset;
