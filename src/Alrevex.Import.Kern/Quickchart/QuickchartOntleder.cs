@@ -98,7 +98,7 @@ public static class QuickchartOntleder
         ArgumentNullException.ThrowIfNull(persoon);
         ArgumentNullException.ThrowIfNull(meldingen);
 
-        var zedelijk = new List<Melding>();
+        var meldingenInRegel = new List<Melding>();
         var nummer = 0;
         foreach (var r in regels)
         {
@@ -108,11 +108,11 @@ public static class QuickchartOntleder
             }
 
             nummer++;
-            var p = OntleedRegel(r, nummer, zedelijk);
-            if (zedelijk.Count > 0)
+            var p = OntleedRegel(r, nummer, meldingenInRegel);
+            if (meldingenInRegel.Count > 0)
             {
-                meldingen(zedelijk);
-                zedelijk.Clear();
+                meldingen(meldingenInRegel);
+                meldingenInRegel.Clear();
             }
 
             if (p is not null)
@@ -247,7 +247,7 @@ public static class QuickchartOntleder
     {
         isLmt = false;
         var zone = Veld(regel, 47, 3);
-        if (QuickchartWaarden.IsGemiddeldePlaatselijkeTijd(zone))
+        if (QuickchartWaarden.IsPlaatselijkeTijd(zone))
         {
             if (lengtegraad is not { } lg)
             {

@@ -134,7 +134,7 @@ public static class QuickchartWaarden
     }
 
     /// <summary>Of de zone plaatselijke tijd is: gemiddelde (LMT) of ware (LAT).</summary>
-    public static bool IsGemiddeldePlaatselijkeTijd(string zone) =>
+    public static bool IsPlaatselijkeTijd(string zone) =>
         zone.Trim().ToUpperInvariant() is "LMT" or "LAT";
 
     /// <summary>De afwijking van plaatselijke tijd: vier minuten per graad, oost positief.</summary>
