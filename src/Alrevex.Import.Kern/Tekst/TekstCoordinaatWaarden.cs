@@ -72,7 +72,7 @@ public static partial class TekstCoordinaatWaarden
         {
             return false;
         }
-        if (!GeheelGetalPatroon().IsMatch(opgeschoond))
+        if (!DecimaalGetalPatroon().IsMatch(opgeschoond))
         {
             return false;
         }
@@ -213,7 +213,7 @@ public static partial class TekstCoordinaatWaarden
     }
 
     [GeneratedRegex(@"^[+-]?\d+([.,]\d+)?$")]
-    private static partial Regex GeheelGetalPatroon();
+    private static partial Regex DecimaalGetalPatroon();
 
     /// <summary>
     /// Haalt een patroon op uit <see cref="GraadMinuutLetterPatronen"/> dan wel maakt deze aan en retourneert deze.

@@ -58,16 +58,16 @@ public static class TekstDatumVerkenner
         foreach (var w in waarden)
         {
             // Een ISO-datum leest in elke volgorde hetzelfde en zegt dus niets over de volgorde.
-            if (TekstDatumWaarden.ProbeerIso(w, out _) || !TekstDatumWaarden.ProbeerDrieGetallen(w, out var e1, out var e2, out var e3))
+            if (TekstDatumWaarden.ProbeerIso(w, out _) || !TekstDatumWaarden.ProbeerDrieGetallen(w, out var eerste, out var tweede, out var derde))
                 continue;
 
-            if (e1 < 1000 && e3 >= 1000)
+            if (eerste < 1000 && derde >= 1000)
                 kandidaten.Remove(TekstDatumVolgorde.JaarMaandDag);
-            if (e1 >= 1000 && e3 < 1000)
+            if (eerste >= 1000 && derde < 1000)
                 kandidaten.Remove(TekstDatumVolgorde.DagMaandJaar);
-            if (e2 < 1 || e2 > 12)
+            if (tweede < 1 || tweede > 12)
                 kandidaten.Remove(TekstDatumVolgorde.DagMaandJaar);
-            if (e1 < 1 || e1 > 12)
+            if (eerste < 1 || eerste > 12)
                 kandidaten.Remove(TekstDatumVolgorde.MaandDagJaar);
         }
 

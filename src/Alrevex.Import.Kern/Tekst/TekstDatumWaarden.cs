@@ -54,7 +54,7 @@ public static partial class TekstDatumWaarden
     {
         datum = default;
 
-        var match = MaandnaamEerstPatroon().Match(tekst);
+        var match = DagEerstPatroon().Match(tekst);
         string maand;
         int dag;
         int jaar;
@@ -66,7 +66,7 @@ public static partial class TekstDatumWaarden
         }
         else
         {
-            match = DagEerstPatroon().Match(tekst);
+            match = MaandnaamEerstPatroon().Match(tekst);
             if (!match.Success)
                 return false;
             maand = match.Groups["maand"].Value;
@@ -104,10 +104,10 @@ public static partial class TekstDatumWaarden
         int jaar;
         int maand;
         int dag;
-        if (ProbeerDrieGetallen(schoon, out var e1, out var e2, out var e3))
+        if (ProbeerDrieGetallen(schoon, out var eerste, out var tweede, out var derde))
         {
             // Geordend naar (jaar, maand, dag).
-            (jaar, maand, dag) = Herschik(e1, e2, e3, volgorde);
+            (jaar, maand, dag) = Herschik(eerste, tweede, derde, volgorde);
         }
         else if (!ProbeerAaneengeschrevenGetallen(schoon, volgorde, out jaar, out maand, out dag))
         {
@@ -203,10 +203,10 @@ public static partial class TekstDatumWaarden
     }
 
     [GeneratedRegex(@"(?<dag>\d{1,2})\s+(?<maand>[A-Za-zë]+)\.?,?\s+(?<jaar>\d{4})")]
-    private static partial Regex MaandnaamEerstPatroon();
+    private static partial Regex DagEerstPatroon();
 
     [GeneratedRegex(@"(?<maand>[A-Za-zë]+)\.?\s+(?<dag>\d{1,2}),?\s+(?<jaar>\d{4})")]
-    private static partial Regex DagEerstPatroon();
+    private static partial Regex MaandnaamEerstPatroon();
 
     [GeneratedRegex(@"(?<jaar>\d{4})-(?<maand>\d{1,2})-(?<dag>\d{1,2})")]
     private static partial Regex IsoPatroon();

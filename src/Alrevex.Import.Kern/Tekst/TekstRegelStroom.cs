@@ -103,9 +103,9 @@ public sealed class TekstRegelStroom
             }
             ControleerLengte(eind);
             _huidig.Append(_tekens, _positie, eind);
-            var lengteles = _tekens[_positie + eind];
+            var regeleinde = _tekens[_positie + eind];
             _positie += eind + 1;
-            if (lengteles == '\r')
+            if (regeleinde == '\r')
             {
                 // Een CR, mogelijk het eerste deel van CRLF. Is dat laatste in het blok al te
                 // zien, dan valt het weg. Zo niet pas bij het volgende blok, want het kan over
@@ -163,12 +163,12 @@ public sealed class TekstRegelStroom
         {
             _einde = true;
         }
-        var vlam = aantal == 0;
+        var spoelen = aantal == 0;
         var gelezen = 0;
         while (true)
         {
             _decoder.Convert(_bytes, gelezen, aantal - gelezen, _tekens, _gevuld, _tekens.Length - _gevuld,
-                vlam, out var verbruikt, out var geschreven, out var compleet);
+                spoelen, out var verbruikt, out var geschreven, out var compleet);
             gelezen += verbruikt;
             _gevuld += geschreven;
             if (compleet)

@@ -2,7 +2,7 @@ using System.Text;
 
 namespace Alrevex.Import.Tekst;
 
-/// <summary>Opties voor <see cref="ITekstParser.Verken"/>: een eerdere keuze of aanname.</summary>
+/// <summary>Opties voor <see cref="TekstBronVerkenner.VerkenStroom"/>: een eerdere keuze of aanname.</summary>
 public sealed record TekstVerkenOpties(
     Encoding? Tekenset = null,
     char? Scheidingsteken = null,
