@@ -1,3 +1,9 @@
+using Alrevex.Import.Bron;
+using Alrevex.Import.Meldingen;
+using Alrevex.Import.Plan;
+using Alrevex.Import.Uitwissel;
+using Microsoft.Data.Sqlite;
+
 namespace Alrevex.Import.Tekst;
 
 /// <summary>
@@ -8,41 +14,41 @@ public static class TekstBronLezer
     /// <summary>
     /// Leest de regels van de stroom naar een nieuw werkbestand in de werkmap.
     /// </summary>
-    public static Bron.IBronInhoud LeesStroom(
+    public static IBronInhoud LeesStroom(
         Stream stroom,
         TekstToewijzing toewijzing,
-        int blokGrootte = 32768,
+        int blokGrootte = TekstRegelStroom.StandaardBlokGrootte,
         string? werkWortel = null,
         int meldingDrempel = 1000,
-        long grootsteRegel = 16777216L,
+        long grootsteRegel = BronGrenzen.GrootsteTekstregel,
         CancellationToken ct = default,
-        IProgress<Plan.ImportVoortgang>? voortgang = null)
+        IProgress<ImportVoortgang>? voortgang = null)
     {
         ArgumentNullException.ThrowIfNull(stroom);
         ArgumentNullException.ThrowIfNull(toewijzing);
         ct.ThrowIfCancellationRequested();
-        Uitwissel.Werkbestand opslag = Uitwissel.Werkbestand.MaakOfLeesfout(() => Uitwissel.Werkbestand.InMap(werkWortel, meldingDrempel));
+        Werkbestand opslag = Werkbestand.MaakOfLeesfout(() => Werkbestand.InMap(werkWortel, meldingDrempel));
         return LeesNaarOpslag(stroom, toewijzing, blokGrootte, opslag, grootsteRegel, ct, voortgang);
     }
 
     /// <summary>
     /// De gedeelde doorlopende lezer over het net gevormde opslag.
     /// </summary>
-    internal static Bron.IBronInhoud LeesNaarOpslag(
+    internal static IBronInhoud LeesNaarOpslag(
         Stream stroom,
         TekstToewijzing toewijzing,
         int blokGrootte,
-        Uitwissel.ILeesOpslag opslag,
-        long grootsteRegel = 16777216L,
+        ILeesOpslag opslag,
+        long grootsteRegel = BronGrenzen.GrootsteTekstregel,
         CancellationToken ct = default,
-        IProgress<Plan.ImportVoortgang>? voortgang = null)
+        IProgress<ImportVoortgang>? voortgang = null)
     {
         ArgumentNullException.ThrowIfNull(stroom);
         ArgumentNullException.ThrowIfNull(toewijzing);
         ArgumentNullException.ThrowIfNull(opslag);
         try
         {
-            var melder = new Bron.LeesVoortgangMelder(voortgang, Plan.VoortgangEenheid.Bytes, TotaalBytes(stroom));
+            var melder = new LeesVoortgangMelder(voortgang, VoortgangEenheid.Bytes, TotaalBytes(stroom));
             melder.Meld(0L, true);
             IEnumerable<string> logischeRegels = TekstRegelOntleder.SamenvoegLogischeRegelsLui(
                 TekstRegelStroom.LeesRegels(stroom, toewijzing.Tekenset, blokGrootte, grootsteRegel, ct)
@@ -52,14 +58,14 @@ public static class TekstBronLezer
             IEnumerable<string> dataRegels = toewijzing.HeeftKopregel
                 ? logischeRegels.Skip(1)
                 : logischeRegels;
-            Bron.IBronInhoud inhoud = LeesDataRegels(dataRegels, toewijzing, opslag);
+            IBronInhoud inhoud = LeesDataRegels(dataRegels, toewijzing, opslag);
             melder.Klaar();
             return inhoud;
         }
-        catch (Microsoft.Data.Sqlite.SqliteException fout)
+        catch (SqliteException fout)
         {
             opslag.Dispose();
-            throw Uitwissel.Werkbestand.NaarLeesfout(fout);
+            throw Werkbestand.NaarLeesfout(fout);
         }
         catch
         {
@@ -86,7 +92,7 @@ public static class TekstBronLezer
     /// <summary>
     /// Schrijft de regels uit naar een opslag.
     /// </summary>
-    private static Bron.IBronInhoud LeesDataRegels(IEnumerable<string> dataRegels, TekstToewijzing toewijzing, Uitwissel.ILeesOpslag opslag)
+    private static IBronInhoud LeesDataRegels(IEnumerable<string> dataRegels, TekstToewijzing toewijzing, ILeesOpslag opslag)
     {
         TekstKolomToewijzing? voornaamKolom = toewijzing.VanSoort(TekstVeldSoort.Voornaam).FirstOrDefault();
         TekstKolomToewijzing? achternaamKolom = toewijzing.VanSoort(TekstVeldSoort.Achternaam).FirstOrDefault();
@@ -103,8 +109,8 @@ public static class TekstBronLezer
         TekstKolomToewijzing? mapKolom = toewijzing.VanSoort(TekstVeldSoort.Map).FirstOrDefault();
         TekstKolomToewijzing? submapKolom = toewijzing.VanSoort(TekstVeldSoort.Submap).FirstOrDefault();
 
-        var leesMeldingen = new List<Meldingen.Melding>();
-        var mapMeldingen = new List<Meldingen.Melding>();
+        var leesMeldingen = new List<Melding>();
+        var mapMeldingen = new List<Melding>();
         var mapBouwer = new TekstMapBouwer();
         int volgnummer = 0;
 
@@ -134,14 +140,14 @@ public static class TekstBronLezer
                 .ToList();
             int? mapId = mapBouwer.VoegToe(Waarde(mapKolom), Waarde(submapKolom), mapMeldingen);
 
-            opslag.VoegPersoonToe(new Bron.BronPersoon(
+            opslag.VoegPersoonToe(new BronPersoon(
                 volgnummer, voornaam, tussenvoegsels, achternaam, mapId, datum, tijdzone, lat, lon,
                 Waarde(plaatsKolom) is { Length: > 0 } p ? p : null,
                 Waarde(landKolom) is { Length: > 0 } l ? l : null,
                 notitieDelen.Count > 0 ? string.Join(Environment.NewLine, notitieDelen) : null,
                 geenTijd, null, false));
-            Spoel(opslag, Uitwissel.MeldingStroom.TekstRij, leesMeldingen);
-            Spoel(opslag, Uitwissel.MeldingStroom.TekstMap, mapMeldingen);
+            Spoel(opslag, MeldingStroom.TekstRij, leesMeldingen);
+            Spoel(opslag, MeldingStroom.TekstMap, mapMeldingen);
         }
 
         return opslag.MaakInhoud(mapBouwer.Mappen, false, null, null);
@@ -150,7 +156,7 @@ public static class TekstBronLezer
     /// <summary>
     /// Schrijft de gezette meldingen uit naar het opslag en maakt diens lijst leeg.
     /// </summary>
-    private static void Spoel(Uitwissel.ILeesOpslag opslag, Uitwissel.MeldingStroom stroom, List<Meldingen.Melding> meldingen)
+    private static void Spoel(ILeesOpslag opslag, MeldingStroom stroom, List<Melding> meldingen)
     {
         if (meldingen.Count == 0)
         {
@@ -169,13 +175,13 @@ public static class TekstBronLezer
         {
             return (voornaam, tussenvoegsels.Length > 0 ? tussenvoegsels : null, achternaam);
         }
-        return naamKolom is not null ? ((string voornaam, string? tussenvoegsels, string achternaam))(string.Empty, (string?)null, naam) : ((string voornaam, string? tussenvoegsels, string achternaam))(string.Empty, (string?)null, string.Empty);
+        return naamKolom is not null ? (string.Empty, null, naam) : (string.Empty, null, string.Empty);
     }
 
     /// <summary>
     /// Zet datum en tijd om tot het moment.
     /// </summary>
-    private static (DateTime? datum, bool geenTijd) LeesMoment(string datumTekst, string tijdTekst, TekstKolomToewijzing? datumKolom, TekstDatumVolgorde? volgorde, string naam, int volgnummer, List<Meldingen.Melding> meldingen)
+    private static (DateTime? datum, bool geenTijd) LeesMoment(string datumTekst, string tijdTekst, TekstKolomToewijzing? datumKolom, TekstDatumVolgorde? volgorde, string naam, int volgnummer, List<Melding> meldingen)
     {
         if (datumKolom is null)
         {
@@ -183,7 +189,7 @@ public static class TekstBronLezer
         }
         if (datumTekst.Length == 0 || !TekstDatumWaarden.Probeer(datumTekst, volgorde, out DateTime datum))
         {
-            meldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.OnleesbaarMoment, naam, datumTekst, volgnummer, null));
+            meldingen.Add(new Melding(MeldingSoort.OnleesbaarMoment, naam, datumTekst, volgnummer, null));
             return (null, true);
         }
         TimeSpan tijd = TimeSpan.Zero;
@@ -194,7 +200,7 @@ public static class TekstBronLezer
     /// <summary>
     /// Leest de tijdzone als verschuiving.
     /// </summary>
-    private static TimeSpan? LeesTijdzone(string tekst, TekstKolomToewijzing? kolom, string naam, int volgnummer, List<Meldingen.Melding> meldingen)
+    private static TimeSpan? LeesTijdzone(string tekst, TekstKolomToewijzing? kolom, string naam, int volgnummer, List<Melding> meldingen)
     {
         if (kolom is null || tekst.Length == 0)
         {
@@ -204,14 +210,14 @@ public static class TekstBronLezer
         {
             return tijdzone;
         }
-        meldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.OffsetOnleesbaar, naam, tekst, volgnummer, null));
+        meldingen.Add(new Melding(MeldingSoort.OffsetOnleesbaar, naam, tekst, volgnummer, null));
         return null;
     }
 
     /// <summary>
     /// Zet breedtegraad en lengtegraad om tot een coördinaat.
     /// </summary>
-    private static (double? lat, double? lon) LeesCoordinaten(string breedteTekst, string lengteTekst, TekstKolomToewijzing? breedteKolom, TekstKolomToewijzing? lengteKolom, string naam, int volgnummer, List<Meldingen.Melding> meldingen)
+    private static (double? lat, double? lon) LeesCoordinaten(string breedteTekst, string lengteTekst, TekstKolomToewijzing? breedteKolom, TekstKolomToewijzing? lengteKolom, string naam, int volgnummer, List<Melding> meldingen)
     {
         if (breedteTekst.Length == 0 && lengteTekst.Length == 0)
         {
@@ -223,9 +229,9 @@ public static class TekstBronLezer
         bool lengteGoed = lengteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(lengteTekst, 'E', 'W', 180d, lengteKolom?.OmkerenTeken ?? false, out lon);
         if (breedteGoed && lengteGoed)
         {
-            return ((double? lat, double? lon))(lat, lon);
+            return (lat, lon);
         }
-        meldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.OngeldigeCoordinaat, naam, breedteTekst + " / " + lengteTekst, volgnummer, null));
+        meldingen.Add(new Melding(MeldingSoort.OngeldigeCoordinaat, naam, breedteTekst + " / " + lengteTekst, volgnummer, null));
         return (null, null);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Alrevex.Import.Bron;
 
 namespace Alrevex.Import.Tekst;
 
@@ -69,7 +70,7 @@ public static class TekstBronVerkenner
     /// <exception cref="ArgumentException">Als de stroom niet zoekbaar is.</exception>
     /// <exception cref="OperationCanceledException">Als het annuleringstoken geannuleerd wordt.</exception>
     public static TekstVerkenning VerkenStroom(
-        System.IO.Stream stroom, TekstVerkenOpties? opties = null, int blokGrootte = 32 * 1024, long grootsteRegel = 16L * 1024 * 1024,
+        Stream stroom, TekstVerkenOpties? opties = null, int blokGrootte = TekstRegelStroom.StandaardBlokGrootte, long grootsteRegel = BronGrenzen.GrootsteTekstregel,
         CancellationToken ct = default)
     {
         ArgumentNullException.ThrowIfNull(stroom);
@@ -80,7 +81,7 @@ public static class TekstBronVerkenner
         opties ??= new TekstVerkenOpties();
         long startpositie = stroom.Position;
 
-        /* Pass 1: bepaal de tekenset, tenzij die is opgegeven. */
+        /* Eerste keer: bepaal de tekenset, tenzij die is opgegeven. */
         Encoding codering;
         bool isAanname;
         if (opties.Tekenset is { } afwijkend)
@@ -96,7 +97,7 @@ public static class TekstBronVerkenner
         }
         stroom.Position = startpositie;
 
-        /* Pass 2: bepaal het scheidingsteken en of de regels evenlang zijn. Dit gebeurt in dezelfde run:
+        /* Tweede keer: bepaal het scheidingsteken en of de regels evenlang zijn. Dit gebeurt in dezelfde run:
          * het tellen van scheidingstekens en het meten van regellengtes vereisen geen eerdere uitkomsten. */
         int aantalRegels = 0;
         bool isEvenLang = true;
@@ -147,24 +148,24 @@ public static class TekstBronVerkenner
             ? new TekstIndeling.Gescheiden(teken)
             : null;
         stroom.Position = startpositie;
-        /* Pass 3: lees de niet-lege regels opnieuw, voeg regels samen die binnen aanhalingstekens over meerdere regels lopen
+        /* Derde keer: lees de niet-lege regels opnieuw, voeg regels samen die binnen aanhalingstekens over meerdere regels lopen
          * en ontleed de eerste voorbeeldregels. */
         IEnumerable<string> nietLegeRegels = TekstRegelStroom.LeesRegels(stroom, codering, blokGrootte, grootsteRegel, ct)
-            .Where((string r) => !string.IsNullOrWhiteSpace(r));
+            .Where(r => !string.IsNullOrWhiteSpace(r));
         IEnumerable<string> logischeRegels = indeling is null
             ? nietLegeRegels
             : TekstRegelOntleder.SamenvoegLogischeRegelsLui(nietLegeRegels, indeling, grootsteRegel);
         IReadOnlyList<IReadOnlyList<string>> voorbeeld = logischeRegels
             .Take(VoorbeeldAantal)
-            .Select((string r) => indeling is null ? (IReadOnlyList<string>)new List<string> { r } : TekstRegelOntleder.Ontleed(r, indeling))
+            .Select(r => indeling is null ? new List<string> { r } : TekstRegelOntleder.Ontleed(r, indeling))
             .ToList();
 
         /* Het aantal kolommen is het grootste aantal velden in de voorbeeldregels. */
-        int aantalKolommen = voorbeeld.Count > 0 ? voorbeeld.Max((r) => r.Count) : 0;
+        int aantalKolommen = voorbeeld.Count > 0 ? voorbeeld.Max(r => r.Count) : 0;
         bool heeftKopregel = opties.HeeftKopregel ?? (voorbeeld.Count >= 2 && GokKopregel(voorbeeld));
 
         return new TekstVerkenning(
-            codering, isAanname, indeling, isScheidingstekenZeker, heeftKopregel, (aantalRegels > 0) && isEvenLang,
+            codering, isAanname, indeling, isScheidingstekenZeker, heeftKopregel, aantalRegels > 0 && isEvenLang,
             aantalRegels > 0 && isEvenLang ? eersteLengte : null, aantalKolommen, voorbeeld);
     }
 }

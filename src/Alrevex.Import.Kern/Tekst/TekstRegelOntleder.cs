@@ -1,4 +1,5 @@
 using System.Text;
+using Alrevex.Import.Bron;
 
 namespace Alrevex.Import.Tekst;
 
@@ -31,7 +32,7 @@ public static class TekstRegelOntleder
     public static IEnumerable<string> SamenvoegLogischeRegelsLui(
         IEnumerable<string> fysiekeRegels,
         TekstIndeling indeling,
-        long grootsteRegel = 16L * 1024 * 1024)
+        long grootsteRegel = BronGrenzen.GrootsteTekstregel)
     {
         ArgumentNullException.ThrowIfNull(fysiekeRegels);
         ArgumentNullException.ThrowIfNull(indeling);

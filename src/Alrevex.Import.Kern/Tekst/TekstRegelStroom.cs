@@ -17,7 +17,7 @@ public sealed class TekstRegelStroom
     private readonly Stream _stroom;
     private readonly long _grootsteRegel;
     private readonly CancellationToken _ct;
-    private readonly System.Text.Decoder _decoder;
+    private readonly Decoder _decoder;
     private readonly byte[] _bytes;
     private char[] _tekens;
     private int _positie;
@@ -44,7 +44,7 @@ public sealed class TekstRegelStroom
         Stream stroom,
         Encoding tekenset,
         int blokGrootte = StandaardBlokGrootte,
-        long grootsteRegel = 16L * 1024 * 1024,
+        long grootsteRegel = BronGrenzen.GrootsteTekstregel,
         CancellationToken ct = default)
     {
         ArgumentNullException.ThrowIfNull(stroom);
@@ -139,7 +139,7 @@ public sealed class TekstRegelStroom
     internal static BronLeesFoutException RegelTeGroot(long grootsteRegel) =>
         new(BronLeesFoutSoort.RegelTeGroot,
             $"Een regel in het bestand is langer dan {grootsteRegel} tekens.",
-            0L, grootsteRegel / (1024 * 1024));
+            0L, grootsteRegel / BronGrenzen.Mib);
 
     private string Neem()
     {

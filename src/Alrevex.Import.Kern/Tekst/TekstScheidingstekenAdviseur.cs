@@ -85,7 +85,7 @@ public static class TekstScheidingstekenAdviseur
         {
             yield return map.Naam;
         }
-        foreach (var persoon in inhoud.AllePersonen(1000))
+        foreach (var persoon in inhoud.AllePersonen(BronInhoudExtensies.StandaardPagina))
         {
             yield return persoon.Voornaam;
             yield return persoon.Tussenvoegsels;

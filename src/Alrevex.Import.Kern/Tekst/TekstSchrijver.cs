@@ -48,7 +48,7 @@ public sealed class TekstSchrijver : IExportFormaat
         var utf8 = new UTF8Encoding(encoderShouldEmitUTF8Identifier: false);
 
         doel.Write(new UTF8Encoding(encoderShouldEmitUTF8Identifier: true).GetPreamble());
-        using var schrijver = new StreamWriter(doel, utf8, 65536, leaveOpen: true);
+        using var schrijver = new StreamWriter(doel, utf8, ExportStroom.Grens, leaveOpen: true);
 
         if (inhoud.AantalHoroscopen > 0)
             meldingen.Add(new Melding(MeldingSoort.ExportAfgeleideVervallen, null, inhoud.AantalHoroscopen.ToString(CultureInfo.InvariantCulture)));
@@ -58,7 +58,7 @@ public sealed class TekstSchrijver : IExportFormaat
         schrijver.Write(string.Join(Scheidingsteken, Kolommen));
         schrijver.Write('\n');
 
-        foreach (var persoon in inhoud.AllePersonen(1000))
+        foreach (var persoon in inhoud.AllePersonen(BronInhoudExtensies.StandaardPagina))
         {
             ct.ThrowIfCancellationRequested();
 

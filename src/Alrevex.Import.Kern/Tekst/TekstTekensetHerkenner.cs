@@ -18,7 +18,7 @@ public static class TekstTekensetHerkenner
         return true;
     }
 
-    public static TekstTekensetVerkenning HerkenStroom(Stream stroom, int blokGrootte = 32768, CancellationToken ct = default)
+    public static TekstTekensetVerkenning HerkenStroom(Stream stroom, int blokGrootte = TekstRegelStroom.StandaardBlokGrootte, CancellationToken ct = default)
     {
         ArgumentNullException.ThrowIfNull(stroom);
         ArgumentOutOfRangeException.ThrowIfLessThan(blokGrootte, 1);
