@@ -17,7 +17,7 @@ public sealed class AafBron : IImportBron
     public string Naam => "AAF";
     public IReadOnlyList<string> Extensies { get; } = ["aaf", "txt"];
 
-    internal int MeldingDrempel { get; init; } = 1000;
+    internal int MeldingDrempel { get; init; } = MeldingOpslag.StandaardDrempel;
 
     public bool Herkent(string pad)
     {

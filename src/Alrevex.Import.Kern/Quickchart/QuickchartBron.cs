@@ -70,7 +70,7 @@ public sealed class QuickchartBron : IImportBron
         }
     }
 
-    internal int MeldingDrempel { get; init; } = 1000;
+    internal int MeldingDrempel { get; init; } = MeldingOpslag.StandaardDrempel;
 
     /// <summary>De map voor het werkbestand van de lezing.</summary>
     internal string? WerkWortel { get; init; }

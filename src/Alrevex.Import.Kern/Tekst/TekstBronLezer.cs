@@ -19,7 +19,7 @@ public static class TekstBronLezer
         TekstToewijzing toewijzing,
         int blokGrootte = TekstRegelStroom.StandaardBlokGrootte,
         string? werkWortel = null,
-        int meldingDrempel = 1000,
+        int meldingDrempel = MeldingOpslag.StandaardDrempel,
         long grootsteRegel = BronGrenzen.GrootsteTekstregel,
         CancellationToken ct = default,
         IProgress<ImportVoortgang>? voortgang = null)

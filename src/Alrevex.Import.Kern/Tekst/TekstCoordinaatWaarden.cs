@@ -120,7 +120,7 @@ public static partial class TekstCoordinaatWaarden
             match.Groups["letterVoor"],
             match.Groups["letterTussen"],
             match.Groups["letterNa"],
-        }.Where((Group g) => g.Success && g.Value.Length > 0).ToList();
+        }.Where(g => g.Success && g.Value.Length > 0).ToList();
 
         if (letterGroepen.Count != 1)
         {
