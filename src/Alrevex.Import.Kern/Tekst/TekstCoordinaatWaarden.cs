@@ -72,7 +72,7 @@ public static partial class TekstCoordinaatWaarden
         {
             return false;
         }
-        if (!GeheelGetalPatroon().IsMatch(opgeschoond))
+        if (!DecimaalGetalPatroon().IsMatch(opgeschoond))
         {
             return false;
         }
@@ -120,7 +120,7 @@ public static partial class TekstCoordinaatWaarden
             match.Groups["letterVoor"],
             match.Groups["letterTussen"],
             match.Groups["letterNa"],
-        }.Where((Group g) => g.Success && g.Value.Length > 0).ToList();
+        }.Where(g => g.Success && g.Value.Length > 0).ToList();
 
         if (letterGroepen.Count != 1)
         {
@@ -213,7 +213,7 @@ public static partial class TekstCoordinaatWaarden
     }
 
     [GeneratedRegex(@"^[+-]?\d+([.,]\d+)?$")]
-    private static partial Regex GeheelGetalPatroon();
+    private static partial Regex DecimaalGetalPatroon();
 
     /// <summary>
     /// Haalt een patroon op uit <see cref="GraadMinuutLetterPatronen"/> dan wel maakt deze aan en retourneert deze.

@@ -17,7 +17,7 @@ public sealed class TekstRegelStroom
     private readonly Stream _stroom;
     private readonly long _grootsteRegel;
     private readonly CancellationToken _ct;
-    private readonly System.Text.Decoder _decoder;
+    private readonly Decoder _decoder;
     private readonly byte[] _bytes;
     private char[] _tekens;
     private int _positie;
@@ -44,7 +44,7 @@ public sealed class TekstRegelStroom
         Stream stroom,
         Encoding tekenset,
         int blokGrootte = StandaardBlokGrootte,
-        long grootsteRegel = 16L * 1024 * 1024,
+        long grootsteRegel = BronGrenzen.GrootsteTekstregel,
         CancellationToken ct = default)
     {
         ArgumentNullException.ThrowIfNull(stroom);
@@ -103,9 +103,9 @@ public sealed class TekstRegelStroom
             }
             ControleerLengte(eind);
             _huidig.Append(_tekens, _positie, eind);
-            var lengteles = _tekens[_positie + eind];
+            var regeleinde = _tekens[_positie + eind];
             _positie += eind + 1;
-            if (lengteles == '\r')
+            if (regeleinde == '\r')
             {
                 // Een CR, mogelijk het eerste deel van CRLF. Is dat laatste in het blok al te
                 // zien, dan valt het weg. Zo niet pas bij het volgende blok, want het kan over
@@ -139,7 +139,7 @@ public sealed class TekstRegelStroom
     internal static BronLeesFoutException RegelTeGroot(long grootsteRegel) =>
         new(BronLeesFoutSoort.RegelTeGroot,
             $"Een regel in het bestand is langer dan {grootsteRegel} tekens.",
-            0L, grootsteRegel / (1024 * 1024));
+            0L, grootsteRegel / BronGrenzen.Mib);
 
     private string Neem()
     {
@@ -163,12 +163,12 @@ public sealed class TekstRegelStroom
         {
             _einde = true;
         }
-        var vlam = aantal == 0;
+        var spoelen = aantal == 0;
         var gelezen = 0;
         while (true)
         {
             _decoder.Convert(_bytes, gelezen, aantal - gelezen, _tekens, _gevuld, _tekens.Length - _gevuld,
-                vlam, out var verbruikt, out var geschreven, out var compleet);
+                spoelen, out var verbruikt, out var geschreven, out var compleet);
             gelezen += verbruikt;
             _gevuld += geschreven;
             if (compleet)
