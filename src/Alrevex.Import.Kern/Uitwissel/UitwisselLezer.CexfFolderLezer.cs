@@ -11,7 +11,7 @@ public sealed partial class UitwisselLezer
     /// </summary>
     private sealed class CexfFolderLezer(Verwerking verwerking, CexfGroteGetallenPlan? plan, bool bekendeVersie)
     {
-        public IEnumerable<CexfFolder> Bestrooi(List<byte[]> pagina, int begin)
+        public IEnumerable<CexfFolder> OntleedPagina(List<byte[]> pagina, int begin)
         {
             using JsonDocument document = JsonDocument.Parse(PaginaTekst("folders", pagina));
             return LeesRecords(

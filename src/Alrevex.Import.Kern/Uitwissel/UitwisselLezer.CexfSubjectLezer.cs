@@ -11,7 +11,7 @@ public sealed partial class UitwisselLezer
     /// </summary>
     private sealed class CexfSubjectLezer(Verwerking verwerking, CexfGroteGetallenPlan? plan, bool bekendeVersie)
     {
-        public IReadOnlyList<CexfSubject> Bestrooi(List<byte[]> pagina, int begin)
+        public IReadOnlyList<CexfSubject> OntleedPagina(List<byte[]> pagina, int begin)
         {
             using JsonDocument document = JsonDocument.Parse(PaginaTekst("subjects", pagina));
             return LeesRecords(

@@ -162,7 +162,7 @@ public sealed partial class UitwisselLezer : IImportBron
                         pagina.Add(record);
                         if (pagina.Count == Paginagrootte)
                         {
-                            mappen.AddRange(mapLezer.Bestrooi(pagina, begin));
+                            mappen.AddRange(mapLezer.OntleedPagina(pagina, begin));
                             begin += pagina.Count;
                             pagina.Clear();
                             mappenPaginas++;
@@ -179,7 +179,7 @@ public sealed partial class UitwisselLezer : IImportBron
             {
                 if (pagina.Count > 0)
                 {
-                    mappen.AddRange(mapLezer.Bestrooi(pagina, begin));
+                    mappen.AddRange(mapLezer.OntleedPagina(pagina, begin));
                     mappenPaginas++;
                     ontledingen += pagina.Count;
                     NaPagina?.Invoke(mappenPaginas);
@@ -205,7 +205,7 @@ public sealed partial class UitwisselLezer : IImportBron
                         // Een pagina is vol bij het maximale aantal records of bytes.
                         if (pagina.Count == Paginagrootte || bytesInPagina >= PaginaBytes)
                         {
-                            verwerking.Pagina(subjectLezer.Bestrooi(pagina, begin));
+                            verwerking.Pagina(subjectLezer.OntleedPagina(pagina, begin));
                             begin += pagina.Count;
                             ontledingen += pagina.Count;
                             pagina.Clear();
@@ -224,7 +224,7 @@ public sealed partial class UitwisselLezer : IImportBron
             {
                 if (pagina.Count > 0)
                 {
-                    verwerking.Pagina(subjectLezer.Bestrooi(pagina, begin));
+                    verwerking.Pagina(subjectLezer.OntleedPagina(pagina, begin));
                     subjectPaginas++;
                     ontledingen += pagina.Count;
                     NaPagina?.Invoke(subjectPaginas);
