@@ -21,11 +21,11 @@ public sealed partial class UitwisselLezer : IImportBron
 {
     internal int Paginagrootte { get; init; } = Werkbestand.StandaardPaginagrootte;
     internal long PaginaBytes { get; init; } = Werkbestand.StandaardPaginaBytes;
-    internal System.Func<ILeesOpslag>? OpslagMaker { get; init; }
+    internal Func<ILeesOpslag>? OpslagMaker { get; init; }
     internal string? WerkWortel { get; init; }
     internal int MeldingDrempel { get; init; } = MeldingOpslag.StandaardDrempel;
-    internal System.Action<int>? NaPagina { get; init; }
-    internal System.Func<string, Stream>? OpenBestand { get; init; }
+    internal Action<int>? NaPagina { get; init; }
+    internal Func<string, Stream>? OpenBestand { get; init; }
     internal int BlokGrootte { get; init; } = CexfJaarblokLezerReeksBieder.BlokGrootte;
     internal LeesStatistiek? LaatsteStatistiek { get; private set; }
 
@@ -73,10 +73,10 @@ public sealed partial class UitwisselLezer : IImportBron
         bytesMelder.Meld(0);
         LeesBron(() =>
         {
-            using CexfBronControle.RegistreerStroom g = controle.Registreer(bron);
-            using var teller = new VoortgangStroom(g, bytesMelder);
+            using CexfBronControle.RegistreerStroom registratie = controle.Registreer(bron);
+            using var teller = new VoortgangStroom(registratie, bytesMelder);
             kop = CexfKopscan.Scan(teller, HerkentBufferBytes, HerkentBufferBytes, ct, GrootsteRecord);
-            g.LeesTotHetEinde();
+            registratie.LeesTotHetEinde();
         });
         bytesMelder.Klaar();
         (CexfDocument kopDocument, List<Melding> kopMeldingen) = BeoordeelKop(kop);
@@ -86,7 +86,7 @@ public sealed partial class UitwisselLezer : IImportBron
             throw new BronLeesFoutException($"Dit is geen .cexf-bestand (format='{kopDocument.Format}').");
         }
 
-        // Fase 2a: de grote getallen vooraf inlezen.
+        // Fase 2: eerst de grote getallen vooraf inlezen.
         CexfGroteGetallenPlan? plan = null;
         if (kop.HeeftGroteGetallen)
         {
@@ -96,7 +96,7 @@ public sealed partial class UitwisselLezer : IImportBron
 
         CexfGroteIds groteIds = plan?.Ids ?? CexfGroteIds.Geen;
 
-        // Fase 2b: werkopslag op schijf, tenzij een andere maker is opgegeven.
+        // Dan de werkopslag op schijf, tenzij een andere maker is opgegeven.
         ILeesOpslag opslag = MaakBestandsopslagOfLeesfout();
         var opgeslagen = false;
         try
@@ -130,7 +130,7 @@ public sealed partial class UitwisselLezer : IImportBron
     }
 
     /// <summary>
-    /// Fase 2c: leest eerst de mappen en daarna de subjects pagina voor pagina in de opslag.
+    /// Leest eerst de mappen en daarna de subjects pagina voor pagina in de opslag.
     /// </summary>
     private IBronInhoud LeesInOpslag(CexfBronControle controle, CancellationToken ct, CexfKop kop,
         CexfDocument kopDocument, IReadOnlyList<Melding> kopMeldingen, CexfGroteGetallenPlan? plan, CexfGroteIds groteIds,
@@ -198,10 +198,10 @@ public sealed partial class UitwisselLezer : IImportBron
             {
                 controle.Innen(kop.SubjectsBegin, s =>
                 {
-                    foreach (byte[] head in new CexfRecordReeksBieder(s, 0, kop.AantalSubjects, ct, HerkentBufferBytes, GrootsteRecord))
+                    foreach (byte[] record in new CexfRecordReeksBieder(s, 0, kop.AantalSubjects, ct, HerkentBufferBytes, GrootsteRecord))
                     {
-                        pagina.Add(head);
-                        bytesInPagina += head.LongLength;
+                        pagina.Add(record);
+                        bytesInPagina += record.LongLength;
                         // Een pagina is vol bij het maximale aantal records of bytes.
                         if (pagina.Count == Paginagrootte || bytesInPagina >= PaginaBytes)
                         {
@@ -257,7 +257,7 @@ public sealed partial class UitwisselLezer : IImportBron
         return result;
     }
 
-    private static void LeesBron(System.Action lees)
+    private static void LeesBron(Action lees)
     {
         try
         {
@@ -284,7 +284,7 @@ public sealed partial class UitwisselLezer : IImportBron
         }
 
         var aantal = parents.Count(ouder => string.Equals(ouder.Role, "parent", StringComparison.Ordinal));
-        if (aantal <= 2)
+        if (aantal <= MaximaalAantalOuders)
         {
             return false;
         }
@@ -295,17 +295,8 @@ public sealed partial class UitwisselLezer : IImportBron
 
     private static void MeldLegeRollen(BronHoroscoop horoscoop, IReadOnlyList<CexfChartReference> parents, List<Melding> meldingen)
     {
-        bool flag;
         if (horoscoop.Soort is not (BronHoroscoopSoort.Synastrie or BronHoroscoopSoort.Composiet
             or BronHoroscoopSoort.Combine))
-        {
-            flag = false;
-        }
-        else
-        {
-            flag = true;
-        }
-        if (!flag)
         {
             return;
         }
@@ -445,14 +436,14 @@ public sealed partial class UitwisselLezer : IImportBron
             IReadOnlyDictionary<string, string> parameters = chart.Parameters ?? new Dictionary<string, string>();
             if (soort is not BronHoroscoopSoort.Uurhoek)
             {
-                var ageText = parameters["age"];
-                var age = double.Parse(ageText, NumberStyles.Float, CultureInfo.InvariantCulture);
-                if (HeeftPrecisieVerlies(ageText))
+                var leeftijdTekst = parameters["age"];
+                var leeftijd = double.Parse(leeftijdTekst, NumberStyles.Float, CultureInfo.InvariantCulture);
+                if (HeeftPrecisieVerlies(leeftijdTekst))
                 {
                     meldingen.Add(new Melding(MeldingSoort.CexfPrecisieAfgerond, chart.Label ?? chart.Type, "parameters.age", subject.Id));
                 }
 
-                graden = parameters["direction"] == "converse" ? -age : age;
+                graden = parameters["direction"] == "converse" ? -leeftijd : leeftijd;
                 if (soort == BronHoroscoopSoort.PrimaireDirecties && parameters.TryGetValue("method", out var methodeSleutel))
                 {
                     methode = AlrevexRekenwijze.AlrevexMethodeVoor(methodeSleutel);
@@ -565,8 +556,7 @@ public sealed partial class UitwisselLezer : IImportBron
             return null;
         }
 
-        var ingelezenOp = nu;
-        return nietLeeg.Select(n => new BronNotitie(n.Title ?? string.Empty, n.Text ?? string.Empty, n.CreatedAt ?? ingelezenOp, n.UpdatedAt)).ToList();
+        return nietLeeg.Select(n => new BronNotitie(n.Title ?? string.Empty, n.Text ?? string.Empty, n.CreatedAt ?? nu, n.UpdatedAt)).ToList();
     }
 
     private static bool IsLeegMaarAanwezig(string? waarde)

@@ -125,14 +125,14 @@ public sealed partial class UitwisselLezer(
         }
 
         waarde = 0;
-        if (!ProbeerBinary64Geheel(tekst, out double sleutel)
-            || sleutel < int.MinValue
-            || sleutel > int.MaxValue)
+        if (!ProbeerBinary64Geheel(tekst, out double getal)
+            || getal < int.MinValue
+            || getal > int.MaxValue)
         {
             return false;
         }
 
-        waarde = (int)sleutel;
+        waarde = (int)getal;
         return true;
     }
 
@@ -308,15 +308,15 @@ public sealed partial class UitwisselLezer(
             return records;
         }
 
-        int pad = beginIndex;
+        int index = beginIndex;
         foreach (JsonElement element in lijst.EnumerateArray())
         {
-            string pad0 = $"{naam}[{pad++}]";
+            string pad = $"{naam}[{index++}]";
             try
             {
                 if (element.ValueKind != JsonValueKind.Object)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: "geen object"));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad, Detail: "geen object"));
                     continue;
                 }
 
@@ -336,10 +336,10 @@ public sealed partial class UitwisselLezer(
                     origineel = opgeschoond.RootElement.Clone();
                 }
 
-                string? nullLid = ZoekOngeldigeNull(origineel, pad0, naam);
+                string? nullLid = ZoekOngeldigeNull(origineel, pad, naam);
                 if (nullLid is not null)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: $"{nullLid} is null"));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad, Detail: $"{nullLid} is null"));
                     continue;
                 }
 
@@ -349,35 +349,35 @@ public sealed partial class UitwisselLezer(
                 if (ontbrekend is not null)
                 {
                     _ = JsonSerializer.Deserialize(
-                        voorbewerken(origineel, knoop, pad0, [], sanering).Element,
+                        voorbewerken(origineel, knoop, pad, [], sanering).Element,
                         typeInfo);
-                    uitgesteld.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: $"‘{ontbrekend}’ ontbreekt"));
+                    uitgesteld.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad, Detail: $"‘{ontbrekend}’ ontbreekt"));
                     continue;
                 }
 
-                (JsonElement ontbrekend0, Func<T, T>? voorbewerk) = voorbewerken(origineel, knoop, pad0, meldingen, sanering);
-                T? record = JsonSerializer.Deserialize(ontbrekend0, typeInfo);
+                (JsonElement voorbewerkt, Func<T, T>? voorbewerk) = voorbewerken(origineel, knoop, pad, meldingen, sanering);
+                T? record = JsonSerializer.Deserialize(voorbewerkt, typeInfo);
                 if (record is null)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: "null"));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad, Detail: "null"));
                     continue;
                 }
 
                 string? afwijzing = controleer(record);
                 if (afwijzing is not null)
                 {
-                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad0, Detail: afwijzing));
+                    meldingen.Add(new Melding(MeldingSoort.CexfRecordOnleesbaar, Onderwerp: pad, Detail: afwijzing));
                     continue;
                 }
 
                 records.Add(voorbewerk is null ? record : voorbewerk(record));
             }
-            catch (JsonException undo)
+            catch (JsonException fout)
             {
                 meldingen.Add(new Melding(
                     MeldingSoort.CexfRecordOnleesbaar,
-                    Onderwerp: pad0,
-                    Detail: undo.Path ?? undo.Message));
+                    Onderwerp: pad,
+                    Detail: fout.Path ?? fout.Message));
             }
         }
 
@@ -394,10 +394,10 @@ public sealed partial class UitwisselLezer(
         string pad,
         string lijst,
         int peil = 0,
-        string? @record = null)
+        string? soort = null)
     {
-        @record ??= lijst == "folders" ? "map" : "subject";
-        HashSet<string>? bekend = BekendeLeden(@record);
+        soort ??= lijst == "folders" ? "map" : "subject";
+        HashSet<string>? bekend = BekendeLeden(soort);
         switch (element.ValueKind)
         {
             case JsonValueKind.Object:
@@ -442,7 +442,7 @@ public sealed partial class UitwisselLezer(
                         padLid,
                         lijst,
                         peil + 1,
-                        KindRecord(@record, lid.Name));
+                        KindRecord(soort, lid.Name));
                     if (gevonden is not null)
                     {
                         return gevonden;
@@ -459,7 +459,7 @@ public sealed partial class UitwisselLezer(
                         return padItem;
                     }
 
-                    string? gevonden = ZoekOngeldigeNull(item, padItem, lijst, peil + 1, @record);
+                    string? gevonden = ZoekOngeldigeNull(item, padItem, lijst, peil + 1, soort);
                     if (gevonden is not null)
                     {
                         return gevonden;
@@ -487,11 +487,11 @@ public sealed partial class UitwisselLezer(
         }
 
         JsonNode? role = verwijzing["role"];
-        return role is not null && (role is not JsonValue taakwaarde || taakwaarde.GetValueKind() != JsonValueKind.String);
+        return role is not null && (role is not JsonValue rolWaarde || rolWaarde.GetValueKind() != JsonValueKind.String);
     }
 
     /// <summary>De bekende leden van een recordsoort, of <see langword="null"/> voor een open soort.</summary>
-    private static HashSet<string>? BekendeLeden(string @record) => @record switch
+    private static HashSet<string>? BekendeLeden(string soort) => soort switch
     {
         "map" => BekendeMapLeden,
         "subject" => BekendeSubjectLeden,
@@ -506,7 +506,7 @@ public sealed partial class UitwisselLezer(
     };
 
     /// <summary>De recordsoort van een kindlid.</summary>
-    private static string KindRecord(string @record, string lid) => (@record, lid) switch
+    private static string KindRecord(string soort, string lid) => (soort, lid) switch
     {
         ("subject", "charts") => "kaart",
         ("kaart", "time") => "tijd",
@@ -688,7 +688,7 @@ public sealed partial class UitwisselLezer(
             normalisatie.RootElement.Clone(),
             leden.Count == 0 && genegeerd is null
                 ? null
-                : @record => @record with
+                : record => record with
                 {
                     OnbekendeLeden = leden.Count == 0 ? null : leden,
                     GenegeerdeLeden = genegeerd
