@@ -26,7 +26,7 @@ public sealed partial class UitwisselLezer : IImportBron
     {
         public void Pagina(IReadOnlyList<CexfSubject> subjects)
         {
-            List<Melding> buffer1 = Buffer(MeldingStroom.Stap4);
+            List<Melding> buffer4 = Buffer(MeldingStroom.Stap4);
             List<Melding> buffer5a = Buffer(MeldingStroom.Stap5a);
             List<Melding> buffer5c = Buffer(MeldingStroom.Stap5c);
             List<Melding> buffer6 = Buffer(MeldingStroom.Stap6);
@@ -37,7 +37,7 @@ public sealed partial class UitwisselLezer : IImportBron
                 // verwerkt: alleen wie eerst kwam is bewaard.
                 if (!_opslag.VoegSubjectIdToe(subject.Id))
                 {
-                    buffer1.Add(new Melding(
+                    buffer4.Add(new Melding(
                         MeldingSoort.CexfSubjectIdDubbel,
                         subject.DisplayName,
                         subject.Id.ToString(CultureInfo.InvariantCulture),
@@ -48,7 +48,7 @@ public sealed partial class UitwisselLezer : IImportBron
                 // De meldingen van de subject eerst in een eigen buffer: ze worden alleen
                 // afgegeven wanneer de subject geen resultaat oplevert.
                 List<Melding> buffer5 = [];
-                SubjectResultaat? resultaat = VerwerkSubject(subject, buffer1, _context, _groteIds, buffer5);
+                SubjectResultaat? resultaat = VerwerkSubject(subject, buffer4, _context, _groteIds, buffer5);
 
                 foreach (int volgnummer in resultaat?.DubbeleVolgnummers ?? [])
                     _opslag.VoegDubbelToe(subject.Id, volgnummer);
@@ -168,10 +168,10 @@ public sealed partial class UitwisselLezer : IImportBron
                 if (programma.Ouders.Count == 0)
                     continue;
 
-                (BronKaartVerwijzing? vader, BronKaartVerwijzing? moeder) = KoppelOudersGlobaal(programma, _opslag, buffer5b, _groteIds);
+                (BronKaartVerwijzing? ouder1, BronKaartVerwijzing? ouder2) = KoppelOudersGlobaal(programma, _opslag, buffer5b, _groteIds);
 
                 if (programma.HoroscoopIndex >= 0)
-                    _opslag.ZetOuders(programma.HoroscoopIndex, vader, moeder);
+                    _opslag.ZetOuders(programma.HoroscoopIndex, ouder1, ouder2);
             }
 
             // De tellingen achteraan, na het hele bestand.
@@ -190,7 +190,7 @@ public sealed partial class UitwisselLezer : IImportBron
             Spoel();
 
             return _opslag.MaakInhoud(
-                _mappen!,
+                _mappen,
                 oudersExpliciet: true,
                 _groteIds is { Subjects.Count: > 0 } ? _groteIds.Subjects : null,
                 _groteIds is { Mappen.Count: > 0 } ? _groteIds.Mappen : null);

@@ -16,7 +16,7 @@ public sealed partial class UitwisselLezer
     /// Zet het subject om in een persoon en zijn kaarten. <see langword="null"/> zonder bruikbare radix; de
     /// redenen staan dan in <paramref name="buffer5"/>.
     /// </summary>
-    private static SubjectResultaat? VerwerkSubject(CexfSubject subject, List<Melding> stap4, Leescontext context,
+    private static SubjectResultaat? VerwerkSubject(CexfSubject subject, List<Melding> buffer4, Leescontext context,
         CexfGroteIds groteIds, List<Melding> buffer5)
     {
         IReadOnlyList<CexfChart> charts = subject.Charts ?? [];
@@ -107,7 +107,7 @@ public sealed partial class UitwisselLezer
             if (!kaart.VolgnummerOntbreekt && !gezien.Add(kaart.Sequence))
             {
                 dubbel.Add(kaart.Sequence);
-                stap4.Add(new Melding(MeldingSoort.CexfSequenceDubbel, subject.DisplayName,
+                buffer4.Add(new Melding(MeldingSoort.CexfSequenceDubbel, subject.DisplayName,
                     VolgnummerUitBestand(groteIds, subject.Id, kaart.Sequence), subject.Id));
                 continue;
             }
@@ -243,7 +243,7 @@ public sealed partial class UitwisselLezer
             details);
     }
 
-    /// <summary>Toetst de parameters die de kaartsoort bepalen (§ parameters); <see langword="false"/> met een melding als de kaart valt.</summary>
+    /// <summary>Toetst de parameters die de kaartsoort bepalen; <see langword="false"/> met een melding als de kaart valt.</summary>
     private static bool ToetsBepalendeParameters(CexfChart kaart, BronHoroscoopSoort soort,
         IReadOnlyDictionary<string, string> parameters, string naam, CexfSubject subject, List<Melding> meldingen,
         ref int? harmonische, ref int? seizoenspunt)
@@ -296,8 +296,8 @@ public sealed partial class UitwisselLezer
                     return Fout(MeldingSoort.CexfLeeftijdOngeldig, leeftijd);
                 }
 
-                int punt2 = leeftijd.IndexOf('.');
-                int decimalen = punt2 < 0 ? 0 : leeftijd[(punt2 + 1)..].TakeWhile(char.IsAsciiDigit).Count();
+                int puntIndex = leeftijd.IndexOf('.');
+                int decimalen = puntIndex < 0 ? 0 : leeftijd[(puntIndex + 1)..].TakeWhile(char.IsAsciiDigit).Count();
                 if (jaren != Math.Truncate(jaren) && decimalen < MinimaalAantalLeeftijdDecimalen)
                 {
                     return Fout(MeldingSoort.CexfLeeftijdTeGrof, leeftijd);

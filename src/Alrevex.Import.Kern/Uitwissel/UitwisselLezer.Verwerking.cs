@@ -13,7 +13,7 @@ using NodaTime;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// De .cexf-lezer: zet een gelezen document om in bronload, met de mappen, de subjects en hun kaarten, en de
+/// De .cexf-lezer: zet een gelezen document om in broninhoud, met de mappen, de subjects en hun kaarten, en de
 /// meldingen per stroom.
 /// </summary>
 public sealed partial class UitwisselLezer : IImportBron

@@ -23,17 +23,17 @@ public sealed partial class UitwisselLezer : IImportBron
     private static (JsonElement Subject, Func<CexfSubject, CexfSubject>? Nabewerking) VoorbewerkSubject(
         JsonElement subject, JsonObject knoop, string plek, List<Melding> meldingen, bool bekendeVersie, CexfSanering? sanering)
     {
-        bool gevonden = NormaliseerGeheel(knoop, "id");
-        gevonden |= NormaliseerGeheel(knoop, "folderId");
+        bool gewijzigd = NormaliseerGeheel(knoop, "id");
+        gewijzigd |= NormaliseerGeheel(knoop, "folderId");
         if (!subject.TryGetProperty("charts", out JsonElement kaartenRauw) || kaartenRauw.ValueKind != JsonValueKind.Array)
         {
-            if (!gevonden)
+            if (!gewijzigd)
             {
                 return (subject, null);
             }
 
-            using var rauw0 = JsonDocument.Parse(knoop.ToJsonString());
-            return (rauw0.RootElement.Clone(), null);
+            using var genormaliseerd = JsonDocument.Parse(knoop.ToJsonString());
+            return (genormaliseerd.RootElement.Clone(), null);
         }
 
         var voorbewerkingen = new Dictionary<int, KaartVoorbewerking>();
@@ -61,14 +61,14 @@ public sealed partial class UitwisselLezer : IImportBron
             {
                 vb.Genegeerd = sanering.Kaarten[index];
             }
-            gevonden |= NormaliseerGeheel(kaart, "sequence");
-            gevonden |= NormaliseerGeheel(kaart["time"] as JsonObject, "dstOffset");
+            gewijzigd |= NormaliseerGeheel(kaart, "sequence");
+            gewijzigd |= NormaliseerGeheel(kaart["time"] as JsonObject, "dstOffset");
             if (kaart["parents"] is JsonArray parentsKnoop)
             {
                 foreach (var ouderknoop in parentsKnoop.OfType<JsonObject>())
                 {
-                    gevonden |= NormaliseerGeheel(ouderknoop, "subject");
-                    gevonden |= NormaliseerGeheel(ouderknoop, "sequence");
+                    gewijzigd |= NormaliseerGeheel(ouderknoop, "subject");
+                    gewijzigd |= NormaliseerGeheel(ouderknoop, "sequence");
                 }
             }
 
@@ -82,14 +82,14 @@ public sealed partial class UitwisselLezer : IImportBron
                 {
                     kaart["sequence"] = int.MinValue;
                     vb.VolgnummerOntbreekt = true;
-                    gevonden = true;
+                    gewijzigd = true;
                 }
 
                 if (kaart["time"] is JsonObject tijdKnoop && tijdKnoop["utc"] is JsonValue utcKnoop
                     && utcKnoop.GetValueKind() == JsonValueKind.String)
                 {
                     tijdKnoop["utc"] = "2000-01-01T00:00:00Z";
-                    gevonden = true;
+                    gewijzigd = true;
                 }
 
                 continue;
@@ -144,9 +144,9 @@ public sealed partial class UitwisselLezer : IImportBron
                 // inconsistent.
                 if (vb.Afwijzing is null && vb.TijdAfwijzing is null && vb.JaarBuitenBereik is not null
                     && tijdObject["utc"] is JsonValue wereldKnoop && wereldKnoop.TryGetValue<string>(out string? wereldtijd)
-                    && tijdObject["localTime"] is JsonValue locatieKnoop && locatieKnoop.TryGetValue<string>(out string? locatietijd)
+                    && tijdObject["localTime"] is JsonValue lokaalKnoop && lokaalKnoop.TryGetValue<string>(out string? lokaleTijd)
                     && tijdObject["utcOffset"] is JsonValue offsetKnoop && offsetKnoop.TryGetValue<string>(out string? offset)
-                    && !CexfTijdHelper.IsJuisteTijdBuitenBereik(wereldtijd, locatietijd, offset))
+                    && !CexfTijdHelper.IsJuisteTijdBuitenBereik(wereldtijd, lokaleTijd, offset))
                 {
                     vb.TijdAfwijzing = new CexfKaartAfwijzing(MeldingSoort.CexfTijdInconsistent, "utc");
                 }
@@ -156,7 +156,7 @@ public sealed partial class UitwisselLezer : IImportBron
                     && tijdObject["utc"] is JsonValue utcKnoop && utcKnoop.GetValueKind() == JsonValueKind.String)
                 {
                     tijdObject["utc"] = "2000-01-01T00:00:00Z";
-                    gevonden = true;
+                    gewijzigd = true;
                 }
             }
 
@@ -170,33 +170,33 @@ public sealed partial class UitwisselLezer : IImportBron
                         continue;
                     }
 
-                    gevonden |= NormaliseerGeheel(ouderknoop, "subject");
-                    gevonden |= NormaliseerGeheel(ouderknoop, "sequence");
+                    gewijzigd |= NormaliseerGeheel(ouderknoop, "subject");
+                    gewijzigd |= NormaliseerGeheel(ouderknoop, "sequence");
                     if (HeeftLidVanVerkeerdType(ouderknoop))
                     {
                         continue;
                     }
 
-                    string? stukje = null;
+                    string? gebrek = null;
                     foreach (string sleutel in new[] { "subject", "sequence", "role" })
                     {
                         if (!ouderknoop.ContainsKey(sleutel))
                         {
-                            stukje = $"‘{sleutel}’ ontbreekt";
+                            gebrek = $"‘{sleutel}’ ontbreekt";
                             break;
                         }
                     }
-                    if (stukje is null && ouderknoop["sequence"] is JsonValue volgnummerKnoop
+                    if (gebrek is null && ouderknoop["sequence"] is JsonValue volgnummerKnoop
                         && volgnummerKnoop.TryGetValue<long>(out long volgnummerWaarde) && volgnummerWaarde < 0)
                     {
-                        stukje = "sequence onder 0";
+                        gebrek = "sequence onder 0";
                     }
 
-                    if (stukje is not null)
+                    if (gebrek is not null)
                     {
-                        vb.RefMeldingen.Insert(0, new Melding(MeldingSoort.CexfVerwijzingOngeldig, $"{plek}.charts[{index}]", stukje));
+                        vb.RefMeldingen.Insert(0, new Melding(MeldingSoort.CexfVerwijzingOngeldig, $"{plek}.charts[{index}]", gebrek));
                         parentsVoorHerstel.RemoveAt(p);
-                        gevonden = true;
+                        gewijzigd = true;
                     }
                 }
             }
@@ -261,14 +261,14 @@ public sealed partial class UitwisselLezer : IImportBron
             || v.JaarBuitenBereik is not null || v.Leden is not null || v.Genegeerd is not null
             || v.Notities.Any(n => n.Onbekend is not null || n.Genegeerd is not null)
             || v.Verwijzingen.Any(w => w is not null));
-        List<string>? subjectGenegeerd = sanering?.Eigen is { Count: > 0 } gz ? gz : null;
-        if (!voorbewerkingNodig && !gevonden && subjectLeden is null && subjectGenegeerd is null)
+        List<string>? subjectGenegeerd = sanering?.Eigen is { Count: > 0 } eigen ? eigen : null;
+        if (!voorbewerkingNodig && !gewijzigd && subjectLeden is null && subjectGenegeerd is null)
         {
             return (subject, null);
         }
 
-        using var rauw = JsonDocument.Parse(knoop.ToJsonString());
-        return (rauw.RootElement.Clone(), record => record with
+        using var bewerkt = JsonDocument.Parse(knoop.ToJsonString());
+        return (bewerkt.RootElement.Clone(), record => record with
         {
             OnbekendeLeden = subjectLeden,
             GenegeerdeLeden = subjectGenegeerd,
@@ -283,11 +283,11 @@ public sealed partial class UitwisselLezer : IImportBron
     private static List<BronMap> HerstelMapOuders(List<BronMap> mappen, List<Melding> meldingen)
     {
         var ouderVan = mappen.ToDictionary(m => m.Id, m => m.OuderId);
-        var teHersteller = EersteMapPerCyclus(mappen, ouderVan);
+        var teHerstellen = EersteMapPerCyclus(mappen, ouderVan);
 
         foreach (var m in mappen)
         {
-            if (ouderVan[m.Id] is not int o || (ouderVan.ContainsKey(o) && !teHersteller.Contains(m.Id)))
+            if (ouderVan[m.Id] is not int o || (ouderVan.ContainsKey(o) && !teHerstellen.Contains(m.Id)))
             {
                 continue;
             }
@@ -311,7 +311,7 @@ public sealed partial class UitwisselLezer : IImportBron
         }
 
         var stand = new Dictionary<int, byte>(mappen.Count);
-        var teHersteller = new HashSet<int>();
+        var teHerstellen = new HashSet<int>();
         foreach (var m in mappen)
         {
             if (stand.ContainsKey(m.Id))
@@ -335,7 +335,7 @@ public sealed partial class UitwisselLezer : IImportBron
                                 bovenste = pad[j];
                             }
                         }
-                        teHersteller.Add(bovenste);
+                        teHerstellen.Add(bovenste);
                     }
                     break;
                 }
@@ -345,13 +345,13 @@ public sealed partial class UitwisselLezer : IImportBron
                 vervolgens = ouderVan[s];
             }
 
-            foreach (int done in pad)
+            foreach (int klaar in pad)
             {
-                stand[done] = 2;
+                stand[klaar] = 2;
             }
         }
 
-        return teHersteller;
+        return teHerstellen;
     }
 
     /// <summary>
