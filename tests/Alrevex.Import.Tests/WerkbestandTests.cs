@@ -99,7 +99,7 @@ public class WerkbestandTests : IDisposable
         Assert.True(opslag.IsBekend(1, 0));
         Assert.False(opslag.IsBekend(1, 2));
 
-        opslag.VoegProgrammaToe(new Programma5b(3, "Combine", 1, [], [new VerwijzingRegel(false, "parent", 2, 0)]));
+        opslag.VoegProgrammaToe(new VerwijzingProgramma(3, "Combine", 1, [], [new VerwijzingRegel(false, "parent", 2, 0)]));
         Assert.Equal("parent", Assert.Single(Assert.Single(opslag.Programmas()).Ouders).Rol);
 
         opslag.ZetKaartVerwijzing(40, new BronKaartVerwijzing(1, 2));

@@ -7,7 +7,7 @@ namespace Alrevex.Import.Uitwissel
         NumberHandling = global::System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals)]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Alrevex.Import.Bron.BronPersoon))]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Alrevex.Import.Bron.BronHoroscoop))]
-    [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Alrevex.Import.Uitwissel.Programma5b))]
+    [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Alrevex.Import.Uitwissel.VerwijzingProgramma))]
     internal sealed partial class BronOpslagJsonContext : global::System.Text.Json.Serialization.JsonSerializerContext
     {
     }

@@ -13,7 +13,7 @@ internal sealed class GeheugenOpslag : ILeesOpslag
     private readonly HashSet<(int Subject, int Sequence)> _overlevend = [];
     private readonly HashSet<(int Subject, int Sequence)> _dubbel = [];
     private readonly SortedDictionary<MeldingStroom, List<Melding>> _meldingen = [];
-    private readonly List<Programma5b> _programmas = [];
+    private readonly List<VerwijzingProgramma> _programmas = [];
     private readonly List<BronPersoon> _personen = [];
     private readonly List<BronHoroscoop> _horoscopen = [];
 
@@ -40,9 +40,9 @@ internal sealed class GeheugenOpslag : ILeesOpslag
 
     public IEnumerable<Melding> AlleMeldingen() => _meldingen.Values.SelectMany(lijst => lijst);
 
-    public void VoegProgrammaToe(Programma5b programma) => _programmas.Add(programma);
+    public void VoegProgrammaToe(VerwijzingProgramma programma) => _programmas.Add(programma);
 
-    public IEnumerable<Programma5b> Programmas() => _programmas;
+    public IEnumerable<VerwijzingProgramma> Programmas() => _programmas;
 
     public void VoegPersoonToe(BronPersoon persoon) => _personen.Add(persoon);
 

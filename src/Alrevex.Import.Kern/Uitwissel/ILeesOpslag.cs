@@ -36,7 +36,7 @@ public enum UitwisselDoelgroep
 internal sealed record VerwijzingRegel(bool Leeg, string? Rol, int Subject, int Sequence);
 
 /// <summary>De bron- en ouderverwijzingen van één kaart, die pas na het hele bestand getoetst worden.</summary>
-internal sealed record Programma5b(long HoroscoopIndex, string Label, int PersoonId,
+internal sealed record VerwijzingProgramma(long HoroscoopIndex, string Label, int PersoonId,
     IReadOnlyList<VerwijzingRegel> Bronnen, IReadOnlyList<VerwijzingRegel> Ouders);
 
 /// <summary>Houdt bij wat er uit een bronbestand is ingelezen.</summary>
@@ -57,8 +57,8 @@ internal interface ILeesOpslag : IDisposable
     void Voeg(MeldingStroom stroom, IReadOnlyList<Melding> meldingen);
 
     IEnumerable<Melding> AlleMeldingen();
-    void VoegProgrammaToe(Programma5b programma);
-    IEnumerable<Programma5b> Programmas();
+    void VoegProgrammaToe(VerwijzingProgramma programma);
+    IEnumerable<VerwijzingProgramma> Programmas();
 
     void VoegPersoonToe(BronPersoon persoon);
 

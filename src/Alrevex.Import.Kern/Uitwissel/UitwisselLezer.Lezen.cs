@@ -26,7 +26,7 @@ public sealed partial class UitwisselLezer : IImportBron
     internal int MeldingDrempel { get; init; } = MeldingOpslag.StandaardDrempel;
     internal Action<int>? NaPagina { get; init; }
     internal Func<string, Stream>? OpenBestand { get; init; }
-    internal int BlokGrootte { get; init; } = CexfJaarblokLezerReeksBieder.BlokGrootte;
+    internal int BlokGrootte { get; init; } = CexfBlokindeling.BlokGrootte;
     internal LeesStatistiek? LaatsteStatistiek { get; private set; }
 
     /// <summary>
@@ -325,7 +325,7 @@ public sealed partial class UitwisselLezer : IImportBron
         }
     }
 
-    private static void ToetsBronnenGlobaal(Programma5b programma, ILeesOpslag opslag, List<Melding> meldingen, CexfGroteIds groteIds)
+    private static void ToetsBronnenGlobaal(VerwijzingProgramma programma, ILeesOpslag opslag, List<Melding> meldingen, CexfGroteIds groteIds)
     {
         foreach (VerwijzingRegel c in programma.Bronnen)
         {
@@ -366,7 +366,7 @@ public sealed partial class UitwisselLezer : IImportBron
         return true;
     }
 
-    private static (BronKaartVerwijzing? Ouder1, BronKaartVerwijzing? Ouder2) KoppelOudersGlobaal(Programma5b programma, ILeesOpslag opslag, List<Melding> meldingen, CexfGroteIds groteIds)
+    private static (BronKaartVerwijzing? Ouder1, BronKaartVerwijzing? Ouder2) KoppelOudersGlobaal(VerwijzingProgramma programma, ILeesOpslag opslag, List<Melding> meldingen, CexfGroteIds groteIds)
     {
         BronKaartVerwijzing? ouder1 = null;
         BronKaartVerwijzing? ouder2 = null;

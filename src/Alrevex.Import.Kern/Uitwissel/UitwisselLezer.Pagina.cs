@@ -123,7 +123,7 @@ public sealed partial class UitwisselLezer : IImportBron
                     if (kaart.Bronnen.Count == 0 && !opOuders)
                         continue; // geen toewijzingen in horoscoop_bron en geen doc-programma_bron.
 
-                    _opslag.VoegProgrammaToe(new Programma5b(
+                    _opslag.VoegProgrammaToe(new VerwijzingProgramma(
                         programmaIndexen.TryGetValue(kaart, out long index) ? index : -1,
                         horoscoop.Label,
                         horoscoop.PersoonId,
@@ -161,7 +161,7 @@ public sealed partial class UitwisselLezer : IImportBron
             // Pas nu alle programma's bekend zijn, worden de bronnen en ouders globaal getoetst.
             List<Melding> buffer5b = Buffer(MeldingStroom.Stap5b);
 
-            foreach (Programma5b programma in _opslag.Programmas())
+            foreach (VerwijzingProgramma programma in _opslag.Programmas())
             {
                 ToetsBronnenGlobaal(programma, _opslag, buffer5b, _groteIds);
 

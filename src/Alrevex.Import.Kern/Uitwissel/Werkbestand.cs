@@ -189,19 +189,19 @@ internal sealed class Werkbestand : ILeesOpslag
         return InPaginas(MeldingOpslag.PaginaSql, MeldingOpslag.Lees);
     }
 
-    public void VoegProgrammaToe(Programma5b programma)
+    public void VoegProgrammaToe(VerwijzingProgramma programma)
     {
         lock (_slot)
         {
             Schrijf("INSERT INTO programmas (volg, gegevens) VALUES ($a, $b)",
-                _aantalProgrammas, JsonSerializer.SerializeToUtf8Bytes(programma, BronOpslagJsonContext.Default.Programma5b));
+                _aantalProgrammas, JsonSerializer.SerializeToUtf8Bytes(programma, BronOpslagJsonContext.Default.VerwijzingProgramma));
             _aantalProgrammas++;
         }
     }
 
-    public IEnumerable<Programma5b> Programmas() =>
+    public IEnumerable<VerwijzingProgramma> Programmas() =>
         InPaginas("SELECT volg, gegevens FROM programmas WHERE volg > $na ORDER BY volg LIMIT $aantal",
-            r => Van(r, 1, BronOpslagJsonContext.Default.Programma5b));
+            r => Van(r, 1, BronOpslagJsonContext.Default.VerwijzingProgramma));
 
     public void VoegPersoonToe(BronPersoon persoon)
     {
