@@ -26,7 +26,7 @@ internal sealed class CexfBronControle
     internal Stream Bron { get; }
 
     /// <summary>Omhult de stroom van de eerste doorgang, die onderweg de proefsommen per blok vastlegt.</summary>
-    public RegistreerStroom Registreer(Stream pass1) => new(pass1, this);
+    public RegistreerStroom Registreer(Stream bron) => new(bron, this);
 
     /// <summary>
     /// Leest de bron opnieuw vanaf <paramref name="offset"/> en vergelijkt de gelezen blokken met de
@@ -309,11 +309,11 @@ internal sealed class CexfBronControle
                 while (!_einde && _hasher.InBlok > 0)
                 {
                     int n = Math.Min(buffer.Length, _controle.BlokGrootte - _hasher.InBlok);
-                    int read = _controle.Bron.Read(buffer, 0, n);
-                    if (read == 0)
+                    int gelezen = _controle.Bron.Read(buffer, 0, n);
+                    if (gelezen == 0)
                         Eindig();
                     else
-                        Voeg(buffer.AsSpan(0, read));
+                        Voeg(buffer.AsSpan(0, gelezen));
                 }
             }
             finally

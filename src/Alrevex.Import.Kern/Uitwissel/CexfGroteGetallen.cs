@@ -52,7 +52,7 @@ namespace Alrevex.Import.Uitwissel
             if (!UitwisselLezer.ProbeerBinary64Geheel(
                     waarde64.ToJsonString(),
                     out var binary64)
-                || Math.Abs(binary64) > 9_007_199_254_740_991d)
+                || Math.Abs(binary64) > Grens)
             {
                 return false;
             }
@@ -68,7 +68,7 @@ namespace Alrevex.Import.Uitwissel
             private readonly Dictionary<long, int> _toegewezen = new();
             private readonly bool _positief;
 
-            public TussenNummers(bool positief = false) => this._positief = positief;
+            public TussenNummers(bool positief = false) => _positief = positief;
 
             public void Zie(JsonNode? knoop)
             {
@@ -267,7 +267,7 @@ namespace Alrevex.Import.Uitwissel
         public bool VervangSubject(JsonObject subject)
         {
             var vervangen = false;
-            var ouderId = CexfGroteGetallen.Waarde(subject["id"], out var waarde) ? (long?)waarde : null;
+            var oorspronkelijkId = CexfGroteGetallen.Waarde(subject["id"], out var waarde) ? (long?)waarde : null;
             vervangen |= _subjectIds.Vervang(subject, "id");
             vervangen |= _mapIds.Vervang(subject, "folderId");
 
@@ -275,7 +275,7 @@ namespace Alrevex.Import.Uitwissel
 
             foreach (var chart in charts.OfType<JsonObject>())
             {
-                if (ouderId is { } onderwerpId)
+                if (oorspronkelijkId is { } onderwerpId)
                 {
                     if (CexfGroteGetallen.Waarde(chart["sequence"], out var oorspronkelijk)
                         && oorspronkelijk is > int.MaxValue and <= CexfGroteGetallen.Grens
@@ -311,8 +311,7 @@ namespace Alrevex.Import.Uitwissel
 
         private static byte[] NaarBytes(JsonNode? knoop)
         {
-            var json = knoop?.ToJsonString() ?? "null";
-            return Encoding.UTF8.GetBytes(json);
+            return Encoding.UTF8.GetBytes(knoop?.ToJsonString() ?? "null");
         }
 
         private CexfGroteGetallen.TussenNummers VolgnummersVan(long subjectId) =>
@@ -361,9 +360,9 @@ namespace Alrevex.Import.Uitwissel
 
             foreach (var chart in charts.OfType<JsonObject>())
             {
-                if (subjectIdBestaat && _volgnummers.TryGetValue(subjectId, out var netwerk))
+                if (subjectIdBestaat && _volgnummers.TryGetValue(subjectId, out var volgnummers))
                 {
-                    netwerk.Zie(chart["sequence"]);
+                    volgnummers.Zie(chart["sequence"]);
                 }
 
                 if (chart["parents"] is not JsonArray parents) parents = new();
@@ -386,17 +385,17 @@ namespace Alrevex.Import.Uitwissel
 
         private void LegVolgnummerOorspronkelijkVast()
         {
-            foreach (var (subjectId, netwerk) in _volgnummers)
+            foreach (var (subjectId, volgnummers) in _volgnummers)
             {
-                var caseSubjectId = CexfGroteGetallen.Past(subjectId)
+                var passendId = CexfGroteGetallen.Past(subjectId)
                     ? (int)subjectId
                     : _subjectIds.TussenVoor(subjectId);
-                if (caseSubjectId is not int tussenSubjectId)
+                if (passendId is not int tussenSubjectId)
                 {
                     continue;
                 }
 
-                foreach (var (tussen, oorspronkelijk) in netwerk.TussenNaarOorspronkelijk())
+                foreach (var (tussen, oorspronkelijk) in volgnummers.TussenNaarOorspronkelijk())
                 {
                     _volgnummerOorspronkelijk[(tussenSubjectId, tussen)] = oorspronkelijk;
                 }

@@ -10,7 +10,7 @@ namespace Alrevex.Import.Uitwissel
     {
         /// <summary>De velden van het wortelobject in de volgorde van het bestand, met per naam het token van de
         /// waarde. Voor de platte velden format, version, generator en generatedAt staat ook de waarde erbij.</summary>
-        public List<(string Legej, JsonTokenType Type, string? Waarde)> Wortel { get; } = new();
+        public List<(string Naam, JsonTokenType Type, string? Waarde)> Wortel { get; } = new();
         /// <summary>De positie in het bestand waar de array folders begint (-1: geen).</summary>
         public long FoldersBegin { get; set; } = -1;
         /// <summary>De positie in het bestand waar de array subjects begint (-1: geen).</summary>

@@ -71,7 +71,7 @@ internal static class CexfKopscan
     private static BronLeesFoutException RecordTeGroot(long lengte, long grens)
     {
         var mib = BronGrenzen.NaarMibOmhoog(lengte);
-        var grensMib = grens / (1024 * 1024);
+        var grensMib = grens / BronGrenzen.Mib;
         return new BronLeesFoutException(BronLeesFoutSoort.RecordTeGroot,
             $"Het .cexf-bestand bevat een persoon of map die te groot is om te lezen ({mib} MiB; de grens is {grensMib} MiB per persoon of map).",
             mib, grensMib, null, null);
@@ -102,10 +102,10 @@ internal static class CexfKopscan
         {
             // Een getal dat niet als long te lezen is, telt alleen mee als het een geheel getal is dat
             // exact als double past.
-            if (!UitwisselLezer.ProbeerBinary64Geheel(tekst, out var d) || Math.Abs(d) > 9007199254740991d) return false;
+            if (!UitwisselLezer.ProbeerBinary64Geheel(tekst, out var d) || Math.Abs(d) > CexfGroteGetallen.Grens) return false;
             g = (long)d;
         }
-        return (g < int.MinValue || g > int.MaxValue) && g >= -9007199254740991L && g <= 9007199254740991L;
+        return (g < int.MinValue || g > int.MaxValue) && g >= -CexfGroteGetallen.Grens && g <= CexfGroteGetallen.Grens;
     }
 
     /// <summary>
@@ -240,14 +240,14 @@ internal static class CexfKopscan
         /// </summary>
         private void Waarde(ref Utf8JsonReader r, int d)
         {
-            if (d == 1 && _plekken[0] == Plek.Wortel && _naamOp[1] is { } waarde)
+            if (d == 1 && _plekken[0] == Plek.Wortel && _naamOp[1] is { } naam)
             {
-                string? kind = null;
-                if (waarde is "format" or "version" or "generator" or "generatedAt")
-                    kind = r.TokenType == JsonTokenType.String
+                string? waarde = null;
+                if (naam is "format" or "version" or "generator" or "generatedAt")
+                    waarde = r.TokenType == JsonTokenType.String
                         ? JsonSerializer.Serialize(r.GetString(), CexfJsonContext.Default.String)
                         : Encoding.UTF8.GetString(r.ValueSpan);
-                _kop.Wortel.Add((waarde, r.TokenType, kind));
+                _kop.Wortel.Add((naam, r.TokenType, waarde));
             }
             if (d >= 2 && r.TokenType == JsonTokenType.Number && !_kop.HeeftGroteGetallen)
             {

@@ -149,7 +149,7 @@ internal sealed class CexfRecordReeksBieder(
                 {
                     throw new BronLeesFoutException(BronLeesFoutSoort.RecordTeGroot,
                         "Het .cexf-bestand bevat een persoon of map die te groot is om te lezen.",
-                        BronGrenzen.NaarMibOmhoog(uit.Length), grens / (1024 * 1024));
+                        BronGrenzen.NaarMibOmhoog(uit.Length), grens / BronGrenzen.Mib);
                 }
             }
 
