@@ -7,11 +7,11 @@ using System.Text.Json.Nodes;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Hier gebeurt het echte saneren van het doorvoeren van informatieve ledvormen uit de specificatie, ze worden gesaneerd:
+/// Saneert de informatieve leden van een record volgens de specificatie:
 /// 
-/// - Bestaat het lidnaam *niet*, en verplicht langs de specificatie? Voeg de plaatshouder in en noteer de wijziging.
-/// - Is er iets verkeerd met een gesimpliceerd lidwaarde? Verwijder en noteer de wijziging.
-/// - Zit er een parameter in die voor het kaarttype niet gebruikt wordt? Verwijder en noteer de wijziging.
+/// - Ontbreekt een naam die de specificatie verplicht stelt? Voeg de plaatshouder in en noteer de wijziging.
+/// - Heeft een eenvoudig lid een ongeldige waarde? Verwijder het en noteer de wijziging.
+/// - Zit er een parameter in die voor het kaarttype niet gebruikt wordt? Verwijder hem en noteer de wijziging.
 /// </summary>
 internal static partial class CexfInformatieveLeden
 {
@@ -25,7 +25,7 @@ internal static partial class CexfInformatieveLeden
         Tekst(map, "name", "name", sanering.Eigen, plaatshouder: true);
         GeheelOfNull(map, "parentId", "parentId", sanering.Eigen);
 	    
-	    if (map.TryGetPropertyValue("protected", out var tussen) && !IsBoolean(tussen))
+	    if (map.TryGetPropertyValue("protected", out var beveiligd) && !IsBoolean(beveiligd))
 		    Verwijder(map, "protected", "protected", sanering.Eigen);
 
 	    sanering.Gewijzigd = HeeftVermeldeWijziging(sanering);
@@ -45,8 +45,8 @@ internal static partial class CexfInformatieveLeden
         Tekst(subject, "kind", "kind", sanering.Eigen);
         Tekst(subject, "displayName", "displayName", sanering.Eigen, plaatshouder: true);
         
-        if (subject.TryGetPropertyValue("sex", out var tussen) && 
-	           (!IsTekst(tussen, out var geslacht) || 
+        if (subject.TryGetPropertyValue("sex", out var geslachtKnoop) && 
+	           (!IsTekst(geslachtKnoop, out var geslacht) || 
 	            !CexfGeslachten.Alle.Contains(geslacht))
 	       )
 		    Verwijder(subject, "sex", "sex", sanering.Eigen);
@@ -61,14 +61,14 @@ internal static partial class CexfInformatieveLeden
         Uitbreidingen(subject, sanering.Eigen);
         
         // Kaarten
-        string? kindKaarten =
+        string? subjectKind =
 	        subject["kind"] 
             is JsonValue waarde 
             && waarde.TryGetValue(out string? kind) 
             ? kind 
             : null;
         
-        bool tussenGewijzigd = false;
+        bool stilGewijzigd = false;
         
         if (subject["charts"] is JsonArray reeks)
 	        foreach (var item in reeks)
@@ -77,13 +77,13 @@ internal static partial class CexfInformatieveLeden
 		        var notities = new List<List<string>>();
 
 		        if (item is JsonObject o)
-			        tussenGewijzigd |= SaneerKaart(o, kindKaarten, kaart, notities);
+			        stilGewijzigd |= SaneerKaart(o, subjectKind, kaart, notities);
 		        
 		        sanering.Kaarten.Add(kaart);
 		        sanering.Notities.Add(notities);
 	        }
 	        
-	    sanering.Gewijzigd = HeeftVermeldeWijziging(sanering, tussenGewijzigd);
+	    sanering.Gewijzigd = HeeftVermeldeWijziging(sanering, stilGewijzigd);
 	    
         return sanering;
 	}
@@ -123,8 +123,8 @@ internal static partial class CexfInformatieveLeden
 
 		var wegVanBron = new List<string>();
 		
-		if (jo.TryGetPropertyValue("rating", out var tussen) && 
-		    (!IsTekst(tussen, out var beoordeling) || 
+		if (jo.TryGetPropertyValue("rating", out var beoordelingKnoop) && 
+		    (!IsTekst(beoordelingKnoop, out var beoordeling) || 
 		     !CexfBronBeoordelingen.Alle.Contains(beoordeling))
 		   )
 			Verwijder(jo, "rating", "source.rating", wegVanBron);
@@ -152,7 +152,7 @@ internal static partial class CexfInformatieveLeden
 	{
 		var bewaarden = false;
 
-		bool gebruiktSpecialAnchor = type switch
+		bool gebruiktVraag = type switch
 		{
 			"horary" or "electional" => true,
 			_ => volgnummer == 0 && subjectKind == "horary"
@@ -176,15 +176,15 @@ internal static partial class CexfInformatieveLeden
 			
 			var knoop = parameters[sleutel];
 			
-			var tekst =
+			var isTekst =
 				knoop is JsonValue v 
-				&& v.TryGetValue(out string? tussen);
+				&& v.TryGetValue(out string? _);
 			var alleenWitruimte = 
-				tekst && 
+				isTekst && 
 				knoop!.GetValue<string>().All(UitwisselLezer.IsWitruimte);
 			
 			if (
-				!tekst &&
+				!isTekst &&
 				RekenparameterSleutels.Contains(sleutel) &&
 				NogGebruikt(sleutel)
 			)
@@ -194,7 +194,7 @@ internal static partial class CexfInformatieveLeden
 				continue;
 			}
 				
-			if (tekst && !(alleenWitruimte && sleutel == "question" && gebruiktSpecialAnchor))
+			if (isTekst && !(alleenWitruimte && sleutel == "question" && gebruiktVraag))
 				continue;
 
 			bool NogGebruikt(string sleutel)
@@ -257,13 +257,13 @@ internal static partial class CexfInformatieveLeden
 			return;
 		}
 		
-		var waarheen = $"{lid}.";
+		var voorvoegsel = $"{lid}.";
 	    
 		foreach (var sleutel in jo
 			         .Where(item => item.Value == null)
 			         .Select(item => item.Key)
 			         .ToList())
-			Verwijder(jo, sleutel, waarheen + sleutel, weg);
+			Verwijder(jo, sleutel, voorvoegsel + sleutel, weg);
 	}
 	#endregion
 	
@@ -303,10 +303,10 @@ internal static partial class CexfInformatieveLeden
 			waarde.ToJsonString(),
 			System.Globalization.NumberStyles.Float,
 			System.Globalization.CultureInfo.InvariantCulture,
-			out double waarde2
+			out double getal
 		) &&
-		!double.IsInfinity(waarde2) &&
-		!double.IsNaN(waarde2)
+		!double.IsInfinity(getal) &&
+		!double.IsNaN(getal)
 		;
 	
 	private static bool IsGeheel(JsonNode? knoop, int van, int tot) =>
