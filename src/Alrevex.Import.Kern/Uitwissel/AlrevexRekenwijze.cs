@@ -1,5 +1,3 @@
-using Alrevex.Import.Uitwissel;
-
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>

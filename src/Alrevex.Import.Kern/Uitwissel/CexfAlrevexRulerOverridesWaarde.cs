@@ -5,7 +5,7 @@ namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
 /// De gebundelde eigen waarde van Alrevex bij een
-/// <c>asp:alrevexRulerOverrides</c>-element.
+/// <c>nl.alrevex.rulerOverrides</c>-extensie.
 /// </summary>
 /// <remarks>
 /// De waarde wordt niet ontleed maar als <c>JsonElement</c> bewaard.

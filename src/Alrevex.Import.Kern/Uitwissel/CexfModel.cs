@@ -26,7 +26,7 @@ public static class CexfBronBeoordelingen
     public static readonly IReadOnlyList<string> Alle = ["AA", "A", "B", "C", "DD", "X", "XX"];
 }
 
-/// <summary>Planetaire lengtestelsels voor <see cref="CexfLongitude.Frame"/>.</summary>
+/// <summary>Planetaire lengtestelsels voor <see cref="CexfChart.Frame"/>.</summary>
 public static class CexfKaders
 {
     public const string Geocentric = "geocentric";

@@ -150,8 +150,8 @@ internal static class CexfTijdHelper
         if (!ProbeerOffset(utcOffset, out var offset)) return false;
         var utcBasis = utc.EndsWith('Z') ? utc[..^1] : utc.EndsWith("+00:00", StringComparison.Ordinal) ? utc[..^6] : utc;
         if (JaarVan(utcBasis) is not { } jaarUtc || JaarVan(localTime) is not { } jaarLokaal) return false;
-        var verschove = Math.Min(jaarUtc, jaarLokaal);
-        var verschuiving = ((1 - verschove) / 400 + 1) * 400;
+        var vroegsteJaar = Math.Min(jaarUtc, jaarLokaal);
+        var verschuiving = ((1 - vroegsteJaar) / 400 + 1) * 400;
         if (Math.Max(jaarUtc, jaarLokaal) + verschuiving > 9999) return false;
         if (!ProbeerLokaleTijd(MetJaar(utcBasis, jaarUtc + verschuiving), out var utcWaarde)) return false;
         if (!ProbeerLokaleTijd(MetJaar(localTime, jaarLokaal + verschuiving), out var lokaalWaarde)) return false;

@@ -57,7 +57,7 @@ public sealed class UitwisselSchrijver
 
         // Oorspronkelijke id's gaan mee zolang ze als int passen en niet botsen; anders het bron-id.
         var mapIds = NieuweIds(inhoud.Mappen.Select(m => m.Id), inhoud.OorspronkelijkeMapIds);
-        var personen = inhoud.AllePersonen(1000).ToList();
+        var personen = inhoud.AllePersonen(BronInhoudExtensies.StandaardPagina).ToList();
         var subjectIds = NieuweIds(personen.Select(p => p.Id), inhoud.OorspronkelijkeSubjectIds);
 
         using var json = new Utf8JsonWriter(doel, new JsonWriterOptions { Indented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });

@@ -2,7 +2,7 @@ namespace Alrevex.Import.Uitwissel;
 
 internal sealed class WerkbestandInhoud : Bron.IBronInhoud, IDisposable, Bron.IPersoonOpzoeker, Selectie.ISelectieHost
 {
-    private readonly Werkbestand _ow;
+    private readonly Werkbestand _werkbestand;
 
     public WerkbestandInhoud(
         Werkbestand werkbestand,
@@ -11,57 +11,57 @@ internal sealed class WerkbestandInhoud : Bron.IBronInhoud, IDisposable, Bron.IP
         IReadOnlyDictionary<int, long> subjectIds,
         IReadOnlyDictionary<int, long> mapIds)
     {
-        _ow = werkbestand;
+        _werkbestand = werkbestand;
         Mappen = mappen;
         OudersExpliciet = oudersExpliciet;
         OorspronkelijkeSubjectIds = subjectIds;
         OorspronkelijkeMapIds = mapIds;
     }
 
-    T Selectie.ISelectieHost.Voer<T>(Func<Microsoft.Data.Sqlite.SqliteConnection, T> werk) => _ow.MetVerbinding(werk);
+    T Selectie.ISelectieHost.Voer<T>(Func<Microsoft.Data.Sqlite.SqliteConnection, T> werk) => _werkbestand.MetVerbinding(werk);
 
     public IReadOnlyList<Bron.BronMap> Mappen { get; }
-    public long AantalPersonen => _ow.AantalPersonen;
-    public long AantalHoroscopen => _ow.AantalHoroscopen;
+    public long AantalPersonen => _werkbestand.AantalPersonen;
+    public long AantalHoroscopen => _werkbestand.AantalHoroscopen;
     public bool OudersExpliciet { get; }
     public IReadOnlyDictionary<int, long> OorspronkelijkeSubjectIds { get; }
     public IReadOnlyDictionary<int, long> OorspronkelijkeMapIds { get; }
     public bool StaatOpSchijf => true;
 
-    internal long PaginaBytes { get => _ow.PaginaBytes; set => _ow.PaginaBytes = value; }
+    internal long PaginaBytes { get => _werkbestand.PaginaBytes; set => _werkbestand.PaginaBytes = value; }
 
     public IReadOnlyList<Bron.BronPersoon> Personen(long begin, int aantal)
     {
         ArgumentOutOfRangeException.ThrowIfNegative(begin);
         ArgumentOutOfRangeException.ThrowIfLessThan(aantal, 1);
-        return _ow.PersonenPagina(begin, aantal);
+        return _werkbestand.PersonenPagina(begin, aantal);
     }
 
     public IReadOnlyList<Bron.BronHoroscoop> Horoscopen(long begin, int aantal)
     {
         ArgumentOutOfRangeException.ThrowIfNegative(begin);
         ArgumentOutOfRangeException.ThrowIfLessThan(aantal, 1);
-        return _ow.HoroscopenPagina(begin, aantal);
+        return _werkbestand.HoroscopenPagina(begin, aantal);
     }
 
-    public IReadOnlyList<Bron.BronHoroscoop> HoroscopenVan(int persoonId) => _ow.HoroscopenVan(persoonId);
-    public IEnumerable<Bron.BronHoroscoop> HoroscopenZonderPersoon() => _ow.HoroscopenZonderPersoon();
-    public bool IsEchtePersoon(int bronId) => _ow.IsEchtePersoon(bronId);
-    public IEnumerable<Bron.BronPersoon> LosseUurhoeken() => _ow.LosseUurhoeken();
-    public IEnumerable<IReadOnlyList<Bron.PersoonOpPlaats>> NaamGroepenPerHash() => _ow.NaamGroepenPerHash();
-    public IEnumerable<Bron.MogelijkeDubbele> MogelijkeDubbelen() => _ow.MogelijkeDubbelen();
-    public IEnumerable<Alrevex.Import.Meldingen.Melding> Meldingen() => _ow.AlleMeldingen();
+    public IReadOnlyList<Bron.BronHoroscoop> HoroscopenVan(int persoonId) => _werkbestand.HoroscopenVan(persoonId);
+    public IEnumerable<Bron.BronHoroscoop> HoroscopenZonderPersoon() => _werkbestand.HoroscopenZonderPersoon();
+    public bool IsEchtePersoon(int bronId) => _werkbestand.IsEchtePersoon(bronId);
+    public IEnumerable<Bron.BronPersoon> LosseUurhoeken() => _werkbestand.LosseUurhoeken();
+    public IEnumerable<IReadOnlyList<Bron.PersoonOpPlaats>> NaamGroepenPerHash() => _werkbestand.NaamGroepenPerHash();
+    public IEnumerable<Bron.MogelijkeDubbele> MogelijkeDubbelen() => _werkbestand.MogelijkeDubbelen();
+    public IEnumerable<Alrevex.Import.Meldingen.Melding> Meldingen() => _werkbestand.AlleMeldingen();
 
-    public IReadOnlyList<Bron.PersoonKop> PersonenInMap(int? mapId, long begin, int aantal) => _ow.PersonenInMap(mapId, begin, aantal);
-    public long TelLosseUurhoeken() => _ow.TelLosseUurhoeken();
-    public IReadOnlyList<Bron.BronPersoon> LosseUurhoeken(long begin, int aantal) => _ow.LosseUurhoeken(begin, aantal);
+    public IReadOnlyList<Bron.PersoonKop> PersonenInMap(int? mapId, long begin, int aantal) => _werkbestand.PersonenInMap(mapId, begin, aantal);
+    public long TelLosseUurhoeken() => _werkbestand.TelLosseUurhoeken();
+    public IReadOnlyList<Bron.BronPersoon> LosseUurhoeken(long begin, int aantal) => _werkbestand.LosseUurhoeken(begin, aantal);
 
-    public IReadOnlyList<Bron.PersoonKop> ZoekKandidaten(string tekst, int max, CancellationToken ct) => _ow.ZoekKandidaten(tekst, max, ct);
+    public IReadOnlyList<Bron.PersoonKop> ZoekKandidaten(string tekst, int max, CancellationToken ct) => _werkbestand.ZoekKandidaten(tekst, max, ct);
 
-    public Bron.PersoonKop? EerstePersoonMetNaam(string naam) => _ow.EerstePersoonMetNaam(naam);
+    public Bron.PersoonKop? EerstePersoonMetNaam(string naam) => _werkbestand.EerstePersoonMetNaam(naam);
 
     public IReadOnlyList<Bron.PersoonKop> ZoekPersonen(string tekst, int max, Func<Bron.PersoonKop, bool> toegestaan, CancellationToken ct)
-        => _ow.ZoekPersonen(tekst, max, toegestaan, ct);
+        => _werkbestand.ZoekPersonen(tekst, max, toegestaan, ct);
 
-    public void Dispose() => _ow.Dispose();
+    public void Dispose() => _werkbestand.Dispose();
 }
