@@ -41,7 +41,7 @@ internal static class CexfKopscan
         CancellationToken ct = default, long grootsteRecord = long.MaxValue)
     {
         var kop = new CexfKop();
-        Exception? json = null;
+        Exception? jsonFout = null;
         string? dubbel = null;
         using (var voorbewerkt = new CexfVoorbewerkteStroom(bron, voorbewerktBuffer, leaveOpen: true))
         {
@@ -49,7 +49,7 @@ internal static class CexfKopscan
             var scanner = new Scanner(kop, ct);
             try { lezer.Loop(scanner.Token); }
             catch (TokenTeGrootException) { throw RecordTeGroot(grootsteRecord + 1, grootsteRecord); }
-            catch (Exception ex) when (ex is JsonException or InvalidOperationException) { json = ex; }
+            catch (Exception ex) when (ex is JsonException or InvalidOperationException) { jsonFout = ex; }
             // Ook na een fout van de json-lezer wordt het bestand tot het einde gelezen, zodat de
             // voorbewerking alle bytes gezien heeft.
             var buffer = new byte[64 * 1024];
@@ -63,7 +63,7 @@ internal static class CexfKopscan
             if (voorbewerkt.Utf8Ongeldig)
                 throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: de tekst is geen geldig UTF-8.");
         }
-        if (json is not null) throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: " + json.Message, json);
+        if (jsonFout is not null) throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: " + jsonFout.Message, jsonFout);
         if (dubbel is not null) { var bericht = DubbelBericht(dubbel); throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: " + bericht, new JsonException(bericht)); }
         return kop;
     }
@@ -115,14 +115,14 @@ internal static class CexfKopscan
     public static string Skelet(CexfKop kop)
     {
         if (!kop.WortelIsObject) return "0";
-        var b = new StringBuilder("{");
+        var skelet = new StringBuilder("{");
         var eerste = true;
         foreach (var (naam, token, waarde) in kop.Wortel)
         {
-            if (!eerste) b.Append(',');
+            if (!eerste) skelet.Append(',');
             eerste = false;
-            b.Append(JsonSerializer.Serialize(naam, CexfJsonContext.Default.String)).Append(':');
-            b.Append(waarde ?? token switch
+            skelet.Append(JsonSerializer.Serialize(naam, CexfJsonContext.Default.String)).Append(':');
+            skelet.Append(waarde ?? token switch
             {
                 JsonTokenType.StartArray => "[]",
                 JsonTokenType.StartObject => "{}",
@@ -133,7 +133,7 @@ internal static class CexfKopscan
                 _ => "null",
             });
         }
-        return b.Append('}').ToString();
+        return skelet.Append('}').ToString();
     }
 
     /// <summary>

@@ -63,7 +63,7 @@ public sealed partial class UitwisselLezer : IImportBron
     }
 
     internal BronInhoud Verwerk(CexfDocument document,
-        IReadOnlyList<Meldingen.Melding>? voorafMeldingen = null,
+        IReadOnlyList<Melding>? voorafMeldingen = null,
         CexfGroteIds? groteIds = null)
     {
         ArgumentNullException.ThrowIfNull(document);
@@ -163,8 +163,8 @@ public sealed partial class UitwisselLezer : IImportBron
         }
     }
 
-    internal static (Meldingen.MeldingSoort, string)? ParameterOntbreekt(string sleutel) =>
-        (Meldingen.MeldingSoort.CexfParameterOntbreekt, sleutel);
+    internal static (MeldingSoort, string)? ParameterOntbreekt(string sleutel) =>
+        (MeldingSoort.CexfParameterOntbreekt, sleutel);
 
     private sealed class KaartVoorbewerking
     {
@@ -176,7 +176,7 @@ public sealed partial class UitwisselLezer : IImportBron
         public List<string>? Genegeerd;
         public readonly List<(List<string>? Onbekend, List<string>? Genegeerd)> Notities = new();
         public readonly List<List<string?>> Verwijzingen = [];
-        public readonly List<Meldingen.Melding> RefMeldingen = [];
+        public readonly List<Melding> RefMeldingen = [];
     }
 
     /// <summary>De instellingen van de ontvangende praktijk, het leesmoment en de tellers van wat niet
@@ -202,7 +202,7 @@ public sealed partial class UitwisselLezer : IImportBron
     private sealed record SubjectResultaat(
         BronPersoon Persoon,
         List<KaartUitvoer> Kaarten,
-        List<Meldingen.Melding> SubjectAccept,
+        List<Melding> SubjectAccept,
         List<int> DubbeleVolgnummers);
 
     private sealed class KaartUitvoer
@@ -226,11 +226,11 @@ public sealed partial class UitwisselLezer : IImportBron
         public IReadOnlyList<CexfChartReference> Parents { get; set; }
         public IReadOnlyList<CexfChartReference> Bronnen { get; set; }
         public bool Gevallen { get; set; }
-        public List<Meldingen.Melding> Verwijzingen { get; }
-        public List<Meldingen.Melding> VerwijzingRegels { get; }
-        public List<Meldingen.Melding> Accept { get; }
-        public List<Meldingen.Melding> OuderLeden { get; }
-        public List<Meldingen.Melding> Noten { get; }
+        public List<Melding> Verwijzingen { get; }
+        public List<Melding> VerwijzingRegels { get; }
+        public List<Melding> Accept { get; }
+        public List<Melding> OuderLeden { get; }
+        public List<Melding> Noten { get; }
     }
 
     private sealed record TransitVervanger(BronHoroscoopSoort Soort, string Aanduiding, CexfChart Kaart, string Label);
@@ -242,8 +242,8 @@ public sealed partial class UitwisselLezer : IImportBron
         private readonly ILeesOpslag _opslag;
         private readonly CexfGroteIds _groteIds;
         private readonly Leescontext _context;
-        private readonly List<Meldingen.Melding>[] _buffers =
-            Enum.GetValues<MeldingStroom>().Select(_ => new List<Meldingen.Melding>()).ToArray();
+        private readonly List<Melding>[] _buffers =
+            Enum.GetValues<MeldingStroom>().Select(_ => new List<Melding>()).ToArray();
         private List<BronMap> _mappen = [];
 
         public Verwerking(UitwisselLezer lezer, ILeesOpslag opslag, CexfGroteIds groteIds)
@@ -261,13 +261,13 @@ public sealed partial class UitwisselLezer : IImportBron
             };
         }
 
-        public List<Meldingen.Melding> Buffer(MeldingStroom stroom) => _buffers[(int)stroom];
+        public List<Melding> Buffer(MeldingStroom stroom) => _buffers[(int)stroom];
 
         public void Spoel()
         {
             foreach (MeldingStroom stroom in Enum.GetValues<MeldingStroom>())
             {
-                List<Meldingen.Melding> buffer = _buffers[(int)stroom];
+                List<Melding> buffer = _buffers[(int)stroom];
                 if (buffer.Count != 0)
                 {
                     _opslag.Voeg(stroom, buffer);
@@ -276,7 +276,7 @@ public sealed partial class UitwisselLezer : IImportBron
             }
         }
 
-        public void Kopmeldingen(IEnumerable<Meldingen.Melding> meldingen)
+        public void Kopmeldingen(IEnumerable<Melding> meldingen)
         {
             Buffer(MeldingStroom.Kop).AddRange(meldingen);
         }
@@ -284,15 +284,15 @@ public sealed partial class UitwisselLezer : IImportBron
         public void Mappen(IReadOnlyList<CexfFolder> folders)
         {
             List<BronMap> mappen = [];
-            List<Meldingen.Melding> ledenMeldingen = [];
+            List<Melding> ledenMeldingen = [];
             HashSet<int> gezien = [];
-            List<Meldingen.Melding> mapMeldingen = Buffer(MeldingStroom.Map);
+            List<Melding> mapMeldingen = Buffer(MeldingStroom.Map);
 
             foreach (CexfFolder map in folders)
             {
                 if (!gezien.Add(map.Id))
                 {
-                    mapMeldingen.Add(new Meldingen.Melding(Meldingen.MeldingSoort.DubbeleMapId, map.Name,
+                    mapMeldingen.Add(new Melding(MeldingSoort.DubbeleMapId, map.Name,
                         map.Id.ToString(CultureInfo.InvariantCulture), null, null));
                     continue;
                 }
