@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Alrevex.Import.Uitwissel;
 
-/// <summary>De gesloten register-waarden van het directievlak <c>data.direction</c>.</summary>
+/// <summary>De gesloten register-waarden van de directie-parameter <c>direction</c>.</summary>
 public static class CexfDirecties
 {
     public const string Direct = "direct";
@@ -125,7 +125,7 @@ public static class CexfDirectieAspecten
     public static readonly IReadOnlyList<string> Alle = [Zodiacal, Mundane];
 }
 
-/// <summary>De geslotene register-waarden van <c>directionLatitudes</c>.</summary>
+/// <summary>De geslotene register-waarden van de directie-parameter <c>latitude</c>.</summary>
 public static class CexfDirectieBreedtes
 {
     public const string None = "none";
@@ -136,7 +136,7 @@ public static class CexfDirectieBreedtes
     public static readonly IReadOnlyList<string> Alle = [None, Promissor, Significator, Both];
 }
 
-/// <summary>De geslotene register-waarden van <c>progressionAngles</c>.</summary>
+/// <summary>De geslotene register-waarden van de progressie-parameter <c>angles</c>.</summary>
 public static class CexfProgressieHoeken
 {
     public const string Quotidian = "quotidian";

@@ -268,7 +268,7 @@ internal static partial class CexfInformatieveLeden
 	#endregion
 	
 	#region Hulp
-	// Controle helpers.
+	// Controlehulp
 	private static bool HeeftRegisterVorm(string waarde) =>
 		waarde.Split('-')
 			.All(deel => 
