@@ -41,7 +41,7 @@ internal static class CexfKopscan
         CancellationToken ct = default, long grootsteRecord = long.MaxValue)
     {
         var kop = new CexfKop();
-        Exception? json = null;
+        Exception? jsonFout = null;
         string? dubbel = null;
         using (var voorbewerkt = new CexfVoorbewerkteStroom(bron, voorbewerktBuffer, leaveOpen: true))
         {
@@ -49,7 +49,7 @@ internal static class CexfKopscan
             var scanner = new Scanner(kop, ct);
             try { lezer.Loop(scanner.Token); }
             catch (TokenTeGrootException) { throw RecordTeGroot(grootsteRecord + 1, grootsteRecord); }
-            catch (Exception ex) when (ex is JsonException or InvalidOperationException) { json = ex; }
+            catch (Exception ex) when (ex is JsonException or InvalidOperationException) { jsonFout = ex; }
             // Ook na een fout van de json-lezer wordt het bestand tot het einde gelezen, zodat de
             // voorbewerking alle bytes gezien heeft.
             var buffer = new byte[64 * 1024];
@@ -63,7 +63,7 @@ internal static class CexfKopscan
             if (voorbewerkt.Utf8Ongeldig)
                 throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: de tekst is geen geldig UTF-8.");
         }
-        if (json is not null) throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: " + json.Message, json);
+        if (jsonFout is not null) throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: " + jsonFout.Message, jsonFout);
         if (dubbel is not null) { var bericht = DubbelBericht(dubbel); throw new BronLeesFoutException("Kon het .cexf-bestand niet lezen: " + bericht, new JsonException(bericht)); }
         return kop;
     }
@@ -71,7 +71,7 @@ internal static class CexfKopscan
     private static BronLeesFoutException RecordTeGroot(long lengte, long grens)
     {
         var mib = BronGrenzen.NaarMibOmhoog(lengte);
-        var grensMib = grens / (1024 * 1024);
+        var grensMib = grens / BronGrenzen.Mib;
         return new BronLeesFoutException(BronLeesFoutSoort.RecordTeGroot,
             $"Het .cexf-bestand bevat een persoon of map die te groot is om te lezen ({mib} MiB; de grens is {grensMib} MiB per persoon of map).",
             mib, grensMib, null, null);
@@ -102,10 +102,10 @@ internal static class CexfKopscan
         {
             // Een getal dat niet als long te lezen is, telt alleen mee als het een geheel getal is dat
             // exact als double past.
-            if (!UitwisselLezer.ProbeerBinary64Geheel(tekst, out var d) || Math.Abs(d) > 9007199254740991d) return false;
+            if (!UitwisselLezer.ProbeerBinary64Geheel(tekst, out var d) || Math.Abs(d) > CexfGroteGetallen.Grens) return false;
             g = (long)d;
         }
-        return (g < int.MinValue || g > int.MaxValue) && g >= -9007199254740991L && g <= 9007199254740991L;
+        return (g < int.MinValue || g > int.MaxValue) && g >= -CexfGroteGetallen.Grens && g <= CexfGroteGetallen.Grens;
     }
 
     /// <summary>
@@ -115,14 +115,14 @@ internal static class CexfKopscan
     public static string Skelet(CexfKop kop)
     {
         if (!kop.WortelIsObject) return "0";
-        var b = new StringBuilder("{");
+        var skelet = new StringBuilder("{");
         var eerste = true;
         foreach (var (naam, token, waarde) in kop.Wortel)
         {
-            if (!eerste) b.Append(',');
+            if (!eerste) skelet.Append(',');
             eerste = false;
-            b.Append(JsonSerializer.Serialize(naam, CexfJsonContext.Default.String)).Append(':');
-            b.Append(waarde ?? token switch
+            skelet.Append(JsonSerializer.Serialize(naam, CexfJsonContext.Default.String)).Append(':');
+            skelet.Append(waarde ?? token switch
             {
                 JsonTokenType.StartArray => "[]",
                 JsonTokenType.StartObject => "{}",
@@ -133,7 +133,7 @@ internal static class CexfKopscan
                 _ => "null",
             });
         }
-        return b.Append('}').ToString();
+        return skelet.Append('}').ToString();
     }
 
     /// <summary>
@@ -240,14 +240,14 @@ internal static class CexfKopscan
         /// </summary>
         private void Waarde(ref Utf8JsonReader r, int d)
         {
-            if (d == 1 && _plekken[0] == Plek.Wortel && _naamOp[1] is { } waarde)
+            if (d == 1 && _plekken[0] == Plek.Wortel && _naamOp[1] is { } naam)
             {
-                string? kind = null;
-                if (waarde is "format" or "version" or "generator" or "generatedAt")
-                    kind = r.TokenType == JsonTokenType.String
+                string? waarde = null;
+                if (naam is "format" or "version" or "generator" or "generatedAt")
+                    waarde = r.TokenType == JsonTokenType.String
                         ? JsonSerializer.Serialize(r.GetString(), CexfJsonContext.Default.String)
                         : Encoding.UTF8.GetString(r.ValueSpan);
-                _kop.Wortel.Add((waarde, r.TokenType, kind));
+                _kop.Wortel.Add((naam, r.TokenType, waarde));
             }
             if (d >= 2 && r.TokenType == JsonTokenType.Number && !_kop.HeeftGroteGetallen)
             {
