@@ -26,18 +26,18 @@ public sealed record ImportVerslag(
 /// </summary>
 public sealed class ImportUitvoerder
 {
-    private DatabaseSchrijver Schrijver;
-    private string BackupMap;
-    private IVrijeRuimte? Ruimte;
-    private string? WerkMap;
+    private DatabaseSchrijver _schrijver;
+    private string _backupMap;
+    private IVrijeRuimte? _ruimte;
+    private string? _werkMap;
 
     public ImportUitvoerder(DatabaseSchrijver schrijver, string backupMap, IVrijeRuimte? ruimte = null, string? werkMap = null)
     {
-        Schrijver = schrijver;
-        BackupMap = backupMap;
-        Ruimte = ruimte;
+        _schrijver = schrijver;
+        _backupMap = backupMap;
+        _ruimte = ruimte;
         // Zonder werkmap geldt de werkmap van het doel.
-        WerkMap = werkMap;
+        _werkMap = werkMap;
     }
 
     /// <param name="tijdstipUtc">
@@ -64,31 +64,31 @@ public sealed class ImportUitvoerder
         if (!slot.IsVerkregen)
             return new ImportVerslag(ImportUitkomst.AlrevexDraait, waarden.SlotToelichting(slot.Uitkomst, "Alrevex"));
 
-        var tekort = Schijfruimte.Controleer(bronBytes, WerkMap ?? AlrevexDoel.WerkMap(), Schrijver.DatabasePad, Ruimte ?? new SchijfVrijeRuimte());
+        var tekort = Schijfruimte.Controleer(bronBytes, _werkMap ?? AlrevexDoel.WerkMap(), _schrijver.DatabasePad, _ruimte ?? new SchijfVrijeRuimte());
         if (tekort != null)
             return new ImportVerslag(ImportUitkomst.OnvoldoendeSchijfruimte,
                 waarden.SchijfruimteTekort(tekort.Rol, tekort.Pad, tekort.NodigBytes, tekort.VrijBytes));
 
-        var aanwezig = DatabaseAanmaker.ControleerAanwezigheid(Schrijver.DatabasePad);
+        var aanwezig = DatabaseAanmaker.ControleerAanwezigheid(_schrijver.DatabasePad);
         if (aanwezig == DatabaseAanwezigheid.WordtAangemaakt)
         {
             // Ontbreekt de database, dan wordt eerst een lege aangemaakt.
-            try { DatabaseAanmaker.MaakVersDatabaseBestand(Schrijver.DatabasePad); }
+            try { DatabaseAanmaker.MaakVersDatabaseBestand(_schrijver.DatabasePad); }
             catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
             {
-                return new ImportVerslag(ImportUitkomst.AanmakenMislukt, waarden.AanmakenMislukt(Schrijver.DatabasePad, ex.Message));
+                return new ImportVerslag(ImportUitkomst.AanmakenMislukt, waarden.AanmakenMislukt(_schrijver.DatabasePad, ex.Message));
             }
         }
 
         // Of het doel geschikt is, blijkt hier vóór de back-up en het schrijven.
-        try { Schrijver.ControleerGeschiktheid(); }
+        try { _schrijver.ControleerGeschiktheid(); }
         catch (DoelDatabaseFoutException ex) { return new ImportVerslag(ImportUitkomst.DoelNietGeschikt, waarden.DoelDatabaseFoutRegel(ex)); }
 
         // De back-up: van een database die er al was, komt vóór het schrijven een terugkeerpunt in de back-upmap.
         BackupResultaat? backup = null;
         if (aanwezig == DatabaseAanwezigheid.BestaatAl)
         {
-            try { backup = DatabaseBackup.Maak(Schrijver.DatabasePad, BackupMap, tijdstipUtc); }
+            try { backup = DatabaseBackup.Maak(_schrijver.DatabasePad, _backupMap, tijdstipUtc); }
             catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
             {
                 return new ImportVerslag(ImportUitkomst.BackupMislukt, waarden.BackupMislukt(ex.Message));
@@ -96,7 +96,7 @@ public sealed class ImportUitvoerder
         }
 
         SchrijfResultaat geschreven;
-        try { geschreven = Schrijver.Schrijf(plan, voortgang, ct); }
+        try { geschreven = _schrijver.Schrijf(plan, voortgang, ct); }
         catch (OperationCanceledException)
         {
             return new ImportVerslag(ImportUitkomst.Geannuleerd, waarden.ImportGeannuleerd(backup?.Pad), Backup: backup);
@@ -111,7 +111,7 @@ public sealed class ImportUitvoerder
         }
 
         // De controle achteraf: de uitkomst gaat mee in het verslag.
-        var integriteit = Schrijver.ControleerIntegriteit();
+        var integriteit = _schrijver.ControleerIntegriteit();
         return new ImportVerslag(ImportUitkomst.Voltooid, waarden.ImportVoltooid(geschreven.Personen, geschreven.Horoscopen, geschreven.Mappen, backup?.Pad), Backup: backup, Geschreven: geschreven, Integriteit: integriteit);
     }
 }
