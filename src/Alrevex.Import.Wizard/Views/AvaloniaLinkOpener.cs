@@ -1,6 +1,6 @@
 using Alrevex.Import.Uitwissel;
 
-using global::Avalonia.Controls;
+using Avalonia.Controls;
 
 namespace Alrevex.Import.Wizard.Views;
 

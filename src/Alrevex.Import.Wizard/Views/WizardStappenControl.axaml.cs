@@ -1,7 +1,7 @@
 using Alrevex.Import.ViewModels;
 
-using global::Avalonia.Controls;
-using global::Avalonia.Markup.Xaml;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
 
 namespace Alrevex.Import.Wizard.Views;
 
