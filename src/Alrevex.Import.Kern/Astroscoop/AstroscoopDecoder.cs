@@ -7,7 +7,7 @@ namespace Alrevex.Import.Astroscoop;
 
 /// <summary>
 /// Decodeert de ruwe Astroscoop-structuren in een gemeenschappelijk <see cref="BronInhoud"/>.
-/// Deze klasse bevat geen besluiten zelf: zij bewaart ruwe rijen en rapporteert wat zij niet kan plaatsen.
+/// Deze klasse zet alleen om: wat zij niet kan plaatsen, meldt zij of laat zij weg.
 /// </summary>
 public static class AstroscoopDecoder
 {

@@ -6,7 +6,7 @@ namespace Alrevex.Import.Astroscoop;
 /// Berekent wanneer de zon een bepaalde ecliptische lengte passeert.
 /// </summary>
 /// <remarks>
-/// Gebruikt voor twee dingen in het horoscoop: de zonneterugkeer en de
+/// Gebruikt voor twee dingen: de zonneterugkeer en de
 /// seizoenenpunten. Beide komen neer op dezelfde vraag — "op welk moment staat
 /// de zon op precies deze lengte?" — en worden daarom op dezelfde wijze berekend.
 /// </remarks>

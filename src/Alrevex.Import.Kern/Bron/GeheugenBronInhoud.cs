@@ -6,7 +6,7 @@ namespace Alrevex.Import.Bron;
 /// De geheugenweergave: pakt een in het geheugen opgebouwde
 /// <see cref="BronInhoud"/> in als <see cref="IBronInhoud"/>.
 /// 
-/// Het <see cref="HoroscopenVan(int)"/>-index wordt <b>pas bij het eerste
+/// De <see cref="HoroscopenVan(int)"/>-index wordt <b>pas bij het eerste
 /// gebruik</b> opgebouwd.
 /// </summary>
 public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
@@ -56,8 +56,8 @@ public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
                    .GroupBy(h => h.PersoonId)
                    .ToDictionary(g => g.Key, g => g.ToList());
 
-        return _horoscopenPerPersoon.TryGetValue(persoonId, out var hh)
-            ? hh
+        return _horoscopenPerPersoon.TryGetValue(persoonId, out var horoscopen)
+            ? horoscopen
             : [];
     }
 
@@ -147,7 +147,7 @@ public sealed class GeheugenBronInhoud(BronInhoud inhoud) : IBronInhoud
         string.IsNullOrWhiteSpace(tekst) || k.Naam.Contains(tekst.Trim(), StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
-    /// Geeft het geheugen vrij: hier niets — er is niets te sluiten.
+    /// Doet niets: de inhoud staat in het geheugen en er is niets te sluiten.
     /// </summary>
     public void Dispose()
     {

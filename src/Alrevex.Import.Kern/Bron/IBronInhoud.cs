@@ -128,7 +128,7 @@ public static class BronInhoudExtensies
     /// De pagina met losse uurhoeken waarin positie <paramref name="index"/> valt,
     /// met de beginpositie van die pagina.
     /// </summary>
-    public static (long Index, IReadOnlyList<BronPersoon> Blok) LosseUurhoekPaginaMet(
+    public static (long Begin, IReadOnlyList<BronPersoon> Blok) LosseUurhoekPaginaMet(
         this IBronInhoud inhoud, long index, int pagina)
     {
         ArgumentNullException.ThrowIfNull(inhoud);

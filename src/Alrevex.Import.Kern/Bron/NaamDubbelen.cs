@@ -34,7 +34,7 @@ public static class NaamDubbelen
     /// (positie, persoonId, volledige naam) van elk lid van de groep.
     /// </param>
     public static IReadOnlyList<MogelijkeDubbele> UitGroep(
-        IEnumerable<(long EerstePlaats, int PersoonId, string VolledigeNaam)> leden)
+        IEnumerable<(long Plaats, int PersoonId, string VolledigeNaam)> leden)
     {
         ArgumentNullException.ThrowIfNull(leden);
 
