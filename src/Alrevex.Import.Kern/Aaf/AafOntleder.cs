@@ -252,16 +252,16 @@ public static class AafOntleder
         /// </summary>
         private (double? Breedte, double? Lengte) Coordinaten(string naam, List<Melding> meldingen)
         {
-            var nb = Veld(_b93, 1);
-            var eb = Veld(_b93, 2);
-            if (nb is null || eb is null)
+            var breedteTekst = Veld(_b93, 1);
+            var lengteTekst = Veld(_b93, 2);
+            if (breedteTekst is null || lengteTekst is null)
                 return (null, null);
 
-            if (!AafWaarden.ProbeerCoordinaat(nb, 'n', 's', 90, out var breedte)
-                || !AafWaarden.ProbeerCoordinaat(eb, 'e', 'w', 180, out var lengte))
+            if (!AafWaarden.ProbeerCoordinaat(breedteTekst, 'n', 's', 90, out var breedte)
+                || !AafWaarden.ProbeerCoordinaat(lengteTekst, 'e', 'w', 180, out var lengte))
             {
                 meldingen.Add(new Melding(MeldingSoort.OngeldigeCoordinaat,
-                    naam, $"{nb} / {eb}", _volgnummer, null));
+                    naam, $"{breedteTekst} / {lengteTekst}", _volgnummer, null));
                 return (null, null);
             }
 

@@ -154,7 +154,7 @@ public sealed class AafSchrijver : IExportFormaat
     }
 
     /// <summary>
-    /// Doet de tussenvoegsels bij de roepnaam, zoals het bestand ze voert.
+    /// Zet de tussenvoegsels achter de voornaam: het formaat heeft er geen eigen veld voor.
     /// </summary>
     private static string SamengesteldeVoornaam(BronPersoon persoon)
     {
