@@ -32,7 +32,7 @@ public static class TekstBronLezer
     }
 
     /// <summary>
-    /// De gedeelde doorlopende lezer over het net gevormde opslag.
+    /// Leest de regels van de stroom naar de gegeven opslag; bij een fout wordt die gesloten.
     /// </summary>
     internal static IBronInhoud LeesNaarOpslag(
         Stream stroom,
@@ -133,7 +133,7 @@ public static class TekstBronLezer
 
             (DateTime? datum, bool geenTijd) = LeesMoment(Waarde(datumKolom), Waarde(tijdKolom), datumKolom, toewijzing.DatumVolgorde, weergavenaam, volgnummer, leesMeldingen);
             TimeSpan? tijdzone = LeesTijdzone(Waarde(tijdzoneKolom), tijdzoneKolom, weergavenaam, volgnummer, leesMeldingen);
-            (double? lat, double? lon) = LeesCoordinaten(Waarde(breedteKolom), Waarde(lengteKolom), breedteKolom, lengteKolom, weergavenaam, volgnummer, leesMeldingen);
+            (double? breedte, double? lengte) = LeesCoordinaten(Waarde(breedteKolom), Waarde(lengteKolom), breedteKolom, lengteKolom, weergavenaam, volgnummer, leesMeldingen);
             var notitieDelen = notitieKolommen
                 .Select(Waarde)
                 .Where(v => v.Length > 0)
@@ -141,7 +141,7 @@ public static class TekstBronLezer
             int? mapId = mapBouwer.VoegToe(Waarde(mapKolom), Waarde(submapKolom), mapMeldingen);
 
             opslag.VoegPersoonToe(new BronPersoon(
-                volgnummer, voornaam, tussenvoegsels, achternaam, mapId, datum, tijdzone, lat, lon,
+                volgnummer, voornaam, tussenvoegsels, achternaam, mapId, datum, tijdzone, breedte, lengte,
                 Waarde(plaatsKolom) is { Length: > 0 } p ? p : null,
                 Waarde(landKolom) is { Length: > 0 } l ? l : null,
                 notitieDelen.Count > 0 ? string.Join(Environment.NewLine, notitieDelen) : null,
@@ -154,7 +154,7 @@ public static class TekstBronLezer
     }
 
     /// <summary>
-    /// Schrijft de gezette meldingen uit naar het opslag en maakt diens lijst leeg.
+    /// Geeft de verzamelde meldingen door aan de opslag en maakt de lijst leeg.
     /// </summary>
     private static void Spoel(ILeesOpslag opslag, MeldingStroom stroom, List<Melding> meldingen)
     {
@@ -217,19 +217,19 @@ public static class TekstBronLezer
     /// <summary>
     /// Zet breedtegraad en lengtegraad om tot een coördinaat.
     /// </summary>
-    private static (double? lat, double? lon) LeesCoordinaten(string breedteTekst, string lengteTekst, TekstKolomToewijzing? breedteKolom, TekstKolomToewijzing? lengteKolom, string naam, int volgnummer, List<Melding> meldingen)
+    private static (double? breedte, double? lengte) LeesCoordinaten(string breedteTekst, string lengteTekst, TekstKolomToewijzing? breedteKolom, TekstKolomToewijzing? lengteKolom, string naam, int volgnummer, List<Melding> meldingen)
     {
         if (breedteTekst.Length == 0 && lengteTekst.Length == 0)
         {
             return (null, null);
         }
-        double lat = 0d;
-        double lon = 0d;
-        bool breedteGoed = breedteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(breedteTekst, 'N', 'S', 90d, breedteKolom?.OmkerenTeken ?? false, out lat);
-        bool lengteGoed = lengteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(lengteTekst, 'E', 'W', 180d, lengteKolom?.OmkerenTeken ?? false, out lon);
+        double breedte = 0d;
+        double lengte = 0d;
+        bool breedteGoed = breedteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(breedteTekst, 'N', 'S', 90d, breedteKolom?.OmkerenTeken ?? false, out breedte);
+        bool lengteGoed = lengteTekst.Length > 0 && TekstCoordinaatWaarden.Probeer(lengteTekst, 'E', 'W', 180d, lengteKolom?.OmkerenTeken ?? false, out lengte);
         if (breedteGoed && lengteGoed)
         {
-            return (lat, lon);
+            return (breedte, lengte);
         }
         meldingen.Add(new Melding(MeldingSoort.OngeldigeCoordinaat, naam, breedteTekst + " / " + lengteTekst, volgnummer, null));
         return (null, null);

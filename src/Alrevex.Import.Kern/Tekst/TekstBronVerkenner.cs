@@ -97,7 +97,7 @@ public static class TekstBronVerkenner
         }
         stroom.Position = startpositie;
 
-        /* Tweede keer: bepaal het scheidingsteken en of de regels evenlang zijn. Dit gebeurt in dezelfde run:
+        /* Tweede keer: bepaal het scheidingsteken en of de regels evenlang zijn. Beide gebeuren in dezelfde keer:
          * het tellen van scheidingstekens en het meten van regellengtes vereisen geen eerdere uitkomsten. */
         int aantalRegels = 0;
         bool isEvenLang = true;

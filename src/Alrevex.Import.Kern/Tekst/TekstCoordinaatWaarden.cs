@@ -27,7 +27,7 @@ public static partial class TekstCoordinaatWaarden
     /// <param name="negatief">Orientatie voor het zuiden en westen.</param>
     /// <param name="maximum">De maximumwaarde van de graden (bijvoorbeeld 180 voor longitude en 90 voor latitude).</param>
     /// <param name="omkerenTeken">Of het teken van gevonden decimale graden omgekeerd moet worden.</param>
-    /// <param name="graden">De gevonden waarde in graden als er gevonden is of 0.</param>
+    /// <param name="graden">De gevonden waarde in graden, of 0 als er niets gevonden is.</param>
     /// <returns>Of de tekst als coördinaat geïnterpreteerd kan worden.</returns>
     public static bool Probeer(string tekst, char positief, char negatief, double maximum, bool omkerenTeken, out double graden)
     {
@@ -234,9 +234,9 @@ public static partial class TekstCoordinaatWaarden
     /// <returns>Het patroon.</returns>
     private static Regex MaakGraadMinuutLetterPatroon(char positief, char negatief)
     {
-        string heleLetters = $"{char.ToUpperInvariant(positief)}{char.ToUpperInvariant(negatief)}{
+        string alleLetters = $"{char.ToUpperInvariant(positief)}{char.ToUpperInvariant(negatief)}{
             char.ToLowerInvariant(positief)}{char.ToLowerInvariant(negatief)}";
-        string letterTeken = "[" + Regex.Escape(heleLetters) + "]";
+        string letterTeken = "[" + Regex.Escape(alleLetters) + "]";
         return new Regex(
             $@"^(?<letterVoor>{letterTeken})?\s*(?<graad>\d{{1,3}})\s*(?<letterTussen>{letterTeken})?" +
             $@"\s*[°oO]?\s*(?<minuut>\d{{1,2}})?\s*[:'’]?\s*(?<seconde>\d{{1,2}})?\s*[""”]?" +

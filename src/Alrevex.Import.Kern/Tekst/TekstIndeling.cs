@@ -9,7 +9,7 @@ public abstract record TekstIndeling
     {
     }
 
-    /// <summary>Kolommen gescheiden door vast een teken.</summary>
+    /// <summary>Kolommen gescheiden door een vast teken.</summary>
     public sealed record Gescheiden(char Scheidingsteken, char Aanhalingsteken = '"') : TekstIndeling;
 
     /// <summary>Kolommen met vaste breedte.</summary>

@@ -49,7 +49,7 @@ public sealed class TekstMapBouwer
     }
 
     /// <summary>
-    /// Bouwt de mappenlijst uit de mapkolommen van een sessie; de submap van een
+    /// Bouwt de mappenlijst uit de mapkolommen van alle regels; de submap van een
     /// regel komt onder zijn map te hangen.
     /// </summary>
     /// <param name="rijen">Per regel: <c>(maprauw, submaprauw)</c>.</param>

@@ -11,7 +11,7 @@ public static class TekstRegelOntleder
 {
     /// <summary>
     /// Splitst een regel in haar velden volgens de indeling: bij gescheiden het
-    /// scheidingsteken (tussen aanhalingstekens worden delen verzelfstandigd), bij
+    /// scheidingsteken (niet binnen aanhalingstekens), bij
     /// vaste breedte de kolommen. Het resultaat volgt de kolomvolgorde.
     /// </summary>
     public static IReadOnlyList<string> Ontleed(string regel, TekstIndeling indeling) =>
@@ -145,9 +145,9 @@ public static class TekstRegelOntleder
             }
             else if (teken == indeling.Aanhalingsteken && huidig.Length == 0)
             {
-                // Begint een veld met een aanhalingsteken, dan is het quoting: de rest van het
-                // veld is literaal, het aanhalingsteken zelf valt weg. Een aanhalingsteken ná
-                // andere tekst blijft een gewoon teken (de typische "geen quoting"-keuze).
+                // Begint een veld met een aanhalingsteken, dan staat het tussen aanhalingstekens: de
+                // rest van het veld is letterlijk, het aanhalingsteken zelf valt weg. Een aanhalingsteken ná
+                // andere tekst blijft een gewoon teken.
                 inAanhalingsteken = true;
                 i++;
             }

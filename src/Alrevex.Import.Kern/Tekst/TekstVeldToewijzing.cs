@@ -28,7 +28,7 @@ public enum TekstDatumVolgorde
     JaarMaandDag,
 }
 
-/// <summary>Hoe zeker het programma dat een datumkolom begrepen heeft.</summary>
+/// <summary>Hoe zeker het programma is dat het een datumkolom begrepen heeft.</summary>
 public enum TekstDatumZekerheid
 {
     Ondubbelzinnig,

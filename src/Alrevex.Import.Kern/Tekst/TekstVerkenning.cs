@@ -9,9 +9,9 @@ public sealed record TekstVerkenOpties(
     bool? HeeftKopregel = null);
 
 /// <summary>
-/// Het ongetypeerde voorbeeldblad van een tekstbestand, plus de aannames en het
-/// voorstel van de indeler: tekenset en indeling komen uit de bytes, het
-/// oordeel van een mens ligt erboven.
+/// De uitkomst van het verkennen van een tekstbestand: tekenset en indeling met
+/// of ze zeker zijn, de voorgestelde kopregel, de regellengte, het aantal kolommen en
+/// de voorbeeldregels als ruwe tekst. Het is een voorstel; de gebruiker kan het wijzigen.
 /// </summary>
 public sealed record TekstVerkenning(
     Encoding Tekenset,
