@@ -7,12 +7,12 @@ namespace Alrevex.Import.Plan;
 internal sealed record NieuwePersoonPlan(int BronId, string Naam, int MapIndex, int SleutelNummer);
 
 /// <summary>
-/// Wat het plan te melden heeft: de mappen die de invoer aanmaakt, het aantal personen, de pagina's
+/// Wat het plan aan de schrijver levert: de geplande mappen, het aantal personen, de pagina's
 /// met nieuwe personen en de uurhoeken bij bestaande personen.
 /// </summary>
 public interface IPlanPaginas
 {
-    /// <summary>Alle mappen die de invoer nieuw aanmaakt.</summary>
+    /// <summary>Alle geplande mappen: nieuw aan te maken, of samen te voegen met een bestaande map.</summary>
     IReadOnlyList<GeplandeMap> Mappen { get; }
 
     /// <summary>Het aantal personen in het hele plan.</summary>

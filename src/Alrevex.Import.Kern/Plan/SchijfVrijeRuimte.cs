@@ -4,12 +4,12 @@ using System.IO;
 namespace Alrevex.Import.Plan;
 
 /// <summary>
-/// Produceert de ECHTE <see cref="IVrijeRuimte"/>-bron: de vrije ruimte van
+/// De ECHTE <see cref="IVrijeRuimte"/>-bron: de vrije ruimte van
 /// het volume dat het pad draagt, uit
 /// <see cref="DriveInfo.AvailableFreeSpace"/>.
 ///
 /// <para>Het getal is een bovengrens: quota, reserveopslag en andere
-/// processen kunnen minder beschikbaar maken. Getoetst via
+/// processen kunnen minder beschikbaar maken. Gebruikt door
 /// <see cref="Schijfruimte.Controleer"/>.</para>
 /// </summary>
 public sealed class SchijfVrijeRuimte : IVrijeRuimte

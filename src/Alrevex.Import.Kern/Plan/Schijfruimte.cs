@@ -10,16 +10,16 @@ namespace Alrevex.Import.Plan;
 /// </summary>
 public static class Schijfruimte
 {
-    /// <summary>Vuistregelfactor: de indexen kunnen de herkomst
-    /// (met eventuele kopie tijdens de eerste import) net zo groot naderen.</summary>
+    /// <summary>Vuistregelfactor: de indexen kunnen (met een eventuele kopie
+    /// tijdens de eerste import) bijna even groot worden als de gegevens zelf.</summary>
     public const int Factor = 2;
 
     /// <summary>
     /// Toetst de vereiste vrije ruimte aan wat er <em>daadwerkelijk</em> is, per
     /// volume. Het werkbestand en de doeldatabase leven vaak op
     /// VERSCHILLENDE volumes: beide worden onderzocht via de
-    /// <see cref="IVrijeRuimte"/>-bron; een onleesbaar volume wordt niet als
-    /// tekort geworpen (geen fout door ontbrekende informatie).
+    /// <see cref="IVrijeRuimte"/>-bron; een onleesbaar volume geldt niet als
+    /// tekort (geen fout door ontbrekende informatie).
     /// </summary>
     /// <returns>
     /// <c>null</c> als de ruimte volstaat óf als het onderzoek onmogelijk is;
@@ -39,8 +39,8 @@ public static class Schijfruimte
             (SchijfRol.Doeldatabase, doelPad),
         })
         {
-            // Onbekend (null) wordt NIET als tekort geworpen: geen onderzoek,
-            // geen blokkade. Alleen een BEKEND te kleine volume stopt de run.
+            // Onbekend (null) geldt NIET als tekort: geen onderzoek,
+            // geen blokkade. Alleen een BEKEND te klein volume houdt de import tegen.
             if (ruimte.VrijeBytes(pad) is { } beschikbaar && beschikbaar < vereist)
                 return new SchijfruimteTekort(rol, pad, vereist, beschikbaar);
         }
