@@ -66,7 +66,7 @@ internal sealed class GeheugenPlanOpslag : IPlanOpslag
     }
 
     public bool IsGepland(int persoonId, int volgnummer)
-        => _gepland.TryGetValue(persoonId, out var set) && set.Contains(volgnummer);
+        => _gepland.TryGetValue(persoonId, out var volgnummers) && volgnummers.Contains(volgnummer);
 
     public IEnumerable<OuderKaart> OuderKaarten() => _ouderKaarten;
 

@@ -56,18 +56,18 @@ public sealed class ImportUitvoerder
         IImportTeksten? teksten = null, IProgress<ImportVoortgang>? voortgang = null, long bronBytes = 0)
     {
         ArgumentNullException.ThrowIfNull(plan);
-        var waarden = teksten ?? new TekstenNl();
+        var taal = teksten ?? new TekstenNl();
         if (ct.IsCancellationRequested)
-            return new ImportVerslag(ImportUitkomst.Geannuleerd, waarden.ImportGeannuleerd(null));
+            return new ImportVerslag(ImportUitkomst.Geannuleerd, taal.ImportGeannuleerd(null));
 
         using var slot = HoofdprogrammaSlot.Probeer();
         if (!slot.IsVerkregen)
-            return new ImportVerslag(ImportUitkomst.AlrevexDraait, waarden.SlotToelichting(slot.Uitkomst, "Alrevex"));
+            return new ImportVerslag(ImportUitkomst.AlrevexDraait, taal.SlotToelichting(slot.Uitkomst, "Alrevex"));
 
         var tekort = Schijfruimte.Controleer(bronBytes, _werkMap ?? AlrevexDoel.WerkMap(), _schrijver.DatabasePad, _ruimte ?? new SchijfVrijeRuimte());
         if (tekort != null)
             return new ImportVerslag(ImportUitkomst.OnvoldoendeSchijfruimte,
-                waarden.SchijfruimteTekort(tekort.Rol, tekort.Pad, tekort.NodigBytes, tekort.VrijBytes));
+                taal.SchijfruimteTekort(tekort.Rol, tekort.Pad, tekort.NodigBytes, tekort.VrijBytes));
 
         var aanwezig = DatabaseAanmaker.ControleerAanwezigheid(_schrijver.DatabasePad);
         if (aanwezig == DatabaseAanwezigheid.WordtAangemaakt)
@@ -76,13 +76,13 @@ public sealed class ImportUitvoerder
             try { DatabaseAanmaker.MaakVersDatabaseBestand(_schrijver.DatabasePad); }
             catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
             {
-                return new ImportVerslag(ImportUitkomst.AanmakenMislukt, waarden.AanmakenMislukt(_schrijver.DatabasePad, ex.Message));
+                return new ImportVerslag(ImportUitkomst.AanmakenMislukt, taal.AanmakenMislukt(_schrijver.DatabasePad, ex.Message));
             }
         }
 
         // Of het doel geschikt is, blijkt hier vóór de back-up en het schrijven.
         try { _schrijver.ControleerGeschiktheid(); }
-        catch (DoelDatabaseFoutException ex) { return new ImportVerslag(ImportUitkomst.DoelNietGeschikt, waarden.DoelDatabaseFoutRegel(ex)); }
+        catch (DoelDatabaseFoutException ex) { return new ImportVerslag(ImportUitkomst.DoelNietGeschikt, taal.DoelDatabaseFoutRegel(ex)); }
 
         // De back-up: van een database die er al was, komt vóór het schrijven een terugkeerpunt in de back-upmap.
         BackupResultaat? backup = null;
@@ -91,7 +91,7 @@ public sealed class ImportUitvoerder
             try { backup = DatabaseBackup.Maak(_schrijver.DatabasePad, _backupMap, tijdstipUtc); }
             catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
             {
-                return new ImportVerslag(ImportUitkomst.BackupMislukt, waarden.BackupMislukt(ex.Message));
+                return new ImportVerslag(ImportUitkomst.BackupMislukt, taal.BackupMislukt(ex.Message));
             }
         }
 
@@ -99,19 +99,19 @@ public sealed class ImportUitvoerder
         try { geschreven = _schrijver.Schrijf(plan, voortgang, ct); }
         catch (OperationCanceledException)
         {
-            return new ImportVerslag(ImportUitkomst.Geannuleerd, waarden.ImportGeannuleerd(backup?.Pad), Backup: backup);
+            return new ImportVerslag(ImportUitkomst.Geannuleerd, taal.ImportGeannuleerd(backup?.Pad), Backup: backup);
         }
         catch (SchijfVolException ex)
         {
-            return new ImportVerslag(ImportUitkomst.SchijfVol, waarden.SchijfVolTijdensSchrijven(backup?.Pad, ex.Rol), Backup: backup, VolleSchijf: ex.Rol);
+            return new ImportVerslag(ImportUitkomst.SchijfVol, taal.SchijfVolTijdensSchrijven(backup?.Pad, ex.Rol), Backup: backup, VolleSchijf: ex.Rol);
         }
         catch (Exception ex)
         {
-            return new ImportVerslag(ImportUitkomst.SchrijvenMislukt, waarden.SchrijvenMislukt(ex.Message, backup?.Pad), Backup: backup);
+            return new ImportVerslag(ImportUitkomst.SchrijvenMislukt, taal.SchrijvenMislukt(ex.Message, backup?.Pad), Backup: backup);
         }
 
         // De controle achteraf: de uitkomst gaat mee in het verslag.
         var integriteit = _schrijver.ControleerIntegriteit();
-        return new ImportVerslag(ImportUitkomst.Voltooid, waarden.ImportVoltooid(geschreven.Personen, geschreven.Horoscopen, geschreven.Mappen, backup?.Pad), Backup: backup, Geschreven: geschreven, Integriteit: integriteit);
+        return new ImportVerslag(ImportUitkomst.Voltooid, taal.ImportVoltooid(geschreven.Personen, geschreven.Horoscopen, geschreven.Mappen, backup?.Pad), Backup: backup, Geschreven: geschreven, Integriteit: integriteit);
     }
 }
