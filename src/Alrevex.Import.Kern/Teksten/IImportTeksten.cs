@@ -110,13 +110,13 @@ public interface IImportTeksten
     string ToewijzingVoorbeeldKop { get; }
     string ToewijzingTekensetKop { get; }
 
-    /// <summary>Het aangenomen deel van de tekenset-regel.</summary>
+    /// <summary>De tekenset-regel als de tekenset alleen gegokt is.</summary>
     string ToewijzingTekensetAanname(string tekenset);
 
-    /// <summary>Het zekere deel van die regel.</summary>
+    /// <summary>De tekenset-regel als de tekenset zeker herkend is.</summary>
     string ToewijzingTekensetZeker(string tekenset);
 
-    /// <summary>Het noteerregeltje dat verschijnt zodra herkend en gekozen verschillen.</summary>
+    /// <summary>De regel die verschijnt zodra de herkende en de gekozen tekenset verschillen.</summary>
     string ToewijzingTekensetHandmatig(string herkend, string gekozen);
 
     /// <summary>De getoonde naam van de tekenset UTF-8.</summary>
@@ -176,7 +176,7 @@ public interface IImportTeksten
     string PersonenAchtervoegsel(int aantal);
 
     /// <summary>
-    /// De meldingstekst van een geslaagde import: personen, horoscopen/radices,
+    /// De samenvatting van de droogloop: personen, horoscopen/radices,
     /// afgeleide kaarten en nieuwe mappen op één regel.
     /// </summary>
     string Samenvatting(int personen, int horoscopen, int radices, int afgeleid,
@@ -246,7 +246,7 @@ public interface IImportTeksten
     string RapportDoel { get; }
     string RapportUitkomst { get; }
 
-    /// <summary>De uitkomstregel van het rapport.</summary>
+    /// <summary>De naam van een uitkomst, voor de uitkomstregel van het rapport.</summary>
     string UitkomstNaam(Plan.ImportUitkomst uitkomst);
     string RapportAangemaakt { get; }
     string RapportNieuweMappen { get; }

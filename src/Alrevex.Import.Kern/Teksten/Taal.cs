@@ -74,7 +74,7 @@ public static partial class Taal
         }
         catch (EntryPointNotFoundException)
         {
-            // De export ontbreekt (of de bibliotheek niet): geen kenmerk.
+            // De export ontbreekt (of de bibliotheek zelf): geen taalcode.
             return string.Empty;
         }
         catch (DllNotFoundException)
@@ -122,7 +122,7 @@ public static partial class Taal
                     return code;
             }
         }
-        catch { /* Een omgeving die niet te lezen valt: geen kenmerk */ }
+        catch { /* Een omgeving die niet te lezen valt: geen taalcode */ }
 
         return string.Empty;
     }

@@ -778,7 +778,7 @@ namespace Alrevex.Import.Teksten
             Meldingen.MeldingSoort.TijdzoneWijktAf =>
                 m.Onderwerp + ": the time zone gives a different offset than the source file (" + m.Detail + "). The moment from the source was kept; please check this chart.",
             Meldingen.MeldingSoort.MogelijkDubbelePersoon =>
-                "‘" + m.Onderwerp + "’ occurs more than once in the source (numbers " + m.Detail + (string.IsNullOrEmpty(m.Aanvulling) ? "" : " and " + AantalTekst.Formatteer(m.Aanvulling!, Cultuur) + " more") + "). All copies are imported; merge them yourself in Alrevex if you wish.",
+                "‘" + m.Onderwerp + "’ occurs more than once in the source (numbers " + m.Detail + (string.IsNullOrEmpty(m.Aanvulling) ? "" : " and " + AantalTekst.Formatteer(m.Aanvulling, Cultuur) + " more") + "). All copies are imported; merge them yourself in Alrevex if you wish.",
             Meldingen.MeldingSoort.VerweesdeHoroscoop =>
                 $"‘{m.Onderwerp}’ belongs to person {m.BronPersoonId}, who is no longer in the file; " +
                 "skipped.",
