@@ -112,8 +112,7 @@ public static class AlrevexDoel
 
     private static string InstellingenMapMacOs()
     {
-        var appGegevensMap = ProfielMap();
-        return Path.Combine(appGegevensMap, "Library", "Application Support", "Alrevex");
+        return Path.Combine(ProfielMap(), "Library", "Application Support", "Alrevex");
     }
 
     private static string GegevensMap()
@@ -163,7 +162,7 @@ public static class AlrevexDoel
 
         var genormaliseerd = Normaliseer(pad);
 
-        string?[] omgevingsVariabelen =
+        string[] omgevingsVariabelen =
         [
             "OneDrive",
             "OneDriveConsumer",
@@ -172,7 +171,7 @@ public static class AlrevexDoel
 
         foreach (var naam in omgevingsVariabelen)
         {
-            var waarde = Environment.GetEnvironmentVariable(naam!);
+            var waarde = Environment.GetEnvironmentVariable(naam);
             if (!string.IsNullOrWhiteSpace(waarde) && genormaliseerd.StartsWith(Normaliseer(waarde), StringComparison.OrdinalIgnoreCase))
             {
                 return true;

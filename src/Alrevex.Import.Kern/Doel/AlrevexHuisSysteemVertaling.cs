@@ -30,7 +30,7 @@ public static class AlrevexHuisSysteemVertaling
             _ => throw new ArgumentOutOfRangeException(
                 nameof(systeem),
                 systeem,
-                "Onbekend AlrevexHuisSysteem — werk CexfHouseSystemen (Uitwissel/CexfAstronomie.cs) en deze vertaling mee bij.")
+                "Onbekend AlrevexHuisSysteem — werk CexfHouseSystemen (Uitwissel/CexfConstanten.cs) en deze vertaling mee bij.")
         };
     }
 }

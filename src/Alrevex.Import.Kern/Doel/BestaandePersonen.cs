@@ -1,11 +1,11 @@
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// Één persoon zoals die in de doeldatabase staat — de vorm van het scheidingsvlak.
+/// Eén persoon zoals die in de doeldatabase staat: id en volledige naam.
 /// </summary>
 public sealed record BestaandePersoonRegel(int Id, string Naam);
 
 /// <summary>
-/// De persoonsregels van de doeldatabase, gegroepeerd per hash van de opzoeksleutel.
+/// De ids van de toegankelijke personen van de doeldatabase, per hash van hun volledige naam.
 /// </summary>
 public sealed record BestaandeNaamIndex(IReadOnlyDictionary<int, List<int>> PerHash);

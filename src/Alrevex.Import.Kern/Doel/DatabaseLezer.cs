@@ -57,7 +57,7 @@ public sealed class DatabaseLezer
     public DatabaseLezer(string databasePad)
     {
         DatabasePad = databasePad;
-        MeldingDrempel = 1000;
+        MeldingDrempel = MeldingOpslag.StandaardDrempel;
     }
 
     public string DatabasePad { get; }
@@ -312,17 +312,17 @@ public sealed class DatabaseLezer
                 }
             }
 
-            foreach (var (voltooid, rij1, rij2) in opslag.TeKoppelen())
+            foreach (var (voltooid, ouder1Id, ouder2Id) in opslag.TeKoppelen())
             {
                 ct.ThrowIfCancellationRequested();
 
                 var doel = opslag.HoroscopenPagina(voltooid, 1)[0];
                 var meldingen = new List<Melding>();
 
-                var ouder1 = KoppelOuder(rij1, opslag, doel.Label, doel.PersoonId, meldingen);
-                var ouder2 = KoppelOuder(rij2, opslag, doel.Label, doel.PersoonId, meldingen);
-                var ouder1Gemeld = rij1 is not null && ouder1 is null;
-                var ouder2Gemeld = rij2 is not null && ouder2 is null;
+                var ouder1 = KoppelOuder(ouder1Id, opslag, doel.Label, doel.PersoonId, meldingen);
+                var ouder2 = KoppelOuder(ouder2Id, opslag, doel.Label, doel.PersoonId, meldingen);
+                var ouder1Gemeld = ouder1Id is not null && ouder1 is null;
+                var ouder2Gemeld = ouder2Id is not null && ouder2 is null;
                 opslag.VervangHoroscoop(voltooid, doel with
                 {
                     Ouder1 = ouder1,

@@ -7,8 +7,8 @@ namespace Alrevex.Import.Doel;
 /// </summary>
 /// <remarks>
 /// <para>
-/// Het veld heet op schijf eenmaal vergissing <c>HuisSystemeem</c> (dubbele e) en daarnaast
-/// <c>HuisSysteem</c> (normaal). Dit hulpmiddel leest <b>beide</b> namen
+/// Het veld heet op schijf <c>HuisSysteem</c> (normaal) of, vroeger bij vergissing,
+/// <c>HuisSystemeem</c> (dubbele e). Deze lezer leest <b>beide</b> namen
 /// (normaal eerst, dan de vergissing), zodat een bestaand <c>instellingen.json</c>
 /// na de naamwijziging zonder handmatige migratie herkend wordt.
 /// </para>
@@ -37,7 +37,7 @@ public static class GlobaalHuisSysteemLezer
     /// Leest het globale huissysteem.
     /// </summary>
     /// <param name="instellingenPad">Expliciet pad (<c>null</c> = <see cref="AlrevexDoel.InstellingenPad"/>).</param>
-    /// <returns>Sleutel + tekenen of het uit het bestand kwam.</returns>
+    /// <returns>De sleutel en of die uit het bestand kwam.</returns>
     public static Resultaat Lees(string? instellingenPad = null)
     {
         var pad = instellingenPad ?? AlrevexDoel.InstellingenPad();
@@ -48,8 +48,8 @@ public static class GlobaalHuisSysteemLezer
                 return new Resultaat("placidus", false);
             }
 
-            // Gedeelde leesbaarheid: windowsdesktop (WinForms) kan tegelijk met dit CLI-hulpmiddel
-            // opstarten — beiden lezen.
+            // Gedeeld lezen: Alrevex kan tegelijk met dit programma
+            // opstarten — beide lezen.
             using var stream = File.Open(pad, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var doc    = JsonDocument.Parse(stream);
             var       root   = doc.RootElement;

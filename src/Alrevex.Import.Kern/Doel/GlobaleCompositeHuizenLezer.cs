@@ -21,7 +21,7 @@ public static class GlobaleCompositeHuizenLezer
     /// <summary>Objectveld in <c>instellingen.json</c>.</summary>
     public const string CompositeJsonVeld = "composiet";
 
-    /// <summary>Booleanse vlag binnen <see cref="CompositeJsonVeld"/> voor <c>"derived-from-mc"</c>.</summary>
+    /// <summary>Booleaanse vlag binnen <see cref="CompositeJsonVeld"/> voor <c>"derived-from-mc"</c>.</summary>
     public const string McMiddelpuntJsonVeld = "gebruikMcMiddelpuntMethode";
 
     /// <summary>Leest de composietmethode</summary>
@@ -37,7 +37,7 @@ public static class GlobaleCompositeHuizenLezer
                 return "cusp-midpoints";
             }
 
-            // Gedeelde leesbaarheid: Alrevex kan tegelijk met dit CLI opstarten.
+            // Gedeeld lezen: Alrevex kan tegelijk met dit programma opstarten.
 
             using var stream = File.Open(pad, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var doc    = JsonDocument.Parse(stream);

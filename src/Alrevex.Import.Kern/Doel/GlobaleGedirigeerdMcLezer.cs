@@ -38,11 +38,11 @@ public static class GlobaleGedirigeerdMcLezer
         {
             if (!File.Exists(pad))
             {
-                return "method-mc"; // ontbrekend = Alrevex-default MetDirectiemethode
+                return "method-mc"; // ontbrekend = Alrevex-standaard MetDirectiemethode
             }
 
-            // Gedeelde leesbaarheid: windowsdesktop (WinForms) kan tegelijk met dit CLI-hulpmiddel
-            // opstarten — beiden lezen.
+            // Gedeeld lezen: Alrevex kan tegelijk met dit programma
+            // opstarten — beide lezen.
             using var stream = File.Open(pad, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var doc    = JsonDocument.Parse(stream);
             var       root   = doc.RootElement;

@@ -45,7 +45,7 @@ public static class GlobaleKnopenLezer
                 return Fabriek;
             }
 
-            // Gedeelde leesbaarheid: Alrevex kan tegelijk met dit CLI opstarten.
+            // Gedeeld lezen: Alrevex kan tegelijk met dit programma opstarten.
             using var stream = File.Open(pad, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var doc    = JsonDocument.Parse(stream);
             var       root   = doc.RootElement;

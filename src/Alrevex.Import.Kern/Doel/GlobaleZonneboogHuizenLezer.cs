@@ -41,7 +41,7 @@ public static class GlobaleZonneboogHuizenLezer
                 return "arc-shifted"; // ontbrekend = Alrevex-standaard Verschuiven
             }
 
-            // Gedeelde leesbaarheid: Alrevex kan tegelijk met dit CLI opstarten.
+            // Gedeeld lezen: Alrevex kan tegelijk met dit programma opstarten.
 
             using var stream = File.Open(pad, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var doc    = JsonDocument.Parse(stream);

@@ -36,18 +36,18 @@ public sealed class MapToegankelijkheid
 
         var bezocht = new HashSet<int>();
         foreach (var wortel in mappen.Where(m => m.ParentMapId == null))
-            Walk(wortel, ouderVergrendeld: false,
+            Doorloop(wortel, ouderVergrendeld: false,
                  kinderenPerOuder, ontgrendeldeMapIds, bezocht);
 
         // Mappen die vanaf geen wortel bereikbaar zijn
         // (ontbrekende ouder of een cyclus) gelden als
         // vergrendeld, samen met alles eronder.
         foreach (var wees in mappen.Where(m => !bezocht.Contains(m.Id)))
-            Walk(wees, ouderVergrendeld: true,
+            Doorloop(wees, ouderVergrendeld: true,
                  kinderenPerOuder, ontgrendeldeMapIds, bezocht);
     }
 
-    private void Walk(
+    private void Doorloop(
         BeveiligingsMapRij map,
         bool ouderVergrendeld,
         Dictionary<int, List<BeveiligingsMapRij>> kinderenPerOuder,
@@ -67,7 +67,7 @@ public sealed class MapToegankelijkheid
         if (kinderenPerOuder.TryGetValue(map.Id, out var kinderen))
         {
             foreach (var kind in kinderen)
-                Walk(kind, ontoegankelijk, kinderenPerOuder,
+                Doorloop(kind, ontoegankelijk, kinderenPerOuder,
                      ontgrendeldeMapIds, bezocht);
         }
     }

@@ -6,8 +6,8 @@ using System.Text;
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// Berekent een pincode-hash. Identiek aan de exportzijde – twee
-/// kanten, één bestandsformaat.
+/// Berekent een pincode-hash, in het formaat dat <see cref="PincodeVerificatie"/>
+/// controleert.
 /// </summary>
 public static class PincodeHasher
 {

@@ -4,11 +4,11 @@ using Microsoft.Data.Sqlite;
 namespace Alrevex.Import.Doel;
 
 /// <summary>
-/// Opent en controleert een bestaande doel-database wanneer die een beveiligd gezinsboek is.
+/// Opent en controleert een bestaande doel-database waarvan mappen met een pincode beveiligd zijn.
 /// </summary>
 /// <remarks>
 /// <para>
-/// Een importbestand over een beveiligd gezinsboek mag geen pincode wegnemen. Deze service controleert
+/// Een export mag geen pincode omzeilen. Deze service controleert
 /// zowel de map-pincode als het masterwachtwoord in de doel-database en past bij mislukte pogingen
 /// een oplopende vergrendeling toe.
 /// </para>
