@@ -5,8 +5,8 @@ using Alrevex.Import.Meldingen;
 namespace Alrevex.Import.Export;
 
 /// <summary>
-/// Schrijft een export naar een bestand — atomair: eerst naar een tijdelijk bestand in dezelfde map, en
-/// dát naar de bestemming zodra de schrijf is gelukt.
+/// Schrijft een export naar een bestand — atomair: eerst naar een tijdelijk bestand in dezelfde map, dat
+/// pas de plaats van de bestemming inneemt zodra het schrijven gelukt is.
 /// </summary>
 public static class ExportBestandsSchrijver
 {

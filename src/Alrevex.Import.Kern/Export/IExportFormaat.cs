@@ -9,13 +9,13 @@ namespace Alrevex.Import.Export;
 /// </summary>
 public interface IExportFormaat
 {
-    /// <summary>Wat het formaat voor z'n naam gebruikt: ASCII, zonder spatie, in een bestandsnaam past.</summary>
+    /// <summary>De sleutel van het formaat: ASCII, zonder spaties, bruikbaar in een bestandsnaam.</summary>
     string Sleutel { get; }
 
     /// <summary>De naam die je ziet.</summary>
     string Naam { get; }
 
-    /// <summary>De achtervoegsel van het bestand, zonder de punt.</summary>
+    /// <summary>Het achtervoegsel van het bestand, zonder de punt.</summary>
     string Extensie { get; }
 
     /// <summary>

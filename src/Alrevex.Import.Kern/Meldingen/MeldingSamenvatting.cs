@@ -1,6 +1,6 @@
 namespace Alrevex.Import.Meldingen;
 
-/// <summary>Meldingen gebundeld op soort, voor de bestanden.</summary>
+/// <summary>Meldingen samengevat voor de overzichten en het rapport van de wizard.</summary>
 public static class MeldingSamenvatting
 {
     /// <summary>De meldingen, gebundeld op <see cref="Melding.Soort"/> met tellingen; de vaakst voorkomende

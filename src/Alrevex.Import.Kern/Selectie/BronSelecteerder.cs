@@ -8,43 +8,42 @@ namespace Alrevex.Import.Selectie;
 /// personen. De bomen en horoscopen die daarin zitten komen vanzelf mee.</summary>
 /// <param name="MapIds">De mappen die in de selectie moeten.</param>
 /// <param name="PersoonIds">De personen die in de selectie moeten.</param>
-/// <param name="TrekOudersMee">Neem het hele voorouderlijke pad van de gekozen mappen en
-/// personen mee.</param>
+/// <param name="TrekOudersMee">Neem ook de personen mee die ouder zijn van een composiet-,
+/// combine- of synastriekaart van een gekozen persoon.</param>
 public sealed record BronSelectieOpdracht(
     IReadOnlyCollection<int> MapIds,
     IReadOnlyCollection<int> PersoonIds,
     bool TrekOudersMee);
 
-/// <summary>Een persoon die niet gekozen was, maar wel moest worden meegenomen omdat hij nog
-/// in het voorouderlijk pad van een gekozen persoon of horoscoop zit.</summary>
-/// <remarks>Dat is een veiligheidsklep: zonder die persoon wijst het
-/// voorouderlijk pad nergens meer heen. Is het geen bewust voorouderschap maar een fout in
+/// <summary>Een persoon die niet gekozen was, maar wel moest worden meegenomen omdat een
+/// horoscoop van een gekozen persoon hem als ouder heeft.</summary>
+/// <remarks>Dat is een veiligheidsklep: zonder die persoon wijst de
+/// ouderverwijzing nergens meer heen. Is het geen bewuste koppeling maar een fout in
 /// de bron, dan wil de gebruiker dat weten — vandaar deze registratie.</remarks>
 /// <param name="PersoonId">De meegenomen persoon.</param>
-/// <param name="DoorPersoonId">De gekozen persoon aan wie het padeinde verbonden is.</param>
-/// <param name="DoorHoroscoop">De gekozen horoscoop aan wie het padeinde verbonden is; bij
-/// een persoon als inzender is dit null.</param>
+/// <param name="DoorPersoonId">De gekozen persoon wiens horoscoop naar deze ouder wijst.</param>
+/// <param name="DoorHoroscoop">De horoscoop die naar deze ouder wijst.</param>
 public sealed record MeegetrokkenPersoon(
     int PersoonId,
     int DoorPersoonId,
     BronHoroscoop? DoorHoroscoop);
 
 /// <summary>Een persoon die niet gekozen was, maar wel moest worden meegenomen omdat een
-/// sjabloon van een persoon uit de selectie hem meenam.</summary>
+/// horoscoop van een persoon uit de selectie hem als ouder heeft.</summary>
 /// <param name="PersoonId">De meegenomen persoon.</param>
-/// <param name="DoorPersoonId">De persoon van de gekozen map wiens sjabloon deze regel
+/// <param name="DoorPersoonId">De gekozen persoon wiens horoscoop deze persoon
 /// meenam.</param>
-/// <param name="DoorLabel">Het label van dat sjabloon, zodat de gebruiker later kan nagaan
-/// welke samenstelling hem oorspronkelijk binnenbracht.</param>
+/// <param name="DoorLabel">Het label van die horoscoop, zodat de gebruiker later kan nagaan
+/// welke kaart hem binnenbracht.</param>
 public sealed record MeegetrokkenRegel(
     int PersoonId,
     int DoorPersoonId,
     string DoorLabel);
 
 /// <summary>Het resultaat van een harde, ongeanonimiseerde selectie uit een bron: de verkleinde
-/// inhoud, plus de personen die vanzelf zijn meegekomen omdat nog een voorouderlijk pad aan ze
-/// hing. Dat meegekomen personen in de bron blijven staan is geen fout — zonder hen wijst het pad
-/// nergens meer heen; de registratie is er juist zodat een gebruiker
+/// inhoud, plus de personen die vanzelf zijn meegekomen omdat een gekozen horoscoop ze als ouder
+/// heeft. Dat meegekomen personen in de bron blijven staan is geen fout — zonder hen wijst de
+/// ouderverwijzing nergens meer heen; de registratie is er juist zodat een gebruiker
 /// kan zien dat dit gebeurde, in plaats van stilzwijgend.</summary>
 /// <param name="Inhoud">De verkleinde inhoud, zonder de onderdelen die in de selectie niet
 /// voorkwamen.</param>
@@ -59,7 +58,7 @@ public sealed record BronSelectieResultaat(
 /// <remarks>
 /// Drie invalshoeken voor hetzelfde besluit: een expliciete opdracht van de gebruiker (wat
 /// hij aanwees, plus de afstammelingen), de toegangsregels, en de meekomende
-/// voorouderlijke paden. Alles wat meekomt komt uit de bron zelf.
+/// ouders. Alles wat meekomt komt uit de bron zelf.
 /// </remarks>
 public static class BronSelecteerder
 {

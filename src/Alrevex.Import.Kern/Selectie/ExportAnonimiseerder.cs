@@ -5,8 +5,8 @@ using Alrevex.Import.Meldingen;
 
 namespace Alrevex.Import.Selectie;
 
-/// <summary>Zet de bron om naar het <i>bronformaat anoniem</i>: dezelfde kaart, voor wie de
-/// ontwikkelaar een probleem wil laten reproduceren zonder een echte bron te hoeven sturen.</summary>
+/// <summary>Maakt een anonieme kopie van de bron: dezelfde kaarten, zodat de ontwikkelaar een
+/// probleem kan nabootsen zonder dat iemand een echte bron hoeft te sturen.</summary>
 /// <remarks>
 /// Deelt de selecteerder-invoer ( <see cref="BronSelecteerder.Plan" /> ) met een gewone
 /// selectie: zonder opdracht komt elke map, boom, persoon, horoscoop en melding uit de
@@ -35,7 +35,7 @@ public static class ExportAnonimiseerder
     internal static string NeutraleMapNaam(int volgnummer) =>
         "Map " + volgnummer.ToString(CultureInfo.InvariantCulture);
 
-    /// <summary>De kaart zonder alles wat niemand behalve de houder hoeft te zien.</summary>
+    /// <summary>De inhoud zonder alles wat niemand behalve de houder hoeft te zien.</summary>
     /// <param name="inhoud">De volledige inhoud uit een bron die al is ingelezen.</param>
     /// <exception cref="ArgumentNullException"><paramref name="inhoud" /> is <c>null</c>.</exception>
     public static BronInhoud Anonimiseer(BronInhoud inhoud)
@@ -87,13 +87,13 @@ public static class ExportAnonimiseerder
             };
         }
         // Het label kan de persoonsnaam bevatten; die wordt hier vervangen.
-        string aanleidingslabel = horoscoop.Label;
-        string neutraalAanleiding = aanleidingslabel.Length > 0
-            ? namen.Vervang(aanleidingslabel)
-            : aanleidingslabel;
+        string origineelLabel = horoscoop.Label;
+        string neutraalLabel = origineelLabel.Length > 0
+            ? namen.Vervang(origineelLabel)
+            : origineelLabel;
         return horoscoop with
         {
-            Label = neutraalAanleiding,
+            Label = neutraalLabel,
             Details = details,
         };
     }

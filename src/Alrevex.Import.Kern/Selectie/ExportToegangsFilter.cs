@@ -18,10 +18,10 @@ public sealed record ExportToegangsFilterResultaat(
 );
 
 /// <summary>
-/// De uitkomst van een <see cref="BronSelectieOpdracht"/>, zonder die uit te voeren.
+/// De uitkomst van een <see cref="BronSelectieOpdracht"/> na het filteren op toegang, zonder export.
 /// </summary>
 /// <param name="Inhoud">De gekozen inhoud.</param>
-/// <param name="Meegetrokken">Wie erbij komt omdat ze in een gekozen map zitten, met hun reden.</param>
+/// <param name="Meegetrokken">Wie erbij komt als ouder van een gekozen horoscoop, met die horoscoop.</param>
 /// <param name="ToegangsMeldingen">Wie afvielen op toegang, en waarom.</param>
 public sealed record ExportSelectieMetToegangResultaat(
     BronInhoud Inhoud,

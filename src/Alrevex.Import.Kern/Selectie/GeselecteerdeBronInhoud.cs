@@ -20,9 +20,9 @@ public sealed class GeselecteerdeBronInhoud : IBronInhoud, IDisposable {
     private long _horoscopenUitVolgende;
 
     /// <summary>
-    /// Maakt de gekleede bron.
+    /// Maakt de uitgeklede bron.
     /// </summary>
-    /// <param name="binnen">De bron die gekleed wordt.</param>
+    /// <param name="binnen">De bron die uitgekleed wordt.</param>
     /// <param name="index">De selectie-index bij de bron.</param>
     /// <param name="plan">De keuze.</param>
     /// <param name="namenVervangen">

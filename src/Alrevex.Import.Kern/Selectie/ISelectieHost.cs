@@ -3,9 +3,8 @@ using Microsoft.Data.Sqlite;
 namespace Alrevex.Import.Selectie;
 
 /// <summary>
-/// Het kleine contract tussen de selectieservice en het bestand waar die de huidige selectie
-/// opslaat: zodra twee vensters ieder een eigen selectie kunnen hebben, hebben ze namelijk
-/// allebei een eigen verbinding nodig.
+/// De database waarin een <see cref="SelectieIndex"/> zijn tabellen legt: het werkbestand van
+/// de bron, of voor een bron in het geheugen een <see cref="GeheugenSelectieHost"/>.
 /// </summary>
 internal interface ISelectieHost
 {

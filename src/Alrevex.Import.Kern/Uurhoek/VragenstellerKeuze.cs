@@ -1,11 +1,11 @@
 namespace Alrevex.Import.Uurhoek;
 
 /// <summary>
-/// Wat het dialoog met de gebruiker besloot over wie de uurhoek stelt.
+/// Wat de gebruiker in de dialoog besloot over wie de uurhoek stelt.
 /// </summary>
 public abstract record VragenstellerKeuze;
 
-/// <summary>Een persoon die in het logboek al bestaat.</summary>
+/// <summary>Een persoon die in de doeldatabase al bestaat.</summary>
 public sealed record BestaandeVragensteller(int PersoonId, string Naam) : VragenstellerKeuze;
 
 /// <summary>
