@@ -16,7 +16,7 @@ namespace Alrevex.Import.ViewModels;
 /// </param>
 /// <param name="Teksten">De verzameling met de zichtbare teksten.</param>
 /// <param name="BronBytes">De grootte van de bron in bytes.</param>
-/// <param name="Voortgang">De terugmelding tijdens het lezen. Optioneel.</param>
+/// <param name="Voortgang">De terugmelding tijdens het schrijven. Optioneel.</param>
 /// <param name="Ct">Annulering.</param>
 public sealed record ImportUitvoerAanvraag(
     PlanDroogloop Plan,

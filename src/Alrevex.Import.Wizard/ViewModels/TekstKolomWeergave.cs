@@ -112,8 +112,8 @@ public sealed partial class TekstDatumVolgordeWeergave : ObservableObject
 }
 
 /// <summary>
-/// Een alleen-lezen lijst van vragenstellerrijen die elke rij op afstand
-/// opvraagt: alleen het aantal en de rij op een index. Zonder schrijfkant.
+/// Een alleen-lezen lijst van vragenstellerrijen die elke rij pas opvraagt
+/// als die nodig is: alleen het aantal en de rij op een index. Zonder schrijfkant.
 /// </summary>
 public sealed class VragenstellerLijst :
     IReadOnlyList<VragenstellerRij>,
@@ -124,7 +124,7 @@ public sealed class VragenstellerLijst :
     private readonly Func<int, VragenstellerRij> _haalRij;
 
     /// <param name="aantal">Geeft het aantal rijen.</param>
-    /// <param name="haalRij">Geeft een rij op nulgebaseerde afstand.</param>
+    /// <param name="haalRij">Geeft de rij op een nulgebaseerde index.</param>
     public VragenstellerLijst(Func<int> aantal, Func<int, VragenstellerRij> haalRij)
     {
         _aantal = aantal;
@@ -137,7 +137,7 @@ public sealed class VragenstellerLijst :
     /// <summary>Het aantal rijen.</summary>
     public int Count => _aantal();
 
-    /// <summary>De rij op nulgebaseerde afstand.</summary>
+    /// <summary>De rij op een nulgebaseerde index.</summary>
     public VragenstellerRij this[int index]
     {
         get

@@ -426,7 +426,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                         ? string.Empty
                         : this.Teksten.DoelVrijeRuimte(this._doelVrijeBytes.Value, this._doelNodigBytes));
 
-    /// <summary>Is op het doelveld (werkmap of databasebestand) te weinig vrije ruimte, in verhouding tot wat de import naar schatting nodig heeft?</summary>
+    /// <summary>Is er bij de werkmap of de doeldatabase te weinig vrije ruimte voor wat de import naar schatting nodig heeft?</summary>
     public bool DoelHeeftRuimteTekort => this._doelRuimteTekort is not null;
 
     /// <summary>Toetst de vrije schijfruimte op de werkmap en bij de doeldatabase tegen de grootte van de bron.</summary>

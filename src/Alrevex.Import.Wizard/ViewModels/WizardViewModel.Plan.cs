@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace Alrevex.Import.ViewModels;
 
 /// <summary>
-/// Het geheugen van de wizard: alle keuzes en het gerekende plan, met het achtergrondwerk
+/// Het geheugen van de wizard: alle keuzes en het berekende plan, met het achtergrondwerk
 /// dat dat plan opbouwt.
 /// </summary>
 public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDisposable

@@ -218,7 +218,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     /// <summary>
     /// Maakt de afgeleide toestand leeg — de planfout, de annulering en de beveiligde mappen.
-    /// Onafhankelijk van waar de inhoud vandaan kwam: zodra de bron wijkt, gelden de
+    /// Onafhankelijk van waar de inhoud vandaan kwam: zodra de bron verandert, gelden de
     /// besluiten niet meer.
     /// </summary>
     private void WisAfgeleideToestand()
@@ -370,7 +370,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>
-    /// De gesampelde preview van wat het tekstbestand met de huidige keuzen oplevert — op de
+    /// Ververst de voorvertoning van wat het tekstbestand met de huidige keuzen oplevert — op de
     /// achtergrond, met annulering van de vorige en verwerking van een mislukking.
     /// </summary>
     private void VerversTekstPreview()

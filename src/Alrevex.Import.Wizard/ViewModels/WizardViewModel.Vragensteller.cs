@@ -195,7 +195,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// </summary>
     public bool HeeftLosseUurhoeken => _vragenAantal > 0;
 
-    /// <summary>Of de vragenstel-stap getoond wordt.</summary>
+    /// <summary>Of de vragenstellerstap getoond wordt.</summary>
     public bool IsVragensteller => Stap == WizardStap.Vragensteller;
 
     public bool VragenstellerVeelUurhoeken => _vragenAantal > VragenstellerVoorstelGrens;
@@ -245,7 +245,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     public string? VragenstellerNogTeKiezenTekst => VragenstellerNogTeKiezen is > 0 and var n ? Teksten.VragenstellerNogTeKiezen(n) : null;
 
-    /// <summary>Maakt de keuzelijst voor de vragenstel-stap.</summary>
+    /// <summary>Maakt de keuzelijst voor de vragenstellerstap.</summary>
     private void MaakVragenstellerLijst()
     {
         Vragenstellers = new VragenstellerLijst(
@@ -300,7 +300,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         OnPropertyChanged(nameof(KanVooruit));
     }
 
-    /// <summary>Werkt alles bij wat aan het aantal hangt: het label, de knoppen en de lijst-vooraf.</summary>
+    /// <summary>Meldt opnieuw wat van het aantal uurhoeken en de keuzes afhangt: de teksten over veel uurhoeken, over wat nog te kiezen is en over de zoekuitkomst.</summary>
     private void VerversVragenstellerWeergave()
     {
         OnPropertyChanged(nameof(VragenstellerVeelUurhoeken));

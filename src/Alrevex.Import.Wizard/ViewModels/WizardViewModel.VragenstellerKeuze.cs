@@ -88,7 +88,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             return;
         }
 
-        // Die de gebruiker per regel heeft veranderd horen te blijven staan: een regel die zelf wordt
+        // Wat de gebruiker per regel heeft veranderd, hoort te blijven staan: een regel die zelf wordt
         // gewijzigd, wordt gepind. Een regel die alleen is overgenomen telt niet als gewijzigd.
         if (e.PropertyName is nameof(VragenstellerRij.Soort)
             or nameof(VragenstellerRij.GekozenKandidaat)

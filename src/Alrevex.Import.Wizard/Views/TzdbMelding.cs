@@ -12,7 +12,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Toont wanneer nodig een eenvoudige, eigenstandige melding over het ontbrekende
+/// Toont wanneer nodig een eenvoudige, zelfstandige melding over het ontbrekende
 /// <c>resources/tzdb.nzd</c>, los van het importvenster.
 /// </summary>
 public static class TzdbMelding {

@@ -12,8 +12,8 @@ public sealed partial class WizardStappenControl : UserControl
         InitializeComponent();
         KoppelSjablonen();
 
-        // Zodra de DataContext beschikbaar is, leidt
-        // de control zelf de eigen LinkOpener-implementatie af.
+        // Zodra de DataContext beschikbaar is, geeft de control het
+        // viewmodel een LinkOpener die webadressen via dit venster opent.
         DataContextChanged += (_, _) =>
         {
             if (DataContext is WizardViewModel vm && vm.LinkOpener is null)
