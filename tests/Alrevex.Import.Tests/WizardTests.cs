@@ -26,7 +26,7 @@ public sealed class WizardTests : IDisposable
 
     public WizardTests()
     {
-        _wizard = new WizardViewModel(HoofdVenster._register);
+        _wizard = new WizardViewModel(HoofdVenster.Register);
         _wizard.Annuleren = () => _gesloten++;
         _wizard.Afsluiten = () => _gesloten++;
     }

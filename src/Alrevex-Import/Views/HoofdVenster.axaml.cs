@@ -26,7 +26,7 @@ public sealed partial class HoofdVenster : WizardHostVenster
 	/// <summary>
 	/// Het register van de importbronnen die de wizard aanbiedt.
 	/// </summary>
-	internal static readonly BronRegister _register = new BronRegister(
+	internal static readonly BronRegister Register = new BronRegister(
 		new IImportBron[]
 		{
 			new AstroscoopBron(),
@@ -47,7 +47,7 @@ public sealed partial class HoofdVenster : WizardHostVenster
 	/// <summary>
 	/// Opent het venster voor de opgegeven programmasessie.
 	/// </summary>
-	public HoofdVenster(ProgrammaSessie sessie) : this(new WizardViewModel(_register), sessie)
+	public HoofdVenster(ProgrammaSessie sessie) : this(new WizardViewModel(Register), sessie)
 	{
 	}
 

@@ -61,9 +61,9 @@ public sealed partial class WizardViewModel
         _tekstVerkenning = verkenning;
         if (!_tekstKopregelIsAangepast)
         {
-            _tekstCorrectieWordtGezet = true;
+            _tekstVoorstelWordtGezet = true;
             TekstHeeftKopregel = verkenning.VoorgesteldeKopregel;
-            _tekstCorrectieWordtGezet = false;
+            _tekstVoorstelWordtGezet = false;
         }
         OnPropertyChanged(nameof(ToewijzingTekensetToelichting));
         OnPropertyChanged(nameof(ToewijzingScheidingstekenIsOnzeker));

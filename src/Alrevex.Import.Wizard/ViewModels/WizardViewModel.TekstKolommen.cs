@@ -68,7 +68,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         _tekstVerkenning = verkenning;
 
         // Het voorstel van de verkenning overnemen zonder dat deze wijzigingen een herverkenning starten.
-        _tekstCorrectieWordtGezet = true;
+        _tekstVoorstelWordtGezet = true;
         TekstIsUtf8 = verkenning.Tekenset is UTF8Encoding;
         TekstScheidingstekenKeuze = verkenning.VoorgesteldeIndeling switch
         {
@@ -78,7 +78,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             _ => TekstScheidingstekenKeuze.VasteBreedte,
         };
         TekstHeeftKopregel = verkenning.VoorgesteldeKopregel;
-        _tekstCorrectieWordtGezet = false;
+        _tekstVoorstelWordtGezet = false;
 
         OnPropertyChanged(nameof(ToewijzingTekensetToelichting));
 
@@ -86,12 +86,12 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>
-    /// Start een nieuwe verkenning van het tekstbestand, tenzij er een correctie wordt gezet
+    /// Start een nieuwe verkenning van het tekstbestand, tenzij het voorstel van de verkenning wordt gezet
     /// of er geen tekstbestand is.
     /// </summary>
     private void HerVerkenTekstbestand()
     {
-        if (_tekstCorrectieWordtGezet || _tekstBestandPad == null)
+        if (_tekstVoorstelWordtGezet || _tekstBestandPad == null)
         {
             return;
         }

@@ -69,8 +69,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
   partial void OnTekstHeeftKopregelChanged(bool value)
   {
-    // Wat het onderzoek zelf zet, is geen keuze van de gebruiker.
-    if (_tekstCorrectieWordtGezet)
+    // Wat de verkenning zelf voorstelt, is geen keuze van de gebruiker.
+    if (_tekstVoorstelWordtGezet)
     {
       return;
     }
@@ -142,7 +142,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
   }
 
-  private sealed class GenerationeleVoortgang(WizardViewModel wizard, int generatie)
+  private sealed class GeneratieVoortgang(WizardViewModel wizard, int generatie)
       : IProgress<ImportVoortgang>
   {
     private WizardViewModel _wizard = wizard;

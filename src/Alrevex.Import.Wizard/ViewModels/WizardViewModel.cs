@@ -122,7 +122,7 @@ public sealed partial class WizardViewModel
 	private TekstTekensetVerkenning? _tekstTekensetHerkenning;
 	[ObservableProperty]
 	private bool _tekstIsUtf8 = true;
-	private bool _tekstCorrectieWordtGezet;
+	private bool _tekstVoorstelWordtGezet;
 	[ObservableProperty]
 	private TekstScheidingstekenKeuze _tekstScheidingstekenKeuze;
 	[ObservableProperty]
@@ -345,7 +345,7 @@ public sealed partial class WizardViewModel
 	}
 	/// <summary>Een voortgangsmelder voor de bewerking met dit volgnummer.</summary>
 	private IProgress<ImportVoortgang> MaakVoortgang(int generatie)
-		=> new GenerationeleVoortgang(this, generatie);
+		=> new GeneratieVoortgang(this, generatie);
 	/// <summary>De laatste droogloop.</summary>
 	public PlanDroogloop? HuidigeDroogloop => _droogloop;
 
