@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Alrevex.Import.Tekst;
+using Alrevex.Import.Uurhoek;
 
 namespace Alrevex.Import.ViewModels;
 
@@ -193,7 +194,7 @@ public sealed class VragenstellerLijst :
 
     void System.Collections.IList.RemoveAt(int index) => throw new NotSupportedException();
 
-    void System.Collections.ICollection.CopyTo(System.Array array, int index)
+    void System.Collections.ICollection.CopyTo(Array array, int index)
     {
         foreach (var rij in this)
         {
@@ -220,7 +221,7 @@ public sealed partial class VragenstellerKandidaat : ObservableObject
     /// `true` voor een naam die deze import in zijn bron tegenkwam, buiten de
     /// database.
     /// </param>
-    public VragenstellerKandidaat(Alrevex.Import.Uurhoek.VragenstellerKeuze keuze, string naam, bool uitImport)
+    public VragenstellerKandidaat(VragenstellerKeuze keuze, string naam, bool uitImport)
     {
         Keuze = keuze;
         Naam = naam;
@@ -229,7 +230,7 @@ public sealed partial class VragenstellerKandidaat : ObservableObject
     }
 
     /// <summary>De te bewaren keuze.</summary>
-    public Alrevex.Import.Uurhoek.VragenstellerKeuze Keuze { get; }
+    public VragenstellerKeuze Keuze { get; }
 
     /// <summary>De vragenstellernaam zoals hij in de bron staat.</summary>
     public string Naam { get; }

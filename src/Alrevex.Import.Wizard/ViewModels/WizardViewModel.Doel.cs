@@ -68,7 +68,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>De uitleg bij het doelveld: het bestand wordt bij het beginnen aangemaakt, het bestaande bestand is geschikt, of waarom het niet kan.</summary>
     public string DoelToelichting => this._doelToestand switch
     {
-        DoelToestandSoort.WordtAangemaakt => this.Teksten.DoelWordtAangemaakt(this.DoelDatabase!),
+        DoelToestandSoort.WordtAangemaakt => this.Teksten.DoelWordtAangemaakt(this.DoelDatabase),
         DoelToestandSoort.Geschikt => this.Teksten.DoelGeschikt,
         DoelToestandSoort.NietGeschikt => this.Teksten.DoelDatabaseFoutRegel(this._doelFout!),
         _ => string.Empty,
@@ -433,9 +433,9 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     private void ControleerDoelRuimte()
     {
         long bronBytes = this.BronBestandGrootte();
-        this._doelRuimteTekort = Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase!, this.VrijeRuimte);
-        this._doelNodigBytes = bronBytes > 0L ? bronBytes * 2L : 0L;
-        this._doelVrijeBytes = bronBytes > 0L ? this.VrijeRuimte.VrijeBytes(this.DoelDatabase!) : null;
+        this._doelRuimteTekort = Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase, this.VrijeRuimte);
+        this._doelNodigBytes = bronBytes > 0L ? bronBytes * Schijfruimte.Factor : 0L;
+        this._doelVrijeBytes = bronBytes > 0L ? this.VrijeRuimte.VrijeBytes(this.DoelDatabase) : null;
         this.OnPropertyChanged(nameof(this.DoelRuimteToelichting));
         this.OnPropertyChanged(nameof(this.DoelHeeftRuimteTekort));
         this.OnPropertyChanged(nameof(this.KanVooruit));
@@ -455,7 +455,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// Daarna volgen de ruimtetoets en een herberekening van het plan.</summary>
     public void ControleerDoel()
     {
-        if (DatabaseAanmaker.ControleerAanwezigheid(this.DoelDatabase!) == DatabaseAanwezigheid.WordtAangemaakt)
+        if (DatabaseAanmaker.ControleerAanwezigheid(this.DoelDatabase) == DatabaseAanwezigheid.WordtAangemaakt)
         {
             this.DoelIsGeschikt = true;
             this._doelToestand = DoelToestandSoort.WordtAangemaakt;
@@ -465,7 +465,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             try
             {
-                new DatabaseSchrijver(this.DoelDatabase!).ControleerGeschiktheid();
+                new DatabaseSchrijver(this.DoelDatabase).ControleerGeschiktheid();
 
                 this.DoelIsGeschikt = true;
                 this._doelToestand = DoelToestandSoort.Geschikt;
@@ -656,10 +656,10 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
         try
         {
-            string backupMap = Path.Combine(Path.GetDirectoryName(this.DoelDatabase!) ?? ".", "backups");
+            string backupMap = Path.Combine(Path.GetDirectoryName(this.DoelDatabase) ?? ".", "backups");
             var aanvraag = new ImportUitvoerAanvraag(
                 droogloop,
-                this.DoelDatabase!,
+                this.DoelDatabase,
                 backupMap,
                 DateTime.UtcNow,
                 this.Teksten,

@@ -143,7 +143,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             // Van het begin: de voorbeeldregels zijn de eerste niet-lege regels van het bestand.
             return TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, CancellationToken.None)
                 .Where(r => r.Trim().Length > 0)
-                .Take(20)
+                .Take(TekstBronVerkenner.VoorbeeldAantal)
                 .Select(r => (IReadOnlyList<string>)TekstRegelOntleder.Ontleed(r, indeling))
                 .ToList();
         }

@@ -230,7 +230,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             }
             else
             {
-                nogTeKiezen += _vragenOntbreekt!.LongCount(index => index <= tot && !_vragenGepind.ContainsKey(index));
+                nogTeKiezen += _vragenOntbreekt.LongCount(index => index <= tot && !_vragenGepind.ContainsKey(index));
             }
 
             if (standaard is { IsBruikbaar: false })
@@ -358,7 +358,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 rij.NieuweNaam = standaard.NieuweNaam;
                 rij.IsOvergenomen = standaard.Vast;
             }
-            else if (_vragenAantal <= VragenstellerVoorstelGrens || (_vragenAllesVoorgesteld && !_vragenOntbreekt!.Contains(index)))
+            else if (_vragenAantal <= VragenstellerVoorstelGrens || (_vragenAllesVoorgesteld && !_vragenOntbreekt.Contains(index)))
             {
                 StelKeuzeVoor(rij, uurhoek.VolledigeNaam);
             }

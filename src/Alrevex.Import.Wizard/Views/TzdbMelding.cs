@@ -24,7 +24,7 @@ public static class TzdbMelding {
 
   /// <summary>
   /// Toont de melding, maar voert een uitzondering niet door
-  /// (zie <see cref="ToonVeiligAsync(Window, Func{Window, System.Threading.Tasks.Task})"/>).
+  /// (zie <see cref="ToonVeiligAsync(Window, Func{Window, Task})"/>).
   /// </summary>
   /// <param name="eigenaar">Het venster waarop de melding wordt geopend.</param>
   public static Task ToonVeiligAsync(Window eigenaar) {

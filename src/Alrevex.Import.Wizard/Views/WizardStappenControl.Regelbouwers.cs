@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using Alrevex.Import.Doel;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
@@ -83,7 +84,7 @@ public sealed partial class WizardStappenControl : UserControl
         Grid.SetRow(invoer, 0);
         Grid.SetColumn(invoer, 1);
         invoer.Bind(TextBox.TextProperty, new Binding("Pincode"));
-        invoer.MaxLength = 4;
+        invoer.MaxLength = PincodeHasher.PincodeLengte;
         invoer.PasswordChar = '●';
         invoer.Bind(TextBox.WatermarkProperty, new Binding("DataContext.Teksten.PincodeWatermerk")
         {
