@@ -74,7 +74,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         _ => string.Empty,
     };
 
-    /// <summary>De uitleg bij het slotveld: of Alrevex zelf nog draait, of waarom dat niet te bepalen is.</summary>
+    /// <summary>De uitleg bij de controle op Alrevex: of het programma zelf nog draait, of waarom dat niet te bepalen is.</summary>
     public string AlrevexToelichting => this._slotUitkomst is not SlotUitkomst.Verkregen
                 ? this.Teksten.SlotToelichting(this._slotUitkomst, "Alrevex")
                 : this.Teksten.AlrevexDraaitNiet;

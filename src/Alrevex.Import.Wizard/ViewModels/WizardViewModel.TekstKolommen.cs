@@ -45,8 +45,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             (tekenset, verkenning, stand) = await OpAchtergrond(() =>
             {
-                // De stand vóór de lezingen vastleggen: vergelijkt een latere wijziging het
-                // bestand met precies wat hier gelezen is, en niet met wat ondertussen gezet is.
+                // De stand vóór de lezingen vastleggen: een latere controle vergelijkt het
+                // bestand dan met precies wat hier gelezen is, niet met wat er intussen veranderd is.
                 var standVanaf = BestandsStand.Van(pad);
                 using FileStream bestand = OpenTekstbestand(pad);
                 var tekensetVerkenning = TekstTekensetHerkenner.HerkenStroom(bestand, TekstRegelStroom.StandaardBlokGrootte, ct);

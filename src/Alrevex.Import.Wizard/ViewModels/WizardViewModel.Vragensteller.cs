@@ -282,7 +282,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             LaadVragenstellerKandidaten();
 
-            // Onder duizend uurhoeken wordt alles meteen bekeken.
+            // Tot en met de voorstelgrens wordt elke uurhoek meteen bekeken.
             if (_vragenAantal <= VragenstellerVoorstelGrens)
             {
                 for (var index = 0L; index < _vragenAantal; index++)

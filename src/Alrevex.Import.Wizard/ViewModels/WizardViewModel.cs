@@ -25,7 +25,7 @@ public sealed partial class WizardViewModel
 	/// <summary>Het grootste aantal meldingen dat het rapport zelf bewaart.</summary>
 	public const int RapportMaxMeldingen = 1000;
 
-	/// <summary>Grens voor het aantal vragenstellers waarboven een voorstel gedaan wordt.</summary>
+	/// <summary>Tot dit aantal losse uurhoeken krijgt elke uurhoek meteen een voorstel; daarboven pas op verzoek.</summary>
 	public const int VragenstellerVoorstelGrens = 1000;
 
 	/// <summary>Het grootste aantal namen dat tegelijk wordt getoond.</summary>
