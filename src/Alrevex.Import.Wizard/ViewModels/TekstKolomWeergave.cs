@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Alrevex.Import.Tekst;
+using Alrevex.Import.Uurhoek;
 
 namespace Alrevex.Import.ViewModels;
 
@@ -112,8 +113,8 @@ public sealed partial class TekstDatumVolgordeWeergave : ObservableObject
 }
 
 /// <summary>
-/// Een alleen-lezen lijst van vragenstellerrijen die elke rij op afstand
-/// opvraagt: alleen het aantal en de rij op een index. Zonder schrijfkant.
+/// Een alleen-lezen lijst van vragenstellerrijen die elke rij pas opvraagt
+/// als die nodig is: alleen het aantal en de rij op een index. Zonder schrijfkant.
 /// </summary>
 public sealed class VragenstellerLijst :
     IReadOnlyList<VragenstellerRij>,
@@ -124,7 +125,7 @@ public sealed class VragenstellerLijst :
     private readonly Func<int, VragenstellerRij> _haalRij;
 
     /// <param name="aantal">Geeft het aantal rijen.</param>
-    /// <param name="haalRij">Geeft een rij op nulgebaseerde afstand.</param>
+    /// <param name="haalRij">Geeft de rij op een nulgebaseerde index.</param>
     public VragenstellerLijst(Func<int> aantal, Func<int, VragenstellerRij> haalRij)
     {
         _aantal = aantal;
@@ -137,7 +138,7 @@ public sealed class VragenstellerLijst :
     /// <summary>Het aantal rijen.</summary>
     public int Count => _aantal();
 
-    /// <summary>De rij op nulgebaseerde afstand.</summary>
+    /// <summary>De rij op een nulgebaseerde index.</summary>
     public VragenstellerRij this[int index]
     {
         get
@@ -193,7 +194,7 @@ public sealed class VragenstellerLijst :
 
     void System.Collections.IList.RemoveAt(int index) => throw new NotSupportedException();
 
-    void System.Collections.ICollection.CopyTo(System.Array array, int index)
+    void System.Collections.ICollection.CopyTo(Array array, int index)
     {
         foreach (var rij in this)
         {
@@ -220,7 +221,7 @@ public sealed partial class VragenstellerKandidaat : ObservableObject
     /// `true` voor een naam die deze import in zijn bron tegenkwam, buiten de
     /// database.
     /// </param>
-    public VragenstellerKandidaat(Alrevex.Import.Uurhoek.VragenstellerKeuze keuze, string naam, bool uitImport)
+    public VragenstellerKandidaat(VragenstellerKeuze keuze, string naam, bool uitImport)
     {
         Keuze = keuze;
         Naam = naam;
@@ -229,7 +230,7 @@ public sealed partial class VragenstellerKandidaat : ObservableObject
     }
 
     /// <summary>De te bewaren keuze.</summary>
-    public Alrevex.Import.Uurhoek.VragenstellerKeuze Keuze { get; }
+    public VragenstellerKeuze Keuze { get; }
 
     /// <summary>De vragenstellernaam zoals hij in de bron staat.</summary>
     public string Naam { get; }

@@ -68,13 +68,13 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// <summary>De uitleg bij het doelveld: het bestand wordt bij het beginnen aangemaakt, het bestaande bestand is geschikt, of waarom het niet kan.</summary>
     public string DoelToelichting => this._doelToestand switch
     {
-        DoelToestandSoort.WordtAangemaakt => this.Teksten.DoelWordtAangemaakt(this.DoelDatabase!),
+        DoelToestandSoort.WordtAangemaakt => this.Teksten.DoelWordtAangemaakt(this.DoelDatabase),
         DoelToestandSoort.Geschikt => this.Teksten.DoelGeschikt,
         DoelToestandSoort.NietGeschikt => this.Teksten.DoelDatabaseFoutRegel(this._doelFout!),
         _ => string.Empty,
     };
 
-    /// <summary>De uitleg bij het slotveld: of Alrevex zelf nog draait, of waarom dat niet te bepalen is.</summary>
+    /// <summary>De uitleg bij de controle op Alrevex: of het programma zelf nog draait, of waarom dat niet te bepalen is.</summary>
     public string AlrevexToelichting => this._slotUitkomst is not SlotUitkomst.Verkregen
                 ? this.Teksten.SlotToelichting(this._slotUitkomst, "Alrevex")
                 : this.Teksten.AlrevexDraaitNiet;
@@ -426,16 +426,16 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                         ? string.Empty
                         : this.Teksten.DoelVrijeRuimte(this._doelVrijeBytes.Value, this._doelNodigBytes));
 
-    /// <summary>Is op het doelveld (werkmap of databasebestand) te weinig vrije ruimte, in verhouding tot wat de import naar schatting nodig heeft?</summary>
+    /// <summary>Is er bij de werkmap of de doeldatabase te weinig vrije ruimte voor wat de import naar schatting nodig heeft?</summary>
     public bool DoelHeeftRuimteTekort => this._doelRuimteTekort is not null;
 
     /// <summary>Toetst de vrije schijfruimte op de werkmap en bij de doeldatabase tegen de grootte van de bron.</summary>
     private void ControleerDoelRuimte()
     {
         long bronBytes = this.BronBestandGrootte();
-        this._doelRuimteTekort = Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase!, this.VrijeRuimte);
-        this._doelNodigBytes = bronBytes > 0L ? bronBytes * 2L : 0L;
-        this._doelVrijeBytes = bronBytes > 0L ? this.VrijeRuimte.VrijeBytes(this.DoelDatabase!) : null;
+        this._doelRuimteTekort = Schijfruimte.Controleer(bronBytes, AlrevexDoel.WerkMap(), this.DoelDatabase, this.VrijeRuimte);
+        this._doelNodigBytes = bronBytes > 0L ? bronBytes * Schijfruimte.Factor : 0L;
+        this._doelVrijeBytes = bronBytes > 0L ? this.VrijeRuimte.VrijeBytes(this.DoelDatabase) : null;
         this.OnPropertyChanged(nameof(this.DoelRuimteToelichting));
         this.OnPropertyChanged(nameof(this.DoelHeeftRuimteTekort));
         this.OnPropertyChanged(nameof(this.KanVooruit));
@@ -455,7 +455,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// Daarna volgen de ruimtetoets en een herberekening van het plan.</summary>
     public void ControleerDoel()
     {
-        if (DatabaseAanmaker.ControleerAanwezigheid(this.DoelDatabase!) == DatabaseAanwezigheid.WordtAangemaakt)
+        if (DatabaseAanmaker.ControleerAanwezigheid(this.DoelDatabase) == DatabaseAanwezigheid.WordtAangemaakt)
         {
             this.DoelIsGeschikt = true;
             this._doelToestand = DoelToestandSoort.WordtAangemaakt;
@@ -465,7 +465,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             try
             {
-                new DatabaseSchrijver(this.DoelDatabase!).ControleerGeschiktheid();
+                new DatabaseSchrijver(this.DoelDatabase).ControleerGeschiktheid();
 
                 this.DoelIsGeschikt = true;
                 this._doelToestand = DoelToestandSoort.Geschikt;
@@ -656,10 +656,10 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
         try
         {
-            string backupMap = Path.Combine(Path.GetDirectoryName(this.DoelDatabase!) ?? ".", "backups");
+            string backupMap = Path.Combine(Path.GetDirectoryName(this.DoelDatabase) ?? ".", "backups");
             var aanvraag = new ImportUitvoerAanvraag(
                 droogloop,
-                this.DoelDatabase!,
+                this.DoelDatabase,
                 backupMap,
                 DateTime.UtcNow,
                 this.Teksten,

@@ -45,8 +45,8 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             (tekenset, verkenning, stand) = await OpAchtergrond(() =>
             {
-                // De stand vóór de lezingen vastleggen: vergelijkt een latere wijziging het
-                // bestand met precies wat hier gelezen is, en niet met wat ondertussen gezet is.
+                // De stand vóór de lezingen vastleggen: een latere controle vergelijkt het
+                // bestand dan met precies wat hier gelezen is, niet met wat er intussen veranderd is.
                 var standVanaf = BestandsStand.Van(pad);
                 using FileStream bestand = OpenTekstbestand(pad);
                 var tekensetVerkenning = TekstTekensetHerkenner.HerkenStroom(bestand, TekstRegelStroom.StandaardBlokGrootte, ct);
@@ -68,7 +68,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         _tekstVerkenning = verkenning;
 
         // Het voorstel van de verkenning overnemen zonder dat deze wijzigingen een herverkenning starten.
-        _tekstCorrectieWordtGezet = true;
+        _tekstVoorstelWordtGezet = true;
         TekstIsUtf8 = verkenning.Tekenset is UTF8Encoding;
         TekstScheidingstekenKeuze = verkenning.VoorgesteldeIndeling switch
         {
@@ -78,7 +78,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             _ => TekstScheidingstekenKeuze.VasteBreedte,
         };
         TekstHeeftKopregel = verkenning.VoorgesteldeKopregel;
-        _tekstCorrectieWordtGezet = false;
+        _tekstVoorstelWordtGezet = false;
 
         OnPropertyChanged(nameof(ToewijzingTekensetToelichting));
 
@@ -86,12 +86,12 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>
-    /// Start een nieuwe verkenning van het tekstbestand, tenzij er een correctie wordt gezet
+    /// Start een nieuwe verkenning van het tekstbestand, tenzij het voorstel van de verkenning wordt gezet
     /// of er geen tekstbestand is.
     /// </summary>
     private void HerVerkenTekstbestand()
     {
-        if (_tekstCorrectieWordtGezet || _tekstBestandPad == null)
+        if (_tekstVoorstelWordtGezet || _tekstBestandPad == null)
         {
             return;
         }
@@ -143,7 +143,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             // Van het begin: de voorbeeldregels zijn de eerste niet-lege regels van het bestand.
             return TekstRegelStroom.LeesRegels(bestand, HuidigeTekenset(), TekstRegelStroom.StandaardBlokGrootte, GrootsteTekstregel, CancellationToken.None)
                 .Where(r => r.Trim().Length > 0)
-                .Take(20)
+                .Take(TekstBronVerkenner.VoorbeeldAantal)
                 .Select(r => (IReadOnlyList<string>)TekstRegelOntleder.Ontleed(r, indeling))
                 .ToList();
         }
@@ -218,7 +218,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     /// <summary>
     /// Maakt de afgeleide toestand leeg — de planfout, de annulering en de beveiligde mappen.
-    /// Onafhankelijk van waar de inhoud vandaan kwam: zodra de bron wijkt, gelden de
+    /// Onafhankelijk van waar de inhoud vandaan kwam: zodra de bron verandert, gelden de
     /// besluiten niet meer.
     /// </summary>
     private void WisAfgeleideToestand()
@@ -370,7 +370,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     }
 
     /// <summary>
-    /// De gesampelde preview van wat het tekstbestand met de huidige keuzen oplevert — op de
+    /// Ververst de voorvertoning van wat het tekstbestand met de huidige keuzen oplevert — op de
     /// achtergrond, met annulering van de vorige en verwerking van een mislukking.
     /// </summary>
     private void VerversTekstPreview()

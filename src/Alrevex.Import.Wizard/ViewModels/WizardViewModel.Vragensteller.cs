@@ -195,7 +195,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
     /// </summary>
     public bool HeeftLosseUurhoeken => _vragenAantal > 0;
 
-    /// <summary>Of de vragenstel-stap getoond wordt.</summary>
+    /// <summary>Of de vragenstellerstap getoond wordt.</summary>
     public bool IsVragensteller => Stap == WizardStap.Vragensteller;
 
     public bool VragenstellerVeelUurhoeken => _vragenAantal > VragenstellerVoorstelGrens;
@@ -230,7 +230,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
             }
             else
             {
-                nogTeKiezen += _vragenOntbreekt!.LongCount(index => index <= tot && !_vragenGepind.ContainsKey(index));
+                nogTeKiezen += _vragenOntbreekt.LongCount(index => index <= tot && !_vragenGepind.ContainsKey(index));
             }
 
             if (standaard is { IsBruikbaar: false })
@@ -245,7 +245,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
 
     public string? VragenstellerNogTeKiezenTekst => VragenstellerNogTeKiezen is > 0 and var n ? Teksten.VragenstellerNogTeKiezen(n) : null;
 
-    /// <summary>Maakt de keuzelijst voor de vragenstel-stap.</summary>
+    /// <summary>Maakt de keuzelijst voor de vragenstellerstap.</summary>
     private void MaakVragenstellerLijst()
     {
         Vragenstellers = new VragenstellerLijst(
@@ -282,7 +282,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         {
             LaadVragenstellerKandidaten();
 
-            // Onder duizend uurhoeken wordt alles meteen bekeken.
+            // Tot en met de voorstelgrens wordt elke uurhoek meteen bekeken.
             if (_vragenAantal <= VragenstellerVoorstelGrens)
             {
                 for (var index = 0L; index < _vragenAantal; index++)
@@ -300,7 +300,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
         OnPropertyChanged(nameof(KanVooruit));
     }
 
-    /// <summary>Werkt alles bij wat aan het aantal hangt: het label, de knoppen en de lijst-vooraf.</summary>
+    /// <summary>Meldt opnieuw wat van het aantal uurhoeken en de keuzes afhangt: de teksten over veel uurhoeken, over wat nog te kiezen is en over de zoekuitkomst.</summary>
     private void VerversVragenstellerWeergave()
     {
         OnPropertyChanged(nameof(VragenstellerVeelUurhoeken));
@@ -358,7 +358,7 @@ public sealed partial class WizardViewModel : ObservableObject, IWizardWerk, IDi
                 rij.NieuweNaam = standaard.NieuweNaam;
                 rij.IsOvergenomen = standaard.Vast;
             }
-            else if (_vragenAantal <= VragenstellerVoorstelGrens || (_vragenAllesVoorgesteld && !_vragenOntbreekt!.Contains(index)))
+            else if (_vragenAantal <= VragenstellerVoorstelGrens || (_vragenAllesVoorgesteld && !_vragenOntbreekt.Contains(index)))
             {
                 StelKeuzeVoor(rij, uurhoek.VolledigeNaam);
             }

@@ -25,7 +25,7 @@ public sealed partial class WizardViewModel
 	/// <summary>Het grootste aantal meldingen dat het rapport zelf bewaart.</summary>
 	public const int RapportMaxMeldingen = 1000;
 
-	/// <summary>Grens voor het aantal vragenstellers waarboven een voorstel gedaan wordt.</summary>
+	/// <summary>Tot dit aantal losse uurhoeken krijgt elke uurhoek meteen een voorstel; daarboven pas op verzoek.</summary>
 	public const int VragenstellerVoorstelGrens = 1000;
 
 	/// <summary>Het grootste aantal namen dat tegelijk wordt getoond.</summary>
@@ -122,7 +122,7 @@ public sealed partial class WizardViewModel
 	private TekstTekensetVerkenning? _tekstTekensetHerkenning;
 	[ObservableProperty]
 	private bool _tekstIsUtf8 = true;
-	private bool _tekstCorrectieWordtGezet;
+	private bool _tekstVoorstelWordtGezet;
 	[ObservableProperty]
 	private TekstScheidingstekenKeuze _tekstScheidingstekenKeuze;
 	[ObservableProperty]
@@ -345,7 +345,7 @@ public sealed partial class WizardViewModel
 	}
 	/// <summary>Een voortgangsmelder voor de bewerking met dit volgnummer.</summary>
 	private IProgress<ImportVoortgang> MaakVoortgang(int generatie)
-		=> new GenerationeleVoortgang(this, generatie);
+		=> new GeneratieVoortgang(this, generatie);
 	/// <summary>De laatste droogloop.</summary>
 	public PlanDroogloop? HuidigeDroogloop => _droogloop;
 

@@ -12,7 +12,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Toont wanneer nodig een eenvoudige, eigenstandige melding over het ontbrekende
+/// Toont wanneer nodig een eenvoudige, zelfstandige melding over het ontbrekende
 /// <c>resources/tzdb.nzd</c>, los van het importvenster.
 /// </summary>
 public static class TzdbMelding {
@@ -24,7 +24,7 @@ public static class TzdbMelding {
 
   /// <summary>
   /// Toont de melding, maar voert een uitzondering niet door
-  /// (zie <see cref="ToonVeiligAsync(Window, Func{Window, System.Threading.Tasks.Task})"/>).
+  /// (zie <see cref="ToonVeiligAsync(Window, Func{Window, Task})"/>).
   /// </summary>
   /// <param name="eigenaar">Het venster waarop de melding wordt geopend.</param>
   public static Task ToonVeiligAsync(Window eigenaar) {
