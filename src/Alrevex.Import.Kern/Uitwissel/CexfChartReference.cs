@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Een CexF-<c>charts</c>-verwijzing naar een andere horoscoop.
+/// Een verwijzing uit <c>parents</c> van een CEXF-kaart naar een andere kaart.
 /// </summary>
 public sealed record CexfChartReference(
     [property: JsonPropertyName("subject")] int Subject,
@@ -17,7 +17,7 @@ public sealed record CexfChartReference(
 }
 
 /// <summary>
-/// De geslotene rol-omschrijvingen van een CexF-<c>charts</c>-verwijzing.
+/// De gesloten rollen van een verwijzing uit <c>parents</c>.
 /// </summary>
 public static class CexfChartReferenceRoles
 {

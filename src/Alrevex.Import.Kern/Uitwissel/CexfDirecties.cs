@@ -14,7 +14,7 @@ public static class CexfDirecties
 }
 
 /// <summary>
-/// Het geslotene <abbr title="Alrevex eXchange Format">CexF</abbr>-register van het
+/// Het gesloten CEXF-register van het
 /// rekentype <c>type</c> van een berekening — de 25 rekentypen.
 /// </summary>
 public static class CexfChartType

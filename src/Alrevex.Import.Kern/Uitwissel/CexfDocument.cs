@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>Het document op het hoogste niveau van een CEXF-uitwisselingsbestand.</summary>
-/// <param name="Format">Het te inspecteren formaat-token van het bestand.</param>
+/// <param name="Format">Het formaat van het bestand (<c>cexf</c>).</param>
 /// <param name="Version">De versie van het bestandsformaat.</param>
 /// <param name="GeneratedAt">Het optionele tijdstip waarop het bestand is geschreven.</param>
 /// <param name="Generator">De optionele producent van het bestand.</param>
@@ -20,9 +20,9 @@ public sealed record CexfDocument(
 
 /// <summary>Een map binnen het bestand waarin onderwerpen worden gegroepeerd.</summary>
 /// <param name="Id">Het integer id van de map.</param>
-/// <param name="Name">De te inspecteren naam van de map.</param>
-/// <param name="ParentId">Het te resolven id van de bovenliggende map (leeg voor wortelmappen).</param>
-/// <param name="Protected">Of de map de visibility-flag `protected` draagt.</param>
+/// <param name="Name">De naam van de map.</param>
+/// <param name="ParentId">Het id van de bovenliggende map (leeg voor wortelmappen).</param>
+/// <param name="Protected">Of de map beveiligd is (<c>protected</c>).</param>
 public sealed record CexfFolder(
     [property: JsonPropertyName("id")] int Id,
     [property: JsonPropertyName("name")] string Name,
@@ -40,15 +40,15 @@ public sealed record CexfFolder(
 
 /// <summary>Eén onderwerp in het CEXF-bestand.</summary>
 /// <param name="Id">Het integer id van het onderwerp.</param>
-/// <param name="DisplayName">De te inspecteren weergavenaam van het onderwerp.</param>
+/// <param name="DisplayName">De weergavenaam van het onderwerp.</param>
 /// <param name="Charts">De charts van dit onderwerp, nul of meer.</param>
-/// <param name="Kind">Het te inspecteren optionele onderwerpssoort.</param>
-/// <param name="GivenName">De te inspecteren gegeven naam, optioneel.</param>
-/// <param name="NamePrefix">Het te inspecteren tussenvoegsel, optioneel.</param>
-/// <param name="FamilyName">De te inspecteren achternaam, optioneel.</param>
-/// <param name="FolderId">Het te resolven id van de map (leeg voor mapless onderwerpen).</param>
-/// <param name="Notes">De te inspecteren vrij-tekst aantekeningen, optioneel.</param>
-/// <param name="Sex">Het te inspecteren optionele geslacht van de geboren persoon.</param>
+/// <param name="Kind">De soort van het onderwerp, optioneel.</param>
+/// <param name="GivenName">De voornaam, optioneel.</param>
+/// <param name="NamePrefix">Het tussenvoegsel, optioneel.</param>
+/// <param name="FamilyName">De achternaam, optioneel.</param>
+/// <param name="FolderId">Het id van de map (leeg voor een onderwerp zonder map).</param>
+/// <param name="Notes">De vrije aantekeningen, optioneel.</param>
+/// <param name="Sex">Het geslacht van de persoon, optioneel.</param>
 /// <param name="Extensions">De optionele uitbreidingen van het onderwerp.</param>
 public sealed record CexfSubject(
     [property: JsonPropertyName("id")] int Id,
@@ -89,8 +89,8 @@ public static class CexfSubjectKind
     /// <summary>De volledige bekende waardenreeks.</summary>
     public static readonly IReadOnlyList<string> Alle = [Person, Event, Country, Organization, Horary];
 
-    /// <summary>Of de te inspecteren waarde een van de bekende soort-tokens is, hoofdlettergevoelig.</summary>
-    /// <param name="kind">De te inspecteren tokenwaarde.</param>
+    /// <summary>Of de waarde een van de bekende soort-tokens is, hoofdlettergevoelig.</summary>
+    /// <param name="kind">De soort uit het bestand.</param>
     public static bool IsBekend(string? kind) => kind is not null && Alle.Contains(kind);
 }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Alrevex.Import.Uitwissel
 {
     /// <summary>
-    /// Koppelt vervangende int-ids terug aan de oorspronkelijke grote Cexf-getallen.
+    /// Koppelt vervangende int-ids terug aan de oorspronkelijke grote CEXF-getallen.
     /// </summary>
     public sealed record CexfGroteIds(
         IReadOnlyDictionary<int, long> Subjects,

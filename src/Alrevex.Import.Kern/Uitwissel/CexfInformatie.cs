@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace Alrevex.Import.Uitwissel
 {
     /// <summary>
-    /// Het publieke spoor voor Cexf zelf: adres en openen, zonder ontleden of import.
+    /// Het webadres van CEXF en het openen daarvan, zonder ontleden of import.
     /// </summary>
     public static class CexfInformatie
     {

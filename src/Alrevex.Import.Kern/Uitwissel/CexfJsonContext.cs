@@ -3,14 +3,14 @@ using System.Text.Json.Serialization;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Source-generated <see cref="JsonSerializerContext"/> for CEXF JSON serialization and
-/// deserialization.
+/// De door de brongenerator gemaakte <see cref="JsonSerializerContext"/> voor het schrijven en
+/// lezen van CEXF-json.
 /// </summary>
 /// <remarks>
-/// Options: <c>WriteIndented = true</c>, <c>PropertyNamingPolicy =
+/// Opties: <c>WriteIndented = true</c>, <c>PropertyNamingPolicy =
 /// <see cref="JsonKnownNamingPolicy.CamelCase"/></c>,
 /// <c>DefaultIgnoreCondition = <see cref="JsonIgnoreCondition.WhenWritingNull"/></c>.
-/// A <see cref="RawJsonElementConverter"/> is registered in the context options.
+/// De opties van de context registreren een <see cref="RawJsonElementConverter"/>.
 /// </remarks>
 [JsonSerializable(typeof(CexfDocument))]
 [JsonSerializable(typeof(CexfFolder))]

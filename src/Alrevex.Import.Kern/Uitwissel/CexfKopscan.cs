@@ -78,7 +78,7 @@ internal static class CexfKopscan
     }
 
     /// <summary>
-    /// Het bericht voor een dubbele parameternaam, zoals de json-lezer het geeft bij een object waarin die
+    /// Het bericht voor een dubbele naam, zoals de json-lezer het geeft bij een object waarin die
     /// naam twee keer voorkomt.
     /// </summary>
     private static string DubbelBericht(string naam)

@@ -12,7 +12,7 @@ public static class CexfRekenparameters
     public sealed record Parameter(string Sleutel, IReadOnlyList<string> Register);
 
     /// <summary>
-    /// Welke parameters een rekentype van het CexF-formaat draagt, elk mét het register van
+    /// Welke parameters een rekentype van het CEXF-formaat draagt, elk mét het register van
     /// de mogelijke waarden.
     /// </summary>
     public static IReadOnlyList<Parameter> VoorType(string type) => type switch

@@ -35,7 +35,7 @@ public sealed partial class UitwisselLezer : IImportBron
     /// </summary>
     internal int LaatsteRecordOntledingen { get; private set; }
 
-    /// <summary>Werkopslag op schijf, tenzij een alternatieve maker is opgegeven (geheugen in tests). SQLite-pech naar fout.</summary>
+    /// <summary>Werkopslag op schijf, tenzij een alternatieve maker is opgegeven (geheugen in tests); een SQLite-fout wordt een leesfout.</summary>
     private ILeesOpslag MaakBestandsopslagOfLeesfout()
         => Werkbestand.MaakOfLeesfout(() => OpslagMaker?.Invoke() ?? Werkbestand.InMap(WerkWortel, MeldingDrempel));
 
@@ -67,7 +67,7 @@ public sealed partial class UitwisselLezer : IImportBron
         var standVooraf = BestandsStand.Van(pad);
         var controle = new CexfBronControle(bron, BlokGrootte);
 
-        // Fase 1: één scan over de hele stroom; er wordt nog geen record ontleed.
+        // Eerst één scan over de hele stroom; er wordt nog geen record ontleed.
         CexfKop kop = null!;
         var bytesMelder = new LeesVoortgangMelder(voortgang, Plan.VoortgangEenheid.Bytes, LengteOf(bron));
         bytesMelder.Meld(0);
@@ -86,7 +86,7 @@ public sealed partial class UitwisselLezer : IImportBron
             throw new BronLeesFoutException($"Dit is geen .cexf-bestand (format='{kopDocument.Format}').");
         }
 
-        // Fase 2: eerst de grote getallen vooraf inlezen.
+        // Zo nodig daarna de grote getallen vooraf inlezen.
         CexfGroteGetallenPlan? plan = null;
         if (kop.HeeftGroteGetallen)
         {

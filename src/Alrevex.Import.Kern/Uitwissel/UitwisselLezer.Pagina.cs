@@ -121,7 +121,7 @@ public sealed partial class UitwisselLezer : IImportBron
                     bool opOuders = KoppelOudersLokaal(horoscoop, kaart.Parents, kaart);
 
                     if (kaart.Bronnen.Count == 0 && !opOuders)
-                        continue; // geen toewijzingen in horoscoop_bron en geen doc-programma_bron.
+                        continue; // zonder bronnen en ouders geen programma.
 
                     _opslag.VoegProgrammaToe(new VerwijzingProgramma(
                         programmaIndexen.TryGetValue(kaart, out long index) ? index : -1,

@@ -11,8 +11,8 @@ using Alrevex.Import.Meldingen;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Leest een Alrevex-uitwisselbestand (<c>.cexf</c>) tot het bronvrije
-/// <see cref="CexfDocument"/> en zet dat om in <see cref="Horoscoop"/>-objecten.
+/// Leest een Alrevex-uitwisselbestand (<c>.cexf</c>) tot <see cref="CexfDocument"/>-records
+/// en zet die om in <see cref="BronPersoon"/>- en <see cref="BronHoroscoop"/>-objecten.
 /// </summary>
 public sealed partial class UitwisselLezer(
     TijdzoneBepaler? tijdzones = null,
