@@ -9,13 +9,13 @@ namespace Alrevex.Import.Uitwissel;
 internal sealed class CexfBegin
 {
     /// <summary>Of het eerste token een object opent.</summary>
-    public bool wortelIsObject;
+    public bool WortelIsObject;
 
     /// <summary>Of het vorige token de naam <c>format</c> op het hoogste niveau was.</summary>
-    public bool opFormat;
+    public bool OpFormat;
 
     /// <summary>Het oordeel; <see langword="null"/> zolang het nog niet valt.</summary>
-    public bool? herkend;
+    public bool? Herkend;
 
     /// <summary>Verwerkt één token; <see langword="false"/> zodra het oordeel gevallen is.</summary>
     public bool Beoordeel(ref Utf8JsonReader lezer, long offset)
@@ -24,27 +24,27 @@ internal sealed class CexfBegin
         {
             if (lezer.TokenType == JsonTokenType.StartObject)
             {
-                wortelIsObject = true;
+                WortelIsObject = true;
                 return true;
             }
 
             // Een andere wortel, of het einde van het wortelobject zonder format.
-            herkend = false;
+            Herkend = false;
             return false;
         }
 
-        if (!wortelIsObject || lezer.CurrentDepth != 1)
+        if (!WortelIsObject || lezer.CurrentDepth != 1)
         {
             return true;
         }
 
-        if (opFormat)
+        if (OpFormat)
         {
-            herkend = lezer.TokenType == JsonTokenType.String && lezer.ValueTextEquals("cexf"u8);
+            Herkend = lezer.TokenType == JsonTokenType.String && lezer.ValueTextEquals("cexf"u8);
             return false;
         }
 
-        opFormat = lezer.TokenType == JsonTokenType.PropertyName && lezer.ValueTextEquals("format"u8);
+        OpFormat = lezer.TokenType == JsonTokenType.PropertyName && lezer.ValueTextEquals("format"u8);
         return true;
     }
 }

@@ -35,7 +35,7 @@ internal sealed class CexfBronControle
     public Stream Open(long offset) => new Stroom(this, offset);
 
     /// <summary>Leest de bron opnieuw vanaf <paramref name="offset"/> met <paramref name="lees"/>, en sluit de stroom daarna.</summary>
-    public void Innen(long offset, Action<Stream> lees)
+    public void LeesOpnieuw(long offset, Action<Stream> lees)
     {
         using Stream stroom = Open(offset);
         lees(stroom);

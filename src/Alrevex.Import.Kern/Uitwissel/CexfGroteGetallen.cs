@@ -38,19 +38,19 @@ namespace Alrevex.Import.Uitwissel
         internal static bool Waarde(JsonNode? knoop, out long waarde)
         {
             waarde = 0;
-            if (knoop is not JsonValue waarde64 || waarde64.GetValueKind() != JsonValueKind.Number)
+            if (knoop is not JsonValue jsonWaarde || jsonWaarde.GetValueKind() != JsonValueKind.Number)
             {
                 return false;
             }
 
-            if (waarde64.TryGetValue(out waarde))
+            if (jsonWaarde.TryGetValue(out waarde))
             {
                 return true;
             }
 
             // Niet als long leesbaar: probeer het getal als geheel binary64.
             if (!UitwisselLezer.ProbeerBinary64Geheel(
-                    waarde64.ToJsonString(),
+                    jsonWaarde.ToJsonString(),
                     out var binary64)
                 || Math.Abs(binary64) > Grens)
             {

@@ -50,10 +50,10 @@ internal static class CexfTijdHelper
     public static string FormatteerOffset(TimeSpan offset)
     {
         var teken = offset < TimeSpan.Zero ? "-" : "+";
-        var a = offset.Duration();
-        return a.Seconds == 0
-            ? $"{teken}{a.Hours:D2}:{a.Minutes:D2}"
-            : $"{teken}{a.Hours:D2}:{a.Minutes:D2}:{a.Seconds:D2}";
+        var duur = offset.Duration();
+        return duur.Seconds == 0
+            ? $"{teken}{duur.Hours:D2}:{duur.Minutes:D2}"
+            : $"{teken}{duur.Hours:D2}:{duur.Minutes:D2}:{duur.Seconds:D2}";
     }
 
     /// <summary>Of de tekst de vorm van een tijdstip in UTC heeft, eindigend op Z of +00:00.</summary>

@@ -1,6 +1,6 @@
 namespace Alrevex.Import.Uitwissel;
 
-/// <summary>Wat het toetsen van de woordvormen van een kaart opleverde.</summary>
+/// <summary>Wat het toetsen van de knoop- en Zwarte Maan-varianten van een kaart opleverde.</summary>
 internal ref struct Kaartontleding
 {
     public Kaartontleding()

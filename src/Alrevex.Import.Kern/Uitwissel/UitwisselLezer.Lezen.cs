@@ -155,7 +155,7 @@ public sealed partial class UitwisselLezer : IImportBron
             var begin = 0;
             LeesBron(() =>
             {
-                controle.Innen(kop.FoldersBegin, s =>
+                controle.LeesOpnieuw(kop.FoldersBegin, s =>
                 {
                     foreach (byte[] record in new CexfRecordReeksBieder(s, 0, (int)kop.AantalMappen, ct, HerkentBufferBytes, GrootsteRecord))
                     {
@@ -196,7 +196,7 @@ public sealed partial class UitwisselLezer : IImportBron
             var begin = 0;
             LeesBron(() =>
             {
-                controle.Innen(kop.SubjectsBegin, s =>
+                controle.LeesOpnieuw(kop.SubjectsBegin, s =>
                 {
                     foreach (byte[] record in new CexfRecordReeksBieder(s, 0, kop.AantalSubjects, ct, HerkentBufferBytes, GrootsteRecord))
                     {

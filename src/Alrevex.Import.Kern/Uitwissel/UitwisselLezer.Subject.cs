@@ -478,8 +478,8 @@ public sealed partial class UitwisselLezer
         Leescontext context)
     {
         Kaartontleding ontleding = new();
-        Woordvorm("lunarNode", kaart.LunarNode, CexfKnoopVarianten.Geregistreerd, context.HuidigeKnopen?.LunarNode, ref ontleding);
-        Woordvorm("blackMoon", kaart.BlackMoon, CexfZwarteMaanVarianten.Geregistreerd, context.HuidigeKnopen?.BlackMoon, ref ontleding);
+        ToetsVariant("lunarNode", kaart.LunarNode, CexfKnoopVarianten.Geregistreerd, context.HuidigeKnopen?.LunarNode, ref ontleding);
+        ToetsVariant("blackMoon", kaart.BlackMoon, CexfZwarteMaanVarianten.Geregistreerd, context.HuidigeKnopen?.BlackMoon, ref ontleding);
         foreach (string onbekend in ontleding.Onbekend)
         {
             meldingen.Add(new Melding(MeldingSoort.CexfKnoopVariantOnbekend, naam, onbekend, subject.Id));

@@ -142,11 +142,11 @@ public sealed partial class UitwisselLezer : IImportBron
             : null;
 
     /// <summary>
-    /// Een woordvorm op een register: een waarde buiten het register wordt als onbekend genoteerd, een waarde
+    /// Toetst een variant aan zijn register: een waarde buiten het register wordt als onbekend genoteerd, een waarde
     /// die afwijkt van de eigen instelling markeert de kaart als afwijkend.
     /// </summary>
-    private static void Woordvorm(string veld, string? waarde, IReadOnlySet<string> register, string? eigen,
-        ref Kaartontleding kaart)
+    private static void ToetsVariant(string veld, string? waarde, IReadOnlySet<string> register, string? eigen,
+        ref Kaartontleding ontleding)
     {
         if (waarde is null)
         {
@@ -155,11 +155,11 @@ public sealed partial class UitwisselLezer : IImportBron
 
         if (!register.Contains(waarde))
         {
-            kaart.Onbekend.Add($"{veld}: {waarde}");
+            ontleding.Onbekend.Add($"{veld}: {waarde}");
         }
         else if (eigen is null || eigen != waarde)
         {
-            kaart.WijktAf = true;
+            ontleding.WijktAf = true;
         }
     }
 

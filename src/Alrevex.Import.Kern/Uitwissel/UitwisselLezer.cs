@@ -87,9 +87,9 @@ public sealed partial class UitwisselLezer(
     {
         CexfBegin begin = new();
         JsonStroomLezer lezer = new(stream, HerkentBufferBytes, true, long.MaxValue);
-        begin.wortelIsObject = false;
-        begin.opFormat = false;
-        begin.herkend = null;
+        begin.WortelIsObject = false;
+        begin.OpFormat = false;
+        begin.Herkend = null;
         try
         {
             lezer.Loop(begin.Beoordeel);
@@ -99,7 +99,7 @@ public sealed partial class UitwisselLezer(
             return false;
         }
 
-        return begin.herkend == true;
+        return begin.Herkend == true;
     }
 
     /// <summary>Of de extensie van het pad <c>.cexf</c> is.</summary>
@@ -479,15 +479,15 @@ public sealed partial class UitwisselLezer(
     {
         foreach (string naam in new[] { "subject", "sequence" })
         {
-            JsonNode? node = verwijzing[naam];
-            if (node is not null && (node is not JsonValue waarde || !waarde.TryGetValue<int>(out _)))
+            JsonNode? knoop = verwijzing[naam];
+            if (knoop is not null && (knoop is not JsonValue waarde || !waarde.TryGetValue<int>(out _)))
             {
                 return true;
             }
         }
 
-        JsonNode? role = verwijzing["role"];
-        return role is not null && (role is not JsonValue rolWaarde || rolWaarde.GetValueKind() != JsonValueKind.String);
+        JsonNode? rol = verwijzing["role"];
+        return rol is not null && (rol is not JsonValue rolWaarde || rolWaarde.GetValueKind() != JsonValueKind.String);
     }
 
     /// <summary>De bekende leden van een recordsoort, of <see langword="null"/> voor een open soort.</summary>

@@ -167,7 +167,7 @@ internal sealed class Werkbestand : ILeesOpslag
         Schrijf("DELETE FROM overlevend WHERE EXISTS (SELECT 1 FROM dubbel d WHERE d.subject = overlevend.subject AND d.sequence = overlevend.sequence)");
 
     public bool IsBekend(int subject, int sequence) =>
-        Schaal("SELECT EXISTS (SELECT 1 FROM overlevend WHERE subject = $a AND sequence = $b)", subject, sequence) == 1;
+        LeesGetal("SELECT EXISTS (SELECT 1 FROM overlevend WHERE subject = $a AND sequence = $b)", subject, sequence) == 1;
 
     public void Voeg(MeldingStroom stroom, IReadOnlyList<Melding> meldingen)
     {
@@ -262,7 +262,7 @@ internal sealed class Werkbestand : ILeesOpslag
         Schrijf("INSERT OR IGNORE INTO kaartnotities (kaart) VALUES ($a)", kaartId);
 
     public bool HeeftNotities(int kaartId) =>
-        Schaal("SELECT EXISTS (SELECT 1 FROM kaartnotities WHERE kaart = $a)", kaartId) == 1;
+        LeesGetal("SELECT EXISTS (SELECT 1 FROM kaartnotities WHERE kaart = $a)", kaartId) == 1;
 
     public void ZetKaartVerwijzing(int kaartId, BronKaartVerwijzing verwijzing) =>
         Schrijf("INSERT OR REPLACE INTO kaartverwijzingen (kaart, persoon, volgnummer) VALUES ($a, $b, $c)",
@@ -311,13 +311,13 @@ internal sealed class Werkbestand : ILeesOpslag
             r => Van(r, 1, BronOpslagJsonContext.Default.BronHoroscoop));
 
     public bool IsEchtePersoon(int bronId) =>
-        Schaal("SELECT EXISTS (SELECT 1 FROM personen WHERE id = $a AND los = 0)", bronId) == 1;
+        LeesGetal("SELECT EXISTS (SELECT 1 FROM personen WHERE id = $a AND los = 0)", bronId) == 1;
 
     public IEnumerable<BronPersoon> LosseUurhoeken() =>
         InPaginas("SELECT plaats, gegevens FROM personen WHERE los = 1 AND plaats > $na ORDER BY plaats LIMIT $aantal",
             r => Van(r, 1, BronOpslagJsonContext.Default.BronPersoon));
 
-    public long TelLosseUurhoeken() => Schaal("SELECT COUNT(*) FROM personen WHERE los = 1");
+    public long TelLosseUurhoeken() => LeesGetal("SELECT COUNT(*) FROM personen WHERE los = 1");
 
     public IReadOnlyList<BronPersoon> LosseUurhoeken(long begin, int aantal) =>
         Lijst("SELECT gegevens FROM personen WHERE los = 1 ORDER BY plaats LIMIT $b OFFSET $a",
@@ -460,7 +460,7 @@ internal sealed class Werkbestand : ILeesOpslag
         }
     }
 
-    private long Schaal(string sql, params object?[] waarden)
+    private long LeesGetal(string sql, params object?[] waarden)
     {
         lock (_slot)
         {
