@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Alrevex.Import.Bron;
 
 namespace Alrevex.Import.Uitwissel;

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using Alrevex.Import.Meldingen;
 
 namespace Alrevex.Import.Uitwissel;
 

@@ -4,7 +4,6 @@ using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
-using NodaTime;
 
 namespace Alrevex.Import.Uitwissel;
 

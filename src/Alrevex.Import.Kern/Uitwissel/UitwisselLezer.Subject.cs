@@ -1,6 +1,4 @@
 using System.Globalization;
-using System.Text.Json;
-using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Meldingen;
 

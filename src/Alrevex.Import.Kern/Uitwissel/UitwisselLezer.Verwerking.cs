@@ -1,14 +1,9 @@
-using System.Buffers;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
-using NodaTime;
 
 namespace Alrevex.Import.Uitwissel;
 

@@ -4,8 +4,6 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Meldingen;
-using NodaTime;
-using NodaTime.TimeZones;
 
 namespace Alrevex.Import.Uitwissel;
 
