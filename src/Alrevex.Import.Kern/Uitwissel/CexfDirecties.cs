@@ -111,7 +111,7 @@ public static class CexfChartType
         };
 
     private static readonly IReadOnlyDictionary<string, BronHoroscoopSoort> NaarSoortTabel =
-        NaarSleutelTabel.ToDictionary(kv => kv.Value, kv => kv.Key, System.StringComparer.Ordinal);
+        NaarSleutelTabel.ToDictionary(kv => kv.Value, kv => kv.Key, StringComparer.Ordinal);
 }
 
 /// <summary>
@@ -196,7 +196,7 @@ public static class CexfDirectieSleutels
 /// </summary>
 public static class CexfLichamen
 {
-    public static readonly IReadOnlySet<string> Geregistreerd = new HashSet<string>(System.StringComparer.Ordinal)
+    public static readonly IReadOnlySet<string> Geregistreerd = new HashSet<string>(StringComparer.Ordinal)
     {
         "sun", "moon", "mercury", "venus", "mars", "jupiter", "saturn",
         "uranus", "neptune", "pluto", "chiron", "mean-north-node", "true-north-node",

@@ -17,7 +17,7 @@ internal static class CexfTijdHelper
     /// Bouwt een tijdstip uit een lokale tijd, de offset en de tijdzone; het moment in UTC is de lokale
     /// tijd min de offset.</summary>
     /// <param name="onbekend">Of de tijd onbekend is.</param>
-    /// <param name="standaard">De standaardwaarde die voor het tijdstip is gebruikt, of null.</param>
+    /// <param name="standaard">De tijdstandaard van het tijdstip (zoals <c>lmt</c>), of null.</param>
     public static CexfTime Bouw(DateTime lokaal, TimeSpan offset, string tijdzoneId, bool onbekend,
         string? standaard = null)
     {

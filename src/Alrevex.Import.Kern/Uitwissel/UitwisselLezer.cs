@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization.Metadata;
 using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
@@ -38,7 +39,7 @@ public sealed partial class UitwisselLezer(
     /// <summary>Het grootste aantal ouderverwijzingen in een kaart-record.</summary>
     private const int MaximaalAantalOuders = 2;
 
-    private const int MinimaalAantalLeeftijdDecimalen = 6;
+    internal const int MinimaalAantalLeeftijdDecimalen = 6;
 
     /// <inheritdoc />
     public long GrootsteRecord { get; init; } = BronGrenzen.GrootsteRecord;
@@ -287,7 +288,7 @@ public sealed partial class UitwisselLezer(
     private static List<T> LeesRecords<T>(
         JsonElement wortel,
         string naam,
-        System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> typeInfo,
+        JsonTypeInfo<T> typeInfo,
         List<Melding> meldingen,
         List<Melding> uitgesteld,
         string[] verplicht,

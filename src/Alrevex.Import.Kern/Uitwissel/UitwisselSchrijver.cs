@@ -374,9 +374,9 @@ public sealed class UitwisselSchrijver
     {
         var tekst = jaren.ToString("R", CultureInfo.InvariantCulture);
         var punt = tekst.IndexOf('.');
-        return punt < 0 || tekst.Contains('E') || tekst.Length - punt - 1 >= 6
+        return punt < 0 || tekst.Contains('E') || tekst.Length - punt - 1 >= UitwisselLezer.MinimaalAantalLeeftijdDecimalen
             ? tekst
-            : tekst.PadRight(punt + 7, '0');
+            : tekst.PadRight(punt + 1 + UitwisselLezer.MinimaalAantalLeeftijdDecimalen, '0');
     }
 
     /// <summary>Het tijdstip van een kaart; <c>null</c> als het UTC-moment buiten het bereik van de kalender valt.</summary>

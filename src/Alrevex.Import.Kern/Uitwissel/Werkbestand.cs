@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
@@ -413,7 +414,7 @@ internal sealed class Werkbestand : ILeesOpslag
 
     private static PersoonKop LeesKop(SqliteDataReader r) => new(r.GetInt32(0), r.GetString(1));
 
-    private static T Van<T>(SqliteDataReader r, int kolom, System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> type) =>
+    private static T Van<T>(SqliteDataReader r, int kolom, JsonTypeInfo<T> type) =>
         JsonSerializer.Deserialize(r.GetFieldValue<byte[]>(kolom), type)!;
 
     private SqliteCommand Opdracht(string sql, params string[] namen)
@@ -491,7 +492,7 @@ internal sealed class Werkbestand : ILeesOpslag
     /// Eén pagina vanaf positie <paramref name="begin"/>: hoogstens <paramref name="aantal"/> records en,
     /// na het eerste, niet meer dan <see cref="PaginaBytes"/> bytes.
     /// </summary>
-    private List<T> Pagina<T>(string sql, long begin, int aantal, System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> type)
+    private List<T> Pagina<T>(string sql, long begin, int aantal, JsonTypeInfo<T> type)
     {
         lock (_slot)
         {
