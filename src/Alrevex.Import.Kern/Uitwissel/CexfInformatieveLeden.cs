@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -301,8 +302,8 @@ internal static partial class CexfInformatieveLeden
 		waarde.GetValueKind() == JsonValueKind.Number &&
 		double.TryParse(
 			waarde.ToJsonString(),
-			System.Globalization.NumberStyles.Float,
-			System.Globalization.CultureInfo.InvariantCulture,
+			NumberStyles.Float,
+			CultureInfo.InvariantCulture,
 			out double getal
 		) &&
 		!double.IsInfinity(getal) &&

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace Alrevex.Import.Uitwissel;
@@ -29,7 +30,7 @@ namespace Alrevex.Import.Uitwissel;
 [JsonSerializable(typeof(List<CexfNote>))]
 [JsonSerializable(typeof(List<CexfChartReference>))]
 [JsonSerializable(typeof(Dictionary<string, string>))]
-[JsonSerializable(typeof(Dictionary<string, System.Text.Json.JsonElement>))]
+[JsonSerializable(typeof(Dictionary<string, JsonElement>))]
 [JsonSourceGenerationOptions(
     WriteIndented                 = true,
     PropertyNamingPolicy          = JsonKnownNamingPolicy.CamelCase,

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Text.Json;
 using Alrevex.Import.Bron;
@@ -98,7 +99,7 @@ internal static class CexfKopscan
     /// </summary>
     internal static bool IsGrootGetal(string tekst)
     {
-        if (!long.TryParse(tekst, System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out var g))
+        if (!long.TryParse(tekst, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var g))
         {
             // Een getal dat niet als long te lezen is, telt alleen mee als het een geheel getal is dat
             // exact als double past.

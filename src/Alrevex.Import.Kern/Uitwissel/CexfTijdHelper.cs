@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Alrevex.Import.Uitwissel;
@@ -28,7 +29,7 @@ internal static class CexfTijdHelper
         return new CexfTime(
             momentUtc,
             tijdzoneId,
-            hier.ToString(formaat, System.Globalization.CultureInfo.InvariantCulture),
+            hier.ToString(formaat, CultureInfo.InvariantCulture),
             FormatteerOffset(offset),
             onbekend,
             standaard);
@@ -106,13 +107,13 @@ internal static class CexfTijdHelper
 
         var delen = tekst[1..].Split(':');
         if (delen.Length is < 2 or > 3) return false;
-        if (!int.TryParse(delen[0], System.Globalization.NumberStyles.None,
-                System.Globalization.CultureInfo.InvariantCulture, out var uur)) return false;
-        if (!int.TryParse(delen[1], System.Globalization.NumberStyles.None,
-                System.Globalization.CultureInfo.InvariantCulture, out var minuut)) return false;
+        if (!int.TryParse(delen[0], NumberStyles.None,
+                CultureInfo.InvariantCulture, out var uur)) return false;
+        if (!int.TryParse(delen[1], NumberStyles.None,
+                CultureInfo.InvariantCulture, out var minuut)) return false;
         var seconde = 0;
-        if (delen.Length == 3 && !int.TryParse(delen[2], System.Globalization.NumberStyles.None,
-                System.Globalization.CultureInfo.InvariantCulture, out seconde)) return false;
+        if (delen.Length == 3 && !int.TryParse(delen[2], NumberStyles.None,
+                CultureInfo.InvariantCulture, out seconde)) return false;
         // Elk deel heeft precies twee cijfers.
         if (delen.Any(deel => deel.Length != 2) || minuut > 59 || seconde > 59) return false;
         var waarde = teken * new TimeSpan(uur, minuut, seconde);
@@ -127,20 +128,20 @@ internal static class CexfTijdHelper
     /// <summary>Leest een lokale tijd met of zonder fractie van seconden.</summary>
     public static bool ProbeerLokaleTijd(string tekst, out DateTime lokaal) =>
         DateTime.TryParseExact(tekst, [LokaleTijdFormaatZonderFractie, LokaleTijdFormaatMetFractie],
-            System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lokaal);
+            CultureInfo.InvariantCulture, DateTimeStyles.None, out lokaal);
 
     /// <summary>Het jaar van vier cijfers aan het begin van de tekst, met een eventueel minteken, of null.</summary>
     private static int? JaarVan(string tekst)
     {
         var start = tekst.StartsWith('-') ? 1 : 0;
         return tekst.Length >= start + 4
-            && int.TryParse(tekst.AsSpan(start, 4), System.Globalization.NumberStyles.None,
-                System.Globalization.CultureInfo.InvariantCulture, out var jaar)
+            && int.TryParse(tekst.AsSpan(start, 4), NumberStyles.None,
+                CultureInfo.InvariantCulture, out var jaar)
             ? start == 1 ? -jaar : jaar : null;
     }
 
     private static string MetJaar(string tekst, int jaar) =>
-        jaar.ToString("D4", System.Globalization.CultureInfo.InvariantCulture) + tekst[(tekst.StartsWith('-') ? 5 : 4)..];
+        jaar.ToString("D4", CultureInfo.InvariantCulture) + tekst[(tekst.StartsWith('-') ? 5 : 4)..];
 
     /// <summary>
     /// Of het moment in UTC, de lokale tijd en de offset bij elkaar passen, ook als een jaar buiten het

@@ -4,6 +4,7 @@ using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
+using Microsoft.Data.Sqlite;
 
 namespace Alrevex.Import.Uitwissel;
 
@@ -115,7 +116,7 @@ public sealed partial class UitwisselLezer : IImportBron
             opgeslagen = true;
             return result;
         }
-        catch (Microsoft.Data.Sqlite.SqliteException ex)
+        catch (SqliteException ex)
         {
             throw Werkbestand.NaarLeesfout(ex);
         }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 using Alrevex.Import.Bron;
@@ -467,7 +468,7 @@ internal sealed class Werkbestand : ILeesOpslag
         {
             ObjectDisposedException.ThrowIf(_opgeruimd, this);
             using SqliteCommand opdracht = Maak(sql, waarden);
-            return Convert.ToInt64(opdracht.ExecuteScalar(), System.Globalization.CultureInfo.InvariantCulture);
+            return Convert.ToInt64(opdracht.ExecuteScalar(), CultureInfo.InvariantCulture);
         }
     }
 
