@@ -1,7 +1,7 @@
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// De waardesleutels van het zodiacsysteem en de ayanamsa.
+/// De waardesleutels van het zodiacsysteem.
 /// </summary>
 public static class CexfZodiacSystemen
 {

@@ -15,7 +15,7 @@ public static class CexfExtensionKeys
     public const string AlrevexRulerOverrides = "nl.alrevex.rulerOverrides";
 }
 
-/// <summary>De ChartParameter-sleutels.</summary>
+/// <summary>De sleutels van de kaartparameters (<c>parameters</c>).</summary>
 public static class CexfChartParameterSleutels
 {
     public const string Number = "number";

@@ -12,7 +12,7 @@ namespace Alrevex.Import.Uitwissel
         IReadOnlyDictionary<(int SubjectId, int Volgnummer), long>? VolgnummerOorspronkelijk = null)
     {
         /// <summary>
-        /// Geef aan dat het document geen probleemwaardige getallen bevat.
+        /// Geen vervangingen: het document bevat geen te grote getallen.
         /// </summary>
         public static readonly CexfGroteIds Geen = new(
             new Dictionary<int, long>(),

@@ -49,7 +49,7 @@ public static class CexfTijdStandaarden
     public static readonly IReadOnlyList<string> Kalenders = ["gregorian", "julian"];
 }
 
-/// <summary>Een geboortetijdstip. Velden die de bron niet geeft zijn null (niet opgegeven
+/// <summary>Het tijdstip van een kaart. Velden die de bron niet geeft zijn null (niet opgegeven
 /// is niet hetzelfde als 0). <see cref="Unknown"/> = het uur/de minuut was onbekend.</summary>
 public sealed record CexfTime(
     [property: JsonPropertyName("utc")] DateTimeOffset Utc,
@@ -61,7 +61,7 @@ public sealed record CexfTime(
     [property: JsonPropertyName("sourceCalendar")] string? SourceCalendar = null,
     [property: JsonPropertyName("dstOffset")] int? DstOffset = null);
 
-/// <summary>Een geboorteplaats. <see cref="PlaceName"/>/<see cref="Country"/> zijn referentie;
+/// <summary>De plaats van een kaart. <see cref="PlaceName"/>/<see cref="Country"/> zijn referentie;
 /// coördinaten zijn bron.</summary>
 public sealed record CexfLocation(
     [property: JsonPropertyName("latitude")] double Latitude,
