@@ -630,8 +630,8 @@ public sealed partial class UitwisselLezer(
                     ? notitie
                     : notitie with
                     {
-                        OnbekendeLeden = voor.Notities[j].Item1,
-                        GenegeerdeLeden = voor.Notities[j].Item2
+                        OnbekendeLeden = voor.Notities[j].Onbekend,
+                        GenegeerdeLeden = voor.Notities[j].Genegeerd
                     })
                 .ToList();
         }
