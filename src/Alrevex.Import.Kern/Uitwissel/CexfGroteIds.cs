@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Alrevex.Import.Uitwissel
 {
     /// <summary>
-    /// Koppelt vervangende int-ids terug aan de oorspronkelijke grote Cexf-getallen.
+    /// Koppelt vervangende int-ids terug aan de oorspronkelijke grote CEXF-getallen.
     /// </summary>
     public sealed record CexfGroteIds(
         IReadOnlyDictionary<int, long> Subjects,
@@ -12,7 +12,7 @@ namespace Alrevex.Import.Uitwissel
         IReadOnlyDictionary<(int SubjectId, int Volgnummer), long>? VolgnummerOorspronkelijk = null)
     {
         /// <summary>
-        /// Geef aan dat het document geen probleemwaardige getallen bevat.
+        /// Geen vervangingen: het document bevat geen te grote getallen.
         /// </summary>
         public static readonly CexfGroteIds Geen = new(
             new Dictionary<int, long>(),

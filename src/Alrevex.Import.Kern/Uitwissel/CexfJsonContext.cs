@@ -1,16 +1,17 @@
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Source-generated <see cref="JsonSerializerContext"/> for CEXF JSON serialization and
-/// deserialization.
+/// De door de brongenerator gemaakte <see cref="JsonSerializerContext"/> voor het schrijven en
+/// lezen van CEXF-json.
 /// </summary>
 /// <remarks>
-/// Options: <c>WriteIndented = true</c>, <c>PropertyNamingPolicy =
+/// Opties: <c>WriteIndented = true</c>, <c>PropertyNamingPolicy =
 /// <see cref="JsonKnownNamingPolicy.CamelCase"/></c>,
 /// <c>DefaultIgnoreCondition = <see cref="JsonIgnoreCondition.WhenWritingNull"/></c>.
-/// A <see cref="RawJsonElementConverter"/> is registered in the context options.
+/// De opties van de context registreren een <see cref="RawJsonElementConverter"/>.
 /// </remarks>
 [JsonSerializable(typeof(CexfDocument))]
 [JsonSerializable(typeof(CexfFolder))]
@@ -29,7 +30,7 @@ namespace Alrevex.Import.Uitwissel;
 [JsonSerializable(typeof(List<CexfNote>))]
 [JsonSerializable(typeof(List<CexfChartReference>))]
 [JsonSerializable(typeof(Dictionary<string, string>))]
-[JsonSerializable(typeof(Dictionary<string, System.Text.Json.JsonElement>))]
+[JsonSerializable(typeof(Dictionary<string, JsonElement>))]
 [JsonSourceGenerationOptions(
     WriteIndented                 = true,
     PropertyNamingPolicy          = JsonKnownNamingPolicy.CamelCase,

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Encodings.Web;
-using System.Text.Json;
-using System.Text.Json.Nodes;
-using System.Text.Json.Serialization.Metadata;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Meldingen;
 
@@ -121,7 +117,7 @@ public sealed partial class UitwisselLezer : IImportBron
                     bool opOuders = KoppelOudersLokaal(horoscoop, kaart.Parents, kaart);
 
                     if (kaart.Bronnen.Count == 0 && !opOuders)
-                        continue; // geen toewijzingen in horoscoop_bron en geen doc-programma_bron.
+                        continue; // zonder bronnen en ouders geen programma.
 
                     _opslag.VoegProgrammaToe(new VerwijzingProgramma(
                         programmaIndexen.TryGetValue(kaart, out long index) ? index : -1,

@@ -1,8 +1,7 @@
-using System.Buffers;
-using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization.Metadata;
 using Alrevex.Import.Astroscoop;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
@@ -11,8 +10,8 @@ using Alrevex.Import.Meldingen;
 namespace Alrevex.Import.Uitwissel;
 
 /// <summary>
-/// Leest een Alrevex-uitwisselbestand (<c>.cexf</c>) tot het bronvrije
-/// <see cref="CexfDocument"/> en zet dat om in <see cref="Horoscoop"/>-objecten.
+/// Leest een Alrevex-uitwisselbestand (<c>.cexf</c>) tot <see cref="CexfDocument"/>-records
+/// en zet die om in <see cref="BronPersoon"/>- en <see cref="BronHoroscoop"/>-objecten.
 /// </summary>
 public sealed partial class UitwisselLezer(
     TijdzoneBepaler? tijdzones = null,
@@ -40,7 +39,7 @@ public sealed partial class UitwisselLezer(
     /// <summary>Het grootste aantal ouderverwijzingen in een kaart-record.</summary>
     private const int MaximaalAantalOuders = 2;
 
-    private const int MinimaalAantalLeeftijdDecimalen = 6;
+    internal const int MinimaalAantalLeeftijdDecimalen = 6;
 
     /// <inheritdoc />
     public long GrootsteRecord { get; init; } = BronGrenzen.GrootsteRecord;
@@ -87,9 +86,9 @@ public sealed partial class UitwisselLezer(
     {
         CexfBegin begin = new();
         JsonStroomLezer lezer = new(stream, HerkentBufferBytes, true, long.MaxValue);
-        begin.wortelIsObject = false;
-        begin.opFormat = false;
-        begin.herkend = null;
+        begin.WortelIsObject = false;
+        begin.OpFormat = false;
+        begin.Herkend = null;
         try
         {
             lezer.Loop(begin.Beoordeel);
@@ -99,7 +98,7 @@ public sealed partial class UitwisselLezer(
             return false;
         }
 
-        return begin.herkend == true;
+        return begin.Herkend == true;
     }
 
     /// <summary>Of de extensie van het pad <c>.cexf</c> is.</summary>
@@ -289,7 +288,7 @@ public sealed partial class UitwisselLezer(
     private static List<T> LeesRecords<T>(
         JsonElement wortel,
         string naam,
-        System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> typeInfo,
+        JsonTypeInfo<T> typeInfo,
         List<Melding> meldingen,
         List<Melding> uitgesteld,
         string[] verplicht,
@@ -479,15 +478,15 @@ public sealed partial class UitwisselLezer(
     {
         foreach (string naam in new[] { "subject", "sequence" })
         {
-            JsonNode? node = verwijzing[naam];
-            if (node is not null && (node is not JsonValue waarde || !waarde.TryGetValue<int>(out _)))
+            JsonNode? knoop = verwijzing[naam];
+            if (knoop is not null && (knoop is not JsonValue waarde || !waarde.TryGetValue<int>(out _)))
             {
                 return true;
             }
         }
 
-        JsonNode? role = verwijzing["role"];
-        return role is not null && (role is not JsonValue rolWaarde || rolWaarde.GetValueKind() != JsonValueKind.String);
+        JsonNode? rol = verwijzing["role"];
+        return rol is not null && (rol is not JsonValue rolWaarde || rolWaarde.GetValueKind() != JsonValueKind.String);
     }
 
     /// <summary>De bekende leden van een recordsoort, of <see langword="null"/> voor een open soort.</summary>
@@ -631,8 +630,8 @@ public sealed partial class UitwisselLezer(
                     ? notitie
                     : notitie with
                     {
-                        OnbekendeLeden = voor.Notities[j].Item1,
-                        GenegeerdeLeden = voor.Notities[j].Item2
+                        OnbekendeLeden = voor.Notities[j].Onbekend,
+                        GenegeerdeLeden = voor.Notities[j].Genegeerd
                     })
                 .ToList();
         }

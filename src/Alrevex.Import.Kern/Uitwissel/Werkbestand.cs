@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 using Alrevex.Import.Bron;
 using Alrevex.Import.Doel;
 using Alrevex.Import.Meldingen;
@@ -167,7 +169,7 @@ internal sealed class Werkbestand : ILeesOpslag
         Schrijf("DELETE FROM overlevend WHERE EXISTS (SELECT 1 FROM dubbel d WHERE d.subject = overlevend.subject AND d.sequence = overlevend.sequence)");
 
     public bool IsBekend(int subject, int sequence) =>
-        Schaal("SELECT EXISTS (SELECT 1 FROM overlevend WHERE subject = $a AND sequence = $b)", subject, sequence) == 1;
+        LeesGetal("SELECT EXISTS (SELECT 1 FROM overlevend WHERE subject = $a AND sequence = $b)", subject, sequence) == 1;
 
     public void Voeg(MeldingStroom stroom, IReadOnlyList<Melding> meldingen)
     {
@@ -262,7 +264,7 @@ internal sealed class Werkbestand : ILeesOpslag
         Schrijf("INSERT OR IGNORE INTO kaartnotities (kaart) VALUES ($a)", kaartId);
 
     public bool HeeftNotities(int kaartId) =>
-        Schaal("SELECT EXISTS (SELECT 1 FROM kaartnotities WHERE kaart = $a)", kaartId) == 1;
+        LeesGetal("SELECT EXISTS (SELECT 1 FROM kaartnotities WHERE kaart = $a)", kaartId) == 1;
 
     public void ZetKaartVerwijzing(int kaartId, BronKaartVerwijzing verwijzing) =>
         Schrijf("INSERT OR REPLACE INTO kaartverwijzingen (kaart, persoon, volgnummer) VALUES ($a, $b, $c)",
@@ -311,13 +313,13 @@ internal sealed class Werkbestand : ILeesOpslag
             r => Van(r, 1, BronOpslagJsonContext.Default.BronHoroscoop));
 
     public bool IsEchtePersoon(int bronId) =>
-        Schaal("SELECT EXISTS (SELECT 1 FROM personen WHERE id = $a AND los = 0)", bronId) == 1;
+        LeesGetal("SELECT EXISTS (SELECT 1 FROM personen WHERE id = $a AND los = 0)", bronId) == 1;
 
     public IEnumerable<BronPersoon> LosseUurhoeken() =>
         InPaginas("SELECT plaats, gegevens FROM personen WHERE los = 1 AND plaats > $na ORDER BY plaats LIMIT $aantal",
             r => Van(r, 1, BronOpslagJsonContext.Default.BronPersoon));
 
-    public long TelLosseUurhoeken() => Schaal("SELECT COUNT(*) FROM personen WHERE los = 1");
+    public long TelLosseUurhoeken() => LeesGetal("SELECT COUNT(*) FROM personen WHERE los = 1");
 
     public IReadOnlyList<BronPersoon> LosseUurhoeken(long begin, int aantal) =>
         Lijst("SELECT gegevens FROM personen WHERE los = 1 ORDER BY plaats LIMIT $b OFFSET $a",
@@ -413,7 +415,7 @@ internal sealed class Werkbestand : ILeesOpslag
 
     private static PersoonKop LeesKop(SqliteDataReader r) => new(r.GetInt32(0), r.GetString(1));
 
-    private static T Van<T>(SqliteDataReader r, int kolom, System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> type) =>
+    private static T Van<T>(SqliteDataReader r, int kolom, JsonTypeInfo<T> type) =>
         JsonSerializer.Deserialize(r.GetFieldValue<byte[]>(kolom), type)!;
 
     private SqliteCommand Opdracht(string sql, params string[] namen)
@@ -460,13 +462,13 @@ internal sealed class Werkbestand : ILeesOpslag
         }
     }
 
-    private long Schaal(string sql, params object?[] waarden)
+    private long LeesGetal(string sql, params object?[] waarden)
     {
         lock (_slot)
         {
             ObjectDisposedException.ThrowIf(_opgeruimd, this);
             using SqliteCommand opdracht = Maak(sql, waarden);
-            return Convert.ToInt64(opdracht.ExecuteScalar(), System.Globalization.CultureInfo.InvariantCulture);
+            return Convert.ToInt64(opdracht.ExecuteScalar(), CultureInfo.InvariantCulture);
         }
     }
 
@@ -491,7 +493,7 @@ internal sealed class Werkbestand : ILeesOpslag
     /// Eén pagina vanaf positie <paramref name="begin"/>: hoogstens <paramref name="aantal"/> records en,
     /// na het eerste, niet meer dan <see cref="PaginaBytes"/> bytes.
     /// </summary>
-    private List<T> Pagina<T>(string sql, long begin, int aantal, System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> type)
+    private List<T> Pagina<T>(string sql, long begin, int aantal, JsonTypeInfo<T> type)
     {
         lock (_slot)
         {
